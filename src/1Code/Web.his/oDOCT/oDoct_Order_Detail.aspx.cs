@@ -1,0 +1,224 @@
+namespace Web.oDOCT
+{
+    using System;
+    using System.Collections;
+    using System.Data;
+    using System.Web;
+    using System.Web.Security;
+    using System.Web.UI;
+    using System.Web.UI.HtmlControls;
+    using System.Web.UI.WebControls;
+    using System.Web.UI.WebControls.WebParts;
+    using AjaxPro;
+
+    /// <summary>
+    /// 类
+    /// </summary>
+    public class oDoct_Order_Detail : System.Web.UI.Page
+    {
+        protected HtmlHead Head1;
+        protected HtmlForm form1;
+        protected YYControls.SmartGridView grv;
+        protected HiddenField hidServerUrl;
+
+        /// <summary>
+        /// Page_Load方法
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            HisControl.HisLogin.ChkSession("");
+            HisControl.HisLogin.SetHeaderNoCache();
+            Utility.RegisterTypeForAjax(typeof(oDoct_Order_Detail));
+            if (!this.Page.IsPostBack)
+            {
+                //从查询URL中取得各个查询条件
+                string VisitNo = Request.QueryString["VisitNo"].ToString().Trim();
+                this.strFeeType = BLL.oDoct.oDoct_Operator.GetInsuranceFeeType(Session["HospitalID"].ToString());
+                this.Bind(VisitNo, Session["HospitalID"].ToString());
+                //合理用药服务地址
+                Hashtable Parameter = BLL.Admin.Parameter.getParameterInfo("", "", Session["HospitalID"].ToString());
+                string strUrl = Parameter["合理用药服务地址"].ToString().Trim();
+                this.hidServerUrl.Value = strUrl;               
+            }
+        }
+
+        /// <summary>
+        /// 数据绑定
+        /// </summary>
+        /// <param name="VisitNo"></param>
+        /// <param name="HospitalID"></param>
+        private void Bind(string VisitNo, string HospitalID)
+        {
+            DataTable dt = BLL.oDoct.oDoct_Fee.GetOrderDetail(VisitNo, HospitalID);
+            this.grv.DataSource = dt;
+            this.grv.DataBind();
+
+        }
+
+        /// <summary>
+        /// 在每一行被绑定数据时被调用
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        protected void grv_RowDataBound(object sender, GridViewRowEventArgs e)
+        {
+            if (e.Row.RowType == DataControlRowType.DataRow)
+            {
+                DataRowView contractView = (DataRowView)e.Row.DataItem;
+                e.Row.Attributes.Add("NewRow", "No");
+                e.Row.Attributes.Add("PatientID", contractView["PatientID"].ToString().Trim());
+                e.Row.Attributes.Add("VisitNo", contractView["VisitNo"].ToString().Trim());
+                e.Row.Attributes.Add("OrderNo", contractView["OrderNo"].ToString().Trim());
+                e.Row.Attributes.Add("OrderSubNo", contractView["OrderSubNo"].ToString().Trim());
+                e.Row.Attributes.Add("RecipeNo", contractView["RecipeNo"].ToString().Trim());
+                e.Row.Attributes.Add("ClinicClass", contractView["OrderClass"].ToString().Trim());
+                e.Row.Attributes.Add("OrderCode", contractView["OrderCode"].ToString().Trim());
+                e.Row.Attributes.Add("OrderSpec", contractView["AmountPrice"].ToString().Split(',')[2]);
+                e.Row.Attributes.Add("OrderUnit", contractView["AmountPrice"].ToString().Split(',')[3]);
+                e.Row.Attributes.Add("FreqCounter", contractView["FreqCounter"].ToString().Trim());
+                e.Row.Attributes.Add("FreqInterval", contractView["FreqInterval"].ToString().Trim());
+                e.Row.Attributes.Add("FreqIntervalUnit", contractView["FreqIntervalUnit"].ToString().Trim());
+                e.Row.Attributes.Add("OrderDept", contractView["Dept"].ToString().Trim());
+                e.Row.Attributes.Add("OrderDoctor", contractView["Doctor"].ToString().Trim());
+                e.Row.Attributes.Add("BillFlag", contractView["BillFlag"].ToString().Trim());
+                e.Row.Attributes.Add("Dosage", contractView["Dosage"].ToString().Trim());
+                e.Row.Attributes.Add("Duration", contractView["Duration"].ToString().Trim());
+                e.Row.Attributes.Add("OrderStatus", contractView["OrderFlag"].ToString().Trim());
+                e.Row.Attributes.Add("InsurRecipe", contractView["InsurRecipeFlag"].ToString().Trim());
+                e.Row.Attributes.Add("DrugInsurClass", "");
+                e.Row.Attributes.Add("Amount", contractView["AmountPrice"].ToString().Split(',')[0]);
+                e.Row.Attributes.Add("Price", contractView["AmountPrice"].ToString().Split(',')[1]);
+                e.Row.Attributes.Add("DrugForm", contractView["DrugForm"].ToString().Trim());     
+
+                if (contractView["OrderFlag"].ToString().Trim() == "5")
+                {
+                    e.Row.Cells[0].Text = "<img name='btn_Up' onclick='Update()' src='../Image/Gridbutton/DisImg/dot_6.gif' disabled='1'></img>";
+                    e.Row.Cells[1].Text = "<img name='btn_Del' onclick='Delete()' src='../Image/Gridbutton/DisImg/delete.gif' disabled='1'></img>";
+                }
+                if (contractView["OrderFlag"].ToString().Trim() == "6")
+                {
+                    e.Row.Cells[0].Text = "<img name='btn_Up' onclick='Update()' src='../Image/Gridbutton/DisImg/dot_6.gif' disabled='1'></img>";
+                    e.Row.Cells[1].Text = "<img name='btn_Del' onclick='Delete()' src='../Image/Gridbutton/DisImg/delete.gif' disabled='1'></img>";
+                    //医生作废的药品可以取消作废
+                    if (contractView["OrderNewFlag"].ToString() == "1")
+                    {
+                        e.Row.Cells[16].Text = "<span style='cursor:hand' title='取消作废' onclick='Cancel()'><u>" + contractView["OrderFlagName"].ToString().Trim() + "</u></span>";
+                    }
+                }
+                if (contractView["OrderFlag"].ToString().Trim() == "3")
+                {
+                    e.Row.Cells[0].Text = "<img name='btn_Up' onclick='Update()' src='../Image/Gridbutton/chongxiao.gif' style='cursor:hand' title='医嘱改费用'></img>";
+                    e.Row.Cells[1].Text = "<img name='btn_Del' onclick='Delete()' src='../Image/Gridbutton/DisImg/delete.gif' disabled='1'></img>";
+                }
+                if (contractView["ReOrderNo"].ToString().Trim() != "")
+                {
+                    if (contractView["OrderFlag"].ToString().Trim() == "3")
+                    {
+                        e.Row.Cells[0].Text = "<img name='btn_Up' onclick='Update()'  src='../Image/Gridbutton/chongxiao.gif' style='cursor:hand' title='医嘱改费用'></img>";
+                        e.Row.Cells[1].Text = "<img name='btn_Del' src='../Image/Gridbutton/DisImg/delete.gif' disabled='1'></img>";
+                    }
+                    else
+                    {
+                        e.Row.Cells[0].Text = "<img name='btn_Up' src='../Image/Gridbutton/DisImg/dot_6.gif' disabled='1'></img>";
+                        e.Row.Cells[1].Text = "<img name='btn_Del' src='../Image/Gridbutton/DisImg/delete.gif' disabled='1'></img>";
+                    }
+                }
+                if (contractView["OrderClass"].ToString().Trim() == "A" || contractView["OrderClass"].ToString().Trim() == "B" || contractView["OrderClass"].ToString().Trim() == "C")
+                {
+                    if (contractView["BillFlag"].ToString().Trim() != "6")
+                    {
+                        e.Row.Cells[2].Attributes.Add("style", "font-weight:bold;text-decoration:underline;cursor:hand");
+                        e.Row.Cells[2].Attributes.Add("onclick", "PrintRecipe('Drug')");
+                        e.Row.Cells[2].ToolTip = "点击打印处方单！";
+
+                        e.Row.Cells[3].Attributes.Add("style", "font-weight:bold;text-decoration:underline;cursor:hand");
+                        e.Row.Cells[3].Attributes.Add("onclick", "Print_SYD('Drug')");
+                        e.Row.Cells[3].ToolTip = "点击打印输液单！";
+                    }
+                }
+                if (contractView["OrderClass"].ToString().Trim() != "A" && contractView["OrderClass"].ToString().Trim() != "B" && contractView["OrderClass"].ToString().Trim() != "C" && contractView["OrderClass"].ToString().Trim() != "D" && contractView["OrderClass"].ToString().Trim() != "E" && contractView["BillFlag"].ToString().Trim() != "6")
+                {
+                    e.Row.Cells[2].Attributes.Add("style", "font-weight:bold;text-decoration:underline;cursor:hand");
+                    e.Row.Cells[2].Attributes.Add("onclick", "PrintRecipe('Item')");
+                    e.Row.Cells[2].ToolTip = "点击打印处方单！";
+
+                    e.Row.Cells[3].Attributes.Add("style", "font-weight:bold;text-decoration:underline;cursor:hand");
+                    e.Row.Cells[3].Attributes.Add("onclick", "Print_SYD('Item')");
+                    e.Row.Cells[3].ToolTip = "点击打印输液单！";
+                }
+                //医保处方
+                if (contractView["OrderClass"].ToString().Trim() == "A" || contractView["OrderClass"].ToString().Trim() == "B" || contractView["OrderClass"].ToString().Trim() == "C")
+                {
+                    if (strFeeType.Contains(contractView["FeeType"].ToString().Trim()))
+                    {
+                        if (contractView["InsurRecipeFlag"].ToString().Trim() == "0")
+                        {
+                            e.Row.Cells[2].ToolTip += "该处方为医保外处方。";
+                            e.Row.Cells[2].ForeColor = System.Drawing.Color.Red;
+                        }
+                        else if (contractView["InsurRecipeFlag"].ToString().Trim() == "1")
+                        {
+                            e.Row.Cells[2].ToolTip += "该处方为医保内处方。";
+                        }
+                    }
+                }
+
+
+                //行双击事件
+                e.Row.Attributes.Add("ondblclick", "GetOrderFeeDetail(" + (e.Row.RowIndex + 1).ToString() + ",0);");
+                e.Row.Cells[6].Attributes.Add("onclick", "LiftQuery(1)");
+                e.Row.Attributes.Add("onmouseup", "LiftQuery(2);RightQuery()");
+            }
+            //全选
+            if (e.Row.RowIndex == -1)
+            {
+                e.Row.Cells[0].Attributes.Add("onclick", "UpdteAll()");
+            }
+        }
+
+        [AjaxPro.AjaxMethod]
+        public string DeleteOrder(string VisitNo, string OrderNo, string OrderSubNo, string HospitalID)
+        {
+            string result = BLL.oDoct.oDoct_Fee.DeleteOrder(VisitNo, OrderNo, OrderSubNo, HospitalID);
+            return result;
+        }
+
+        [AjaxPro.AjaxMethod]
+        public string CancelOrder(string VisitNo, string RecipeNo, string HospitalID)
+        {
+            string result = BLL.oDoct.oDoct_Fee.CancelOrder(VisitNo, RecipeNo, HospitalID);
+            return result;
+        }
+
+        [AjaxPro.AjaxMethod]
+        public string ValidReFee(string VisitNo, string RecipeNo, string HospitalID)
+        {
+            VisitNo = SqlEscape(VisitNo);
+            RecipeNo = SqlEscape(RecipeNo);
+            HospitalID = SqlEscape(HospitalID);
+            string strSql1 = "select count(*) from (select visitNo from obill_recipe_master where visitNo='"
+                            + VisitNo + "' and recipeNo='" + RecipeNo + "' and HospitalID='" + HospitalID
+                            + "' union all select visitNo from Prepay_Deduction where VisitNo='"
+                            + VisitNo + "' and recipeNo='" + RecipeNo + "' and HospitalID='" + HospitalID + "' and HandleType<9 ) t ;";
+            DataTable dt1 = DAL.CBase.myDataTable(strSql1);
+            if (System.Convert.ToInt16(dt1.Rows[0][0].ToString()) > 0)
+            {
+                return "1";
+            }
+            else
+            {
+                return "0";
+            }
+        }
+
+        private static string SqlEscape(string value)
+        {
+            return value == null ? "" : value.Replace("'", "''");
+        }
+
+
+        public string strFeeType = "";
+    }
+}

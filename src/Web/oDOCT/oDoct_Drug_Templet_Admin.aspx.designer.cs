@@ -1,0 +1,56 @@
+namespace Web.oDOCT
+{
+    public partial class oDoct_Drug_Templet_Admin
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm mainForm;
+        protected global::System.Web.UI.ScriptManager ScriptManager1;
+        protected global::Web.UserCtrl.TitleTool TitleTool1;
+        protected global::System.Web.UI.WebControls.Panel PanelMain;
+        protected global::YYControls.SmartGridView GriDViewDrugTemplet;
+        protected global::System.Web.UI.WebControls.DropDownList DrpClass;
+        protected global::System.Web.UI.WebControls.TextBox TempletName;
+        protected global::System.Web.UI.WebControls.CheckBox chkClinic;
+        protected global::System.Web.UI.WebControls.TextBox txtClinicCode;
+        protected global::AjaxControlToolkit.AutoCompleteExtender acName_DruName;
+        protected global::System.Web.UI.WebControls.CheckBox chkMZ;
+        protected global::System.Web.UI.WebControls.CheckBox chkJY;
+        protected global::System.Web.UI.WebControls.Button btnReset;
+        protected global::System.Web.UI.WebControls.TextBox txtListNo;
+        protected global::System.Web.UI.WebControls.Button btnQuery;
+        protected global::System.Web.UI.WebControls.TextBox txtPhonecticCode;
+        protected global::System.Web.UI.WebControls.TextBox txtWangCode;
+        protected global::System.Web.UI.WebControls.Button btnSave;
+        protected global::System.Web.UI.WebControls.DropDownList DrpSubClass;
+        protected global::System.Web.UI.WebControls.TextBox txtYZContent;
+        protected global::AjaxControlToolkit.AutoCompleteExtender acName_YZ;
+        protected global::System.Web.UI.WebControls.TextBox txtOrderSpec1;
+        protected global::System.Web.UI.WebControls.TextBox txtOrderUnit1;
+        protected global::System.Web.UI.WebControls.TextBox txtStartLian;
+        protected global::System.Web.UI.WebControls.DropDownList DrpJLUnit;
+        protected global::System.Web.UI.WebControls.DropDownList DrpYYFunction;
+        protected global::System.Web.UI.WebControls.Button btnAdd;
+        protected global::System.Web.UI.WebControls.TextBox txtStartTime;
+        protected global::System.Web.UI.WebControls.DropDownList DrpTimeUnit;
+        protected global::System.Web.UI.WebControls.DropDownList DrpHZ;
+        protected global::System.Web.UI.WebControls.TextBox txtFU;
+        protected global::System.Web.UI.WebControls.HiddenField hidPhonecticCode;
+        protected global::System.Web.UI.WebControls.HiddenField hidWangCode;
+        protected global::System.Web.UI.WebControls.HiddenField hidTempletNo;
+        protected global::System.Web.UI.WebControls.HiddenField hidTempletSubNo;
+        protected global::System.Web.UI.WebControls.HiddenField hidHospitalID;
+        protected global::System.Web.UI.WebControls.HiddenField hidAccountID;
+        protected global::System.Web.UI.WebControls.HiddenField hidDeptCode;
+        protected global::System.Web.UI.WebControls.HiddenField CheckAct;
+        protected global::System.Web.UI.WebControls.HiddenField hidTempletNoUpOrDelData;
+        protected global::System.Web.UI.WebControls.HiddenField HidFreqCounter;
+        protected global::System.Web.UI.WebControls.HiddenField HidFreqInterval;
+        protected global::System.Web.UI.WebControls.HiddenField HidFreqIntervalUnit;
+        protected global::System.Web.UI.WebControls.HiddenField hidPageIndex;
+        protected global::System.Web.UI.WebControls.HiddenField hid_YZCode;
+        protected global::System.Web.UI.WebControls.HiddenField hid_AddOrUpdate;
+        protected global::System.Web.UI.WebControls.HiddenField hid_DiagnosisCode;
+        protected global::System.Web.UI.WebControls.HiddenField hid_ItemNo;
+        protected global::System.Web.UI.WebControls.HiddenField hid_SubYZNo;
+        protected global::System.Web.UI.WebControls.HiddenField hid_AdminFlag;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Web.oDOCT
+{
+    public partial class oDoct_HosApplicationSel
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+        protected global::YYControls.SmartGridView gvInfo;
+    }
+}
