@@ -1,0 +1,28 @@
+-- oDoct 启动所需的基础数据：一家医院、科室、一名医生及其账号（doctor / doctor123）、参数、民族与费别
+INSERT INTO G_B_Hospital (HospitalID, HospitalName) VALUES ('1', N'示例人民医院')
+GO
+INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag) VALUES ('1', '0101', N'内科门诊', '7')
+INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag) VALUES ('1', '0102', N'外科门诊', '7')
+INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag) VALUES ('1', '0201', N'内科病区', '')
+INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag) VALUES ('1', '0301', N'门诊收费处', '')
+GO
+INSERT INTO G_B_Worker (HospitalID, WorkerID, Name, DeptID, DeptIDServe, TitleGrade, job) VALUES ('1', '1001', N'张医生', '0101', '0101', '3', 'ys')
+INSERT INTO G_B_Worker (HospitalID, WorkerID, Name, DeptID, DeptIDServe, TitleGrade, job) VALUES ('1', '1002', N'李医生', '0102', '0102', '2', 'ys')
+GO
+INSERT INTO G_B_Account (HospitalID, AccountID, Password, WorkerID) VALUES ('1', 'doctor', 'doctor123', '1001')
+INSERT INTO G_B_Account (HospitalID, AccountID, Password, WorkerID) VALUES ('1', 'doctor2', 'doctor123', '1002')
+GO
+INSERT INTO G_B_Account_Right (HospitalID, AccountID, SubSysID, RightName) VALUES ('1', 'doctor', 'oBill', N'收费')
+INSERT INTO G_B_Account_Right (HospitalID, AccountID, SubSysID, RightName) VALUES ('1', 'doctor', 'oDOCT', N'医嘱')
+GO
+INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oBILL', N'门诊收费舍入原则', '2', N'金额保留的小数位数')
+INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'REGIST', N'挂号有效天数', '1', N'挂号后可就诊的天数')
+INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'REGIST', N'使用就诊卡标志', '0', N'1 使用就诊卡')
+GO
+INSERT INTO G_S_Nation (NationCode, NationName, PhoneticCode, WangCode) VALUES ('01', N'汉族', 'HZ', 'ICY')
+INSERT INTO G_S_Nation (NationCode, NationName, PhoneticCode, WangCode) VALUES ('02', N'蒙古族', 'MGZ', 'AFY')
+INSERT INTO G_S_Nation (NationCode, NationName, PhoneticCode, WangCode) VALUES ('03', N'回族', 'HZ', 'LYT')
+GO
+INSERT INTO G_B_Fee_Type (HospitalID, FeeType, No, PriceNumerator, PriceDenominator, PriceFlag, InvoicePrintFlag) VALUES ('1', N'自费', 1, 1, 1, '1', '1')
+INSERT INTO G_B_Fee_Type (HospitalID, FeeType, No, PriceNumerator, PriceDenominator, PriceFlag, InvoicePrintFlag) VALUES ('1', N'医保', 2, 1, 1, '1', '1')
+GO

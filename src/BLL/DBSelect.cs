@@ -1,0 +1,42 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Text.RegularExpressions;
+
+namespace BLL
+{
+    /// <summary>
+    /// 通用查询：由表、字段、条件组成查询语句；分页数据源（ObjectDataSource 的 SelectMethod）
+    /// </summary>
+    public class DBSelect
+    {
+        /// <summary>
+        /// select 字段 from 表 where 条件1 and 条件2 （以空格结尾，调用者可再接 order by）
+        /// </summary>
+        public static string GetSqlByCondition(string[] tables, string[] fields, ArrayList conditions)
+        {
+            return "select " + string.Join(",", fields) + " from " + string.Join(",", tables) + DAL.DataOper.Where(conditions);
+        }
+
+        /// <summary>
+        /// 执行查询并按 orderBy 排序（asc 为真时升序）
+        /// </summary>
+        public static DataTable SeletDataTable(string[] tables, string[] fields, ArrayList conditions, string orderBy, bool asc)
+        {
+            string sql = GetSqlByCondition(tables, fields, conditions);
+            if (!string.IsNullOrEmpty(orderBy))
+                sql += " order by " + orderBy + (asc ? " asc" : " desc");
+            return DAL.CBase.myDataTable(sql);
+        }
+
+        /// <summary>
+        /// 分页数据源：把语句中的伪列 tempRowNumber 换成按 order orderType 的行号，并按同一顺序返回
+        /// </summary>
+        public static DataTable GetOnePageData(string strSQL, string order, string orderType)
+        {
+            string orderBy = (order ?? "").Trim() + " " + (orderType ?? "").Trim();
+            string sql = new Regex(@"\btempRowNumber\b").Replace(strSQL, "row_number() over(order by " + orderBy + ") as tempRowNumber", 1);
+            return DAL.CBase.myDataTable(sql + " order by " + orderBy);
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
+
+namespace DAL
+{
+    /// <summary>
+    /// 数据访问基类：HIS 数据库连接（Web.config 中的连接串 HIS）
+    /// </summary>
+    public class CBase
+    {
+        /// <summary>
+        /// HIS 数据库连接串
+        /// </summary>
+        public static string ConnectionString
+        {
+            get { return ConfigurationManager.ConnectionStrings["HIS"].ConnectionString; }
+        }
+
+        /// <summary>
+        /// 执行查询（可为多语句批处理），返回第一个结果集
+        /// </summary>
+        public static DataTable myDataTable(string sql)
+        {
+            DataTable dt = new DataTable();
+            using (SqlDataAdapter da = myDataAdapter(sql))
+            {
+                da.Fill(dt);
+            }
+            return dt;
+        }
+
+        /// <summary>
+        /// 返回该查询在 HIS 连接上的 SqlDataAdapter
+        /// </summary>
+        public static SqlDataAdapter myDataAdapter(string sql)
+        {
+            return new SqlDataAdapter(sql, new SqlConnection(ConnectionString));
+        }
+
+        /// <summary>
+        /// 执行增删改语句，返回受影响的行数
+        /// </summary>
+        public static int myExecuteNonQuery(string sql)
+        {
+            using (SqlConnection conn = new SqlConnection(ConnectionString))
+            using (SqlCommand cmd = new SqlCommand(sql, conn))
+            {
+                conn.Open();
+                return cmd.ExecuteNonQuery();
+            }
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+
+namespace oDoct.Tests
+{
+    /// <summary>
+    /// 一个浏览器会话：对运行中的网站（ODOCT_URL，默认 http://127.0.0.1:8080）发请求，保留 Cookie，不自动跟随跳转
+    /// </summary>
+    public class Site
+    {
+        public static readonly string BaseUrl = Environment.GetEnvironmentVariable("ODOCT_URL") ?? "http://127.0.0.1:8080";
+        public const string Account = "doctor", Password = "doctor123";
+
+        readonly HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false })
+        { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(120) };
+
+        public record Page(HttpStatusCode Status, string Location, string Html);
+
+        public async Task<Page> Get(string path) => await Read(await client.GetAsync(path));
+
+        /// <summary>
+        /// 回发页面的表单：带上页面的隐藏字段（__VIEWSTATE、__EVENTVALIDATION…）与各输入框，再以 fields 覆盖
+        /// </summary>
+        public async Task<Page> PostBack(string path, Page page, Dictionary<string, string> fields, string eventTarget = "")
+        {
+            var form = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(page.Html, @"<input[^>]*>", RegexOptions.IgnoreCase))
+            {
+                string type = Attr(m.Value, "type") ?? "text", name = Attr(m.Value, "name");
+                if (name != null && (type == "hidden" || type == "text" || type == "password"))
+                    form[name] = WebUtility.HtmlDecode(Attr(m.Value, "value") ?? "");
+            }
+            form["__EVENTTARGET"] = eventTarget;
+            foreach (var f in fields) form[f.Key] = f.Value;
+            return await Read(await client.PostAsync(path, new FormUrlEncodedContent(form)));
+        }
+
+        /// <summary>
+        /// 通过登录页登录
+        /// </summary>
+        public async Task<Page> Login(string account = Account, string password = Password)
+        {
+            var page = await Get("/Login.aspx");
+            return await PostBack("/Login.aspx", page, new() { ["txtAccount"] = account, ["txtPassword"] = password, ["btnLogin"] = "登录" });
+        }
+
+        static string Attr(string tag, string name)
+        {
+            var m = Regex.Match(tag, "\\b" + name + "\\s*=\\s*\"([^\"]*)\"", RegexOptions.IgnoreCase);
+            return m.Success ? m.Groups[1].Value : null;
+        }
+
+        static async Task<Page> Read(HttpResponseMessage r) =>
+            new Page(r.StatusCode, r.Headers.Location?.ToString() ?? "", await r.Content.ReadAsStringAsync());
+    }
+}
