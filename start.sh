@@ -2,14 +2,16 @@
 # 构建并启动 oDoct：PostgreSQL、SQL Server 替身（stubs/SqlServer）、Mono 的 ASP.NET（FastCGI）与 nginx。
 #   bash start.sh          数据库为空时载入 db/
 #   bash start.sh fresh    重建数据库后载入 db/（测试用）
-# 设置：ODOCT_PORT（网站，8080）、ODOCT_TDS_PORT（SQL Server 替身，1433，须与 web/Web.config 一致）、ODOCT_FASTCGI_PORT（9000）
+# 设置：ODOCT_PORT（网站，8080）、ODOCT_TDS_PORT（SQL Server 替身，1433，须与 web/Web.config 一致）、ODOCT_FASTCGI_PORT（9000）、
+#       ODOCT_DB（PostgreSQL 中的数据库名，his）
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$PWD
 PORT=${ODOCT_PORT:-8080}
 export ODOCT_TDS_PORT=${ODOCT_TDS_PORT:-1433}
 FASTCGI_PORT=${ODOCT_FASTCGI_PORT:-9000}
-export ODOCT_PG=${ODOCT_PG:-"Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=his"}
+DB=${ODOCT_DB:-his}
+export ODOCT_PG="Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=$DB"
 RUN=$ROOT/.run
 mkdir -p "$RUN"
 
@@ -27,12 +29,12 @@ read -r PGVER PGCLUSTER _ < <(pg_lsclusters -h | head -1)
 pg_ctlcluster "$PGVER" "$PGCLUSTER" start 2>/dev/null || true
 for _ in $(seq 30); do pg_isready -q -h 127.0.0.1 && break; sleep 1; done
 su postgres -c "psql -q -c \"ALTER USER postgres PASSWORD 'postgres'\"" >/dev/null
-if [ "${1:-}" = fresh ]; then su postgres -c "dropdb --if-exists his"; fi
-if ! su postgres -c "psql -tAc \"select 1 from pg_database where datname='his'\"" | grep -q 1; then
-  su postgres -c "createdb his"
+if [ "${1:-}" = fresh ]; then su postgres -c "dropdb --if-exists $DB"; fi
+if ! su postgres -c "psql -tAc \"select 1 from pg_database where datname='$DB'\"" | grep -q 1; then
+  su postgres -c "createdb $DB"
 fi
 TDS="dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll"
-if [ -z "$(su postgres -c "psql -d his -tAc \"select to_regclass('g_b_hospital')\"")" ]; then
+if [ -z "$(su postgres -c "psql -d $DB -tAc \"select to_regclass('g_b_hospital')\"")" ]; then
   $TDS --load db/schema.sql db/data.sql
 fi
 

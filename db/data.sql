@@ -26,3 +26,40 @@ GO
 INSERT INTO G_B_Fee_Type (HospitalID, FeeType, No, PriceNumerator, PriceDenominator, PriceFlag, InvoicePrintFlag) VALUES ('1', N'自费', 1, 1, 1, '1', '1')
 INSERT INTO G_B_Fee_Type (HospitalID, FeeType, No, PriceNumerator, PriceDenominator, PriceFlag, InvoicePrintFlag) VALUES ('1', N'医保', 2, 1, 1, '1', '1')
 GO
+INSERT INTO G_B_Clinic_Class (HospitalID, ClassCode, ClassName, PhoneticCode, WangCode) VALUES ('1', 'A', N'西药', 'XY', 'SA')
+INSERT INTO G_B_Clinic_Class (HospitalID, ClassCode, ClassName, PhoneticCode, WangCode) VALUES ('1', 'B', N'中成药', 'ZCY', 'KDA')
+INSERT INTO G_B_Clinic_Class (HospitalID, ClassCode, ClassName, PhoneticCode, WangCode) VALUES ('1', 'C', N'检查', 'JC', 'SS')
+INSERT INTO G_B_Clinic_Class (HospitalID, ClassCode, ClassName, PhoneticCode, WangCode) VALUES ('1', 'D', N'检验', 'JY', 'SB')
+INSERT INTO G_B_Clinic_Class (HospitalID, ClassCode, ClassName, PhoneticCode, WangCode) VALUES ('1', 'E', N'治疗', 'ZL', 'IU')
+GO
+INSERT INTO Order_Frequency (FreqID, FreqCounter, FreqInterval, FreqIntervalUnit) VALUES ('qd', 1, 1, N'日')
+INSERT INTO Order_Frequency (FreqID, FreqCounter, FreqInterval, FreqIntervalUnit) VALUES ('bid', 2, 1, N'日')
+INSERT INTO Order_Frequency (FreqID, FreqCounter, FreqInterval, FreqIntervalUnit) VALUES ('tid', 3, 1, N'日')
+GO
+INSERT INTO Order_Dosage_Unit (DosageUnit) VALUES ('mg')
+INSERT INTO Order_Dosage_Unit (DosageUnit) VALUES ('g')
+INSERT INTO Order_Dosage_Unit (DosageUnit) VALUES ('ml')
+INSERT INTO Order_Administration (Administration) VALUES (N'口服')
+INSERT INTO Order_Administration (Administration) VALUES (N'静脉滴注')
+INSERT INTO Order_Time_Unit (TimeUnit) VALUES (N'日')
+INSERT INTO Order_Time_Unit (TimeUnit) VALUES (N'周')
+GO
+-- ===== 各功能区的基础数据（按 issue 分节） =====
+-- issue 4
+
+-- issue 5
+
+-- issue 6
+
+-- issue 7
+
+-- issue 8
+
+-- issue 9
+
+-- issue 10
+
+-- issue 11
+
+-- issue 12
+

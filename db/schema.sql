@@ -76,3 +76,256 @@ CREATE TABLE G_B_Fee_Type (
     CONSTRAINT PK_G_B_Fee_Type PRIMARY KEY (HospitalID, FeeType)
 )
 GO
+-- ===== 各功能区共用的表（挂号就诊、患者、医嘱、费用、诊断、会诊转诊） =====
+-- 患者主索引
+CREATE TABLE Pat_Master_Info (
+    HospitalID varchar(20) NOT NULL,
+    PatientID varchar(20) NOT NULL,
+    InpNo varchar(20) NULL,
+    OutpNo varchar(20) NULL,
+    CardNo varchar(30) NULL,
+    Name nvarchar(30) NOT NULL,
+    enName varchar(50) NULL,
+    Sex nvarchar(4) NULL,
+    Birthday datetime NULL,
+    Country nvarchar(30) NULL,
+    Native nvarchar(30) NULL,
+    Nation nvarchar(30) NULL,
+    Marriage nvarchar(10) NULL,
+    CertificateNo varchar(30) NULL,
+    Occupation nvarchar(30) NULL,
+    BloodType varchar(10) NULL,
+    Address nvarchar(100) NULL,
+    ZipCode varchar(10) NULL,
+    EMail varchar(50) NULL,
+    MobilePhone varchar(30) NULL,
+    Linkman nvarchar(30) NULL,
+    LMPhone varchar(30) NULL,
+    FeeType nvarchar(30) NULL,
+    CONSTRAINT PK_Pat_Master_Info PRIMARY KEY (HospitalID, PatientID)
+)
+GO
+-- 挂号就诊记录（RegistStatus：挂号、接诊、就诊结束等状态）
+CREATE TABLE Regist_Visit (
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    PatientID varchar(20) NULL,
+    PatientName nvarchar(30) NULL,
+    Sex nvarchar(4) NULL,
+    Age varchar(10) NULL,
+    Birthday datetime NULL,
+    NationName nvarchar(30) NULL,
+    Address nvarchar(100) NULL,
+    FeeType nvarchar(30) NULL,
+    RegistID varchar(20) NULL,
+    RegistType nvarchar(30) NULL,
+    RegistDate datetime NULL,
+    VisitDate datetime NULL,
+    TimeSlice nvarchar(20) NULL,
+    Station nvarchar(30) NULL,
+    Dept varchar(20) NULL,
+    DeptSpecial varchar(20) NULL,
+    Doctor varchar(20) NULL,
+    RegistStatus varchar(10) NULL,
+    FirstVisitFlag varchar(10) NULL,
+    EmergencyFlag varchar(10) NULL,
+    BeginVisitDate datetime NULL,
+    EndVisitDate datetime NULL,
+    oBillID varchar(20) NULL,
+    SerialNo int NULL,
+    RegistFee decimal(12, 2) NULL,
+    ClinicFee decimal(12, 2) NULL,
+    extensionFee decimal(12, 2) NULL,
+    RegistFeeScarcity decimal(12, 2) NULL,
+    CONSTRAINT PK_Regist_Visit PRIMARY KEY (HospitalID, VisitNo)
+)
+GO
+-- 门诊医嘱
+CREATE TABLE oDoct_Order (
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    OrderNo int NOT NULL,
+    OrderSubNo int NOT NULL,
+    PatientID varchar(20) NULL,
+    RecipeNo varchar(20) NULL,
+    ReRecipeNo varchar(20) NULL,
+    OrderClass varchar(10) NULL,
+    OrderCode varchar(30) NULL,
+    OrderText nvarchar(200) NULL,
+    Specification nvarchar(50) NULL,
+    Amount decimal(12, 4) NULL,
+    Unit nvarchar(20) NULL,
+    Dosage decimal(12, 4) NULL,
+    DosageUnit nvarchar(20) NULL,
+    Administration nvarchar(30) NULL,
+    Duration int NULL,
+    DurationUnit nvarchar(10) NULL,
+    Frequecy nvarchar(30) NULL,
+    FreqCounter int NULL,
+    FreqInterval int NULL,
+    FreqIntervalUnit nvarchar(10) NULL,
+    FreqDesc nvarchar(50) NULL,
+    PerformDept varchar(20) NULL,
+    Dept varchar(20) NULL,
+    Doctor varchar(20) NULL,
+    OrderDate datetime NULL,
+    OrderResult nvarchar(200) NULL,
+    Memo nvarchar(200) NULL,
+    OrderFlag varchar(10) NULL,
+    BillFlag varchar(10) NULL,
+    ReOrderNo int NULL,
+    InsurRecipeFlag varchar(10) NULL,
+    ItemSet varchar(10) NULL,
+    CONSTRAINT PK_oDoct_Order PRIMARY KEY (HospitalID, VisitNo, OrderNo, OrderSubNo)
+)
+GO
+-- 医嘱对应的费用明细
+CREATE TABLE oDoct_Fee_Detail (
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    OrderNo int NOT NULL,
+    OrderSubNo int NOT NULL,
+    OrderItemNo int NOT NULL,
+    PatientID varchar(20) NULL,
+    RecipeNo varchar(20) NULL,
+    RecipeSubNo int NULL,
+    PriceClass varchar(10) NULL,
+    PriceCode varchar(30) NULL,
+    PriceName nvarchar(100) NULL,
+    PriceSpec nvarchar(50) NULL,
+    Unit nvarchar(20) NULL,
+    Price decimal(12, 4) NULL,
+    Amount decimal(12, 4) NULL,
+    Cost decimal(12, 2) NULL,
+    Fee decimal(12, 2) NULL,
+    PerformDept varchar(20) NULL,
+    ItemSet varchar(10) NULL,
+    FeeFlag varchar(10) NULL,
+    CONSTRAINT PK_oDoct_Fee_Detail PRIMARY KEY (HospitalID, VisitNo, OrderNo, OrderSubNo, OrderItemNo)
+)
+GO
+-- 门诊诊断
+CREATE TABLE oDoct_Diag (
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    DiagNo int NOT NULL,
+    DiagCode varchar(30) NULL,
+    DiagDesc nvarchar(200) NULL,
+    Dept varchar(20) NULL,
+    Doctor varchar(20) NULL,
+    CONSTRAINT PK_oDoct_Diag PRIMARY KEY (HospitalID, VisitNo, DiagNo)
+)
+GO
+-- 诊断字典
+CREATE TABLE G_S_Diagnosis (
+    DiagnosisCode varchar(30) NOT NULL PRIMARY KEY,
+    DiagnosisName nvarchar(200) NOT NULL,
+    PhoneticCode varchar(30) NULL,
+    WangCode varchar(30) NULL
+)
+GO
+-- 诊疗项目类别
+CREATE TABLE G_B_Clinic_Class (
+    HospitalID varchar(20) NOT NULL,
+    ClassCode varchar(10) NOT NULL,
+    ClassName nvarchar(30) NOT NULL,
+    PhoneticCode varchar(20) NULL,
+    WangCode varchar(20) NULL,
+    CONSTRAINT PK_G_B_Clinic_Class PRIMARY KEY (HospitalID, ClassCode)
+)
+GO
+-- 价表
+CREATE TABLE Price_List (
+    HospitalID varchar(20) NOT NULL,
+    Class varchar(10) NOT NULL,
+    Code varchar(30) NOT NULL,
+    Name nvarchar(100) NOT NULL,
+    Specification nvarchar(50) NULL,
+    Unit nvarchar(20) NULL,
+    Price decimal(12, 4) NULL,
+    outpInvoiceClass varchar(10) NULL,
+    PerformDept varchar(20) NULL,
+    ComplexFlag varchar(10) NULL,
+    PhoneticCode varchar(30) NULL,
+    WangCode varchar(30) NULL,
+    CONSTRAINT PK_Price_List PRIMARY KEY (HospitalID, Class, Code)
+)
+GO
+-- 医嘱频次字典
+CREATE TABLE Order_Frequency (
+    FreqID nvarchar(30) NOT NULL PRIMARY KEY,
+    FreqCounter int NULL,
+    FreqInterval int NULL,
+    FreqIntervalUnit nvarchar(10) NULL
+)
+GO
+-- 剂量单位、给药途径、时间单位字典
+CREATE TABLE Order_Dosage_Unit (
+    DosageUnit nvarchar(20) NOT NULL PRIMARY KEY
+)
+GO
+CREATE TABLE Order_Administration (
+    Administration nvarchar(30) NOT NULL PRIMARY KEY
+)
+GO
+CREATE TABLE Order_Time_Unit (
+    TimeUnit nvarchar(10) NOT NULL PRIMARY KEY
+)
+GO
+-- 会诊申请
+CREATE TABLE oDoct_Consultation (
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    SerialNo int NOT NULL,
+    RequiredDept varchar(20) NULL,
+    RequiredTitle varchar(20) NULL,
+    RequiredDoctor varchar(20) NULL,
+    RequiredDate datetime NULL,
+    ApplyDate datetime NULL,
+    ApplyDoctor varchar(20) NULL,
+    ConsultRspFlag varchar(10) NULL,
+    ConsultDoctor varchar(20) NULL,
+    ConsultFlag varchar(10) NULL,
+    ConsultDate datetime NULL,
+    Memo nvarchar(200) NULL,
+    CONSTRAINT PK_oDoct_Consultation PRIMARY KEY (HospitalID, VisitNo, SerialNo)
+)
+GO
+-- 转诊登记
+CREATE TABLE oDoct_Transfer (
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    PatientID varchar(20) NULL,
+    TransferHospital nvarchar(100) NULL,
+    TransferDoctor nvarchar(30) NULL,
+    TransferAim nvarchar(100) NULL,
+    TransferDate datetime NULL,
+    DiagCode varchar(30) NULL,
+    DiagDesc nvarchar(200) NULL,
+    RegistDept varchar(20) NULL,
+    RegistDoctor varchar(20) NULL,
+    ReceiveHospital nvarchar(100) NULL,
+    ReceiveDate datetime NULL,
+    ReceiveFlag varchar(10) NULL,
+    OperDate datetime NULL,
+    CONSTRAINT PK_oDoct_Transfer PRIMARY KEY (HospitalID, VisitNo)
+)
+GO
+-- ===== 接诊入口、工作站与候诊队列（issue 4） =====
+
+-- ===== 诊断（issue 5） =====
+
+-- ===== 医嘱与费用（issue 6） =====
+
+-- ===== 医嘱模板（issue 7） =====
+
+-- ===== 就诊模板（issue 8） =====
+
+-- ===== 入院申请（issue 9） =====
+
+-- ===== 检查检验手术申请、会诊与转诊（issue 10） =====
+
+-- ===== 预交金扣款、费用确认与退费（issue 11） =====
+
+-- ===== 工作统计（issue 12） =====
+
