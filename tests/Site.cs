@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
 using System.Net;
 using System.Net.Http;
+using System.Text;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
@@ -46,6 +50,30 @@ namespace oDoct.Tests
         {
             var page = await Get("/Login.aspx");
             return await PostBack("/Login.aspx", page, new() { ["txtAccount"] = account, ["txtPassword"] = password, ["btnLogin"] = "登录" });
+        }
+
+        /// <summary>
+        /// 调用 AjaxPro 方法（如页面脚本所为）：type 为 "命名空间.类,程序集"，参数按名传入；返回应答的 value 与 error
+        /// </summary>
+        public async Task<JsonElement> Ajax(string type, string method, object args)
+        {
+            var req = new HttpRequestMessage(HttpMethod.Post, "/ajaxpro/" + type + ".ashx")
+            { Content = new StringContent(JsonSerializer.Serialize(args), Encoding.UTF8, "application/json") };
+            req.Headers.Add("X-AjaxPro-Method", method);
+            var r = await client.SendAsync(req);
+            return JsonDocument.Parse(await r.Content.ReadAsStringAsync()).RootElement;
+        }
+
+        /// <summary>
+        /// 通过 SQL Server 替身执行 T-SQL（测试造数据、读回结果），返回第一个结果集
+        /// </summary>
+        public static DataTable Sql(string sql)
+        {
+            string port = Environment.GetEnvironmentVariable("ODOCT_TDS_PORT") ?? "1433";
+            using var conn = new SqlConnection("Data Source=127.0.0.1," + port + ";Initial Catalog=HIS;User ID=sa;Password=his;Encrypt=False");
+            var dt = new DataTable();
+            new SqlDataAdapter(sql, conn).Fill(dt);
+            return dt;
         }
 
         static string Attr(string tag, string name)
