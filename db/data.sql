@@ -62,4 +62,6 @@ GO
 -- issue 11
 
 -- issue 12
+INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'报表模板路径', '~/Report', N'报表模板（.rdlc）所在的虚拟目录')
+GO
 
