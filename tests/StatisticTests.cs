@@ -139,6 +139,21 @@ namespace oDoct.Tests
         }
 
         [Fact]
+        public async Task PatientsReceivedListPagesByTwenty()
+        {
+            string id = Guid.NewGuid().ToString("N")[..10];
+            Site.Sql(string.Concat(Enumerable.Range(10, 21).Select(i =>
+                $"insert into Regist_Visit (HospitalID,VisitNo,PatientName,Doctor,RegistStatus,VisitDate) values ('1','{id}{i}',N'病人','P{id}','9','1999-01-{i:00}');")));
+            var site = await Doctor();
+            string url = "/oDoct/oDoct_jz_rs.aspx?start_date=1999-01-01&stop_date=1999-01-31&Doctor=P" + id;
+            var page = await site.Get(url);
+            Assert.Equal(20, Regex.Matches(page.Html, ">" + id + @"\d\d<").Count);
+            page = await site.PostBack(url, page, new() { ["__EVENTARGUMENT"] = "Page$2" }, "sgv1");
+            Assert.Equal(id + "30", Regex.Match(page.Html, ">(" + id + @"\d\d)<").Groups[1].Value);
+            Assert.Single(Regex.Matches(page.Html, ">" + id + @"\d\d<"));
+        }
+
+        [Fact]
         public async Task AnotherHospitalSeesNoneOfTheseRowsAndNeedsItsReportPath()
         {
             var s = Make();
