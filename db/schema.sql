@@ -320,6 +320,89 @@ GO
 -- ===== 医嘱模板（issue 7） =====
 
 -- ===== 就诊模板（issue 8） =====
+-- 就诊模板主表（Doctor、DeptCode 皆空为全院模板；仅 DeptCode 为科室模板；仅 Doctor 为个人模板）
+CREATE TABLE oDoct_Visit_Templet (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo varchar(20) NOT NULL,
+    TempletName nvarchar(100) NOT NULL,
+    DiagCode varchar(30) NOT NULL DEFAULT '',
+    DeptCode varchar(20) NOT NULL DEFAULT '',
+    Doctor varchar(20) NOT NULL DEFAULT '',
+    PhoneticCode varchar(50) NULL,
+    WangCode varchar(50) NULL,
+    CONSTRAINT PK_oDoct_Visit_Templet PRIMARY KEY (HospitalID, TempletNo)
+)
+GO
+-- 就诊模板明细（组套）：TSClass 组套类别名称，STSClass 类别代码（1 药品、2 诊疗项目、3 病历、9 诊断），TSTempletNo 组套模板号
+CREATE TABLE oDoct_Visit_Templet_Detail (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo varchar(20) NOT NULL,
+    TSNo int NOT NULL,
+    TSClass nvarchar(20) NULL,
+    STSClass varchar(10) NOT NULL,
+    TSTempletNo varchar(20) NOT NULL,
+    TempletName nvarchar(100) NULL,
+    CONSTRAINT PK_oDoct_Visit_Templet_Detail PRIMARY KEY (HospitalID, TempletNo, TSNo)
+)
+GO
+-- 以下为组套选择（oDoct_Visit_TempletZCMX）所列的各类模板主表，亦为医嘱模板（issue 7）、诊断（issue 5）、会诊（issue 10）所用，合并时与其定义取一
+-- 药品模板
+CREATE TABLE Doct_Drug_Templet (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo varchar(20) NOT NULL,
+    OrderClass varchar(10) NULL,
+    TempletName nvarchar(100) NOT NULL,
+    DeptCode varchar(20) NOT NULL DEFAULT '',
+    Doctor varchar(20) NOT NULL DEFAULT '',
+    DiagCode varchar(30) NULL,
+    OutInFlag varchar(10) NULL,
+    ListNo int NULL,
+    PhoneticCode varchar(50) NULL,
+    WangCode varchar(50) NULL,
+    CONSTRAINT PK_Doct_Drug_Templet PRIMARY KEY (HospitalID, TempletNo)
+)
+GO
+-- 诊疗项目模板
+CREATE TABLE Doct_Clinic_Templet (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo varchar(20) NOT NULL,
+    ItemClass varchar(10) NULL,
+    TempletName nvarchar(100) NOT NULL,
+    DeptCode varchar(20) NOT NULL DEFAULT '',
+    Doctor varchar(20) NOT NULL DEFAULT '',
+    DiagCode varchar(30) NULL,
+    OutInFlag varchar(10) NULL,
+    PhoneticCode varchar(50) NULL,
+    WangCode varchar(50) NULL,
+    CONSTRAINT PK_Doct_Clinic_Templet PRIMARY KEY (HospitalID, TempletNo)
+)
+GO
+-- 诊断模板
+CREATE TABLE oDoct_Diag_Templet (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo varchar(20) NOT NULL,
+    TempletText nvarchar(100) NOT NULL,
+    Dept varchar(20) NOT NULL DEFAULT '',
+    Doctor varchar(20) NOT NULL DEFAULT '',
+    PhoneticCode varchar(50) NULL,
+    WangCode varchar(50) NULL,
+    CONSTRAINT PK_oDoct_Diag_Templet PRIMARY KEY (HospitalID, TempletNo)
+)
+GO
+-- 病历文件索引（SerialNo 流水号，FileName 病历文件名）
+CREATE TABLE MR_File_Index (
+    HospitalID varchar(20) NOT NULL,
+    SerialNo int NOT NULL,
+    FileName nvarchar(100) NULL,
+    MRKey1 varchar(50) NULL,
+    MrClass int NULL,
+    VisitNo varchar(20) NULL,
+    AdmissionID int NULL,
+    UsedState int NULL,
+    CheckoutID varchar(20) NULL,
+    CONSTRAINT PK_MR_File_Index PRIMARY KEY (HospitalID, SerialNo)
+)
+GO
 
 -- ===== 入院申请（issue 9） =====
 
