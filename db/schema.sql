@@ -318,6 +318,114 @@ GO
 -- ===== 医嘱与费用（issue 6） =====
 
 -- ===== 医嘱模板（issue 7） =====
+-- 药品（处方）医嘱模板主表（DeptCode、Doctor 皆空为全院模板，仅 DeptCode 为科室模板，有 Doctor 为个人模板；OutInFlag 1 门诊 2 通用 3 住院）
+CREATE TABLE Doct_Drug_Templet (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo int NOT NULL,
+    TempletName nvarchar(100) NOT NULL,
+    OrderClass varchar(10) NULL,
+    DiagCode varchar(30) NULL,
+    DeptCode varchar(20) NULL,
+    Doctor varchar(20) NULL,
+    ListNo int NULL,
+    OutInFlag smallint NULL,
+    PhoneticCode varchar(30) NULL,
+    WangCode varchar(30) NULL,
+    CONSTRAINT PK_Doct_Drug_Templet PRIMARY KEY (HospitalID, TempletNo)
+)
+GO
+-- 药品医嘱模板明细
+CREATE TABLE Doct_Drug_Templet_Detail (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo int NOT NULL,
+    ItemNo int NOT NULL,
+    ItemSubNo int NOT NULL,
+    OrderClass varchar(10) NULL,
+    OrderCode varchar(30) NULL,
+    OrderText nvarchar(200) NULL,
+    Specification nvarchar(50) NULL,
+    Unit nvarchar(20) NULL,
+    Dosage decimal(12, 4) NULL,
+    DosageUnit nvarchar(20) NULL,
+    Administration nvarchar(30) NULL,
+    Duration int NULL,
+    DurationUnit nvarchar(10) NULL,
+    Frequecy nvarchar(30) NULL,
+    FreqCounter int NULL,
+    FreqInterval int NULL,
+    FreqIntervalUnit nvarchar(10) NULL,
+    ItemSet smallint NULL,
+    CONSTRAINT PK_Doct_Drug_Templet_Detail PRIMARY KEY (HospitalID, TempletNo, ItemNo, ItemSubNo)
+)
+GO
+-- 诊疗（检查、检验、治疗）项目模板主表
+CREATE TABLE Doct_Clinic_Templet (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo int NOT NULL,
+    TempletName nvarchar(100) NOT NULL,
+    ItemClass varchar(10) NULL,
+    DiagCode varchar(30) NULL,
+    DeptCode varchar(20) NULL,
+    Doctor varchar(20) NULL,
+    ListNo int NULL,
+    OutInFlag smallint NULL,
+    PhoneticCode varchar(30) NULL,
+    WangCode varchar(30) NULL,
+    CONSTRAINT PK_Doct_Clinic_Templet PRIMARY KEY (HospitalID, TempletNo)
+)
+GO
+-- 诊疗项目模板明细
+CREATE TABLE Doct_Clinic_Templet_Detail (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo int NOT NULL,
+    ItemNo int NOT NULL,
+    ItemClass varchar(10) NULL,
+    ItemCode varchar(30) NULL,
+    Specification nvarchar(50) NULL,
+    Unit nvarchar(20) NULL,
+    CONSTRAINT PK_Doct_Clinic_Templet_Detail PRIMARY KEY (HospitalID, TempletNo, ItemNo)
+)
+GO
+-- 常用药（每日医嘱）模板
+CREATE TABLE Doct_Drug_Templet_Daily (
+    HospitalID varchar(20) NOT NULL,
+    ItemNo int NOT NULL,
+    OrderClass varchar(10) NULL,
+    OrderCode varchar(30) NULL,
+    OrderText nvarchar(200) NULL,
+    Specification nvarchar(50) NULL,
+    Unit nvarchar(20) NULL,
+    Dosage decimal(12, 4) NULL,
+    DosageUnit nvarchar(20) NULL,
+    Administration nvarchar(30) NULL,
+    Duration smallint NULL,
+    DurationUnit nvarchar(10) NULL,
+    Frequecy nvarchar(30) NULL,
+    FreqCounter smallint NULL,
+    FreqInterval smallint NULL,
+    FreqIntervalUnit nvarchar(10) NULL,
+    ItemSet smallint NULL,
+    DiagCode varchar(30) NULL,
+    DeptCode varchar(20) NULL,
+    Doctor varchar(20) NULL,
+    ListNo int NULL,
+    OutInFlag smallint NULL,
+    PhoneticCode varchar(30) NULL,
+    WangCode varchar(30) NULL,
+    CONSTRAINT PK_Doct_Drug_Templet_Daily PRIMARY KEY (HospitalID, ItemNo)
+)
+GO
+-- 诊疗项目字典
+CREATE TABLE Clinic_Item (
+    HospitalID varchar(20) NOT NULL,
+    ClinicClass varchar(10) NOT NULL,
+    ClinicCode varchar(30) NOT NULL,
+    ClinicName nvarchar(100) NOT NULL,
+    PhoneticCode varchar(30) NULL,
+    WangCode varchar(30) NULL,
+    CONSTRAINT PK_Clinic_Item PRIMARY KEY (HospitalID, ClinicClass, ClinicCode)
+)
+GO
 
 -- ===== 就诊模板（issue 8） =====
 

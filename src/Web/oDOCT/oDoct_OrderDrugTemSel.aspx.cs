@@ -127,7 +127,7 @@ namespace Web.oDOCT
             ArrayList al = new ArrayList();
             string str_Drug = txt_DrugName.Text.ToString().Trim().Replace("'", "''");
             if (!str_Drug.Equals(""))
-                al.Add("(PhoneticCode like '%" + str_Drug + "%' or WangCode like '%" + str_Drug + "%')");
+                al.Add("(Doct_Drug_Templet_Daily.PhoneticCode like '%" + str_Drug + "%' or Doct_Drug_Templet_Daily.WangCode like '%" + str_Drug + "%')");
             string str_Diag = txt_Diag.Text.ToString().Trim().Replace("'", "''");
             if (!str_Diag.Equals(""))
                 al.Add("DiagCode like '%" + str_Diag + "%'");

@@ -8,7 +8,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using HisControl;
-using Wading.Function;
 using BLL.oDoct;
 using AdminBLL.oBill;
 namespace Web.oDOCT

@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
 using BLL.oDoct;
-using BLL.Order;
 using DAL;
 using BLL.Admin;
 namespace Web.oDOCT

@@ -8,8 +8,6 @@ using System.Web.UI.WebControls;
 using DAL;
 using BLL;
 using BLL.oDoct;
-using Model;
-using Controls;
 using log4net;
 using System.Reflection;
 using BLL.Admin;

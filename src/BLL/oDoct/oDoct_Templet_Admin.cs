@@ -1,0 +1,392 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.Text;
+using DAL;
+
+namespace BLL.oDoct
+{
+    /// <summary>
+    /// 医嘱模板维护：药品模板、诊疗项目模板、常用药模板及其字典
+    /// 模板主表串（字段以“,”分隔）：模板名称,类别,诊断编码,门诊住院标志,排序号,拼音码,五笔码[,科室,医生]
+    /// 药品明细串（行以“|”分隔，字段以“,”分隔）：序号,子号,类别,医嘱代码,医嘱内容,规格,单位,剂量,剂量单位,用法,
+    ///     用药时长,时长单位,频次,每次数,间隔,间隔单位,付数
+    /// 诊疗明细串（同上）：序号,项目类别,项目代码,规格,单位
+    /// </summary>
+    public class oDoct_Templet_Admin
+    {
+        #region 新模板号
+        /// <summary>
+        /// 药品模板的下一个模板号
+        /// </summary>
+        public static string GetDrugTempletNOFromMaster(string HospitalID)
+        {
+            return NextNo("TempletNo", "Doct_Drug_Templet", HospitalID);
+        }
+
+        /// <summary>
+        /// 诊疗模板的下一个模板号
+        /// </summary>
+        public static string GetTempletNoFromClinicTemplet(string HospitalID)
+        {
+            return NextNo("TempletNo", "Doct_Clinic_Templet", HospitalID);
+        }
+
+        /// <summary>
+        /// 常用药模板的下一个序号
+        /// </summary>
+        public static string GetItemNoFromDrugDaily(string HospitalID)
+        {
+            return NextNo("ItemNo", "Doct_Drug_Templet_Daily", HospitalID);
+        }
+        #endregion
+
+        #region 查询
+        /// <summary>
+        /// 药品模板主表（含诊断名称、类别名称）
+        /// </summary>
+        public static DataSet Get_Drug_TempletMasterData(ArrayList where)
+        {
+            return Query("select TempletNo,TempletName,OrderClass," + ClassName("OrderClass") + " as ClassName,DiagCode," + DiagName() + " as DiagName,"
+                + "DeptCode,Doctor,ListNo,OutInFlag,PhoneticCode,WangCode from Doct_Drug_Templet t" + DataOper.Where(where) + "order by TempletNo");
+        }
+
+        /// <summary>
+        /// 药品模板明细（OrderClassTep 为类别名称）
+        /// </summary>
+        public static DataSet Get_Drug_TempletDetailData(ArrayList where)
+        {
+            return Query("select TempletNo,ItemNo,ItemSubNo,OrderClass," + ClassName("OrderClass") + " as OrderClassTep,OrderCode,OrderText,Specification,Unit,"
+                + "Dosage,DosageUnit,Administration,Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,ItemSet"
+                + " from Doct_Drug_Templet_Detail t" + DataOper.Where(where) + "order by ItemNo,ItemSubNo");
+        }
+
+        /// <summary>
+        /// 诊疗模板主表
+        /// </summary>
+        public static DataSet Get_Clinic_MasterData(ArrayList where)
+        {
+            return Query("select TempletNo,TempletName,ItemClass," + ClassName("ItemClass") + " as ClassName,DiagCode," + DiagName() + " as DiagName,"
+                + "DeptCode,Doctor,ListNo,OutInFlag,PhoneticCode,WangCode from Doct_Clinic_Templet t" + DataOper.Where(where) + "order by TempletNo");
+        }
+
+        /// <summary>
+        /// 诊疗模板明细（项目名称、类别名称）
+        /// </summary>
+        public static DataSet Get_Clinic_DetailData(ArrayList where)
+        {
+            return Query("select TempletNo,ItemNo,ItemClass,ItemCode,(select top 1 ClinicName from Clinic_Item i where i.ClinicCode=t.ItemCode and i.ClinicClass=t.ItemClass"
+                + " and i.HospitalID=t.HospitalID) as ItemCodeName," + ClassName("ItemClass") + " as ItemclassName,Specification,Unit"
+                + " from Doct_Clinic_Templet_Detail t" + DataOper.Where(where) + "order by ItemNo");
+        }
+
+        /// <summary>
+        /// 常用药模板（含类别名称、诊断名称）
+        /// </summary>
+        public static DataSet GetData_DrugDailyTemplet_Master(ArrayList where)
+        {
+            return Query("select ItemNo,OrderClass," + ClassName("OrderClass") + " as ClassName,OrderCode,OrderText,Specification,Unit,Dosage,DosageUnit,Administration,"
+                + "Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,ItemSet,DiagCode," + DiagName() + " as DiagName,DeptCode,Doctor,ListNo,"
+                + "OutInFlag,PhoneticCode,WangCode from Doct_Drug_Templet_Daily t" + DataOper.Where(where) + "order by ItemNo");
+        }
+        #endregion
+
+        #region 字典
+        /// <summary>
+        /// 医嘱类别（ClassCode、ClassName、wangCode、phoneticCode）
+        /// </summary>
+        public static DataSet GetData_G_B_Class(ArrayList where)
+        {
+            return Query("select ClassCode,ClassName,WangCode as wangCode,PhoneticCode as phoneticCode from G_B_Clinic_Class" + DataOper.Where(where) + "order by ClassCode");
+        }
+
+        /// <summary>
+        /// 剂量单位
+        /// </summary>
+        public static DataSet Get_Dosage_UnitData()
+        {
+            return Query("select DosageUnit from Order_Dosage_Unit order by DosageUnit");
+        }
+
+        /// <summary>
+        /// 给药途径
+        /// </summary>
+        public static DataSet Get_AdministrationData()
+        {
+            return Query("select Administration from Order_Administration order by Administration");
+        }
+
+        /// <summary>
+        /// 时间单位
+        /// </summary>
+        public static DataSet Get_Time_UnitData()
+        {
+            return Query("select TimeUnit from Order_Time_Unit order by TimeUnit");
+        }
+
+        /// <summary>
+        /// 频次
+        /// </summary>
+        public static DataTable Get_Order_FrequencyData()
+        {
+            return CBase.myDataTable("select FreqID,FreqCounter,FreqInterval,FreqIntervalUnit from Order_Frequency order by FreqID");
+        }
+
+        /// <summary>
+        /// 一个频次的每次数、间隔、间隔单位
+        /// </summary>
+        public static DataTable Get_Order_FrequencyData_ByID(string FreqID)
+        {
+            return CBase.myDataTable("select FreqID,FreqCounter,FreqInterval,FreqIntervalUnit from Order_Frequency where FreqID=" + DataOper.SqlValue(FreqID ?? ""));
+        }
+        #endregion
+
+        #region 药品模板的增删改
+        /// <summary>
+        /// 新增药品模板：主表一行与明细
+        /// </summary>
+        public static bool InsertInto_Drug_Templet(string TempletNo, string HospitalID, string Master, string Dept, string Doctor, string Detail)
+        {
+            List<string> sqls = new List<string>();
+            sqls.Add(MasterInsert("Doct_Drug_Templet", "OrderClass", TempletNo, HospitalID, Master, Dept, Doctor));
+            sqls.AddRange(DrugDetailInsert(TempletNo, HospitalID, Detail));
+            return Execute(sqls);
+        }
+
+        /// <summary>
+        /// 更新药品模板：改主表，明细整体替换
+        /// </summary>
+        public static bool Update_Drug_MasterAndDetail(string TempletNo, string HospitalID, string Master, string Dept, string Doctor, string Detail)
+        {
+            List<string> sqls = new List<string>();
+            sqls.Add(MasterUpdate("Doct_Drug_Templet", "OrderClass", TempletNo, HospitalID, Master, Dept, Doctor));
+            sqls.Add("delete from Doct_Drug_Templet_Detail" + KeyWhere(TempletNo, HospitalID));
+            sqls.AddRange(DrugDetailInsert(TempletNo, HospitalID, Detail));
+            return Execute(sqls);
+        }
+
+        /// <summary>
+        /// 删除药品模板及其明细
+        /// </summary>
+        public static bool Delete_Drug_MasterAndDetail(string TempletNo, string HospitalID)
+        {
+            return Execute(new List<string> { "delete from Doct_Drug_Templet" + KeyWhere(TempletNo, HospitalID), "delete from Doct_Drug_Templet_Detail" + KeyWhere(TempletNo, HospitalID) });
+        }
+        #endregion
+
+        #region 诊疗模板的增删改
+        /// <summary>
+        /// 新增诊疗模板：主表一行与明细
+        /// </summary>
+        public static bool InsertInto_Clinic_Templet(string TempletNo, string HospitalID, string Master, string Dept, string Doctor, string Detail)
+        {
+            List<string> sqls = new List<string>();
+            sqls.Add(MasterInsert("Doct_Clinic_Templet", "ItemClass", TempletNo, HospitalID, Master, Dept, Doctor));
+            sqls.AddRange(ClinicDetailInsert(TempletNo, HospitalID, Detail));
+            return Execute(sqls);
+        }
+
+        /// <summary>
+        /// 更新诊疗模板：改主表，明细整体替换
+        /// </summary>
+        public static bool Update_Clinic_MasterAndDetail(string TempletNo, string HospitalID, string Master, string Dept, string Doctor, string Detail)
+        {
+            List<string> sqls = new List<string>();
+            sqls.Add(MasterUpdate("Doct_Clinic_Templet", "ItemClass", TempletNo, HospitalID, Master, Dept, Doctor));
+            sqls.Add("delete from Doct_Clinic_Templet_Detail" + KeyWhere(TempletNo, HospitalID));
+            sqls.AddRange(ClinicDetailInsert(TempletNo, HospitalID, Detail));
+            return Execute(sqls);
+        }
+
+        /// <summary>
+        /// 删除诊疗模板及其明细
+        /// </summary>
+        public static bool Delete_Clinic_MasterAndDetail(string TempletNo, string HospitalID)
+        {
+            return Execute(new List<string> { "delete from Doct_Clinic_Templet" + KeyWhere(TempletNo, HospitalID), "delete from Doct_Clinic_Templet_Detail" + KeyWhere(TempletNo, HospitalID) });
+        }
+        #endregion
+
+        #region 常用药模板的增删改
+        /// <summary>
+        /// 新增一行：htValues 为 列名→值
+        /// </summary>
+        public static bool Insert_DrugDaily(string TableName, Hashtable htValues)
+        {
+            StringBuilder cols = new StringBuilder(), vals = new StringBuilder();
+            foreach (DictionaryEntry de in htValues)
+            {
+                if (cols.Length > 0) { cols.Append(","); vals.Append(","); }
+                cols.Append(de.Key);
+                vals.Append(DataOper.SqlValue(de.Value));
+            }
+            return CBase.myExecuteNonQuery("insert into " + TableName + " (" + cols + ") values (" + vals + ")") > 0;
+        }
+
+        /// <summary>
+        /// 按条件更新
+        /// </summary>
+        public static bool Update_DrugDaily(string TableName, Hashtable htValues, string[] WhereCases)
+        {
+            return DataOper.UpdateTable(TableName, htValues, WhereCases);
+        }
+
+        /// <summary>
+        /// 按条件删除
+        /// </summary>
+        public static bool Delete_DrugDaily(string TableName, string[] WhereCases)
+        {
+            return DataOper.DeleteTable(TableName, WhereCases);
+        }
+        #endregion
+
+        #region 私有
+        /// <summary>
+        /// 拆分模板主表串，不足 count 个字段的补空串
+        /// </summary>
+        internal static string[] SplitMaster(string Master, int count)
+        {
+            string[] f = (Master ?? "").Split(',');
+            if (f[0].Trim() == "")
+                throw new ApplicationException("请输入模板名称！$" + Master);
+            string[] r = new string[count];
+            for (int i = 0; i < count; i++)
+                r[i] = i < f.Length ? f[i].Trim() : "";
+            return r;
+        }
+
+        private static string MasterInsert(string table, string classColumn, string TempletNo, string HospitalID, string Master, string Dept, string Doctor)
+        {
+            string[] m = SplitMaster(Master, 7);
+            return "insert into " + table + " (HospitalID,TempletNo,TempletName," + classColumn + ",DiagCode,OutInFlag,ListNo,PhoneticCode,WangCode,DeptCode,Doctor) values ("
+                + S(HospitalID) + "," + oDoct_Template.Num(TempletNo) + "," + S(m[0]) + "," + S(m[1]) + "," + S(m[2]) + "," + N(m[3]) + "," + N(m[4]) + ","
+                + S(m[5]) + "," + S(m[6]) + "," + S(Dept) + "," + S(Doctor) + ")";
+        }
+
+        private static string MasterUpdate(string table, string classColumn, string TempletNo, string HospitalID, string Master, string Dept, string Doctor)
+        {
+            string[] m = SplitMaster(Master, 7);
+            return "update " + table + " set TempletName=" + S(m[0]) + "," + classColumn + "=" + S(m[1]) + ",DiagCode=" + S(m[2]) + ",OutInFlag=" + N(m[3])
+                + ",ListNo=" + N(m[4]) + ",PhoneticCode=" + S(m[5]) + ",WangCode=" + S(m[6]) + ",DeptCode=" + S(Dept) + ",Doctor=" + S(Doctor)
+                + KeyWhere(TempletNo, HospitalID);
+        }
+
+        private static List<string> DrugDetailInsert(string TempletNo, string HospitalID, string Detail)
+        {
+            List<string> sqls = new List<string>();
+            foreach (string[] f in Rows(Detail, 17))
+                sqls.Add("insert into Doct_Drug_Templet_Detail (HospitalID,TempletNo,ItemNo,ItemSubNo,OrderClass,OrderCode,OrderText,Specification,Unit,Dosage,DosageUnit,"
+                    + "Administration,Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,ItemSet) values (" + S(HospitalID) + "," + oDoct_Template.Num(TempletNo)
+                    + "," + oDoct_Template.Num(f[0]) + "," + oDoct_Template.Num(f[1]) + "," + S(f[2]) + "," + S(f[3]) + "," + S(f[4]) + "," + S(f[5]) + "," + S(f[6]) + ","
+                    + N(f[7]) + "," + S(f[8]) + "," + S(f[9]) + "," + N(f[10]) + "," + S(f[11]) + "," + S(f[12]) + "," + N(f[13]) + "," + N(f[14]) + "," + S(f[15]) + "," + N(f[16]) + ")");
+            return sqls;
+        }
+
+        private static List<string> ClinicDetailInsert(string TempletNo, string HospitalID, string Detail)
+        {
+            List<string> sqls = new List<string>();
+            foreach (string[] f in Rows(Detail, 5))
+                sqls.Add("insert into Doct_Clinic_Templet_Detail (HospitalID,TempletNo,ItemNo,ItemClass,ItemCode,Specification,Unit) values (" + S(HospitalID) + ","
+                    + oDoct_Template.Num(TempletNo) + "," + oDoct_Template.Num(f[0]) + "," + S(f[1]) + "," + S(f[2]) + "," + S(f[3]) + "," + S(f[4]) + ")");
+            return sqls;
+        }
+
+        /// <summary>
+        /// 明细串拆成行（空行跳过），每行须有 count 个字段
+        /// </summary>
+        private static List<string[]> Rows(string Detail, int count)
+        {
+            List<string[]> rows = new List<string[]>();
+            foreach (string row in (Detail ?? "").Split('|'))
+            {
+                if (row.Trim() == "") continue;
+                string[] f = row.Split(',');
+                if (f.Length != count)
+                    throw new ApplicationException("模板明细格式错误：每行应有 " + count + " 项！$" + row);
+                for (int i = 0; i < f.Length; i++) f[i] = f[i].Trim();
+                rows.Add(f);
+            }
+            return rows;
+        }
+
+        /// <summary>
+        /// 在一个事务中依次执行；第一条语句（主表）未影响任何行时回滚并返回 false
+        /// </summary>
+        private static bool Execute(List<string> sqls)
+        {
+            using (SqlConnection conn = new SqlConnection(CBase.ConnectionString))
+            {
+                conn.Open();
+                SqlTransaction tran = conn.BeginTransaction();
+                try
+                {
+                    for (int i = 0; i < sqls.Count; i++)
+                    {
+                        int n = new SqlCommand(sqls[i], conn, tran).ExecuteNonQuery();
+                        if (i == 0 && n == 0)
+                        {
+                            tran.Rollback();
+                            return false;
+                        }
+                    }
+                    tran.Commit();
+                    return true;
+                }
+                catch
+                {
+                    tran.Rollback();
+                    throw;
+                }
+            }
+        }
+
+        private static string NextNo(string column, string table, string HospitalID)
+        {
+            DataTable dt = CBase.myDataTable("select isnull(max(" + column + "),0)+1 as NewNo from " + table + " where HospitalID=" + S(HospitalID));
+            return dt.Rows[0][0].ToString();
+        }
+
+        private static string KeyWhere(string TempletNo, string HospitalID)
+        {
+            return " where TempletNo=" + oDoct_Template.Num(TempletNo) + " and HospitalID=" + S(HospitalID);
+        }
+
+        private static string ClassName(string column)
+        {
+            return "(select top 1 ClassName from G_B_Clinic_Class c where c.ClassCode=t." + column + " and c.HospitalID=t.HospitalID)";
+        }
+
+        private static string DiagName()
+        {
+            return "(select top 1 DiagnosisName from G_S_Diagnosis s where s.DiagnosisCode=t.DiagCode)";
+        }
+
+        private static DataSet Query(string sql)
+        {
+            DataSet ds = new DataSet();
+            ds.Tables.Add(CBase.myDataTable(sql));
+            return ds;
+        }
+
+        private static string S(string value)
+        {
+            return DataOper.SqlValue(value ?? "");
+        }
+
+        /// <summary>
+        /// 数值字段：空为 NULL，否则须为数
+        /// </summary>
+        private static string N(string value)
+        {
+            if (value == null || value.Trim() == "") return "NULL";
+            decimal d;
+            if (!decimal.TryParse(value.Trim(), NumberStyles.Number, CultureInfo.InvariantCulture, out d))
+                throw new ApplicationException("模板数据格式错误：“" + value + "”不是数字！$" + value);
+            return d.ToString(CultureInfo.InvariantCulture);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="Web.oDOCT.oDcot_DrugDaily_Templet_Admin" %>

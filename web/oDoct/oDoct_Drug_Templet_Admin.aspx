@@ -1,0 +1,78 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_Drug_Templet_Admin" %>
+<%@ Register Src="~/UserCtrl/TitleTool.ascx" TagName="TitleTool" TagPrefix="uc1" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <title>药品模板维护</title>
+</head>
+<body>
+    <form id="mainForm" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
+        <uc1:TitleTool ID="TitleTool1" runat="server" />
+        <asp:Panel ID="PanelMain" runat="server">
+        类别：<asp:DropDownList ID="DrpClass" runat="server" />
+        模板名称：<asp:TextBox ID="TempletName" runat="server" />
+        <asp:CheckBox ID="chkClinic" runat="server" Text="诊断" /><asp:TextBox ID="txtClinicCode" runat="server" />
+        <cc1:AutoCompleteExtender ID="acName_DruName" runat="server" TargetControlID="txtClinicCode" />
+        <asp:CheckBox ID="chkMZ" runat="server" Text="门诊" /><asp:CheckBox ID="chkJY" runat="server" Text="住院" />
+        排序号：<asp:TextBox ID="txtListNo" runat="server" />
+        拼音码：<asp:TextBox ID="txtPhonecticCode" runat="server" />
+        五笔码：<asp:TextBox ID="txtWangCode" runat="server" />
+        <asp:Button ID="btnQuery" runat="server" Text="查询" OnClick="btnQuery_Click" />
+        <asp:Button ID="btnReset" runat="server" Text="重置" OnClick="btnReset_Click" />
+        <asp:Button ID="btnSave" runat="server" Text="保存" OnClick="btnSave_Click" />
+        <br />
+        子类：<asp:DropDownList ID="DrpSubClass" runat="server" />
+        医嘱：<asp:TextBox ID="txtYZContent" runat="server" />
+        <cc1:AutoCompleteExtender ID="acName_YZ" runat="server" TargetControlID="txtYZContent" />
+        <asp:TextBox ID="txtOrderSpec1" runat="server" />
+        <asp:TextBox ID="txtOrderUnit1" runat="server" />
+        剂量：<asp:TextBox ID="txtStartLian" runat="server" />
+        <asp:DropDownList ID="DrpJLUnit" runat="server" />
+        <asp:DropDownList ID="DrpYYFunction" runat="server" />
+        时长：<asp:TextBox ID="txtStartTime" runat="server" />
+        <asp:DropDownList ID="DrpTimeUnit" runat="server" />
+        <asp:DropDownList ID="DrpHZ" runat="server" />
+        付数：<asp:TextBox ID="txtFU" runat="server" />
+        <asp:Button ID="btnAdd" runat="server" Text="添加" />
+        <table id="tabTemplet"><%= strTempRow %></table>
+        <yyc:SmartGridView ID="GriDViewDrugTemplet" runat="server" AutoGenerateColumns="false" OnRowDataBound="GriDViewVisitTemplet_RowDataBound">
+            <Columns>
+                <asp:BoundField DataField="TempletNo" HeaderText="模板号" />
+                <asp:BoundField DataField="TempletName" HeaderText="模板名称" />
+                <asp:BoundField DataField="ClassName" HeaderText="类别" />
+                <asp:BoundField DataField="DiagName" HeaderText="诊断" />
+                <asp:BoundField DataField="DeptCode" HeaderText="科室" />
+                <asp:BoundField DataField="Doctor" HeaderText="医生" />
+                <asp:TemplateField>
+                    <ItemTemplate>
+                        <asp:ImageButton ID="ImgBEdit" runat="server" AlternateText="修改" CommandArgument='<%# Eval("TempletNo") %>' OnCommand="ImgBEdit_Command" />
+                        <asp:ImageButton ID="ImgBDel" runat="server" AlternateText="删除" CommandArgument='<%# Eval("TempletNo") %>' OnCommand="ImgBDel_Command" />
+                    </ItemTemplate>
+                </asp:TemplateField>
+            </Columns>
+        </yyc:SmartGridView>
+        </asp:Panel>
+        <asp:HiddenField ID="hidPhonecticCode" runat="server" />
+        <asp:HiddenField ID="hidWangCode" runat="server" />
+        <asp:HiddenField ID="hidTempletNo" runat="server" />
+        <asp:HiddenField ID="hidTempletSubNo" runat="server" />
+        <asp:HiddenField ID="hidHospitalID" runat="server" />
+        <asp:HiddenField ID="hidAccountID" runat="server" />
+        <asp:HiddenField ID="hidDeptCode" runat="server" />
+        <asp:HiddenField ID="CheckAct" runat="server" />
+        <asp:HiddenField ID="hidTempletNoUpOrDelData" runat="server" />
+        <asp:HiddenField ID="HidFreqCounter" runat="server" />
+        <asp:HiddenField ID="HidFreqInterval" runat="server" />
+        <asp:HiddenField ID="HidFreqIntervalUnit" runat="server" />
+        <asp:HiddenField ID="hidPageIndex" runat="server" />
+        <asp:HiddenField ID="hid_YZCode" runat="server" />
+        <asp:HiddenField ID="hid_AddOrUpdate" runat="server" />
+        <asp:HiddenField ID="hid_DiagnosisCode" runat="server" />
+        <asp:HiddenField ID="hid_ItemNo" runat="server" />
+        <asp:HiddenField ID="hid_SubYZNo" runat="server" />
+        <asp:HiddenField ID="hid_AdminFlag" runat="server" />
+    </form>
+</body>
+</html>
