@@ -13,7 +13,7 @@ namespace oDoct.Tests
     /// </summary>
     public class TemplateTests
     {
-        static int seq = new Random().Next(1000, 9000) * 100;
+        static int seq = (int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() % 20_000_000) * 100;  // 每次运行各用一段模板号
         static int Key() => Interlocked.Increment(ref seq);
 
         /// <summary>药品模板：主表一行、明细一行（药品 D{no}，单价 2.5）；dept/doctor 为 null 时写 NULL</summary>
