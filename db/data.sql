@@ -50,6 +50,13 @@ GO
 -- issue 5
 
 -- issue 6
+INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'合理用药服务地址', '', N'合理用药（PASS）服务的地址，空为不用')
+INSERT INTO Order_Default_Time (DefaultTime, FreqID, Administration) VALUES ('08:00', 'qd', N'口服')
+INSERT INTO G_B_Price_Class (HospitalID, ClassCode, ClassName) VALUES ('1', 'A', N'西药')
+INSERT INTO G_B_Price_Class (HospitalID, ClassCode, ClassName) VALUES ('1', 'B', N'中成药')
+INSERT INTO G_B_Price_Class (HospitalID, ClassCode, ClassName) VALUES ('1', 'E', N'治疗费')
+INSERT INTO G_B_Price_Class (HospitalID, ClassCode, ClassName) VALUES ('1', 'F', N'材料费')
+GO
 
 -- issue 7
 

@@ -13,6 +13,9 @@ CREATE TABLE G_B_Dept (
     DeptID varchar(20) NOT NULL,
     DeptName nvarchar(50) NOT NULL,
     ClinicFlag varchar(10) NULL,
+    OutInFlag int NULL,
+    StockDeptClass varchar(10) NULL,
+    DrugFlag varchar(10) NULL,
     CONSTRAINT PK_G_B_Dept PRIMARY KEY (HospitalID, DeptID)
 )
 GO
@@ -73,6 +76,13 @@ CREATE TABLE G_B_Fee_Type (
     PriceDenominator decimal(10, 4) NULL,
     PriceFlag varchar(10) NULL,
     InvoicePrintFlag varchar(10) NULL,
+    ItemLimit decimal(12, 2) NULL,
+    OutpDayLimit decimal(12, 2) NULL,
+    ChronicDayLimit decimal(12, 2) NULL,
+    EmergencyDayLimit decimal(12, 2) NULL,
+    RecipeCostLimit decimal(12, 2) NULL,
+    MaxMedicationAdvance int NULL,
+    InsuranceType nvarchar(30) NULL,
     CONSTRAINT PK_G_B_Fee_Type PRIMARY KEY (HospitalID, FeeType)
 )
 GO
@@ -261,11 +271,15 @@ CREATE TABLE Order_Frequency (
 GO
 -- 剂量单位、给药途径、时间单位字典
 CREATE TABLE Order_Dosage_Unit (
-    DosageUnit nvarchar(20) NOT NULL PRIMARY KEY
+    DosageUnit nvarchar(20) NOT NULL PRIMARY KEY,
+    NormUnit nvarchar(20) NULL,
+    Coefficient decimal(12, 4) NULL
 )
 GO
 CREATE TABLE Order_Administration (
-    Administration nvarchar(30) NOT NULL PRIMARY KEY
+    Administration nvarchar(30) NOT NULL PRIMARY KEY,
+    OrderPrnForm nvarchar(30) NULL,
+    IDClass varchar(10) NULL
 )
 GO
 CREATE TABLE Order_Time_Unit (
@@ -316,6 +330,204 @@ GO
 -- ===== 诊断（issue 5） =====
 
 -- ===== 医嘱与费用（issue 6） =====
+-- 医保类型对应的费别
+CREATE TABLE G_S_InsuranceType (
+    HospitalID varchar(20) NOT NULL,
+    InsuranceType nvarchar(30) NOT NULL,
+    FeeType nvarchar(30) NULL,
+    CONSTRAINT PK_G_S_InsuranceType PRIMARY KEY (HospitalID, InsuranceType)
+)
+GO
+-- 价表类别
+CREATE TABLE G_B_Price_Class (
+    HospitalID varchar(20) NOT NULL,
+    ClassCode varchar(10) NOT NULL,
+    ClassName nvarchar(30) NOT NULL,
+    CONSTRAINT PK_G_B_Price_Class PRIMARY KEY (HospitalID, ClassCode)
+)
+GO
+-- 诊疗项目
+CREATE TABLE Clinic_Item (
+    HospitalID varchar(20) NOT NULL,
+    ClinicNo int NOT NULL,
+    ClinicClass varchar(10) NOT NULL,
+    ClinicCode varchar(30) NOT NULL,
+    ClinicName nvarchar(100) NOT NULL,
+    Specification nvarchar(50) NULL,
+    Unit nvarchar(20) NULL,
+    PhoneticCode varchar(30) NULL,
+    CONSTRAINT PK_Clinic_Item PRIMARY KEY (HospitalID, ClinicNo)
+)
+GO
+-- 诊疗项目与价表项目对照（Amount：每次的数量）
+CREATE TABLE Price_VS_Clinic (
+    HospitalID varchar(20) NOT NULL,
+    ClinicClass varchar(10) NOT NULL,
+    ClinicCode varchar(30) NOT NULL,
+    PriceClass varchar(10) NOT NULL,
+    PriceCode varchar(30) NOT NULL,
+    Amount decimal(12, 4) NULL,
+    CONSTRAINT PK_Price_VS_Clinic PRIMARY KEY (HospitalID, ClinicClass, ClinicCode, PriceClass, PriceCode)
+)
+GO
+-- 医嘱默认执行时间
+CREATE TABLE Order_Default_Time (
+    DefaultTime nvarchar(30) NOT NULL,
+    FreqID nvarchar(30) NOT NULL,
+    Administration nvarchar(30) NOT NULL,
+    CONSTRAINT PK_Order_Default_Time PRIMARY KEY (DefaultTime, FreqID, Administration)
+)
+GO
+-- 药品常用给药途径（COUNT 为次序）
+CREATE TABLE Order_Administration_Count (
+    HospitalID varchar(20) NOT NULL,
+    OrderCode varchar(30) NOT NULL,
+    Administration nvarchar(30) NOT NULL,
+    [COUNT] int NULL,
+    CONSTRAINT PK_Order_Administration_Count PRIMARY KEY (HospitalID, OrderCode, Administration)
+)
+GO
+-- 给药途径类别（Order_Administration.IDClass）的默认费用项目
+CREATE TABLE Administration_Default_Fee (
+    HospitalID varchar(20) NOT NULL,
+    IDClass varchar(10) NOT NULL,
+    ClinicClass varchar(10) NOT NULL,
+    ClinicCode varchar(30) NOT NULL,
+    CONSTRAINT PK_Administration_Default_Fee PRIMARY KEY (HospitalID, IDClass, ClinicClass, ClinicCode)
+)
+GO
+-- 药品信息
+CREATE TABLE Drug_Info (
+    HospitalID varchar(20) NOT NULL,
+    DrugCode varchar(30) NOT NULL,
+    DrugSpec nvarchar(50) NOT NULL,
+    SerialNo int NOT NULL,
+    DrugName nvarchar(100) NULL,
+    DrugForm nvarchar(20) NULL,
+    DosageAmount decimal(12, 4) NULL,
+    PackageAmount decimal(12, 4) NULL,
+    CONSTRAINT PK_Drug_Info PRIMARY KEY (HospitalID, DrugCode, DrugSpec, SerialNo)
+)
+GO
+-- 药房库存
+CREATE TABLE Drug_Stock (
+    HospitalID varchar(20) NOT NULL,
+    StorageDept varchar(20) NOT NULL,
+    DrugCode varchar(30) NOT NULL,
+    DrugSpec nvarchar(50) NOT NULL,
+    Unit nvarchar(20) NOT NULL,
+    Quantity decimal(12, 4) NULL,
+    CONSTRAINT PK_Drug_Stock PRIMARY KEY (HospitalID, StorageDept, DrugCode, DrugSpec, Unit)
+)
+GO
+-- 退药（退费）明细：ItemNo 为处方子号，RecipeDate 为收费日期
+CREATE TABLE Drug_ReRecipe_Detail (
+    SerialNo int IDENTITY(1, 1) NOT NULL PRIMARY KEY,
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    RecipeNo varchar(20) NOT NULL,
+    ItemNo int NOT NULL,
+    RecipeDate datetime NULL,
+    Amount decimal(12, 4) NULL,
+    Cost decimal(12, 2) NULL,
+    Fee decimal(12, 2) NULL,
+    OperatorNo varchar(20) NULL,
+    OperDept varchar(20) NULL,
+    OperDate datetime NULL
+)
+GO
+-- 门诊收费主记录、收费处方、发票
+CREATE TABLE obill_master (
+    HospitalID varchar(20) NOT NULL,
+    oBillID varchar(20) NOT NULL,
+    FeeDate datetime NULL,
+    CONSTRAINT PK_obill_master PRIMARY KEY (HospitalID, oBillID)
+)
+GO
+CREATE TABLE obill_recipe_master (
+    HospitalID varchar(20) NOT NULL,
+    oBillID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    RecipeNo varchar(20) NOT NULL,
+    InvoiceNo varchar(30) NULL,
+    CONSTRAINT PK_obill_recipe_master PRIMARY KEY (HospitalID, oBillID, VisitNo, RecipeNo)
+)
+GO
+CREATE TABLE obill_Invoice (
+    HospitalID varchar(20) NOT NULL,
+    InvoiceNo varchar(30) NOT NULL,
+    oBillID varchar(20) NOT NULL,
+    FeeFlag int NULL,
+    CONSTRAINT PK_obill_Invoice PRIMARY KEY (HospitalID, InvoiceNo, oBillID)
+)
+GO
+-- 预交金扣款（HandleType 小于 9 为有效扣款）
+CREATE TABLE Prepay_Deduction (
+    HospitalID varchar(20) NOT NULL,
+    DeductionNo varchar(20) NOT NULL,
+    PatientID varchar(20) NULL,
+    VisitNo varchar(20) NULL,
+    RecipeNo varchar(20) NULL,
+    DeductionDate datetime NULL,
+    OperatorNo varchar(20) NULL,
+    HandleType int NULL,
+    CONSTRAINT PK_Prepay_Deduction PRIMARY KEY (HospitalID, DeductionNo)
+)
+GO
+-- 合理用药审查规则（Administration 为空时适用于任何给药途径）与审查结果登记
+CREATE TABLE DrugPASS_Rule (
+    HospitalID varchar(20) NOT NULL,
+    DrugCode varchar(30) NOT NULL,
+    DrugSpec nvarchar(50) NOT NULL,
+    Administration nvarchar(30) NOT NULL DEFAULT '',
+    WarnLevel int NOT NULL,
+    WarnText nvarchar(200) NOT NULL,
+    CONSTRAINT PK_DrugPASS_Rule PRIMARY KEY (HospitalID, DrugCode, DrugSpec, Administration, WarnLevel)
+)
+GO
+CREATE TABLE DrugPASS_Regist (
+    SerialNo int IDENTITY(1, 1) NOT NULL PRIMARY KEY,
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    RegistDate datetime NULL,
+    RegistText nvarchar(2000) NULL
+)
+GO
+-- 药品模板明细、诊疗项目模板明细（医嘱开立时带出）
+CREATE TABLE Doct_Drug_Templet_Detail (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo varchar(20) NOT NULL,
+    ItemNo int NOT NULL,
+    ItemSubNo int NOT NULL,
+    OrderClass varchar(10) NULL,
+    OrderCode varchar(30) NULL,
+    OrderText nvarchar(200) NULL,
+    Specification nvarchar(50) NULL,
+    Unit nvarchar(20) NULL,
+    Dosage decimal(12, 4) NULL,
+    DosageUnit nvarchar(20) NULL,
+    Administration nvarchar(30) NULL,
+    Duration int NULL,
+    DurationUnit nvarchar(10) NULL,
+    Frequecy nvarchar(30) NULL,
+    FreqCounter int NULL,
+    FreqInterval int NULL,
+    FreqIntervalUnit nvarchar(10) NULL,
+    ItemSet varchar(10) NULL,
+    CONSTRAINT PK_Doct_Drug_Templet_Detail PRIMARY KEY (HospitalID, TempletNo, ItemNo, ItemSubNo)
+)
+GO
+CREATE TABLE Doct_Clinic_Templet_Detail (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo varchar(20) NOT NULL,
+    ItemNo int NOT NULL,
+    ItemClass varchar(10) NULL,
+    ItemCode varchar(30) NULL,
+    Specification nvarchar(50) NULL,
+    Unit nvarchar(20) NULL,
+    CONSTRAINT PK_Doct_Clinic_Templet_Detail PRIMARY KEY (HospitalID, TempletNo, ItemNo)
+)
+GO
 
 -- ===== 医嘱模板（issue 7） =====
 

@@ -252,6 +252,71 @@ public sealed class Session : IDisposable
         }
     }
 
+    /// <summary>
+    /// INSERT [INTO] t [(cols)] SELECT … UNION [ALL] SELECT …: SQL Server converts each UNION column by type precedence
+    /// (a varchar column united with an int becomes int); PostgreSQL refuses mixed types. Each branch's select item is
+    /// cast to the type of its target column, which is what the insert would make of it. Null when not such a statement.
+    /// </summary>
+    List<Tok> UnionInsert(List<Tok> st)
+    {
+        int i = st.Count > 1 && st[1].Is("INTO") ? 2 : 1, d = 0;
+        if (st.Count <= i || st[i].K is not (TK.Word or TK.QIdent)) return null;
+        string table = st[i].S; i++;
+        List<string> cols = null;
+        if (i < st.Count && st[i].Is("("))
+        {
+            int close = st.FindIndex(i, x => x.Is(")"));
+            cols = Xl.Split(st.GetRange(i + 1, close - i - 1)).Select(c => c[^1].S.ToLowerInvariant()).ToList();
+            i = close + 1;
+        }
+        if (i >= st.Count || !st[i].Is("SELECT")) return null;
+        var branches = new List<List<Tok>> { new() }; var seps = new List<List<Tok>>();
+        for (int j = i; j < st.Count; j++)
+        {
+            if (st[j].Is("(")) d++; else if (st[j].Is(")")) d--;
+            if (d == 0 && st[j].Is("UNION"))
+            {
+                var sep = new List<Tok> { st[j] };
+                if (j + 1 < st.Count && st[j + 1].Is("ALL")) sep.Add(st[++j]);
+                seps.Add(sep); branches.Add(new List<Tok>()); continue;
+            }
+            branches[^1].Add(st[j]);
+        }
+        if (seps.Count == 0) return null;
+        var types = new Dictionary<string, string>(); var order = new List<string>();
+        Run("SELECT attname, format_type(atttypid, atttypmod) FROM pg_attribute WHERE attrelid = " + Lexer.Lit(Lexer.QuoteLower(table)) + "::regclass AND attnum > 0 AND NOT attisdropped ORDER BY attnum", c =>
+        {
+            using var r = c.ExecuteReader();
+            while (r.Read()) { types[r.GetString(0)] = r.GetString(1); order.Add(r.GetString(0)); }
+            return 0;
+        });
+        cols ??= order;
+        var o = st.GetRange(0, i);
+        for (int b = 0; b < branches.Count; b++)
+        {
+            var br = branches[b]; int end = 1; d = 0;
+            for (; end < br.Count; end++)
+            {
+                if (br[end].Is("(")) d++; else if (br[end].Is(")")) d--;
+                if (d == 0 && br[end].K == TK.Word && (br[end].Is("FROM") || br[end].Is("WHERE") || br[end].Is("GROUP") || br[end].Is("ORDER") || br[end].Is("HAVING"))) break;
+            }
+            var items = Xl.Split(br.GetRange(1, end - 1));
+            o.Add(br[0]);
+            for (int k = 0; k < items.Count; k++)
+            {
+                var it = items[k]; int a = it.FindLastIndex(x => x.Is("AS"));
+                var expr = a > 0 ? it.GetRange(0, a) : it;
+                if (k > 0) o.Add(Xl.O(","));
+                if (k < cols.Count && types.TryGetValue(cols[k], out var ty))
+                { o.Add(Xl.W("CAST")); o.Add(Xl.O("(")); o.Add(Xl.O("(")); o.AddRange(expr); o.Add(Xl.O(")")); o.Add(Xl.W("AS")); o.Add(Xl.R(ty)); o.Add(Xl.O(")")); }
+                else o.AddRange(expr);
+            }
+            o.AddRange(br.Skip(end));
+            if (b < seps.Count) o.AddRange(seps[b]);
+        }
+        return o;
+    }
+
     // ------------------------------------------------ one plain statement
     void Simple(List<Tok> toks)
     {
@@ -310,6 +375,7 @@ public sealed class Session : IDisposable
             sql = "ALTER TABLE " + Lexer.Emit(new List<Tok> { st[2] }) + " " + string.Join(", ", Xl.Split(ct.GetRange(4, ct.Count - 5)).Select(c => "ADD COLUMN " + Lexer.Emit(c)));
         }
         else if (k0 == "TRUNCATE") sql = Lexer.Emit(st) + " RESTART IDENTITY";
+        else if (k0 == "INSERT" && UnionInsert(st) is { } ui) sql = Lexer.Emit(Xl.Translate(ui, this));
         else sql = Lexer.Emit(Xl.Translate(st, this));
 
         long count = 0; bool hasResult = false;

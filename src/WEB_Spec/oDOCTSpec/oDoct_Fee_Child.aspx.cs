@@ -8,9 +8,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
 
-using HisSetting;
 using BLL;
-using DAL.Mapping;
 using YYControls;
 
 

@@ -12,7 +12,6 @@ using System.Web.UI.HtmlControls;
 using AjaxPro;
 using BLL.Admin;
 using AdminBLL.oBill;
-using BLL.oBill;
 using DAL;
 using System.Data.SqlClient;
 using YYControls;

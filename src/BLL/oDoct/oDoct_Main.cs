@@ -1,0 +1,136 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Globalization;
+using System.Text;
+using System.Web;
+
+namespace BLL.oDoct
+{
+    /// <summary>
+    /// 医生站主要查询：医嘱类别、价表类别、药品上次开立、诊疗项目的价表明细
+    /// </summary>
+    public class oDoct_Main
+    {
+        private static string S(string value)
+        {
+            return value == null ? "" : value.Replace("'", "''");
+        }
+
+        /// <summary>
+        /// 医嘱（诊疗项目）类别：ClassName, ClassCode, wangCode, phoneticCode
+        /// </summary>
+        public static DataTable GetClinicClass(ArrayList where)
+        {
+            return DBSelect.SeletDataTable(new string[] { "G_B_Clinic_Class" },
+                new string[] { "ClassName", "ClassCode", "isnull(WangCode,'') as wangCode", "isnull(PhoneticCode,'') as phoneticCode" }, where, "ClassCode", true);
+        }
+
+        /// <summary>
+        /// 价表类别（本院，医院取自登录会话）：ClassCode, ClassName
+        /// </summary>
+        public static DataTable GetPriceClass()
+        {
+            ArrayList al = new ArrayList();
+            al.Add("HospitalID='" + S(HttpContext.Current.Session["HospitalID"].ToString().Trim()) + "'");
+            return DBSelect.SeletDataTable(new string[] { "G_B_Price_Class" }, new string[] { "ClassCode", "ClassName" }, al, "ClassCode", true);
+        }
+
+        /// <summary>
+        /// 病人此前最近一次开立该药品的就诊日期与用药天数（VisitDate, Duration），不含当前这条医嘱及作废、退费的医嘱
+        /// </summary>
+        public static DataTable GetDrug_Date_Duration(string PatientID, string DrugClass, string DrugCode, string HospitalID, string BillFlag, string VisitNo, string OrderNo, string OrderSubNo)
+        {
+            ArrayList al = new ArrayList();
+            al.Add("o.PatientID='" + S(PatientID) + "'");
+            al.Add("o.OrderClass='" + S(DrugClass) + "'");
+            al.Add("o.OrderCode='" + S(DrugCode) + "'");
+            al.Add("o.HospitalID='" + S(HospitalID) + "'");
+            al.Add("o.OrderFlag not in ('5','6')");
+            if (!string.IsNullOrEmpty(BillFlag))
+                al.Add("o.BillFlag='" + S(BillFlag) + "'");
+            if (!string.IsNullOrEmpty(OrderNo) && !string.IsNullOrEmpty(OrderSubNo))
+                al.Add("not (o.VisitNo='" + S(VisitNo) + "' and o.OrderNo=" + int.Parse(OrderNo) + " and o.OrderSubNo=" + int.Parse(OrderSubNo) + ")");
+            string sql = "select top 1 r.VisitDate,isnull(o.Duration,0) as Duration from oDoct_Order o inner join Regist_Visit r on o.VisitNo=r.VisitNo and o.HospitalID=r.HospitalID"
+                + DAL.DataOper.Where(al) + "order by r.VisitDate desc";
+            return DAL.CBase.myDataTable(sql);
+        }
+
+        /// <summary>
+        /// 诊疗项目的价表明细，按费别计价。
+        /// param：医嘱项目串，项目之间以 | 分隔，每项为 "医嘱号,子号,项目类别,项目编码[,规格,单位]"（如 "-1,-1,E,E001"）。
+        /// 药品（类别小于 D）直接取价表；其他项目经 Price_VS_Clinic 对照到价表。执行科室为空或 '+' 时取开单科室。
+        /// 返回：每条价表项目一行，行之间以 | 分隔，字段以逗号分隔：
+        /// 医嘱号,子号,项目类别,项目编码,价表类别,价表编码,名称,规格,单位,单价,数量,金额,应收,执行科室,执行科室名称,发票项目
+        /// </summary>
+        public static string GetPriceParam(string param, string FeeType, string DeptID, string DeptName, string HospitalID, string flag)
+        {
+            decimal ratio = FeeRatio(FeeType, HospitalID);
+            StringBuilder sb = new StringBuilder();
+            foreach (string item in param.Split('|'))
+            {
+                if (item.Trim() == "") continue;
+                string[] f = item.Split(',');
+                if (f.Length < 4)
+                    throw new ApplicationException("医嘱项目格式不正确！$" + item);
+                string cls = f[2].Trim(), code = f[3].Trim();
+                string sql;
+                if (string.CompareOrdinal(cls, "D") < 0)
+                {
+                    sql = "select p.Class,p.Code,p.Name,isnull(p.Specification,'') as Specification,isnull(p.Unit,'') as Unit,isnull(p.Price,0) as Price,1 as Amount,"
+                        + "isnull(p.PerformDept,'') as PerformDept,isnull(p.outpInvoiceClass,'') as outpInvoiceClass from Price_List p where p.HospitalID='" + S(HospitalID)
+                        + "' and p.Class='" + S(cls) + "' and p.Code='" + S(code) + "'";
+                    if (f.Length > 4 && f[4].Trim() != "") sql += " and p.Specification='" + S(f[4].Trim()) + "'";
+                    if (f.Length > 5 && f[5].Trim() != "") sql += " and p.Unit='" + S(f[5].Trim()) + "'";
+                }
+                else
+                {
+                    sql = "select p.Class,p.Code,p.Name,isnull(p.Specification,'') as Specification,isnull(p.Unit,'') as Unit,isnull(p.Price,0) as Price,isnull(v.Amount,1) as Amount,"
+                        + "isnull(p.PerformDept,'') as PerformDept,isnull(p.outpInvoiceClass,'') as outpInvoiceClass from Price_VS_Clinic v inner join Price_List p on v.PriceClass=p.Class and v.PriceCode=p.Code and v.HospitalID=p.HospitalID"
+                        + " where v.HospitalID='" + S(HospitalID) + "' and v.ClinicClass='" + S(cls) + "' and v.ClinicCode='" + S(code) + "'";
+                }
+                DataTable dt = DAL.CBase.myDataTable(sql + " order by p.Class,p.Code");
+                foreach (DataRow dr in dt.Rows)
+                {
+                    decimal price = Convert.ToDecimal(dr["Price"]), amount = Convert.ToDecimal(dr["Amount"]);
+                    decimal cost = Math.Round(price * amount, 2), fee = Math.Round(cost * ratio, 2);
+                    string dept = dr["PerformDept"].ToString().Trim(), deptName;
+                    if (dept == "" || dept == "+")
+                    {
+                        dept = DeptID;
+                        deptName = DeptName;
+                    }
+                    else
+                        deptName = GetDeptName(dept, HospitalID);
+                    sb.Append(f[0].Trim()).Append(',').Append(f[1].Trim()).Append(',').Append(cls).Append(',').Append(code).Append(',')
+                        .Append(dr["Class"]).Append(',').Append(dr["Code"]).Append(',').Append(dr["Name"]).Append(',').Append(dr["Specification"]).Append(',')
+                        .Append(dr["Unit"]).Append(',').Append(Num(price)).Append(',').Append(Num(amount)).Append(',').Append(Num(cost)).Append(',')
+                        .Append(Num(fee)).Append(',').Append(dept).Append(',').Append(deptName).Append(',').Append(dr["outpInvoiceClass"]).Append('|');
+                }
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// 费别的计价比例（PriceNumerator/PriceDenominator），无此费别时为 1
+        /// </summary>
+        private static decimal FeeRatio(string FeeType, string HospitalID)
+        {
+            DataTable dt = DAL.CBase.myDataTable("select isnull(PriceNumerator,1) as N,isnull(PriceDenominator,1) as D from G_B_Fee_Type where FeeType='" + S(FeeType) + "' and HospitalID='" + S(HospitalID) + "'");
+            if (dt.Rows.Count == 0 || Convert.ToDecimal(dt.Rows[0]["D"]) == 0)
+                return 1;
+            return Convert.ToDecimal(dt.Rows[0]["N"]) / Convert.ToDecimal(dt.Rows[0]["D"]);
+        }
+
+        private static string GetDeptName(string DeptID, string HospitalID)
+        {
+            DataTable dt = DAL.CBase.myDataTable("select DeptName from G_B_Dept where DeptID='" + S(DeptID) + "' and HospitalID='" + S(HospitalID) + "'");
+            return dt.Rows.Count > 0 ? dt.Rows[0][0].ToString().Trim() : "";
+        }
+
+        private static string Num(decimal d)
+        {
+            return d.ToString("0.####", CultureInfo.InvariantCulture);
+        }
+    }
+}
