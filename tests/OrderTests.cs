@@ -46,6 +46,9 @@ namespace oDoct.Tests
                 $"insert into obill_Invoice (HospitalID,InvoiceNo,oBillID,FeeFlag) values ('1','{bill}','{bill}',1)");
         }
 
+        /// <summary>本测试自己的西药房（库存类别 1）</summary>
+        static void Pharmacy() => Site.Sql("if not exists (select 1 from G_B_Dept where HospitalID='1' and DeptID='0300') insert into G_B_Dept (HospitalID,DeptID,DeptName,ClinicFlag,OutInFlag,StockDeptClass,DrugFlag) values ('1','0300',N'西药房','4',2,'1','2')");
+
         static string Value(JsonElement r) =>
             r.TryGetProperty("error", out var e) && e.ValueKind == JsonValueKind.Object ? throw new Exception(e.GetRawText()) : r.GetProperty("value").ToString();
 
@@ -222,14 +225,15 @@ namespace oDoct.Tests
         {
             var s = await Doctor();
             string t = Uid("T"), code = Uid("D"), pid = Uid("P"), old = Visit(pid, 7);
-            Site.Sql($"update G_B_Dept set StockDeptClass='2' where DeptID='0301';" +
+            Pharmacy();
+            Site.Sql(
                 $"insert into Price_List (HospitalID,Class,Code,Name,Specification,Unit,Price,PerformDept) values ('1','A','{code}',N'板蓝根','10g',N'袋',2,'');" +
                 $"insert into Doct_Drug_Templet_Detail (HospitalID,TempletNo,ItemNo,ItemSubNo,OrderClass,OrderCode,OrderText,Specification,Unit,Dosage,DosageUnit,Administration,Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit) " +
                 $"values ('1','{t}',1,1,'A','{code}',N'板蓝根','10g',N'袋',10,'g',N'口服',3,N'日','tid',3,1,N'日');" +
                 $"insert into Clinic_Item (HospitalID,ClinicNo,ClinicClass,ClinicCode,ClinicName) values ('1',{Rnd.Next(100000, 999999)},'A','{code}',N'板蓝根冲剂');" +
                 $"insert into Doct_Clinic_Templet_Detail (HospitalID,TempletNo,ItemNo,ItemClass,ItemCode) values ('1','{t}',1,'A','{code}')");
             Order(old, pid, 1, "3", cls: "A", code: code);
-            Assert.Equal($"1,1,A,{code},板蓝根,10g,袋,10,g,口服,3,日,tid,3,1,日|@1,1,A,{code},A,{code},板蓝根,10g,袋,2,1,2,2,0301,门诊收费处,|",
+            Assert.Equal($"1,1,A,{code},板蓝根,10g,袋,10,g,口服,3,日,tid,3,1,日|@1,1,A,{code},A,{code},板蓝根,10g,袋,2,1,2,2,0300,西药房,|",
                 Value(await s.Ajax(AddPage, "GetVisitDrugTemp", new { TempletNo = t, FeeType = "自费" })));
             Assert.Equal($"1,0,A,{code},板蓝根冲剂,,,,,,,,,,,|@1,0,A,{code},A,{code},板蓝根,10g,袋,2,1,2,2,0101,内科门诊,|",
                 Value(await s.Ajax(AddPage, "GetVisitClinicTemp", new { TempletNo = t, FeeType = "自费" })));
@@ -295,10 +299,10 @@ namespace oDoct.Tests
         public async Task FeeAndPriceDialogsPrepareClassesAndDepartments()
         {
             var s = await Doctor();
-            Site.Sql("update G_B_Dept set ClinicFlag='4',OutInFlag=2,DrugFlag='2' where DeptID='0301';update G_B_Dept set OutInFlag=2 where DeptID='0101'");
+            Pharmacy();
             var fu = await s.Get("/oDoct/oDoct_OrderFeeUpdate.aspx");
             Assert.Contains("<option value=\"E\">治疗费</option>", fu.Html);
-            Assert.Contains(WebUtility.HtmlEncode("{\"DrugDept\":[{\"DeptID\":\"0301\""), fu.Html);
+            Assert.Contains(WebUtility.HtmlEncode("{\"DeptID\":\"0300\",\"DeptName\":\"西药房\"}"), fu.Html);
             Assert.Contains("value=\"2\"", fu.Html);
             var pu = await s.Get("/oDoct/oDoct_OrderPriceUpdate.aspx");
             Assert.Contains("<option value=\"F\">材料费</option>", pu.Html);
