@@ -69,7 +69,7 @@ namespace oDoct.Tests
                 new { TabFlag = "1", TempNo = no.ToString(), TempDetailNo = "", FeeType = "自费", TempFeeFlag = "1", DefaultDrugStock = "1,2,4,7" });
             string[] parts = Value(r).Split('@');
             Assert.Contains("药品" + no, parts[0]);
-            Assert.Contains("\"FeePrice\":\"2.5000\"", parts[1]);
+            Assert.Contains($",A,D{no},药品{no},0.25g,盒,2.5,", parts[1]);
         }
 
         [Theory]
@@ -85,7 +85,7 @@ namespace oDoct.Tests
                 new { TabFlag = tabFlag, TempNo = no.ToString(), TempDetailNo = "1", FeeType = "自费", TempFeeFlag = "1", DefaultDrugStock = "" });
             string[] parts = Value(r).Split('@');
             Assert.Contains(itemName + no, parts[0]);
-            Assert.Contains("\"PriceCode\":\"" + (tabFlag == "1" ? "D" : "C") + no + "\"", parts[1]);
+            Assert.Contains("," + (tabFlag == "1" ? "A,D" : "C,C") + no + ",", parts[1]);
         }
 
         [Fact]
@@ -95,7 +95,7 @@ namespace oDoct.Tests
             var s = await Doctor();
             var r = await s.Ajax("Web.oDOCT.oDoct_TempleteListTree,Web", "GetDailyOrderDetail", new { TempNo = no.ToString(), FeeType = "自费", DefaultDrugStock = "" });
             Assert.Contains("常用药" + no, Value(r).Split('@')[0]);
-            Assert.Contains("\"FeePrice\":\"4.0000\"", Value(r).Split('@')[1]);
+            Assert.Contains($",A,Y{no},常用药{no},10mg,片,4,", Value(r).Split('@')[1]);
 
             r = await s.Ajax("Web.oDOCT.oDoct_TempleteListTree,Web", "GetDailyOrderDetail", new { TempNo = "x1", FeeType = "自费", DefaultDrugStock = "" });
             Assert.StartsWith("中科友情提示：模板号或序号不是整数！", Value(r));
@@ -364,7 +364,7 @@ namespace oDoct.Tests
             var page = await s.PostBack(url, await s.Get(url), new() { ["h_TempNo"] = no.ToString(), ["ck_Condition$0"] = "个人模板" }, "lb_Search");
             Assert.Contains("OrderCode=\"Y" + no + "\"", page.Html);
             var r = await s.Ajax("Web.oDOCT.oDoct_Drug_DailyTemplete,Web", "GetTemplateDetail", new { TempNo = no.ToString(), FeeType = "自费" });
-            Assert.Contains("\"PriceCode\":\"Y" + no + "\"", Value(r));
+            Assert.Contains($",A,Y{no},", Value(r));
         }
     }
 }

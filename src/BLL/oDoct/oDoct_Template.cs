@@ -1,31 +1,132 @@
 using System;
-using System.Collections;
 using System.Data;
 using System.Globalization;
-using DAL;
+using System.Text;
+using System.Web;
 
 namespace BLL.oDoct
 {
     /// <summary>
-    /// 医生站调用模板：医嘱模板（药品、诊疗、常用药）的明细与费用（供开医嘱页面带入），医嘱存为模板；就诊模板的内容
+    /// 医嘱模板（药品、诊疗、常用药）与前次就诊带出医嘱：明细串与按费别计价的费用串；医嘱存为模板；就诊模板的内容。
+    /// 明细串：每条医嘱一行，行之间以 | 分隔，字段以逗号分隔：
+    /// 项目号,子号,医嘱类别,医嘱编码,医嘱内容,规格,单位,剂量,剂量单位,用法,天数,天数单位,频次,频率次数,频率间隔,频率间隔单位
+    /// 费用串：格式同 oDoct_Main.GetPriceParam（前两个字段为项目号、子号）
     /// </summary>
     public class oDoct_Template
     {
-        #region 模板明细
-        /// <summary>
-        /// 药品模板明细（TempDetailNo 不为空时只取该序号），JSON：{"DrugTempDetail":[...]}
-        /// </summary>
-        public static string GetDrugTemplateDetail(string TempNo, string TempDetailNo, string HospitalID)
+        private const string DetailFields = "ItemNo,ItemSubNo,OrderClass,OrderCode,OrderText,Specification,Unit,Dosage,DosageUnit,Administration,Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit";
+
+        private static string S(string value)
         {
-            return Json(DrugDetail(HospitalID, TempNo, TempDetailNo), "DrugTempDetail");
+            return value == null ? "" : value.Replace("'", "''");
+        }
+
+        private static string ItemWhere(string TempletNo, string TempDetailNo, string HospitalID, string alias)
+        {
+            string w = " where " + alias + "TempletNo='" + S(TempletNo) + "' and " + alias + "HospitalID='" + S(HospitalID) + "'";
+            if (!string.IsNullOrEmpty(TempDetailNo))
+                w += " and " + alias + "ItemNo=" + int.Parse(TempDetailNo);
+            return w;
         }
 
         /// <summary>
-        /// 诊疗模板明细（TempDetailNo 不为空时只取该序号），JSON：{"ClinicTempDetail":[...]}
+        /// 各行各列以逗号、竖线连成串（小数去掉末尾的 0）
         /// </summary>
-        public static string GetClinicTemplateDetail(string TempNo, string TempDetailNo, string HospitalID)
+        private static string Join(DataTable dt)
         {
-            return Json(ClinicDetail(HospitalID, TempNo, TempDetailNo), "ClinicTempDetail");
+            StringBuilder sb = new StringBuilder();
+            foreach (DataRow dr in dt.Rows)
+            {
+                for (int i = 0; i < dt.Columns.Count; i++)
+                    sb.Append(i > 0 ? "," : "").Append(dr[i] is decimal ? ((decimal)dr[i]).ToString("0.####", System.Globalization.CultureInfo.InvariantCulture) : dr[i].ToString().Trim());
+                sb.Append('|');
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// 由 (项目号, 子号, 类别, 编码) 组成计价参数串
+        /// </summary>
+        private static string PriceParam(DataTable dt)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (DataRow dr in dt.Rows)
+                sb.Append(dr[0]).Append(',').Append(dr[1]).Append(',').Append(dr[2].ToString().Trim()).Append(',').Append(dr[3].ToString().Trim()).Append('|');
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// 药品模板明细（TempDetailNo 为空时取全部）
+        /// </summary>
+        public static string GetDrugTemplateDetail(string TempletNo, string TempDetailNo, string HospitalID)
+        {
+            return Join(DAL.CBase.myDataTable("select " + DetailFields + " from Doct_Drug_Templet_Detail" + ItemWhere(TempletNo, TempDetailNo, HospitalID, "") + " order by ItemNo,ItemSubNo"));
+        }
+
+        /// <summary>
+        /// 药品模板的费用：药品由库存类别 StockDeptClass（如 "1,2,4,7"）内的第一个药房发药
+        /// </summary>
+        public static string GetTempFee(string TempletNo, string TempDetailNo, string FeeType, string DeptHospitalID, string PriceHospitalID, string HospitalID, string StockDeptClass)
+        {
+            string[] dept = Pharmacy(DeptHospitalID, StockDeptClass);
+            DataTable dt = DAL.CBase.myDataTable("select ItemNo,ItemSubNo,OrderClass,OrderCode from Doct_Drug_Templet_Detail" + ItemWhere(TempletNo, TempDetailNo, HospitalID, "") + " order by ItemNo,ItemSubNo");
+            return oDoct_Main.GetPriceParam(PriceParam(dt), FeeType, dept[0], dept[1], PriceHospitalID, "1");
+        }
+
+        /// <summary>
+        /// 诊疗项目模板明细（名称取自诊疗项目）
+        /// </summary>
+        public static string GetClinicTemplateDetail(string TempletNo, string TempDetailNo, string HospitalID)
+        {
+            return Join(DAL.CBase.myDataTable("select d.ItemNo,0 as ItemSubNo,d.ItemClass,d.ItemCode,isnull(c.ClinicName,'') as OrderText,isnull(d.Specification,'') as Specification,isnull(d.Unit,'') as Unit,"
+                + "'' as Dosage,'' as DosageUnit,'' as Administration,'' as Duration,'' as DurationUnit,'' as Frequecy,'' as FreqCounter,'' as FreqInterval,'' as FreqIntervalUnit"
+                + " from Doct_Clinic_Templet_Detail d left join Clinic_Item c on d.ItemClass=c.ClinicClass and d.ItemCode=c.ClinicCode and d.HospitalID=c.HospitalID"
+                + ItemWhere(TempletNo, TempDetailNo, HospitalID, "d.") + " order by d.ItemNo"));
+        }
+
+        /// <summary>
+        /// 诊疗项目模板的费用，执行科室缺省为当前科室
+        /// </summary>
+        public static string GetClinicTempFee(string TempletNo, string TempDetailNo, string FeeType, string WorkerID, string TitleGrade, string HospitalID)
+        {
+            DataTable dt = DAL.CBase.myDataTable("select ItemNo,0 as ItemSubNo,ItemClass,ItemCode from Doct_Clinic_Templet_Detail" + ItemWhere(TempletNo, TempDetailNo, HospitalID, "") + " order by ItemNo");
+            return oDoct_Main.GetPriceParam(PriceParam(dt), FeeType, HttpContext.Current.Session["DeptID"].ToString(), HttpContext.Current.Session["DeptName"].ToString(), HospitalID, "1");
+        }
+
+        private static string PreVisitWhere(string VisitNo, string HospitalID)
+        {
+            return " where VisitNo='" + S(VisitNo) + "' and HospitalID='" + S(HospitalID) + "' and OrderFlag not in ('5','6') order by OrderNo,OrderSubNo";
+        }
+
+        /// <summary>
+        /// 前次就诊的医嘱（不含作废、退费的）
+        /// </summary>
+        public static string GetPreVisitDetail(string VisitNo, string HospitalID)
+        {
+            return Join(DAL.CBase.myDataTable("select OrderNo as ItemNo,OrderSubNo as ItemSubNo,OrderClass,OrderCode,OrderText,isnull(Specification,'') as Specification,isnull(Unit,'') as Unit,"
+                + "cast(Dosage as real) as Dosage,DosageUnit,Administration,Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit from oDoct_Order" + PreVisitWhere(VisitNo, HospitalID)));
+        }
+
+        /// <summary>
+        /// 前次就诊医嘱按当前价表与费别重新计价
+        /// </summary>
+        public static string GetPreVisitFee(string FeeType, string VisitNo, string HospitalID)
+        {
+            DataTable dt = DAL.CBase.myDataTable("select OrderNo,OrderSubNo,OrderClass,OrderCode from oDoct_Order" + PreVisitWhere(VisitNo, HospitalID));
+            return oDoct_Main.GetPriceParam(PriceParam(dt), FeeType, HttpContext.Current.Session["DeptID"].ToString(), HttpContext.Current.Session["DeptName"].ToString(), HospitalID, "1");
+        }
+
+        /// <summary>
+        /// 有该药品库存的药房："科室编码,科室名称,库存数量|…"
+        /// </summary>
+        public static string GetPrice_PerformDept(string PriceClass, string PriceCode, string PriceSpec, string PriceUnit, string HospitalID)
+        {
+            string sql = "select s.StorageDept,d.DeptName,sum(s.Quantity) as Quantity from Drug_Stock s inner join G_B_Dept d on s.StorageDept=d.DeptID and s.HospitalID=d.HospitalID"
+                + " inner join Price_List p on p.Code=s.DrugCode and p.HospitalID=s.HospitalID and p.Class='" + S(PriceClass) + "'"
+                + " where s.DrugCode='" + S(PriceCode) + "' and s.HospitalID='" + S(HospitalID) + "' and s.Quantity>0";
+            if (!string.IsNullOrEmpty(PriceSpec)) sql += " and s.DrugSpec='" + S(PriceSpec) + "'";
+            if (!string.IsNullOrEmpty(PriceUnit)) sql += " and s.Unit='" + S(PriceUnit) + "'";
+            return Join(DAL.CBase.myDataTable(sql + " group by s.StorageDept,d.DeptName order by s.StorageDept"));
         }
 
         /// <summary>
@@ -44,52 +145,21 @@ namespace BLL.oDoct
             return ClinicDetail(HospitalID, TempletNo, "");
         }
 
+
         /// <summary>
-        /// 常用药模板（一条），JSON：{"DrugDailyDetail":[...]}
+        /// 常用药模板（一条）的明细串，格式同药品模板明细（子号为 0）
         /// </summary>
         public static string GetDrugDailyDetail(string TempNo, string HospitalID)
         {
-            string sql = "select d.ItemNo,d.OrderClass,c.ClassName,d.OrderCode,d.OrderText,d.Specification,d.Unit,d.Dosage,d.DosageUnit,d.Administration,"
-                + "d.Duration,d.DurationUnit,d.Frequecy,d.FreqCounter,d.FreqInterval,d.FreqIntervalUnit,d.ItemSet,d.DiagCode"
-                + " from Doct_Drug_Templet_Daily d left join G_B_Clinic_Class c on c.ClassCode=d.OrderClass and c.HospitalID=d.HospitalID"
-                + " where d.ItemNo=" + Num(TempNo) + " and d.HospitalID=" + Str(HospitalID);
-            return Json(CBase.myDataTable(sql), "DrugDailyDetail");
-        }
-        #endregion
-
-        #region 模板费用
-        /// <summary>
-        /// 药品模板的费用明细：按价表取价，按费别的价格系数折算，JSON：{"TempFee":[...]}
-        /// </summary>
-        public static string GetTempFee(string TempNo, string TempDetailNo, string FeeType, string DeptHospitalID, string PriceHospitalID, string HospitalID, string DefaultDrugStock)
-        {
-            string sql = "select d.ItemNo,d.ItemSubNo," + FeeFields("d.HospitalID", FeeType)
-                + " from Doct_Drug_Templet_Detail d inner join Price_List p on p.HospitalID=" + Str(PriceHospitalID) + " and p.Class=d.OrderClass and p.Code=d.OrderCode"
-                + " where d.TempletNo=" + Num(TempNo) + " and d.HospitalID=" + Str(HospitalID)
-                + (string.IsNullOrEmpty(TempDetailNo) ? "" : " and d.ItemNo=" + Num(TempDetailNo))
-                + " order by d.ItemNo,d.ItemSubNo";
-            return Json(CBase.myDataTable(sql), "TempFee");
+            return Join(DAL.CBase.myDataTable("select " + DetailFields.Replace("ItemSubNo", "0 as ItemSubNo") + " from Doct_Drug_Templet_Daily where ItemNo=" + Num(TempNo) + " and HospitalID='" + S(HospitalID) + "'"));
         }
 
         /// <summary>
-        /// 诊疗模板的费用明细：项目按价表取价，按费别折算，JSON：{"TempFee":[...]}
-        /// </summary>
-        public static string GetClinicTempFee(string TempNo, string TempDetailNo, string FeeType, string WorkerID, string TitleGrade, string HospitalID)
-        {
-            string sql = "select d.ItemNo," + FeeFields("d.HospitalID", FeeType)
-                + " from Doct_Clinic_Templet_Detail d inner join Price_List p on p.HospitalID=d.HospitalID and p.Class=d.ItemClass and p.Code=d.ItemCode"
-                + " where d.TempletNo=" + Num(TempNo) + " and d.HospitalID=" + Str(HospitalID)
-                + (string.IsNullOrEmpty(TempDetailNo) ? "" : " and d.ItemNo=" + Num(TempDetailNo))
-                + " order by d.ItemNo";
-            return Json(CBase.myDataTable(sql), "TempFee");
-        }
-
-        /// <summary>
-        /// 常用药模板的费用（开医嘱时带入）
+        /// 常用药模板的费用（开医嘱时带入），药品由库存类别内的第一个药房发药
         /// </summary>
         public static string GetDrugDailyFeeDetail(string TempNo, string FeeType, string WorkerID, string DefaultDrugStock, string HospitalID)
         {
-            return DrugDailyFee(TempNo, FeeType, HospitalID);
+            return DrugDailyFee(TempNo, FeeType, HospitalID, DefaultDrugStock, HospitalID);
         }
 
         /// <summary>
@@ -97,9 +167,25 @@ namespace BLL.oDoct
         /// </summary>
         public static string GetDrugDailyFee(string TempNo, string FeeType, string WorkerID, string PriceHospitalID, string HospitalID)
         {
-            return DrugDailyFee(TempNo, FeeType, HospitalID);
+            return DrugDailyFee(TempNo, FeeType, PriceHospitalID, "", HospitalID);
         }
-        #endregion
+
+        private static string DrugDailyFee(string TempNo, string FeeType, string PriceHospitalID, string StockDeptClass, string HospitalID)
+        {
+            string[] dept = Pharmacy(HospitalID, StockDeptClass);
+            DataTable dt = DAL.CBase.myDataTable("select ItemNo,0 as ItemSubNo,OrderClass,OrderCode from Doct_Drug_Templet_Daily where ItemNo=" + Num(TempNo) + " and HospitalID='" + S(HospitalID) + "'");
+            return oDoct_Main.GetPriceParam(PriceParam(dt), FeeType, dept[0], dept[1], PriceHospitalID, "1");
+        }
+
+        /// <summary>
+        /// 库存类别 StockDeptClass（如 "1,2,4,7"）内的第一个药房：{科室编码, 科室名称}
+        /// </summary>
+        private static string[] Pharmacy(string DeptHospitalID, string StockDeptClass)
+        {
+            string classes = "'" + S(StockDeptClass).Replace(",", "','") + "'";
+            DataTable dept = DAL.CBase.myDataTable("select top 1 DeptID,DeptName from G_B_Dept where HospitalID='" + S(DeptHospitalID) + "' and ClinicFlag='4' and StockDeptClass in (" + classes + ") order by StockDeptClass,DeptID");
+            return dept.Rows.Count > 0 ? new string[] { dept.Rows[0]["DeptID"].ToString().Trim(), dept.Rows[0]["DeptName"].ToString().Trim() } : new string[] { "", "" };
+        }
 
         #region 医嘱存为模板
         /// <summary>
@@ -136,9 +222,9 @@ namespace BLL.oDoct
                 + "(select DiagnosisName from G_S_Diagnosis s where s.DiagnosisCode=t.DiagCode) as DiagName,"
                 + "d.TSNo,d.TSClass,d.STSClass,d.TSTempletNo,d.TempletName as TSTempletName"
                 + " from oDoct_Visit_Templet t left join oDoct_Visit_Templet_Detail d on d.TempletNo=t.TempletNo and d.HospitalID=t.HospitalID"
-                + " where t.TempletNo=" + Str(TempNo) + " and t.HospitalID=" + Str(HospitalID)
+                + " where t.TempletNo=" + DAL.DataOper.SqlValue(TempNo) + " and t.HospitalID=" + DAL.DataOper.SqlValue(HospitalID)
                 + " order by d.TSNo";
-            DataTable dt = CBase.myDataTable(sql);
+            DataTable dt = DAL.CBase.myDataTable(sql);
             return Json(dt, "VisitTemplet");
         }
         #endregion
@@ -149,10 +235,10 @@ namespace BLL.oDoct
             string sql = "select d.TempletNo,d.ItemNo,d.ItemSubNo,d.OrderClass,c.ClassName,d.OrderCode,d.OrderText,d.Specification,d.Unit,d.Dosage,d.DosageUnit,"
                 + "d.Administration,d.Duration,d.DurationUnit,d.Frequecy,d.FreqCounter,d.FreqInterval,d.FreqIntervalUnit,d.ItemSet"
                 + " from Doct_Drug_Templet_Detail d left join G_B_Clinic_Class c on c.ClassCode=d.OrderClass and c.HospitalID=d.HospitalID"
-                + " where d.TempletNo=" + Num(TempNo) + " and d.HospitalID=" + Str(HospitalID)
+                + " where d.TempletNo=" + Num(TempNo) + " and d.HospitalID=" + DAL.DataOper.SqlValue(HospitalID)
                 + (string.IsNullOrEmpty(TempDetailNo) ? "" : " and d.ItemNo=" + Num(TempDetailNo))
                 + " order by d.ItemNo,d.ItemSubNo";
-            return CBase.myDataTable(sql);
+            return DAL.CBase.myDataTable(sql);
         }
 
         private static DataTable ClinicDetail(string HospitalID, string TempNo, string TempDetailNo)
@@ -160,39 +246,16 @@ namespace BLL.oDoct
             string sql = "select d.TempletNo,d.ItemNo,d.ItemClass,c.ClassName,d.ItemCode,i.ClinicName,d.Specification,d.Unit"
                 + " from Doct_Clinic_Templet_Detail d left join G_B_Clinic_Class c on c.ClassCode=d.ItemClass and c.HospitalID=d.HospitalID"
                 + " left join Clinic_Item i on i.ClinicCode=d.ItemCode and i.ClinicClass=d.ItemClass and i.HospitalID=d.HospitalID"
-                + " where d.TempletNo=" + Num(TempNo) + " and d.HospitalID=" + Str(HospitalID)
+                + " where d.TempletNo=" + Num(TempNo) + " and d.HospitalID=" + DAL.DataOper.SqlValue(HospitalID)
                 + (string.IsNullOrEmpty(TempDetailNo) ? "" : " and d.ItemNo=" + Num(TempDetailNo))
                 + " order by d.ItemNo";
-            return CBase.myDataTable(sql);
-        }
-
-        private static string DrugDailyFee(string TempNo, string FeeType, string HospitalID)
-        {
-            string sql = "select d.ItemNo," + FeeFields("d.HospitalID", FeeType)
-                + " from Doct_Drug_Templet_Daily d inner join Price_List p on p.HospitalID=d.HospitalID and p.Class=d.OrderClass and p.Code=d.OrderCode"
-                + " where d.ItemNo=" + Num(TempNo) + " and d.HospitalID=" + Str(HospitalID);
-            return Json(CBase.myDataTable(sql), "TempFee");
-        }
-
-        /// <summary>
-        /// 价表项目的费用列：单价按费别的 PriceNumerator/PriceDenominator 折算（无该费别时按原价）
-        /// </summary>
-        private static string FeeFields(string hospitalColumn, string FeeType)
-        {
-            return "p.Class as PriceClass,p.Code as PriceCode,p.Name as PriceName,p.Specification as PriceSpec,p.Unit,p.Price,"
-                + "cast(p.Price*isnull((select top 1 f.PriceNumerator/nullif(f.PriceDenominator,0) from G_B_Fee_Type f where f.HospitalID=" + hospitalColumn
-                + " and f.FeeType=" + Str(FeeType) + "),1) as decimal(12,4)) as FeePrice,p.PerformDept";
+            return DAL.CBase.myDataTable(sql);
         }
 
         private static string Json(DataTable dt, string name)
         {
             dt.TableName = name;
             return global::BLL.BLL.DataTable2Json(dt);
-        }
-
-        private static string Str(string value)
-        {
-            return DataOper.SqlValue(value ?? "");
         }
 
         /// <summary>

@@ -92,6 +92,15 @@ namespace BLL.oDoct
                 + "Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,ItemSet,DiagCode," + DiagName() + " as DiagName,DeptCode,Doctor,ListNo,"
                 + "OutInFlag,PhoneticCode,WangCode from Doct_Drug_Templet_Daily t" + DataOper.Where(where) + "order by ItemNo");
         }
+        /// <summary>
+        /// 诊疗项目（Clinic_Item）：ClinicNo, ClinicClass, ClassName, ClinicCode, ClinicName, Specification, Unit；条件之间为 and
+        /// </summary>
+        public static DataSet GetData_ItemCodeAndClass(ArrayList where)
+        {
+            return Query("select ClinicNo,ClinicClass,(select ClassName from G_B_Clinic_Class c where c.ClassCode=Clinic_Item.ClinicClass and c.HospitalID=Clinic_Item.HospitalID) as ClassName,"
+                + "ClinicCode,ClinicName,isnull(Specification,'') as Specification,isnull(Unit,'') as Unit from Clinic_Item" + DataOper.Where(where) + "order by ClinicClass,ClinicCode");
+        }
+
         #endregion
 
         #region 字典
