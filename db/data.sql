@@ -48,6 +48,9 @@ GO
 -- issue 4
 
 -- issue 5
+INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'医保费别', N'医保', N'保险病人的费别，多个以逗号分隔')
+INSERT INTO G_B_PrintModel (HospitalID, ModelNo, DeptID, ModelName, PrtMPath) VALUES ('1', '35', '', N'门诊日志', N'../PrintModel/oDoct_VisitSymptom_Print.xml')
+GO
 
 -- issue 6
 

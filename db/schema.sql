@@ -314,6 +314,172 @@ GO
 -- ===== 接诊入口、工作站与候诊队列（issue 4） =====
 
 -- ===== 诊断（issue 5） =====
+-- 诊断模板主表（Doctor 非空：个人；仅 Dept 非空：科室；皆空：全院）
+CREATE TABLE oDoct_Diag_Templet (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo int NOT NULL,
+    TempletText nvarchar(100) NOT NULL,
+    Dept varchar(20) NULL,
+    Doctor varchar(20) NULL,
+    PhoneticCode varchar(30) NULL,
+    WangCode varchar(30) NULL,
+    CONSTRAINT PK_oDoct_Diag_Templet PRIMARY KEY (HospitalID, TempletNo)
+)
+GO
+-- 诊断模板明细
+CREATE TABLE oDoct_Diag_Templet_Detail (
+    HospitalID varchar(20) NOT NULL,
+    TempletNo int NOT NULL,
+    DiagNo int NOT NULL,
+    DiagCode varchar(30) NULL,
+    DiagText nvarchar(200) NULL,
+    CONSTRAINT PK_oDoct_Diag_Templet_Detail PRIMARY KEY (HospitalID, TempletNo, DiagNo)
+)
+GO
+-- 就诊主诉/发病症状
+CREATE TABLE oDoct_VisitSymptom (
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    SerialNo int NOT NULL,
+    PatientID varchar(20) NULL,
+    SymptomID varchar(20) NULL,
+    SymptomName nvarchar(100) NULL,
+    SymptomDesc nvarchar(500) NULL,
+    Dept varchar(20) NULL,
+    Operator varchar(20) NULL,
+    OperDate datetime NULL,
+    CONSTRAINT PK_oDoct_VisitSymptom PRIMARY KEY (HospitalID, VisitNo, SerialNo)
+)
+GO
+-- 就诊扩展信息（发热/传染病筛查）
+CREATE TABLE oDoct_VisitExtenData (
+    ID int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    PatientID varchar(20) NULL,
+    HeatStartDate datetime NULL,
+    VisitHeat varchar(10) NULL,
+    LaxDesc nvarchar(200) NULL,
+    ContactDesc nvarchar(200) NULL,
+    Memo nvarchar(200) NULL,
+    Operator varchar(20) NULL,
+    OperDate datetime NULL
+)
+GO
+-- 住院病人诊断（出院诊断）
+CREATE TABLE Pat_Diagnosis (
+    HospitalID varchar(20) NOT NULL,
+    PatientID varchar(20) NOT NULL,
+    AdmissionID int NOT NULL,
+    DiagnosisNo int NOT NULL,
+    DiagnosisCode varchar(30) NULL,
+    DiagnosisDesc nvarchar(200) NULL,
+    CONSTRAINT PK_Pat_Diagnosis PRIMARY KEY (HospitalID, PatientID, AdmissionID, DiagnosisNo)
+)
+GO
+-- 住院记录
+CREATE TABLE Pat_Admission_Info (
+    HospitalID varchar(20) NOT NULL,
+    PatientID varchar(20) NOT NULL,
+    AdmissionID int NOT NULL,
+    AdmissionDate datetime NULL,
+    DischargeDate datetime NULL,
+    DischargeDept varchar(20) NULL,
+    CONSTRAINT PK_Pat_Admission_Info PRIMARY KEY (HospitalID, PatientID, AdmissionID)
+)
+GO
+-- 价表类别
+CREATE TABLE G_B_Price_Class (
+    HospitalID varchar(20) NOT NULL,
+    ClassCode varchar(10) NOT NULL,
+    ClassName nvarchar(30) NOT NULL,
+    CONSTRAINT PK_G_B_Price_Class PRIMARY KEY (HospitalID, ClassCode)
+)
+GO
+-- 检验申请（BillFlag 1 已计费；ResultFlag 9 申请取消）
+CREATE TABLE Lis_Apply (
+    HospitalID varchar(20) NOT NULL,
+    LisNo varchar(20) NOT NULL,
+    VisitNo varchar(20) NULL,
+    PatientID varchar(20) NULL,
+    ReqDoctor varchar(20) NULL,
+    ResultFlag int NULL,
+    BillFlag int NULL,
+    CONSTRAINT PK_Lis_Apply PRIMARY KEY (HospitalID, LisNo)
+)
+GO
+-- 检验计费项目
+CREATE TABLE Lis_Bill_Item (
+    HospitalID varchar(20) NOT NULL,
+    LisNo varchar(20) NOT NULL,
+    ItemNo int NOT NULL,
+    PriceClass varchar(10) NULL,
+    PriceName nvarchar(100) NULL,
+    PriceSpec nvarchar(50) NULL,
+    Unit nvarchar(20) NULL,
+    Amount decimal(12, 4) NULL,
+    Cost decimal(12, 2) NULL,
+    Fee decimal(12, 2) NULL,
+    PerformDept varchar(20) NULL,
+    CONSTRAINT PK_Lis_Bill_Item PRIMARY KEY (HospitalID, LisNo, ItemNo)
+)
+GO
+-- 检查申请（BillFlag 1 已计费；ResultFlag 9 申请取消）
+CREATE TABLE Exam_Apply (
+    HospitalID varchar(20) NOT NULL,
+    ExamNo varchar(20) NOT NULL,
+    VisitNo varchar(20) NULL,
+    PatientID varchar(20) NULL,
+    ReqDoctor varchar(20) NULL,
+    ResultFlag int NULL,
+    BillFlag int NULL,
+    CONSTRAINT PK_Exam_Apply PRIMARY KEY (HospitalID, ExamNo)
+)
+GO
+-- 检查计费项目
+CREATE TABLE Exam_Bill_Item (
+    HospitalID varchar(20) NOT NULL,
+    ExamNo varchar(20) NOT NULL,
+    ItemNo int NOT NULL,
+    PriceClass varchar(10) NULL,
+    PriceName nvarchar(100) NULL,
+    PriceSpec nvarchar(50) NULL,
+    Unit nvarchar(20) NULL,
+    Amount decimal(12, 4) NULL,
+    Cost decimal(12, 2) NULL,
+    Fee decimal(12, 2) NULL,
+    PerformDept varchar(20) NULL,
+    CONSTRAINT PK_Exam_Bill_Item PRIMARY KEY (HospitalID, ExamNo, ItemNo)
+)
+GO
+-- 药品剂型
+CREATE TABLE Drug_Form (
+    HospitalID varchar(20) NOT NULL,
+    FormCode varchar(10) NOT NULL,
+    FormName nvarchar(30) NOT NULL,
+    DispenseClass nvarchar(30) NULL,
+    CONSTRAINT PK_Drug_Form PRIMARY KEY (HospitalID, FormCode)
+)
+GO
+-- 药品字典
+CREATE TABLE Drug_Master_Info (
+    HospitalID varchar(20) NOT NULL,
+    DrugCode varchar(30) NOT NULL,
+    DrugName nvarchar(100) NULL,
+    DrugForm varchar(10) NULL,
+    CONSTRAINT PK_Drug_Master_Info PRIMARY KEY (HospitalID, DrugCode)
+)
+GO
+-- 打印模板（DeptID 为空：全院通用）
+CREATE TABLE G_B_PrintModel (
+    HospitalID varchar(20) NOT NULL,
+    ModelNo varchar(10) NOT NULL,
+    DeptID varchar(20) NOT NULL DEFAULT '',
+    ModelName nvarchar(50) NULL,
+    PrtMPath nvarchar(200) NULL,
+    CONSTRAINT PK_G_B_PrintModel PRIMARY KEY (HospitalID, ModelNo, DeptID)
+)
+GO
 
 -- ===== 医嘱与费用（issue 6） =====
 

@@ -8,7 +8,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using BLL.oDoct;
-using Wading.Function;
 using AjaxPro;
 using HisControl;
 using DAL;

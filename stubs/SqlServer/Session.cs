@@ -3,6 +3,7 @@
 // small interpreter that runs a batch: variables, IF/ELSE, WHILE, BEGIN/END, transactions; each plain
 // statement is rewritten (TSql.cs) and run on PostgreSQL, and its results go back as TDS tokens.
 using System.Globalization;
+using System.Text.RegularExpressions;
 using Npgsql;
 
 namespace OdoctSqlServer;
@@ -51,6 +52,40 @@ public sealed class Session : IDisposable
     /// <summary>Runs sql on PostgreSQL; inside a transaction a failed statement is rolled back alone (as SQL Server does).</summary>
     static readonly bool trace = Environment.GetEnvironmentVariable("ODOCT_TDS_TRACE") == "1";
     T Run<T>(string sql, Func<NpgsqlCommand, T> f)
+    {
+        for (int n = 0; ; n++)
+        {
+            try { return RunOnce(sql, f); }
+            catch (PostgresException e) when (n < 16 && UnionFix(ref sql, e)) { }
+        }
+    }
+
+    // UNION of a string and a number column: SQL Server converts to the type of higher precedence; PostgreSQL refuses.
+    // The item PostgreSQL points at is cast to the earlier branches' kind (number → text, string → numeric) and the statement retried.
+    static readonly Regex ItemEnd = new(@"\G\s(AS|FROM|UNION|WHERE|ORDER|GROUP)\b", RegexOptions.IgnoreCase);
+    static bool UnionFix(ref string sql, PostgresException e)
+    {
+        var m = Regex.Match(e.MessageText, "^UNION types (.+) and (.+) cannot be matched$");
+        if (e.SqlState != "42804" || !m.Success || e.Position <= 0 || e.Position > sql.Length) return false;
+        static bool Str(string t) => t is "text" or "character varying" or "character" or "unknown";
+        static bool Num(string t) => t is "integer" or "smallint" or "bigint" or "numeric" or "real" or "double precision";
+        string a = m.Groups[1].Value, b = m.Groups[2].Value, to;
+        if (Str(a) && Num(b)) to = "text"; else if (Num(a) && Str(b)) to = "numeric"; else return false;
+        int start = e.Position - 1, i = start, depth = 0;
+        for (; i < sql.Length; i++)
+        {
+            char c = sql[i];
+            if (c == '"' && depth == 0 && i > start) break; // alias without AS
+            if (c == '\'' || c == '"') { int j = sql.IndexOf(c, i + 1); while (j > 0 && j + 1 < sql.Length && sql[j + 1] == c) j = sql.IndexOf(c, j + 2); if (j < 0) return false; i = j; continue; }
+            if (c == '(') depth++;
+            else if (c == ')') { if (depth-- == 0) break; }
+            else if (depth == 0 && (c == ',' || ItemEnd.IsMatch(sql, i))) break;
+        }
+        sql = sql.Substring(0, start) + "CAST((" + sql.Substring(start, i - start) + ") AS " + to + ")" + sql.Substring(i);
+        return true;
+    }
+
+    T RunOnce<T>(string sql, Func<NpgsqlCommand, T> f)
     {
         if (pg.FullState != System.Data.ConnectionState.Open) { pg.Close(); pg.Open(); tranDepth = 0; }
         if (trace) Console.Error.WriteLine("[" + spid + "] " + sql);

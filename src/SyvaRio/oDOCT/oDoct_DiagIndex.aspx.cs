@@ -9,7 +9,6 @@ using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
 using BLL.oDoct;
 using DAL;
-using BLL.Order;
 using AjaxPro;
 using BLL.Admin;
 

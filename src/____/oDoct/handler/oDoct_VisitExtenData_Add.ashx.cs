@@ -8,8 +8,6 @@ using System.Web.UI.WebControls;
 using DAL;
 using BLL;
 using BLL.oDoct;
-using Model;
-using Controls;
 
 namespace Web.oDOCT
 {
@@ -46,13 +44,12 @@ namespace Web.oDOCT
             hospitalID = context.Request.Form["HospitalID"].ToString();
             strAct = context.Request.Form["Flag"];
 
-            context.Response.Write("信息添加成功！");
             if (strAct!=null && strAct == "Add")
             {
                 try
                 {
                     if (BLL.oDoct.oDoct_Templet_Admin.Add_oDoct_VisitExtenData(
-                            patientId,visitHeat,heatStartDate, visitHeat, laxDesc, contactDesc, memo, operatorNo, System.DateTime.Now.ToString(), hospitalID)
+                            patientId,visitNo,heatStartDate, visitHeat, laxDesc, contactDesc, memo, operatorNo, System.DateTime.Now.ToString(), hospitalID)
                         )
                     {
                         context.Response.Write("信息添加成功！");

@@ -8,8 +8,6 @@ using System.Web.UI.WebControls;
 using DAL;
 using BLL;
 using BLL.oDoct;
-using Model;
-using Controls;
 
 namespace oDOCT
 {

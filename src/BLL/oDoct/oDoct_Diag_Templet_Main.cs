@@ -1,0 +1,98 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Text;
+using DAL;
+
+namespace BLL.oDoct
+{
+    /// <summary>
+    /// 诊断模板（表 oDoct_Diag_Templet 主表，oDoct_Diag_Templet_Detail 明细）。
+    /// 模板范围：Doctor 非空为个人模板，仅 Dept 非空为科室模板，二者皆空为全院模板
+    /// </summary>
+    public class oDoct_Diag_Templet_Main
+    {
+        /// <summary>
+        /// 诊断模板（别名 tem），带科室名 DeptName、医生姓名 Name，按模板号排列
+        /// </summary>
+        public static DataTable oDoct_Diag_Templet_GetAllInfo(ArrayList al)
+        {
+            string[] from = new string[] { "oDoct_Diag_Templet tem" };
+            string[] fields = new string[] { "tem.TempletNo", "tem.TempletText", "tem.Dept", "tem.Doctor", "tem.PhoneticCode", "tem.WangCode", "tem.HospitalID",
+                "(select top 1 DeptName from G_B_Dept where G_B_Dept.DeptID=tem.Dept and G_B_Dept.HospitalID=tem.HospitalID) as DeptName",
+                "(select top 1 Name from G_B_Worker where G_B_Worker.WorkerID=tem.Doctor and G_B_Worker.HospitalID=tem.HospitalID) as Name" };
+            return DBSelect.SeletDataTable(from, fields, al, "tem.TempletNo", true);
+        }
+
+        /// <summary>
+        /// 诊断模板明细（别名 tem_detail）连同其主表的 TempletText、Dept、Doctor，按诊断序号排列
+        /// </summary>
+        public static DataTable oDoct_Diag_Templet_Detail_GetInfo(ArrayList al)
+        {
+            string[] from = new string[] { "oDoct_Diag_Templet_Detail tem_detail inner join oDoct_Diag_Templet tem on tem.TempletNo=tem_detail.TempletNo and tem.HospitalID=tem_detail.HospitalID" };
+            string[] fields = new string[] { "tem_detail.TempletNo", "tem_detail.DiagNo", "tem_detail.DiagCode", "tem_detail.DiagText", "tem.TempletText",
+                "isnull(tem.Dept,'') as Dept", "isnull(tem.Doctor,'') as Doctor" };
+            return DBSelect.SeletDataTable(from, fields, al, "tem_detail.DiagNo", true);
+        }
+
+        /// <summary>
+        /// 删除表 tableName 中满足条件（and 连接）的行
+        /// </summary>
+        public static bool oDoct_Diag_Templet_Delete(string tableName, string[] values)
+        {
+            return DataOper.DeleteTable(tableName, values);
+        }
+
+        /// <summary>
+        /// 新增诊断模板：模板号取本院最大号加一；templetDetail 为 "诊断序号,诊断编码,诊断名称|…"
+        /// </summary>
+        public static bool Diag_Templet_Insert(string TempletText, string Dept, string Doctor, string PhoneticCode, string WangCode, string HospitalID, string templetDetail)
+        {
+            StringBuilder sql = new StringBuilder("declare @TempletNo int\r\n");
+            sql.Append("select @TempletNo=isnull(max(TempletNo),0)+1 from oDoct_Diag_Templet where HospitalID='" + Text(HospitalID) + "'\r\n");
+            sql.Append("insert into oDoct_Diag_Templet (HospitalID,TempletNo,TempletText,Dept,Doctor,PhoneticCode,WangCode) values ('" + Text(HospitalID) + "',@TempletNo,'"
+                + Text(TempletText) + "','" + Text(Dept) + "','" + Text(Doctor) + "','" + Text(PhoneticCode) + "','" + Text(WangCode) + "')\r\n");
+            sql.Append(DetailSql(templetDetail, HospitalID, "@TempletNo"));
+            return CBase.myExecuteNonQuery(sql.ToString()) > 0;
+        }
+
+        /// <summary>
+        /// 修改诊断模板：更新主表，明细全部替换
+        /// </summary>
+        public static bool Diag_Templet_Update(string TempletText, string Dept, string Doctor, string PhoneticCode, string WangCode, string HospitalID, string templetDetail, string TempletNo)
+        {
+            int no;
+            if (!int.TryParse(TempletNo, out no))
+                throw new Exception("模板号错误：" + TempletNo + "$Diag_Templet_Update");
+            string where = " where TempletNo=" + no + " and HospitalID='" + Text(HospitalID) + "'";
+            StringBuilder sql = new StringBuilder();
+            sql.Append("update oDoct_Diag_Templet set TempletText='" + Text(TempletText) + "',Dept='" + Text(Dept) + "',Doctor='" + Text(Doctor)
+                + "',PhoneticCode='" + Text(PhoneticCode) + "',WangCode='" + Text(WangCode) + "'" + where + "\r\n");
+            sql.Append("delete from oDoct_Diag_Templet_Detail" + where + "\r\n");
+            sql.Append(DetailSql(templetDetail, HospitalID, no.ToString()));
+            return CBase.myExecuteNonQuery(sql.ToString()) > 0;
+        }
+
+        //明细插入语句
+        private static string DetailSql(string templetDetail, string HospitalID, string TempletNo)
+        {
+            StringBuilder sql = new StringBuilder();
+            foreach (string row in templetDetail.Split('|'))
+            {
+                if (row.Trim() == "") continue;
+                string[] f = row.Split(',');
+                int diagNo;
+                if (f.Length < 3 || !int.TryParse(f[0].Trim(), out diagNo))
+                    throw new Exception("模板明细格式错误：" + row + "$templetDetail: " + templetDetail);
+                sql.Append("insert into oDoct_Diag_Templet_Detail (HospitalID,TempletNo,DiagNo,DiagCode,DiagText) values ('" + Text(HospitalID) + "',"
+                    + TempletNo + "," + diagNo + ",'" + Text(f[1].Trim()) + "','" + Text(f[2].Trim()) + "')\r\n");
+            }
+            return sql.ToString();
+        }
+
+        private static string Text(string value)
+        {
+            return value == null ? "" : value.Replace("'", "''");
+        }
+    }
+}
