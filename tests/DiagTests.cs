@@ -69,6 +69,26 @@ namespace oDoct.Tests
             Site.Sql($"delete from oDoct_Diag_Templet where TempletNo={no} delete from oDoct_Diag_Templet_Detail where TempletNo={no}");
         }
 
+        [Theory]
+        [InlineData("3", "0101", "")]   // 科室模板
+        [InlineData("4", "", "")]       // 全院模板
+        [InlineData("5", null, null)]   // 本科室出院诊断
+        public async Task DiagnoseHandlerListsTempletsByScopeAndDischargeDiagnoses(string type, string dept, string doctor)
+        {
+            var site = await Doctor();
+            string t = "范" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int no = 0;
+            if (dept != null) no = Templet(t, dept, doctor, t);
+            else
+            {
+                Site.Sql($"insert into Pat_Admission_Info (HospitalID,PatientID,AdmissionID,DischargeDept) values ('1','{t}',1,'0101')");
+                Site.Sql($"insert into Pat_Diagnosis (HospitalID,PatientID,AdmissionID,DiagnosisNo,DiagnosisCode,DiagnosisDesc) values ('1','{t}',1,1,'{t}',N'{t}')");
+            }
+            var list = (await site.PostBack("/oDoct/oDoct_Diagnose.ashx", Blank, new() { ["xml"] = $"<root><dept>0101</dept><doctor>1002</doctor><type>{type}</type><hospitalid>1</hospitalid><nums>1000</nums></root>" })).Html;
+            Assert.Contains($"<code>{(no > 0 ? "K1" : t)}</code><desc>{t}</desc>", list);
+            if (no > 0) Site.Sql($"delete from oDoct_Diag_Templet where TempletNo={no} delete from oDoct_Diag_Templet_Detail where TempletNo={no}");
+        }
+
         [Fact]
         public async Task DiagPaneShowsTheVisitsDiagnosesAndFeeType()
         {
