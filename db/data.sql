@@ -48,8 +48,12 @@ GO
 -- issue 4
 
 -- issue 5
+INSERT INTO G_B_PrintModel (HospitalID, ModelNo, DeptID, ModelName, PrtMPath) VALUES ('1', '35', '', N'门诊日志', N'../PrintModel/oDoct_VisitSymptom_Print.xml')
+GO
 
 -- issue 6
+INSERT INTO G_S_InsuranceType (HospitalID, InsuranceType, FeeType, BIZInsuranceFlag, ServerInt) VALUES ('1', N'城镇职工医保', N'医保', '0', '')
+GO
 INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'合理用药服务地址', '', N'合理用药（PASS）服务的地址，空为不用')
 INSERT INTO Order_Default_Time (DefaultTime, FreqID, Administration) VALUES ('08:00', 'qd', N'口服')
 INSERT INTO G_B_Price_Class (HospitalID, ClassCode, ClassName) VALUES ('1', 'A', N'西药')

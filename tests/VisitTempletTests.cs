@@ -161,12 +161,12 @@ namespace oDoct.Tests
         [InlineData("1", "GridViewDrug", "insert into Doct_Drug_Templet (HospitalID,TempletNo,TempletName) values ('1',{0},N'{1}')")]
         [InlineData("2", "GridViewClinic", "insert into Doct_Clinic_Templet (HospitalID,TempletNo,TempletName) values ('1',{0},N'{1}')")]
         [InlineData("3", "GridViewFile", "insert into MR_File_Index (HospitalID,SerialNo,FileName) values ('1',{0},N'{1}')")]
-        [InlineData("9", "GridViewDiag", "insert into oDoct_Diag_Templet (HospitalID,TempletNo,TempletText) values ('1','{0}',N'{1}')")]
+        [InlineData("9", "GridViewDiag", "insert into oDoct_Diag_Templet (HospitalID,TempletNo,TempletText) values ('1',{0},N'{1}')")]
         public async Task ZcmxListsTheSubTempletsOfAClassAndDoubleClickPicksOne(string orderClass, string grid, string insert)
         {
             var s = await Doctor();
-            // 键排在最前，保证落在第一页（药品、诊疗模板号与病历流水号为整数）
-            string no = orderClass != "9" ? "-" + Random.Shared.Next(1, int.MaxValue) : "00" + Key("")[..6], name = Key("组套");
+            // 键排在最前，保证落在第一页（各类模板号与病历流水号为整数）
+            string no = "-" + Random.Shared.Next(1, int.MaxValue), name = Key("组套");
             Site.Sql(string.Format(insert, no, name));
             string path = "/oDoct/oDoct_Visit_TempletZCMX.aspx?OrderClass=" + orderClass;
             var page = await s.Get(path);

@@ -49,10 +49,7 @@ namespace BLL.oDoct
                 + " from Regist_Visit r left join Pat_Master_Info p on r.PatientID=p.PatientID and r.HospitalID=p.HospitalID"
                 + " left join G_B_Fee_Type t on r.FeeType=t.FeeType and r.HospitalID=t.HospitalID"
                 + " where r.VisitNo='" + S(VisitNo) + "' and r.HospitalID='" + S(HospitalID) + "'";
-            DataTable dt = DAL.CBase.myDataTable(sql);
-            if (dt.Rows.Count == 0)
-                throw new ApplicationException("没有该病人的就诊记录！$VisitNo=" + VisitNo);
-            return dt;
+            return DAL.CBase.myDataTable(sql);
         }
 
         /// <summary>
