@@ -46,6 +46,12 @@ INSERT INTO Order_Time_Unit (TimeUnit) VALUES (N'周')
 GO
 -- ===== 各功能区的基础数据（按 issue 分节） =====
 -- issue 4
+INSERT INTO G_B_Time_Slice (HospitalID, TimeName, SortNo) VALUES ('1', N'上午', 1)
+INSERT INTO G_B_Time_Slice (HospitalID, TimeName, SortNo) VALUES ('1', N'下午', 2)
+INSERT INTO G_B_Time_Slice (HospitalID, TimeName, SortNo) VALUES ('1', N'晚上', 3)
+INSERT INTO G_S_InsuranceType (HospitalID, InsuranceType, FeeType, BIZInsuranceFlag, ServerInt) VALUES ('1', N'城镇职工医保', N'医保', '0', '')
+UPDATE G_B_Fee_Type SET PriorityFlag = '0' WHERE HospitalID = '1'
+GO
 
 -- issue 5
 

@@ -58,6 +58,7 @@ CREATE TABLE G_B_Parameter (
 GO
 -- 民族
 CREATE TABLE G_S_Nation (
+    NationNo int NULL,
     NationCode varchar(10) NOT NULL PRIMARY KEY,
     NationName nvarchar(30) NOT NULL,
     PhoneticCode varchar(20) NULL,
@@ -73,6 +74,13 @@ CREATE TABLE G_B_Fee_Type (
     PriceDenominator decimal(10, 4) NULL,
     PriceFlag varchar(10) NULL,
     InvoicePrintFlag varchar(10) NULL,
+    PriorityFlag varchar(10) NULL,
+    ItemLimit decimal(12, 2) NULL,
+    OutpDayLimit int NULL,
+    ChronicDayLimit int NULL,
+    EmergencyDayLimit int NULL,
+    RecipeCostLimit decimal(12, 2) NULL,
+    MaxMedicationAdvance int NULL,
     CONSTRAINT PK_G_B_Fee_Type PRIMARY KEY (HospitalID, FeeType)
 )
 GO
@@ -312,6 +320,117 @@ CREATE TABLE oDoct_Transfer (
 )
 GO
 -- ===== 接诊入口、工作站与候诊队列（issue 4） =====
+-- 出诊时段字典
+CREATE TABLE G_B_Time_Slice (
+    HospitalID varchar(20) NOT NULL,
+    TimeName nvarchar(20) NOT NULL,
+    SortNo int NULL,
+    CONSTRAINT PK_G_B_Time_Slice PRIMARY KEY (HospitalID, TimeName)
+)
+GO
+-- 号别（挂号类型）；DirectFlag '1' 可直接就诊
+CREATE TABLE Regist_ID_Dict (
+    HospitalID varchar(20) NOT NULL,
+    RegistID varchar(20) NOT NULL,
+    RegistName nvarchar(30) NULL,
+    Dept varchar(20) NULL,
+    DirectFlag varchar(10) NULL,
+    CONSTRAINT PK_Regist_ID_Dict PRIMARY KEY (HospitalID, RegistID)
+)
+GO
+-- 分诊：医生在某时段、诊室（站点）看某号别
+CREATE TABLE oDisp_Doctor_Station (
+    HospitalID varchar(20) NOT NULL,
+    Doctor varchar(20) NOT NULL,
+    TimeSlice nvarchar(20) NOT NULL,
+    Station nvarchar(30) NOT NULL,
+    RegistID varchar(20) NOT NULL,
+    CONSTRAINT PK_oDisp_Doctor_Station PRIMARY KEY (HospitalID, Doctor, TimeSlice, Station, RegistID)
+)
+GO
+-- 医生排班（号源）：ClassCode 班次
+CREATE TABLE Regist_Sche_Doctor (
+    HospitalID varchar(20) NOT NULL,
+    Doctor varchar(20) NOT NULL,
+    RegistDate datetime NOT NULL,
+    TimeSlice nvarchar(20) NOT NULL,
+    RegistID varchar(20) NOT NULL,
+    ClassCode varchar(10) NULL,
+    CONSTRAINT PK_Regist_Sche_Doctor PRIMARY KEY (HospitalID, Doctor, RegistDate, TimeSlice, RegistID)
+)
+GO
+-- 科室周排班：WeekDay 为英文星期名（Monday…）
+CREATE TABLE Regist_Sche_Dept (
+    HospitalID varchar(20) NOT NULL,
+    Dept varchar(20) NOT NULL,
+    WeekDay varchar(10) NOT NULL,
+    TimeSlice nvarchar(20) NOT NULL,
+    RegistID varchar(20) NOT NULL,
+    CONSTRAINT PK_Regist_Sche_Dept PRIMARY KEY (HospitalID, Dept, WeekDay, TimeSlice, RegistID)
+)
+GO
+-- 分诊候诊队列（VisitFlag：1 候诊，2 就诊中，3 已就诊；PriorityFlag：0 普通，3/4/5/7/9 各类优先）
+CREATE TABLE oDisp_Pat_Queue (
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    Station nvarchar(30) NULL,
+    VisitDate datetime NULL,
+    TimeSlice nvarchar(20) NULL,
+    RegistID varchar(20) NULL,
+    Doctor varchar(20) NULL,
+    QueueNo int NULL,
+    PriorityFlag int NULL,
+    VisitFlag varchar(10) NULL,
+    CONSTRAINT PK_oDisp_Pat_Queue PRIMARY KEY (HospitalID, VisitNo)
+)
+GO
+-- 地区
+CREATE TABLE G_S_Area (
+    AreaCode varchar(20) NOT NULL PRIMARY KEY,
+    AreaName nvarchar(50) NULL
+)
+GO
+-- 医保类型（FeeType 为逗号分隔的费别）
+CREATE TABLE G_S_InsuranceType (
+    HospitalID varchar(20) NOT NULL,
+    InsuranceType nvarchar(30) NOT NULL,
+    FeeType nvarchar(200) NULL,
+    BIZInsuranceFlag varchar(10) NULL,
+    ServerInt varchar(200) NULL,
+    CONSTRAINT PK_G_S_InsuranceType PRIMARY KEY (HospitalID, InsuranceType)
+)
+GO
+-- 患者预交金账户
+CREATE TABLE Pat_PrePay (
+    HospitalID varchar(20) NOT NULL,
+    PatientID varchar(20) NOT NULL,
+    Balance decimal(12, 2) NOT NULL,
+    CONSTRAINT PK_Pat_PrePay PRIMARY KEY (HospitalID, PatientID)
+)
+GO
+-- 检查申请、检验申请（ResultFlag 9 作废）
+CREATE TABLE Exam_Apply (
+    HospitalID varchar(20) NOT NULL,
+    ExamNo varchar(20) NOT NULL,
+    VisitNo varchar(20) NULL,
+    PatientID varchar(20) NULL,
+    ReqDoctor varchar(20) NULL,
+    ResultFlag int NULL,
+    BillFlag varchar(10) NULL,
+    CONSTRAINT PK_Exam_Apply PRIMARY KEY (HospitalID, ExamNo)
+)
+GO
+CREATE TABLE Lis_Apply (
+    HospitalID varchar(20) NOT NULL,
+    LisNo varchar(20) NOT NULL,
+    VisitNo varchar(20) NULL,
+    PatientID varchar(20) NULL,
+    ReqDoctor varchar(20) NULL,
+    ResultFlag int NULL,
+    BillFlag varchar(10) NULL,
+    CONSTRAINT PK_Lis_Apply PRIMARY KEY (HospitalID, LisNo)
+)
+GO
 
 -- ===== 诊断（issue 5） =====
 

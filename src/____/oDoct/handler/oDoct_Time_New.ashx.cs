@@ -8,10 +8,8 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Web.Hosting;
-using Controls;
 using System.Text;
 using BLL.oDoct;
-using Model;
 
 
 namespace oDOCT

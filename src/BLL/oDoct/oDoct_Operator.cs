@@ -1,0 +1,249 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Text;
+
+namespace BLL.oDoct
+{
+    /// <summary>
+    /// 门诊医生站接诊：出诊时段、号别、诊室、排班与候诊队列
+    /// </summary>
+    public class oDoct_Operator
+    {
+        private static string Q(string s)
+        {
+            return (s ?? "").Trim().Replace("'", "''");
+        }
+
+        /// <summary>
+        /// 查询并给结果表命名（表名作 JSON/XML 的根）
+        /// </summary>
+        private static DataTable Select(string tableName, string[] tables, string[] fields, ArrayList where, string orderBy)
+        {
+            DataTable dt = DBSelect.SeletDataTable(tables, fields, where, orderBy, true);
+            dt.TableName = tableName;
+            return dt;
+        }
+
+        private static ArrayList Where(string hospitalID, string doctorColumn, string doctorID)
+        {
+            ArrayList al = new ArrayList();
+            al.Add("HospitalID='" + Q(hospitalID) + "'");
+            // 医生为空时不限医生
+            if (!string.IsNullOrEmpty(doctorID) && doctorID.Trim() != "")
+                al.Add(doctorColumn + "='" + Q(doctorID) + "'");
+            return al;
+        }
+
+        #region 出诊时段、分诊号别与诊室
+        /// <summary>
+        /// 出诊时段字典（TimeName）
+        /// </summary>
+        public static DataTable GetTimeSclice(string HospitalID)
+        {
+            return Select("TimeSlice", new string[] { "G_B_Time_Slice" }, new string[] { "TimeName", "SortNo" }, Where(HospitalID, null, null), "SortNo");
+        }
+
+        /// <summary>
+        /// 分诊给医生的号别（RegistID）
+        /// </summary>
+        public static DataTable GetRegistIDByDisp(string DoctorID, string HospitalID)
+        {
+            return Select("RegistID", new string[] { "oDisp_Doctor_Station" }, new string[] { "distinct RegistID" }, Where(HospitalID, "Doctor", DoctorID), "RegistID");
+        }
+
+        /// <summary>
+        /// 医生的看诊诊室（Station）
+        /// </summary>
+        public static DataTable GetRegistStationByDisp(string DoctorID, string HospitalID)
+        {
+            return Select("Station", new string[] { "oDisp_Doctor_Station" }, new string[] { "distinct Station" }, Where(HospitalID, "Doctor", DoctorID), "Station");
+        }
+
+        /// <summary>
+        /// 医生在某出诊时段的诊室与号别（Station, RegistID）
+        /// </summary>
+        public static DataTable GetRegistStation(string TimeSlice, string WorkerID, string HospitalID)
+        {
+            if (string.IsNullOrEmpty(TimeSlice) || TimeSlice.Trim() == "")
+                throw new Exception("请选择出诊时段！$GetRegistStation: TimeSlice 为空，WorkerID=" + WorkerID);
+            ArrayList al = Where(HospitalID, "Doctor", WorkerID);
+            al.Add("TimeSlice='" + Q(TimeSlice) + "'");
+            return Select("RegistStation", new string[] { "oDisp_Doctor_Station" }, new string[] { "Station", "RegistID" }, al, "Station");
+        }
+        #endregion
+
+        #region 排班
+        /// <summary>
+        /// 医生某日（yyyyMMdd）排班的号别
+        /// </summary>
+        public static DataTable GetRegistIDByRegistScheDoc(string RegistDate, string DoctorID, string HospitalID)
+        {
+            ArrayList al = Where(HospitalID, "Doctor", DoctorID);
+            al.Add("datediff(day,RegistDate,'" + Q(RegistDate) + "')=0");
+            return Select("RegistID", new string[] { "Regist_Sche_Doctor" }, new string[] { "distinct RegistID" }, al, "RegistID");
+        }
+
+        /// <summary>
+        /// 医生某日（yyyyMMdd）排班的出诊时段
+        /// </summary>
+        public static DataTable GetTimeSliceByRegistScheDoc(string RegistDate, string DoctorID, string HospitalID)
+        {
+            ArrayList al = Where(HospitalID, "Doctor", DoctorID);
+            al.Add("datediff(day,RegistDate,'" + Q(RegistDate) + "')=0");
+            return Select("TimeSlice", new string[] { "Regist_Sche_Doctor" }, new string[] { "distinct TimeSlice" }, al, "TimeSlice");
+        }
+
+        /// <summary>
+        /// 医生在一段时间内排班的号源：号别、日期、时段、班次
+        /// </summary>
+        public static DataTable GetRegistIDByRegistScheDoc_New(string TimeStart, string TimeEnd, string DoctorID, string HospitalID)
+        {
+            ArrayList al = Where(HospitalID, "Doctor", DoctorID);
+            if (!string.IsNullOrEmpty(TimeStart) && TimeStart.Trim() != "")
+                al.Add("RegistDate>='" + Q(TimeStart) + "'");
+            if (!string.IsNullOrEmpty(TimeEnd) && TimeEnd.Trim() != "")
+                al.Add("datediff(day,RegistDate,'" + Q(TimeEnd) + "')>=0");
+            return Select("RegistID", new string[] { "Regist_Sche_Doctor" },
+                new string[] { "RegistID", "convert(varchar(10),RegistDate,120) as RegistDate", "TimeSlice", "ClassCode" }, al, "RegistDate");
+        }
+
+        /// <summary>
+        /// 医生排班的出诊时段（班次、日期为空时不限）
+        /// </summary>
+        public static DataTable GetTimeSliceByRegistScheDoc_New(string ClassCode, string ResDate, string DoctorID, string HospitalID)
+        {
+            ArrayList al = Where(HospitalID, "Doctor", DoctorID);
+            if (!string.IsNullOrEmpty(ClassCode) && ClassCode.Trim() != "")
+                al.Add("ClassCode='" + Q(ClassCode) + "'");
+            if (!string.IsNullOrEmpty(ResDate) && ResDate.Trim() != "")
+                al.Add("datediff(day,RegistDate,'" + Q(ResDate) + "')=0");
+            return Select("TimeSlice", new string[] { "Regist_Sche_Doctor" }, new string[] { "distinct TimeSlice" }, al, "TimeSlice");
+        }
+
+        /// <summary>
+        /// 科室周排班（Day 为英文星期名）的号别
+        /// </summary>
+        public static DataTable GetRegistIDByRegist(string Day, string DeptID, string HospitalID)
+        {
+            ArrayList al = Where(HospitalID, "Dept", DeptID);
+            al.Add("WeekDay='" + Q(Day) + "'");
+            return Select("RegistID", new string[] { "Regist_Sche_Dept" }, new string[] { "distinct RegistID" }, al, "RegistID");
+        }
+
+        /// <summary>
+        /// 科室周排班（Day 为英文星期名）的出诊时段
+        /// </summary>
+        public static DataTable GetTimeSliceByRegist(string Day, string DeptID, string HospitalID)
+        {
+            ArrayList al = Where(HospitalID, "Dept", DeptID);
+            al.Add("WeekDay='" + Q(Day) + "'");
+            return Select("TimeSlice", new string[] { "Regist_Sche_Dept" }, new string[] { "distinct TimeSlice" }, al, "TimeSlice");
+        }
+
+        /// <summary>
+        /// 科室可直接就诊的号别（科室为空时为全院）
+        /// </summary>
+        public static DataTable GetRegistByDirect(string DeptID, string HospitalID)
+        {
+            ArrayList al = Where(HospitalID, "Dept", DeptID);
+            al.Add("DirectFlag='1'");
+            return Select("RegistID", new string[] { "Regist_ID_Dict" }, new string[] { "RegistID", "RegistName" }, al, "RegistID");
+        }
+        #endregion
+
+        #region 候诊队列（语句含伪列 tempRowNumber，由 DBSelect.GetOnePageData 编号排序）
+        private const string QueueFields = "{0} as QueueNo,case when isnull({1},'0')='0' then '普通' else '优先' end as PriorityName,"
+            + "Regist_Visit.PatientID,Regist_Visit.PatientName,Regist_Visit.Sex,Regist_Visit.Age,Regist_Visit.FeeType,Regist_Visit.RegistID,"
+            + "Regist_Visit.RegistDate,{2} as VisitStatus,G_B_Worker.Name as DoctorName,Regist_Visit.VisitNo,Regist_Visit.RegistStatus,{3} as RequiredDate";
+
+        private static string QueueSQL(string fields, string from, ArrayList where)
+        {
+            return "select tempRowNumber,* from (select " + fields + " from " + from + DAL.DataOper.Where(where) + ") as q ";
+        }
+
+        /// <summary>
+        /// 分诊候诊队列（oDisp_Pat_Queue）的查询语句
+        /// </summary>
+        public static string GetDispPatientSQL(ArrayList where)
+        {
+            string fields = string.Format(QueueFields, "oDisp_Pat_Queue.QueueNo", "oDisp_Pat_Queue.PriorityFlag",
+                "case oDisp_Pat_Queue.VisitFlag when '1' then '候诊' when '2' then '就诊中' when '3' then '已就诊' else '' end", "Regist_Visit.RegistDate");
+            return QueueSQL(fields, "oDisp_Pat_Queue inner join Regist_Visit on oDisp_Pat_Queue.VisitNo=Regist_Visit.VisitNo and oDisp_Pat_Queue.HospitalID=Regist_Visit.HospitalID"
+                + " left join G_B_Worker on oDisp_Pat_Queue.Doctor=G_B_Worker.WorkerID and oDisp_Pat_Queue.HospitalID=G_B_Worker.HospitalID", where);
+        }
+
+        private const string RegistStatusName = "case Regist_Visit.RegistStatus when '1' then '候诊' when '4' then '就诊中' when '6' then '已就诊' else '' end";
+
+        /// <summary>
+        /// 挂号（直接就诊、转诊）队列（Regist_Visit）的查询语句
+        /// </summary>
+        public static string GetRegistPatientSQL(ArrayList where)
+        {
+            string fields = string.Format(QueueFields, "Regist_Visit.SerialNo", "G_B_Fee_Type.PriorityFlag", RegistStatusName, "Regist_Visit.RegistDate");
+            return QueueSQL(fields, "Regist_Visit left join G_B_Fee_Type on Regist_Visit.FeeType=G_B_Fee_Type.FeeType and Regist_Visit.HospitalID=G_B_Fee_Type.HospitalID"
+                + " left join G_B_Worker on Regist_Visit.Doctor=G_B_Worker.WorkerID and Regist_Visit.HospitalID=G_B_Worker.HospitalID", where);
+        }
+
+        /// <summary>
+        /// 会诊队列（oDoct_Consultation）的查询语句
+        /// </summary>
+        public static string GetConsultationPatientSQL(ArrayList where)
+        {
+            string fields = string.Format(QueueFields, "oDoct_Consultation.SerialNo", "G_B_Fee_Type.PriorityFlag",
+                "case oDoct_Consultation.ConsultFlag when '1' then '已会诊' else '待会诊' end", "oDoct_Consultation.RequiredDate");
+            return QueueSQL(fields, "oDoct_Consultation inner join Regist_Visit on oDoct_Consultation.VisitNo=Regist_Visit.VisitNo and oDoct_Consultation.HospitalID=Regist_Visit.HospitalID"
+                + " left join G_B_Fee_Type on Regist_Visit.FeeType=G_B_Fee_Type.FeeType and Regist_Visit.HospitalID=G_B_Fee_Type.HospitalID"
+                + " left join G_B_Worker on oDoct_Consultation.ApplyDoctor=G_B_Worker.WorkerID and oDoct_Consultation.HospitalID=G_B_Worker.HospitalID", where);
+        }
+        #endregion
+
+        /// <summary>
+        /// 医保费别（医保类型所含费别，逗号分隔）
+        /// </summary>
+        public static string GetInsuranceFeeType(string HospitalID)
+        {
+            ArrayList al = new ArrayList();
+            al.Add("HospitalID='" + Q(HospitalID) + "'");
+            al.Add("isnull(BIZInsuranceFlag,'0')<>'1'");
+            DataTable dt = DBSelect.SeletDataTable(new string[] { "G_S_InsuranceType" }, new string[] { "FeeType" }, al, "FeeType", true);
+            StringBuilder sb = new StringBuilder();
+            foreach (DataRow dr in dt.Rows)
+            {
+                if (sb.Length > 0) sb.Append(",");
+                sb.Append(dr["FeeType"].ToString().Trim());
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// 患者信息：病人ID|姓名|性别|出生日期|费别|民族|住址|卡号（无此患者时抛出）
+        /// </summary>
+        public static string GetPatInfo(string PatientID, string HospitalID)
+        {
+            ArrayList al = new ArrayList();
+            al.Add("HospitalID='" + Q(HospitalID) + "'");
+            al.Add("PatientID='" + Q(PatientID) + "'");
+            DataTable dt = DBSelect.SeletDataTable(new string[] { "Pat_Master_Info" }, PatFields, al, "", true);
+            if (dt.Rows.Count == 0)
+                throw new Exception("没有该患者的信息！$GetPatInfo: PatientID=" + PatientID);
+            return PatRow(dt.Rows[0]);
+        }
+
+        /// <summary>
+        /// 患者信息的列（与 PatRow 对应）
+        /// </summary>
+        public static readonly string[] PatFields = { "PatientID", "Name", "Sex", "convert(varchar(10),Birthday,120) as Birthday", "FeeType", "Nation", "Address", "CardNo" };
+
+        /// <summary>
+        /// 患者信息行 → 以 | 分隔的文本
+        /// </summary>
+        public static string PatRow(DataRow dr)
+        {
+            string[] values = new string[dr.Table.Columns.Count];
+            for (int i = 0; i < values.Length; i++)
+                values[i] = dr[i].ToString().Trim();
+            return string.Join("|", values);
+        }
+    }
+}

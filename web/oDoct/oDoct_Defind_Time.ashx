@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="oDOCT.oDoct_Defind_Time" %>

@@ -1,0 +1,37 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_Entrance" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <title>接诊入口</title>
+    <script type="text/javascript">
+        function HideTable() {
+            var flag = document.getElementById("h_EntranceFlag").value;
+            var direct = flag == "3" || flag == "4";
+            document.getElementById("tbRegist").style.display = direct ? "none" : "";
+            document.getElementById("tbDirect").style.display = direct ? "" : "none";
+        }
+    </script>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <asp:HiddenField ID="h_CurrentDate" runat="server" />
+        <asp:HiddenField ID="h_EntranceFlag" runat="server" />
+        <asp:HiddenField ID="h_RegistValidDay" runat="server" />
+        <asp:ImageButton ID="img_btn_Close" runat="server" AlternateText="关闭" OnClick="img_btn_Close_Click" />
+        就诊日期：<asp:TextBox ID="txt_VisitDate" runat="server" />
+        <table id="tbRegist">
+            <tr><td>医生：<asp:TextBox ID="txt_Doctor" runat="server" /></td><td>科室：<asp:TextBox ID="txt_Dept" runat="server" /></td></tr>
+            <tr><td>时段：<asp:DropDownList ID="drop_TimeSlice" runat="server" /></td><td>号别：<asp:DropDownList ID="drop_RegistID" runat="server" /></td></tr>
+            <tr><td>诊室：<asp:DropDownList ID="drop_Station" runat="server" /></td>
+                <td><asp:Button ID="btn_Disp" runat="server" Text="接 诊" OnClick="btn_Disp_Click" />
+                    <asp:Button ID="btn_RegistSearch" runat="server" Text="转诊查询" OnClick="btn_RegistSearch_Click" /></td></tr>
+        </table>
+        <table id="tbDirect">
+            <tr><td>医生：<asp:TextBox ID="txt_DirectDoct" runat="server" /></td><td>科室：<asp:TextBox ID="txt_DirectDept" runat="server" /></td></tr>
+            <tr><td>号别：<asp:DropDownList ID="drop_DirectRegistID" runat="server" /></td>
+                <td><asp:Button ID="btn_DirectButton" runat="server" Text="接 诊" OnClick="btn_Disp_Click" /></td></tr>
+        </table>
+    </form>
+</body>
+</html>
