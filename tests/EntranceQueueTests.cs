@@ -138,10 +138,14 @@ namespace oDoct.Tests
         [InlineData("/oDoct/oDoct_Index.aspx?EntranceFlag=4", "会诊就诊", "oDoct_PatientQueue.aspx?EntranceFlag=4&\"", "0")]
         public async Task WorkstationByQueryStringForReferralAndConsultation(string path, string title, string src, string feeRight)
         {
-            var page = await (await Doctor(feeRight == "1" ? "doctor" : "doctor2")).Get(path);
+            var site = await Doctor(feeRight == "1" ? "doctor" : "doctor2");
+            var page = await site.Get(path);
             Assert.Contains(title, page.Html);
             Assert.Contains(src, page.Html);
             Assert.Contains($"name=\"h_FeeRights\" value=\"{feeRight}\"", page.Html);
+            // 回发（刷新）时队列地址取自 ViewState
+            page = await site.PostBack(path, page, new(), "btn_Reflush");
+            Assert.Contains(src, page.Html);
         }
 
         [Fact]
@@ -215,6 +219,22 @@ namespace oDoct.Tests
             page = await site.PostBack(path, page, new() { ["rad_VisitCondition"] = "3" }, "rad_VisitCondition$2");
             Assert.DoesNotContain(waiting, page.Html);
             Assert.Contains($"VisitNo=\"{done}\"", page.Html);
+        }
+
+        [Fact]
+        public async Task PatientQueueSortsByAGridColumnAndGivesTheServerTime()
+        {
+            string rid = U("R"), a = Visit(registID: rid), b = Visit(registID: rid);
+            var site = await Doctor();
+            string path = $"/oDoct/oDoct_PatientQueue.aspx?EntranceFlag=2&VisitDate={Today}&TimeSlice=上午&RegistID={rid}";
+            var page = await site.Get(path);
+            foreach (bool asc in new[] { true, false })
+            {
+                page = await site.PostBack(path, page, new() { ["__EVENTARGUMENT"] = "Sort$VisitNo" }, "grv");
+                Assert.Equal(asc, page.Html.IndexOf($"VisitNo=\"{a}\"") < page.Html.IndexOf($"VisitNo=\"{b}\""));
+            }
+            var time = await site.Ajax("Web.oDOCT.oDoct_PatientQueue,Web", "GetDate", new { });
+            Assert.StartsWith(Today + " ", time.GetProperty("value").GetString());
         }
 
         [Fact]
