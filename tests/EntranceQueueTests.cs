@@ -199,11 +199,11 @@ namespace oDoct.Tests
             string st = U("S"), rid = U("R");
             string v = Visit(registID: rid, queue: flag == "1" ? st : null);
             if (flag == "4")
-                Site.Sql($"insert into oDoct_Consultation (HospitalID,VisitNo,SerialNo,RequiredDept,RequiredDoctor,RequiredDate,ApplyDoctor) values ('1','{v}',1,'0101','1001',getdate(),'1002')");
-            var page = await (await Doctor()).Get($"/oDoct/oDoct_PatientQueue.aspx?EntranceFlag={flag}&Station={st}&VisitDate={Today}&TimeSlice=上午&RegistID={rid}");
+                Site.Sql($"delete from oDoct_Consultation where RequiredDoctor='1002';insert into oDoct_Consultation (HospitalID,VisitNo,SerialNo,RequiredDept,RequiredDoctor,RequiredDate,ApplyDoctor) values ('1','{v}',1,'0102','1002',getdate(),'1001')");
+            var page = await (await Doctor(flag == "4" ? "doctor2" : "doctor")).Get($"/oDoct/oDoct_PatientQueue.aspx?EntranceFlag={flag}&Station={st}&VisitDate={Today}&TimeSlice=上午&RegistID={rid}");
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains($"VisitNo=\"{v}\"", page.Html);
-            Assert.Contains(flag == "4" ? "李医生" : "患者" + v, page.Html);
+            Assert.Contains(flag == "4" ? "张医生" : "患者" + v, page.Html);
         }
 
         [Fact]
