@@ -46,14 +46,18 @@ INSERT INTO Order_Time_Unit (TimeUnit) VALUES (N'周')
 GO
 -- ===== 各功能区的基础数据（按 issue 分节） =====
 -- issue 4
+INSERT INTO G_B_Time_Slice (HospitalID, TimeName, SortNo) VALUES ('1', N'上午', 1)
+INSERT INTO G_B_Time_Slice (HospitalID, TimeName, SortNo) VALUES ('1', N'下午', 2)
+INSERT INTO G_B_Time_Slice (HospitalID, TimeName, SortNo) VALUES ('1', N'晚上', 3)
+INSERT INTO G_S_InsuranceType (HospitalID, InsuranceType, FeeType, BIZInsuranceFlag, ServerInt) VALUES ('1', N'城镇职工医保', N'医保', '0', '')
+UPDATE G_B_Fee_Type SET PriorityFlag = '0' WHERE HospitalID = '1'
+GO
 
 -- issue 5
 INSERT INTO G_B_PrintModel (HospitalID, ModelNo, DeptID, ModelName, PrtMPath) VALUES ('1', '35', '', N'门诊日志', N'../PrintModel/oDoct_VisitSymptom_Print.xml')
 GO
 
 -- issue 6
-INSERT INTO G_S_InsuranceType (HospitalID, InsuranceType, FeeType, BIZInsuranceFlag, ServerInt) VALUES ('1', N'城镇职工医保', N'医保', '0', '')
-GO
 INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'合理用药服务地址', '', N'合理用药（PASS）服务的地址，空为不用')
 INSERT INTO Order_Default_Time (DefaultTime, FreqID, Administration) VALUES ('08:00', 'qd', N'口服')
 INSERT INTO G_B_Price_Class (HospitalID, ClassCode, ClassName) VALUES ('1', 'A', N'西药')

@@ -208,5 +208,16 @@ namespace BLL.oDoct
                     if (v[i] == null) v[i] = "";
             return result;
         }
+        /// <summary>
+        /// 费别（按序号），Tables[0]：FeeType, PriceNumerator, PriceDenominator, PriceFlag, InvoicePrintFlag 及各项限额
+        /// </summary>
+        public static DataSet getFeeType(ArrayList where)
+        {
+            string[] fields = { "FeeType", "PriceNumerator", "PriceDenominator", "PriceFlag", "InvoicePrintFlag", "ItemLimit", "OutpDayLimit",
+                "ChronicDayLimit", "EmergencyDayLimit", "RecipeCostLimit", "MaxMedicationAdvance", "PriorityFlag" };
+            DataSet ds = new DataSet();
+            ds.Tables.Add(DBSelect.SeletDataTable(new string[] { "G_B_Fee_Type" }, fields, where, "No", true));
+            return ds;
+        }
     }
 }
