@@ -85,8 +85,8 @@ namespace oDoct.Tests
                 Site.Sql($"insert into Pat_Diagnosis (HospitalID,PatientID,AdmissionID,DiagnosisNo,DiagnosisCode,DiagnosisDesc) values ('1','{t}',1,1,'{t}',N'{t}')");
             }
             var list = (await site.PostBack("/oDoct/oDoct_Diagnose.ashx", Blank, new() { ["xml"] = $"<root><dept>0101</dept><doctor>1002</doctor><type>{type}</type><hospitalid>1</hospitalid><nums>1000</nums></root>" })).Html;
-            Assert.Contains($"<code>{(no > 0 ? "K1" : t)}</code><desc>{t}</desc>", list);
-            if (no > 0) Site.Sql($"delete from oDoct_Diag_Templet where TempletNo={no} delete from oDoct_Diag_Templet_Detail where TempletNo={no}");
+            Assert.Contains($"<code>{(dept != null ? "K1" : t)}</code><desc>{t}</desc>", list);
+            if (dept != null) Site.Sql($"delete from oDoct_Diag_Templet where TempletNo={no} delete from oDoct_Diag_Templet_Detail where TempletNo={no}");
         }
 
         [Fact]
