@@ -56,6 +56,27 @@ GO
 -- issue 8
 
 -- issue 9
+INSERT INTO G_S_Country (CountryCode, CountryName) VALUES ('156', N'中国')
+INSERT INTO G_S_Country (CountryCode, CountryName) VALUES ('344', N'中国香港')
+INSERT INTO G_S_Occupation (OccupationCode, OccupationName) VALUES ('11', N'国家公务员')
+INSERT INTO G_S_Occupation (OccupationCode, OccupationName) VALUES ('17', N'职员')
+INSERT INTO G_S_Occupation (OccupationCode, OccupationName) VALUES ('90', N'其他')
+INSERT INTO G_S_ADMIllnessState (IllnessStateCode, IllnessStateName) VALUES ('1', N'一般')
+INSERT INTO G_S_ADMIllnessState (IllnessStateCode, IllnessStateName) VALUES ('2', N'急')
+INSERT INTO G_S_ADMIllnessState (IllnessStateCode, IllnessStateName) VALUES ('3', N'危')
+INSERT INTO G_S_Area (AreaCode, AreaName) VALUES ('110000', N'北京市')
+INSERT INTO G_S_Area (AreaCode, AreaName) VALUES ('310000', N'上海市')
+UPDATE G_B_Hospital SET AreaCode = '110000' WHERE HospitalID = '1'
+GO
+-- 住院科室（ClinicFlag 1，OutInFlag 2 住院、3 门诊住院）、病区（ClinicFlag 3）
+INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag, OutInFlag) VALUES ('1', '0901', N'内科', '1', '3')
+INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag, OutInFlag) VALUES ('1', '0902', N'外科', '1', '2')
+INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag, OutInFlag) VALUES ('1', '0911', N'内科一病区', '3', '2')
+INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag, OutInFlag) VALUES ('1', '0912', N'外科一病区', '3', '2')
+GO
+INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'门诊医生是否允许直接入院标志', '0', N'1 门诊医生可申请入院并直接入院')
+INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'PrePay', N'打印预缴金收据标志', '0', N'1 入院后打印预缴金收据')
+GO
 
 -- issue 10
 

@@ -4,7 +4,8 @@
 -- 医院
 CREATE TABLE G_B_Hospital (
     HospitalID varchar(20) NOT NULL PRIMARY KEY,
-    HospitalName nvarchar(100) NOT NULL
+    HospitalName nvarchar(100) NOT NULL,
+    AreaCode varchar(20) NULL
 )
 GO
 -- 科室（ClinicFlag：'7' 门诊收费科室）
@@ -13,6 +14,7 @@ CREATE TABLE G_B_Dept (
     DeptID varchar(20) NOT NULL,
     DeptName nvarchar(50) NOT NULL,
     ClinicFlag varchar(10) NULL,
+    OutInFlag varchar(10) NULL,
     CONSTRAINT PK_G_B_Dept PRIMARY KEY (HospitalID, DeptID)
 )
 GO
@@ -405,6 +407,159 @@ CREATE TABLE MR_File_Index (
 GO
 
 -- ===== 入院申请（issue 9） =====
+-- 国籍
+CREATE TABLE G_S_Country (
+    CountryCode varchar(10) NOT NULL PRIMARY KEY,
+    CountryName nvarchar(50) NOT NULL
+)
+GO
+-- 职业
+CREATE TABLE G_S_Occupation (
+    OccupationCode varchar(10) NOT NULL PRIMARY KEY,
+    OccupationName nvarchar(50) NOT NULL
+)
+GO
+-- 入院病情
+CREATE TABLE G_S_ADMIllnessState (
+    IllnessStateCode varchar(10) NOT NULL PRIMARY KEY,
+    IllnessStateName nvarchar(20) NOT NULL
+)
+GO
+-- 地区（籍贯、医院所在地区）
+CREATE TABLE G_S_Area (
+    AreaCode varchar(20) NOT NULL PRIMARY KEY,
+    AreaName nvarchar(100) NOT NULL
+)
+GO
+-- 科室与病区对照（DeptCode 住院科室，WardCode 病区，均为 G_B_Dept.DeptID）
+CREATE TABLE G_B_Dept_Ward (
+    HospitalID varchar(20) NOT NULL,
+    DeptCode varchar(20) NOT NULL,
+    WardCode varchar(20) NOT NULL,
+    CONSTRAINT PK_G_B_Dept_Ward PRIMARY KEY (HospitalID, DeptCode, WardCode)
+)
+GO
+-- 病区床位（BedState：'0' 空床，'1' 占用）
+CREATE TABLE Bed_List (
+    HospitalID varchar(20) NOT NULL,
+    WardCode varchar(20) NOT NULL,
+    BedNo varchar(10) NOT NULL,
+    BedState varchar(1) NOT NULL DEFAULT '0',
+    PatientID varchar(20) NULL,
+    AdmissionID int NULL,
+    CONSTRAINT PK_Bed_List PRIMARY KEY (HospitalID, WardCode, BedNo)
+)
+GO
+-- 入院床位申请
+CREATE TABLE Pat_Apply_Bed (
+    HospitalID varchar(20) NOT NULL,
+    ApplyNo int NOT NULL,
+    PatientID varchar(20) NOT NULL,
+    OutpNo varchar(20) NULL,
+    InpNo varchar(20) NULL,
+    Name nvarchar(30) NULL,
+    enName varchar(50) NULL,
+    Sex nvarchar(4) NULL,
+    Birthday datetime NULL,
+    Country nvarchar(30) NULL,
+    Native nvarchar(30) NULL,
+    Nation nvarchar(30) NULL,
+    BloodType varchar(10) NULL,
+    CertificateType nvarchar(20) NULL,
+    CertificateNo varchar(30) NULL,
+    Marriage nvarchar(10) NULL,
+    Occupation nvarchar(30) NULL,
+    FeeType nvarchar(30) NULL,
+    Address nvarchar(100) NULL,
+    ZipCode varchar(10) NULL,
+    EMail varchar(50) NULL,
+    MobilePhone varchar(30) NULL,
+    Linkman nvarchar(30) NULL,
+    LMPhone varchar(30) NULL,
+    ClinicDiag varchar(30) NULL,
+    ClinicDiagDesc nvarchar(200) NULL,
+    IllnessState nvarchar(20) NULL,
+    ApplyDept varchar(20) NULL,
+    WardCode varchar(20) NULL,
+    ApplyDoctor varchar(20) NULL,
+    OperateDate datetime NULL,
+    DeleteFlag varchar(1) NULL,
+    Guarantor nvarchar(30) NULL,
+    GuarantorOrg nvarchar(100) NULL,
+    GuarantorPhone varchar(30) NULL,
+    ApplyStatus varchar(1) NULL,
+    VisitNo varchar(20) NULL,
+    CONSTRAINT PK_Pat_Apply_Bed PRIMARY KEY (HospitalID, ApplyNo)
+)
+GO
+-- 患者扩展信息（证件类型、删除标志、登记时间与登记人）
+CREATE TABLE Pat_Master_Extension (
+    HospitalID varchar(20) NOT NULL,
+    PatientID varchar(20) NOT NULL,
+    CertificateType nvarchar(20) NULL,
+    DeleteFlag varchar(1) NULL,
+    Spare1 nvarchar(50) NULL,
+    Spare2 nvarchar(50) NULL,
+    OperateDate datetime NULL,
+    Operator varchar(20) NULL,
+    CONSTRAINT PK_Pat_Master_Extension PRIMARY KEY (HospitalID, PatientID)
+)
+GO
+-- 住院登记（每次入院一行）
+CREATE TABLE Pat_Admission_Info (
+    HospitalID varchar(20) NOT NULL,
+    PatientID varchar(20) NOT NULL,
+    AdmissionID int NOT NULL,
+    AdmitDept varchar(20) NULL,
+    WardCode varchar(20) NULL,
+    AdmitDate datetime NULL,
+    Occupation nvarchar(30) NULL,
+    Marriage nvarchar(10) NULL,
+    FeeType nvarchar(30) NULL,
+    PatSource nvarchar(10) NULL,
+    IllnessState nvarchar(20) NULL,
+    Doctor varchar(20) NULL,
+    Operator varchar(20) NULL,
+    OperateDate datetime NULL,
+    BloodType varchar(10) NULL,
+    Address nvarchar(100) NULL,
+    ZipCode varchar(10) NULL,
+    EMail varchar(50) NULL,
+    MobilePhone varchar(30) NULL,
+    Linkman nvarchar(30) NULL,
+    LMPhone varchar(30) NULL,
+    Guarantor nvarchar(30) NULL,
+    GuarantorOrg nvarchar(100) NULL,
+    GuarantorPhone varchar(30) NULL,
+    CONSTRAINT PK_Pat_Admission_Info PRIMARY KEY (HospitalID, PatientID, AdmissionID)
+)
+GO
+-- 在院病人（列序固定：入院申请处理程序按位置插入 21 列）
+CREATE TABLE Pat_In_Hospital (
+    PatientID varchar(20) NOT NULL,
+    AdmissionID int NOT NULL,
+    Dept varchar(20) NULL,
+    BedNo varchar(10) NULL,
+    WardNo varchar(20) NULL,
+    OperateDate datetime NULL,
+    Date datetime NULL,
+    ClinicDiagDesc nvarchar(200) NULL,
+    IllnessState nvarchar(20) NULL,
+    Diagnosis nvarchar(200) NULL,
+    NursingFlag varchar(10) NULL,
+    Fee varchar(20) NULL,
+    NursingClass varchar(10) NULL,
+    BabyNum decimal(4, 0) NULL,
+    IfMarried decimal(1, 0) NULL,
+    Pregnancy decimal(2, 0) NULL,
+    Guarantor nvarchar(30) NULL,
+    GuarantorOrg nvarchar(100) NULL,
+    GuarantorPhone varchar(30) NULL,
+    ApplySN decimal(10, 0) NULL,
+    HospitalID varchar(20) NOT NULL,
+    CONSTRAINT PK_Pat_In_Hospital PRIMARY KEY (HospitalID, PatientID, AdmissionID)
+)
+GO
 
 -- ===== 检查检验手术申请、会诊与转诊（issue 10） =====
 

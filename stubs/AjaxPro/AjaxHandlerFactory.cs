@@ -163,7 +163,8 @@ namespace AjaxPro
             Type found;
             if (Types.TryGetValue(name, out found)) return found;
 
-            try { found = Type.GetType(name, false, true); } catch (Exception) { found = null; }
+            // 先按大小写精确查找：同一程序集可有只差大小写的类型（oDoct_hosApplication 页与 oDoct_HosApplication 处理程序）
+            try { found = Type.GetType(name, false, false) ?? Type.GetType(name, false, true); } catch (Exception) { found = null; }
             if (found == null)
             {
                 string full = name.Split(',')[0].Trim();
@@ -175,7 +176,7 @@ namespace AjaxPro
                 catch (Exception) { }
                 foreach (Assembly a in asms)
                 {
-                    try { found = a.GetType(full, false, true); } catch (Exception) { found = null; }
+                    try { found = a.GetType(full, false, false) ?? a.GetType(full, false, true); } catch (Exception) { found = null; }
                     if (found != null) break;
                 }
             }

@@ -9,12 +9,10 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Web.Services;
 
-using DataAccess;
 using DataTable = System.Data.DataTable;
 using BLL.oDoct;
 using BLL.Admin;
 using DAL;
-using DataStatus;
 
 using AjaxPro;
 

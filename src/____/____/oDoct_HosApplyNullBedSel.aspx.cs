@@ -9,7 +9,6 @@ using System.Web.UI.HtmlControls;
 
 using BLL.oDoct;
 using System.Data.SqlClient;
-using Model;
 using YYControls;
 
 namespace Web.oDOCT
