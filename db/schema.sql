@@ -445,8 +445,6 @@ CREATE TABLE Bed_List (
     WardCode varchar(20) NOT NULL,
     BedNo varchar(10) NOT NULL,
     BedState varchar(1) NOT NULL DEFAULT '0',
-    PatientID varchar(20) NULL,
-    AdmissionID int NULL,
     CONSTRAINT PK_Bed_List PRIMARY KEY (HospitalID, WardCode, BedNo)
 )
 GO

@@ -162,6 +162,19 @@ namespace oDoct.Tests
             Assert.Equal("0", One($"select count(*) from Pat_Apply_Bed where PatientID='{pid}'"));
         }
 
+        [Fact]
+        public async Task AdmittingAPatientAdmittedMeanwhileIsRefused()
+        {
+            var s = await Doctor();
+            string pid = Key();
+            Parameter("1");
+            var page = await s.Get(Url(pid));
+            Site.Sql($"insert into Pat_In_Hospital (PatientID,AdmissionID,Dept,HospitalID) values ('{pid}',7,'0101','1')");
+            var done = await Save(s, Url(pid), page, "rbtnInHos");
+            Assert.Contains("该患者已经在院", WebUtility.UrlDecode(done.Location));
+            Assert.Equal("0", One($"select count(*) from Pat_Admission_Info where PatientID='{pid}'"));
+        }
+
         static Task<Site.Page> Post(Site s, string pid, string type, string flag = "0", string birthday = "1975-01-01") =>
             s.PostBack(Handler, Blank, new()
             {
@@ -239,6 +252,21 @@ namespace oDoct.Tests
             var html = (await s.Get("/oDoct/oDoct_HosApplyBedSel.aspx?" + filter + "=" + code)).Html;
             Assert.Contains("<td>" + mine + "</td>", html);
             Assert.DoesNotContain(other, html);
+        }
+
+        [Fact]
+        public async Task BedApplicationsPageOnToTheNextPage()
+        {
+            var s = await Doctor();
+            string ward = Key("P");
+            for (int i = 0; i < 16; i++) SeedApply(Key(), "第" + i + "人", ward: ward);
+            string url = "/oDoct/oDoct_HosApplyBedSel.aspx?WardCode=" + ward;
+            var first = await s.Get(url);
+            Assert.Contains("第15人", first.Html);
+            Assert.DoesNotContain("第0人", first.Html);
+            var next = await s.PostBack(url, first, new() { ["__EVENTARGUMENT"] = "Page$2" }, "gvInfo");
+            Assert.Contains("<td>第0人</td>", next.Html);
+            Assert.DoesNotContain("第15人", next.Html);
         }
 
         [Theory]

@@ -99,14 +99,13 @@ namespace BLL.oDoct
         }
 
         /// <summary>
-        /// 申请入院并且入院：新患者写患者主索引（已有患者补住院号），写住院登记 Pat_Admission_Info、在院病人 Pat_In_Hospital，指定床位时占用该床。
+        /// 申请入院并且入院：新患者写患者主索引（已有患者补住院号），写住院登记 Pat_Admission_Info、在院病人 Pat_In_Hospital（床位由病区安排，此处不占床）。
         /// 逗号分隔的串：PatMaster 21 项（同 oDoct_Diag_Main.Pat_Master_Extension_Insert）；
         /// PatContact 21 项：病人ID,住址,地址,邮编,EMail,手机,电话,传真,EMail,联系人,关系,联系人姓名,联系人地址,联系人电话,联系电话,院区,工作单位,转入,转入经办人,转入日期,转入原因；
         /// Admission 17 项：病人ID,住院次数,入院科室,入院时间,职业,婚姻,费别,病人来源,建档号,操作时间,病情,医生,操作员,血型,入区标志,入区删除标志,病区；
         /// AdmContact 21 项：病人ID,住院次数,院区,工作单位,转入,住址,地址,邮编,EMail,手机,电话,传真,联系人,关系,联系人姓名,联系人地址,联系人电话,联系电话,担保人,担保单位,担保人电话；
-        /// InHospital 11 项：病人ID,住院次数,科室,病区,时间,门诊诊断,门诊诊断名称,医生,床位状态,诊断状态,床号；
-        /// Bed 2 项：病区,床号。
-        /// 转科、入区、统计与床位日志各串（Transfer、WardIn、Statistic、DiaryNo、BedLog）及其后的参数本方法不写。
+        /// InHospital 11 项：病人ID,住院次数,科室,病区,时间,门诊诊断,门诊诊断名称,医生,床位状态,诊断状态,床号。
+        /// 床位（Bed）、转科、入区、统计与床位日志各串（Transfer、WardIn、Statistic、DiaryNo、BedLog）及其后的参数本方法不写。
         /// 成功返回 "1|住院次数"
         /// </summary>
         public static string Admission_Insert(string PatMaster, string PatContact, string Admission, string AdmContact, string InHospital, string Bed,
@@ -119,7 +118,6 @@ namespace BLL.oDoct
             string[] a = oDoct_Diag_Main.Fields(Admission, 17, "住院登记");
             string[] ac = oDoct_Diag_Main.Fields(AdmContact, 21, "住院联系信息");
             string[] h = oDoct_Diag_Main.Fields(InHospital, 11, "在院信息");
-            string[] b = oDoct_Diag_Main.Fields(Bed, 2, "床位");
             int admissionID;
             if (!int.TryParse(a[1], out admissionID) || admissionID < 1)
                 throw new Exception("住院次数不正确$AdmissionID=" + a[1]);
@@ -127,9 +125,6 @@ namespace BLL.oDoct
             string pat = " where HospitalID='" + hid + "' and PatientID='" + pid + "'";
             if (Convert.ToInt32(Scalar("select count(*) as Num from Pat_In_Hospital" + pat)) > 0)
                 throw new Exception("该患者已经在院$PatientID=" + m[0]);
-            string bedCond = " where HospitalID='" + hid + "' and WardCode='" + b[0].Trim().Replace("'", "''") + "' and BedNo='" + b[1].Trim().Replace("'", "''") + "'";
-            if (b[1].Trim() != "" && Convert.ToInt32(Scalar("select count(*) as Num from Bed_List" + bedCond + " and BedState='0'")) == 0)
-                throw new Exception("该床位不是空床$" + Bed);
             string applySN = Scalar("select isnull(max(ApplyNo),0) as Num from Pat_Apply_Bed" + pat);
             string H = oDoct_Diag_Main.V(HospitalID);
 
@@ -152,9 +147,6 @@ namespace BLL.oDoct
                 .Append(V(h, 0, 2)).Append(",").Append(oDoct_Diag_Main.V(h[2])).Append(",").Append(oDoct_Diag_Main.V(h[10])).Append(",").Append(oDoct_Diag_Main.V(h[3]))
                 .Append(",").Append(oDoct_Diag_Main.V(h[4])).Append(",").Append(oDoct_Diag_Main.V(h[4])).Append(",").Append(oDoct_Diag_Main.V(h[6])).Append(",").Append(oDoct_Diag_Main.V(a[10]))
                 .Append(",").Append(oDoct_Diag_Main.V(h[5])).Append(",0,0,0,").Append(V(ac, 18, 3)).Append(",").Append(applySN).Append(",").Append(H).Append(") ");
-            // 床位占用
-            if (b[1].Trim() != "")
-                sql.Append("update Bed_List set BedState='1',PatientID=").Append(oDoct_Diag_Main.V(m[0])).Append(",AdmissionID=").Append(admissionID).Append(bedCond).Append(" ");
             sql.Append("commit tran");
             DAL.CBase.myExecuteNonQuery(sql.ToString());
             return "1|" + admissionID;
