@@ -58,6 +58,11 @@ GO
 -- issue 9
 
 -- issue 10
+INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('1', N'主任医师')
+INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('2', N'副主任医师')
+INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('3', N'主治医师')
+INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('4', N'医师')
+GO
 
 -- issue 11
 

@@ -13,6 +13,7 @@ CREATE TABLE G_B_Dept (
     DeptID varchar(20) NOT NULL,
     DeptName nvarchar(50) NOT NULL,
     ClinicFlag varchar(10) NULL,
+    OutInFlag int NULL,
     CONSTRAINT PK_G_B_Dept PRIMARY KEY (HospitalID, DeptID)
 )
 GO
@@ -288,6 +289,7 @@ CREATE TABLE oDoct_Consultation (
     ConsultFlag varchar(10) NULL,
     ConsultDate datetime NULL,
     Memo nvarchar(200) NULL,
+    RemoteFlag varchar(10) NULL,
     CONSTRAINT PK_oDoct_Consultation PRIMARY KEY (HospitalID, VisitNo, SerialNo)
 )
 GO
@@ -407,6 +409,98 @@ GO
 -- ===== 入院申请（issue 9） =====
 
 -- ===== 检查检验手术申请、会诊与转诊（issue 10） =====
+-- 检验申请（AdmissionID 门诊为 0；ResultFlag 0 申请、1 已采样、2 已出报告、9 作废；BillFlag 0 未缴费、1 已缴费）
+CREATE TABLE Lis_Apply (
+    HospitalID varchar(20) NOT NULL,
+    LisNo varchar(20) NOT NULL,
+    VisitNo varchar(20) NULL,
+    PatientID varchar(20) NULL,
+    AdmissionID int NOT NULL DEFAULT 0,
+    OrderNo int NULL,
+    OrderSubNo int NULL,
+    RecipeNo varchar(20) NULL,
+    LisItem nvarchar(100) NULL,
+    Specimen nvarchar(30) NULL,
+    ReqDept varchar(20) NULL,
+    ReqDoctor varchar(20) NULL,
+    ReqDate datetime NULL,
+    PerformDept varchar(20) NULL,
+    ResultFlag int NULL,
+    BillFlag varchar(10) NULL,
+    CancelDoctor varchar(20) NULL,
+    CancelDate datetime NULL,
+    CONSTRAINT PK_Lis_Apply PRIMARY KEY (HospitalID, LisNo)
+)
+GO
+-- 检查申请（各标志同检验申请；ExamPart 检查部位）
+CREATE TABLE Exam_Apply (
+    HospitalID varchar(20) NOT NULL,
+    ExamNo varchar(20) NOT NULL,
+    VisitNo varchar(20) NULL,
+    PatientID varchar(20) NULL,
+    AdmissionID int NOT NULL DEFAULT 0,
+    OrderNo int NULL,
+    OrderSubNo int NULL,
+    RecipeNo varchar(20) NULL,
+    ExamClass nvarchar(30) NULL,
+    ExamItem nvarchar(100) NULL,
+    ExamPart nvarchar(50) NULL,
+    ReqDept varchar(20) NULL,
+    ReqDoctor varchar(20) NULL,
+    ReqDate datetime NULL,
+    PerformDept varchar(20) NULL,
+    ResultFlag int NULL,
+    BillFlag varchar(10) NULL,
+    CancelDoctor varchar(20) NULL,
+    CancelDate datetime NULL,
+    CONSTRAINT PK_Exam_Apply PRIMARY KEY (HospitalID, ExamNo)
+)
+GO
+-- 手术申请（ApplyStatus 0 申请、1 已安排、2 已完成、9 作废）
+CREATE TABLE Operation_Apply (
+    HospitalID varchar(20) NOT NULL,
+    ApplyID varchar(20) NOT NULL,
+    VisitNo varchar(20) NULL,
+    PatientID varchar(20) NULL,
+    AdmissionID int NOT NULL DEFAULT 0,
+    OperationName nvarchar(100) NULL,
+    OperationScale nvarchar(10) NULL,
+    Anaesthesia nvarchar(30) NULL,
+    ReqDept varchar(20) NULL,
+    ReqDoctor varchar(20) NULL,
+    ReqDate datetime NULL,
+    ScheduledDate datetime NULL,
+    ApplyStatus int NULL,
+    CONSTRAINT PK_Operation_Apply PRIMARY KEY (HospitalID, ApplyID)
+)
+GO
+-- 职称（G_B_Worker.TitleGrade 取其 TitleCode）
+CREATE TABLE G_S_Title (
+    TitleCode varchar(10) NOT NULL PRIMARY KEY,
+    TitleName nvarchar(30) NOT NULL
+)
+GO
+-- 编号序列（IDName：VisitNo 就诊号、oBillID 收费号等；IDValue 为最近取出的号）
+CREATE TABLE Regist_TempID (
+    HospitalID varchar(20) NOT NULL,
+    IDName varchar(30) NOT NULL,
+    IDValue int NOT NULL,
+    CONSTRAINT PK_Regist_TempID PRIMARY KEY (HospitalID, IDName)
+)
+GO
+-- 患者扩展信息
+CREATE TABLE Pat_Extension_Info (
+    PatientID varchar(20) NOT NULL PRIMARY KEY,
+    Address nvarchar(100) NULL,
+    WorkUnit nvarchar(100) NULL,
+    Phone varchar(30) NULL
+)
+GO
+-- 患者信息视图（中文列名）
+CREATE VIEW View_Pat_Info AS
+SELECT HospitalID, PatientID AS 病人ID, Name AS 姓名, Sex AS 性别, Birthday AS 出生日期, Nation AS 民族, FeeType AS 费别
+FROM Pat_Master_Info
+GO
 
 -- ===== 预交金扣款、费用确认与退费（issue 11） =====
 

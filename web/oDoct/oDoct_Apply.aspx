@@ -1,0 +1,56 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_Apply" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <title>检查检验手术申请</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <asp:CheckBox ID="cb_Lis" runat="server" Text="检验申请" Checked="true" />
+        <yyc:SmartGridView ID="gvLisInfo" runat="server" AutoGenerateColumns="false" AllowPaging="true" PageSize="10" OnPageIndexChanging="gvLisInfo_PageIndexChanging">
+            <Columns>
+                <asp:BoundField DataField="LisNo" HeaderText="检验单号" />
+                <asp:BoundField DataField="LisItem" HeaderText="检验项目" />
+                <asp:BoundField DataField="Specimen" HeaderText="标本" />
+                <asp:BoundField DataField="ReqDate" HeaderText="申请时间" />
+                <asp:BoundField DataField="ReqDoctorName" HeaderText="申请医生" />
+                <asp:BoundField DataField="PerformDeptName" HeaderText="执行科室" />
+                <asp:BoundField DataField="ResultFlagName" HeaderText="状态" />
+                <asp:BoundField DataField="BillFlagName" HeaderText="缴费" />
+            </Columns>
+        </yyc:SmartGridView>
+        <asp:CheckBox ID="cb_Exam" runat="server" Text="检查申请" Checked="true" />
+        <yyc:SmartGridView ID="gvExamInfo" runat="server" AutoGenerateColumns="false" AllowPaging="true" PageSize="10" OnPageIndexChanging="gvExamInfo_PageIndexChanging">
+            <Columns>
+                <asp:BoundField DataField="ExamNo" HeaderText="检查单号" />
+                <asp:BoundField DataField="ExamClass" HeaderText="检查类别" />
+                <asp:BoundField DataField="ExamItem" HeaderText="检查项目" />
+                <asp:BoundField DataField="ExamPart" HeaderText="检查部位" />
+                <asp:BoundField DataField="ReqDate" HeaderText="申请时间" />
+                <asp:BoundField DataField="ReqDoctorName" HeaderText="申请医生" />
+                <asp:BoundField DataField="PerformDeptName" HeaderText="执行科室" />
+                <asp:BoundField DataField="ResultFlagName" HeaderText="状态" />
+                <asp:BoundField DataField="BillFlagName" HeaderText="缴费" />
+            </Columns>
+        </yyc:SmartGridView>
+        <asp:CheckBox ID="cb_Surgry" runat="server" Text="手术申请" Checked="true" />
+        <yyc:SmartGridView ID="gvSurgryInfo" runat="server" AutoGenerateColumns="false" AllowPaging="true" PageSize="10" OnPageIndexChanging="gvSurgryInfo_PageIndexChanging">
+            <Columns>
+                <asp:BoundField DataField="ApplyID" HeaderText="申请号" />
+                <asp:BoundField DataField="OperationName" HeaderText="手术名称" />
+                <asp:BoundField DataField="OperationScale" HeaderText="手术等级" />
+                <asp:BoundField DataField="Anaesthesia" HeaderText="麻醉方式" />
+                <asp:BoundField DataField="ReqDate" HeaderText="申请时间" />
+                <asp:BoundField DataField="ScheduledDate" HeaderText="拟手术时间" />
+                <asp:BoundField DataField="ReqDoctorName" HeaderText="申请医生" />
+                <asp:BoundField DataField="ApplyStatusName" HeaderText="状态" />
+            </Columns>
+        </yyc:SmartGridView>
+        <asp:HiddenField ID="hid_HospitalID" runat="server" />
+        <asp:HiddenField ID="hid_PatientID" runat="server" />
+        <asp:HiddenField ID="hid_VisitNo" runat="server" />
+        <asp:HiddenField ID="hidsParameter" runat="server" />
+    </form>
+</body>
+</html>

@@ -1,0 +1,48 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_ReferralRegistration" %>
+<%@ Register Src="~/UserCtrl/TitleTool.ascx" TagName="TitleTool" TagPrefix="uc1" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server">
+    <meta charset="utf-8" />
+    <title>转诊登记</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
+        <uc1:TitleTool ID="TitleTool1" runat="server" />
+        <asp:HiddenField ID="HiddenField1" runat="server" />
+        <asp:HiddenField ID="hid_VisitDate" runat="server" />
+        <asp:HiddenField ID="hid_TimeSlice" runat="server" />
+        <asp:HiddenField ID="hid_VisitNo" runat="server" />
+        <asp:HiddenField ID="hid_OperDate" runat="server" />
+        <asp:HiddenField ID="hid_flag" runat="server" />
+        <asp:HiddenField ID="hid_BackToRegist" runat="server" />
+        <asp:HiddenField ID="hid_HospitalName" runat="server" />
+        <table>
+            <tr><td id="td_BackToRegist" runat="server" colspan="4"></td></tr>
+            <tr><td>转出医院：</td><td><asp:TextBox ID="txt_TransferHospital" runat="server" /></td>
+                <td>转出医生：</td><td><asp:TextBox ID="txt_TransferDoctor" runat="server" /></td></tr>
+            <tr><td>转出日期：</td><td><asp:TextBox ID="txt_TransferDate" runat="server" /></td>
+                <td>转诊目的：</td><td><asp:TextBox ID="txt_TransferAim" runat="server" /></td></tr>
+            <tr><td>诊断：</td><td><asp:TextBox ID="txt_DiagDesc" runat="server" /><cc1:AutoCompleteExtender ID="acName" runat="server" TargetControlID="txt_DiagDesc" /></td>
+                <td>诊断编码：</td><td><asp:TextBox ID="txt_DiagCode" runat="server" /></td></tr>
+            <tr><td>接收医院：</td><td><asp:TextBox ID="txt_ReceiveHospital" runat="server" /></td>
+                <td>接收医生：</td><td><asp:TextBox ID="txt_ReceiveDoctor" runat="server" /></td></tr>
+            <tr><td>接收日期：</td><td><asp:TextBox ID="txt_ReceiveDate" runat="server" /></td>
+                <td>号别：</td><td><asp:TextBox ID="txt_PatientRegistID" runat="server" /><cc1:AutoCompleteExtender ID="acPatientRegistID" runat="server" TargetControlID="txt_PatientRegistID" /></td></tr>
+            <tr><td>科室：</td><td><asp:TextBox ID="txt_RegistDeptID" runat="server" /></td>
+                <td>病人ID：</td><td><asp:TextBox ID="txt_PatientID" runat="server" /><cc1:AutoCompleteExtender ID="acPatientID" runat="server" TargetControlID="txt_PatientID" /></td></tr>
+            <tr><td>费别：</td><td><asp:DropDownList ID="drop_FeeType" runat="server" /></td>
+                <td>姓名：</td><td><asp:TextBox ID="txt_Name" runat="server" /></td></tr>
+            <tr><td>性别：</td><td><asp:DropDownList ID="drop_Sex" runat="server"><asp:ListItem Value="" Text="" /><asp:ListItem Text="男" /><asp:ListItem Text="女" /></asp:DropDownList></td>
+                <td>年龄：</td><td><asp:TextBox ID="txt_Age" runat="server" /><asp:DropDownList ID="drop_AgeUnit" runat="server"><asp:ListItem Text="岁" /><asp:ListItem Text="月" /><asp:ListItem Text="天" /></asp:DropDownList></td></tr>
+            <tr><td>出生日期：</td><td><asp:TextBox ID="txt_Birthday" runat="server" /></td>
+                <td>民族：</td><td><asp:DropDownList ID="drop_Nation" runat="server" /></td></tr>
+            <tr><td>住址：</td><td colspan="3"><asp:TextBox ID="txt_Address" runat="server" /></td></tr>
+        </table>
+        <asp:Label ID="lb_mx" runat="server" />
+        <asp:Button ID="btnConfrim" runat="server" Text="确定" OnClick="btnConfrim_Click" />
+        <asp:Button ID="btnCancel" runat="server" Text="重置" OnClick="btnCancel_Click" />
+    </form>
+</body>
+</html>
