@@ -151,7 +151,7 @@ namespace Web.oDOCT
                 ht_Transfer.Add("TransferAim", this.txt_TransferAim.Text.Trim());
                 ht_Transfer.Add("DiagCode", this.txt_DiagCode.Text.Trim());
                 ht_Transfer.Add("DiagDesc", this.txt_DiagDesc.Text.Trim());
-                ht_Transfer.Add("RegistDept", DeptID.Trim()); 
+                ht_Transfer.Add("RegistDept", this.txt_RegistDeptID.Text.Trim()); 
                 ht_Transfer.Add("ReceiveHospital", this.txt_ReceiveHospital.Text.Trim());
                 ht_Transfer.Add("RegistDoctor", DoctorID);
                 ht_Transfer.Add("ReceiveDate", this.txt_ReceiveDate.Text.Trim());
