@@ -94,6 +94,11 @@ INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALU
 GO
 
 -- issue 10
+INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('1', N'主任医师')
+INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('2', N'副主任医师')
+INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('3', N'主治医师')
+INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('4', N'医师')
+GO
 
 -- issue 11
 

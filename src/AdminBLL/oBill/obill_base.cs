@@ -17,15 +17,14 @@ namespace AdminBLL.oBill
             return BLL.DBSelect.SeletDataTable(new string[] { "G_B_Price_Class" }, new string[] { "ClassCode", "ClassName" }, where, "ClassCode", true);
         }
         /// <summary>
-        /// 医保类型及其费别（InsuranceType, FeeType）：医保类型的费别为逗号分隔的列表，与费别表逐一对应
+        /// 费别及其医保属性：各费别（G_B_Fee_Type）与其所属的医保类型（G_S_InsuranceType，费别为逗号分隔的列表；商保除外），自费等无医保类型的费别属性为空
         /// </summary>
         public static DataTable GetFeeTypeInur(string HospitalID)
         {
-            string[] tables = { "G_S_InsuranceType gsit inner join G_B_Fee_Type gbft on gbft.HospitalID=gsit.HospitalID and charindex(','+gbft.FeeType+',' , ','+gsit.FeeType+',')>0" };
-            string[] fields = { "gsit.InsuranceType", "gbft.FeeType", "gbft.InvoicePrintFlag", "gsit.ServerInt" };
+            string[] tables = { "G_B_Fee_Type gbft left join G_S_InsuranceType gsit on gsit.HospitalID=gbft.HospitalID and charindex(','+gbft.FeeType+',' , ','+gsit.FeeType+',')>0 and isnull(gsit.BIZInsuranceFlag,'0')<>'1'" };
+            string[] fields = { "gbft.FeeType", "isnull(gbft.InvoicePrintFlag,'') as InvoicePrintFlag", "isnull(gsit.InsuranceType,'') as InsuranceType", "isnull(gsit.OutpHandleFlag,'') as OutpHandleFlag", "isnull(gsit.ServerInt,'') as ServerInt" };
             ArrayList al = new ArrayList();
-            al.Add("gsit.HospitalID='" + HospitalID.Replace("'", "''") + "'");
-            al.Add("isnull(gsit.BIZInsuranceFlag,'0')<>'1'");
+            al.Add("gbft.HospitalID='" + HospitalID.Replace("'", "''") + "'");
             return BLL.DBSelect.SeletDataTable(tables, fields, al, "gbft.No", true);
         }
     }

@@ -10,13 +10,14 @@ namespace BLL.Admin
     public class Person
     {
         /// <summary>
-        /// 满足条件的职工：WorkerID, Name, DeptID, DeptIDServe, TitleGrade, job, HospitalID
+        /// 医务人员：条件可用 HospitalID、WorkerID、Name、DeptID（又名 DeptIDBelongTo，所属科室）、DeptIDServe、TitleGrade（又名 title，职称代码）、job；按工号排列
         /// </summary>
-        public static DataSet GetPersonInfo(ArrayList al)
+        public static DataSet GetPersonInfo(ArrayList conditions)
         {
+            string[] tables = { "(select HospitalID,WorkerID,Name,DeptID,DeptID as DeptIDBelongTo,DeptIDServe,TitleGrade,TitleGrade as title,job from G_B_Worker) w" };
+            string[] fields = { "WorkerID", "Name", "DeptID", "DeptIDBelongTo", "DeptIDServe", "TitleGrade", "title", "job", "HospitalID" };
             DataSet ds = new DataSet();
-            ds.Tables.Add(DBSelect.SeletDataTable(new string[] { "G_B_Worker" },
-                new string[] { "WorkerID", "Name", "DeptID", "DeptIDServe", "TitleGrade", "job", "HospitalID" }, al, "WorkerID", true));
+            ds.Tables.Add(DBSelect.SeletDataTable(tables, fields, conditions, "WorkerID", true));
             return ds;
         }
         /// <summary>
@@ -47,6 +48,16 @@ namespace BLL.Admin
         {
             DataSet ds = new DataSet();
             ds.Tables.Add(DAL.CBase.myDataTable(sql));
+            return ds;
+        }
+
+        /// <summary>
+        /// 职称字典：TitleCode, TitleName
+        /// </summary>
+        public static DataSet Get_G_S_Title()
+        {
+            DataSet ds = new DataSet();
+            ds.Tables.Add(DBSelect.SeletDataTable(new string[] { "G_S_Title" }, new string[] { "TitleCode", "TitleName" }, null, "TitleCode", true));
             return ds;
         }
     }
