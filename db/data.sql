@@ -60,6 +60,9 @@ GO
 -- issue 10
 
 -- issue 11
+INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oBILL', N'门诊收费发票生成原则', '1', N'1 按处方生成发票')
+INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'门诊医生可扣款的类型', '2', N'0 医技科室；1 药剂科室；2 医技药剂科室；3 所有科室')
+GO
 
 -- issue 12
 INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'报表模板路径', '~/Report', N'报表模板（.rdlc）所在的虚拟目录')

@@ -409,6 +409,155 @@ GO
 -- ===== 检查检验手术申请、会诊与转诊（issue 10） =====
 
 -- ===== 预交金扣款、费用确认与退费（issue 11） =====
+-- 门诊待收费处方主表（SourceFlag 12 病区取药、22 病区退药、32 婴儿费；ApplyNo/ApplyClass 申请单：1 检查、3 检验、5 手术）
+CREATE TABLE oBill_Recipe_Master_Temp (
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    RecipeNo varchar(20) NOT NULL,
+    PatientID varchar(20) NULL,
+    Name nvarchar(30) NULL,
+    Sex nvarchar(4) NULL,
+    FeeType nvarchar(30) NULL,
+    VisitDate datetime NULL,
+    OrderDept varchar(20) NULL,
+    OrderDoctor varchar(20) NULL,
+    SourceFlag int NULL,
+    ItemSet varchar(10) NULL,
+    ApplyNo varchar(20) NULL,
+    ApplyClass varchar(10) NULL,
+    CONSTRAINT PK_oBill_Recipe_Master_Temp PRIMARY KEY (HospitalID, VisitNo, RecipeNo)
+)
+GO
+-- 门诊待收费处方明细（扣费后保留，由 Prepay_Deduction 标记已扣费）
+CREATE TABLE oBill_Recipe_Detail_Temp (
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    RecipeNo varchar(20) NOT NULL,
+    RecipeSubNo int NOT NULL,
+    PriceClass varchar(10) NULL,
+    PriceCode varchar(30) NULL,
+    PriceName nvarchar(100) NULL,
+    PriceSpec nvarchar(50) NULL,
+    Unit nvarchar(20) NULL,
+    Price decimal(12, 4) NULL,
+    Amount decimal(12, 4) NULL,
+    Cost decimal(12, 2) NULL,
+    Fee decimal(12, 2) NULL,
+    PerformDept varchar(20) NULL,
+    InvoiceClass varchar(10) NULL,
+    ItemSet varchar(10) NULL,
+    CONSTRAINT PK_oBill_Recipe_Detail_Temp PRIMARY KEY (HospitalID, VisitNo, RecipeNo, RecipeSubNo)
+)
+GO
+-- 挂号类别：挂号费（Regist*）与诊查费（Clinic*）对应的价表项目
+CREATE TABLE Regist_Type (
+    HospitalID varchar(20) NOT NULL,
+    RegistType nvarchar(30) NOT NULL,
+    RegistClass varchar(10) NULL,
+    RegistCode varchar(30) NULL,
+    RegistSpec nvarchar(50) NULL,
+    RegistUnit nvarchar(20) NULL,
+    ClinicClass varchar(10) NULL,
+    ClinicCode varchar(30) NULL,
+    ClinicSpec nvarchar(50) NULL,
+    ClinicUnit nvarchar(20) NULL,
+    CONSTRAINT PK_Regist_Type PRIMARY KEY (HospitalID, RegistType)
+)
+GO
+-- 门诊发票项目分类
+CREATE TABLE G_B_oBill_Invoice_Class (
+    HospitalID varchar(20) NOT NULL,
+    ClassCode varchar(10) NOT NULL,
+    ClassName nvarchar(30) NOT NULL,
+    CONSTRAINT PK_G_B_oBill_Invoice_Class PRIMARY KEY (HospitalID, ClassCode)
+)
+GO
+-- 门诊医保结算主表（oBillID 对应 Regist_Visit.oBillID）与医保已登记的处方
+CREATE TABLE Insurance_Outp_Cost_Master (
+    HospitalID varchar(20) NOT NULL,
+    InsuranceNo varchar(30) NOT NULL,
+    oBillID varchar(20) NULL,
+    CONSTRAINT PK_Insurance_Outp_Cost_Master PRIMARY KEY (HospitalID, InsuranceNo)
+)
+GO
+CREATE TABLE Insurance_Outp_Cost_Detail (
+    HospitalID varchar(20) NOT NULL,
+    InsuranceNo varchar(30) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    RecipeNo varchar(20) NOT NULL,
+    CONSTRAINT PK_Insurance_Outp_Cost_Detail PRIMARY KEY (HospitalID, InsuranceNo, VisitNo, RecipeNo)
+)
+GO
+-- 预交金扣费：每张处方一笔。HandleType 1 已扣费、2 退费记录（ReturnDeductionNo 为原扣费单号）、3 已退费；
+-- HandleFlag0/1/2 各执行环节的处理标志；sourceFlag 1 为护士、医生个人模块扣费
+CREATE TABLE Prepay_Deduction (
+    HospitalID varchar(20) NOT NULL,
+    DeductionNo varchar(20) NOT NULL,
+    PatientID varchar(20) NULL,
+    VisitNo varchar(20) NULL,
+    RecipeNo varchar(20) NULL,
+    DeductionCost decimal(12, 2) NULL,
+    DeductionDate datetime NULL,
+    OperatorNo varchar(20) NULL,
+    HandleType int NULL,
+    ReturnDeductionNo varchar(20) NULL,
+    sourceFlag int NULL,
+    HandleFlag0 varchar(10) NULL,
+    HandleFlag1 varchar(10) NULL,
+    HandleFlag2 varchar(10) NULL,
+    InvoiceNo varchar(30) NULL,
+    CONSTRAINT PK_Prepay_Deduction PRIMARY KEY (HospitalID, DeductionNo)
+)
+GO
+-- 患者预交金账户
+CREATE TABLE Pat_PrePay (
+    HospitalID varchar(20) NOT NULL,
+    PatientID varchar(20) NOT NULL,
+    Balance decimal(12, 2) NOT NULL,
+    CONSTRAINT PK_Pat_PrePay PRIMARY KEY (HospitalID, PatientID)
+)
+GO
+-- 医保类型（FeeType 为逗号分隔的费别；OutpHandleFlag 门诊医保处理标志；ServerInt 医保接口服务）
+CREATE TABLE G_S_InsuranceType (
+    HospitalID varchar(20) NOT NULL,
+    InsuranceType nvarchar(30) NOT NULL,
+    FeeType nvarchar(200) NULL,
+    BIZInsuranceFlag varchar(10) NULL,
+    OutpHandleFlag varchar(10) NULL,
+    ServerInt varchar(200) NULL,
+    CONSTRAINT PK_G_S_InsuranceType PRIMARY KEY (HospitalID, InsuranceType)
+)
+GO
+-- 支付方式（UseRange 0 通用、1 门诊、2 住院）
+CREATE TABLE G_B_Pay_Type (
+    HospitalID varchar(20) NOT NULL,
+    PaymentType nvarchar(30) NOT NULL,
+    No int NULL,
+    UseRange varchar(10) NULL,
+    CONSTRAINT PK_G_B_Pay_Type PRIMARY KEY (HospitalID, PaymentType)
+)
+GO
+-- 收费员领用的票段（UseFlag 1 正在使用）
+CREATE TABLE G_B_Worker_Invoice (
+    HospitalID varchar(20) NOT NULL,
+    WorkerID varchar(20) NOT NULL,
+    SubSysID varchar(20) NOT NULL,
+    FirstNo varchar(20) NOT NULL,
+    LastNo varchar(20) NOT NULL,
+    CurrentNo varchar(20) NOT NULL,
+    UseFlag varchar(10) NULL,
+    CONSTRAINT PK_G_B_Worker_Invoice PRIMARY KEY (HospitalID, WorkerID, SubSysID, FirstNo)
+)
+GO
+-- 药房处方处理记录（配药时写入，HandleFlag 空为已配药、1 已发药、2 已退药）
+CREATE TABLE Drug_Presc_Record (
+    HospitalID varchar(20) NOT NULL,
+    VisitNo varchar(20) NOT NULL,
+    RecipeNo varchar(20) NOT NULL,
+    HandleFlag varchar(10) NULL,
+    CONSTRAINT PK_Drug_Presc_Record PRIMARY KEY (HospitalID, VisitNo, RecipeNo)
+)
+GO
 
 -- ===== 工作统计（issue 12） =====
 

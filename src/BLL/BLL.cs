@@ -40,6 +40,32 @@ namespace BLL
             return sb.Append("]}").ToString();
         }
 
+        /// <summary>
+        /// 医保前置服务（FCS）是否启用：参数“启用医保前置服务”为 1
+        /// </summary>
+        public static bool FCSEnabled()
+        {
+            ArrayList al = new ArrayList();
+            al.Add("ParaName='启用医保前置服务'");
+            al.Add("ParaValue='1'");
+            return ExitOrNot(new string[] { "G_B_Parameter" }, al);
+        }
+
+        /// <summary>
+        /// 医保组件服务（子系统 INSURDLL 的参数：服务名→组件路径）转为 JSON，无配置时为 null
+        /// </summary>
+        public static string GetInsurDLLServicesToJson(string HospitalID)
+        {
+            ArrayList al = new ArrayList();
+            al.Add("HospitalID='" + HospitalID.Replace("'", "''") + "'");
+            al.Add("upper(SubSysID)='INSURDLL'");
+            DataTable dt = DBSelect.SeletDataTable(new string[] { "G_B_Parameter" }, new string[] { "ParaName as ServiceName", "ParaValue as ServicePath" }, al, "ParaName", true);
+            if (dt.Rows.Count == 0)
+                return null;
+            dt.TableName = "InsurServices";
+            return DataTable2Json(dt);
+        }
+
         private static string JsonEscape(string s)
         {
             return s.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t");

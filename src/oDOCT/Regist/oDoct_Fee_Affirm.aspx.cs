@@ -10,10 +10,7 @@ using AjaxPro;
 using HisControl;
 using BLL.oBill;
 using BLL.Admin;
-using BLL.Citic;
-using BLL.Econ;
 using BLL;
-using BLL.CommonBLL;
 
 namespace oDOCT
 {

@@ -424,7 +424,7 @@ namespace oDOCT
                 }
             }
 
-            string sql = "";
+            string sql = objSrcGridView.SelectParameters["strSQL"].DefaultValue;
             string order = this.ViewState["SortExpression"].ToString();
             string orderType = this.ViewState["SortDirection"].ToString();
 

@@ -1,0 +1,58 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="oDOCT.oDoct_Fee_Affirm" %>
+<%@ Register Src="~/UserCtrl/TitleTool.ascx" TagName="TitleTool" TagPrefix="uc1" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server">
+    <meta charset="utf-8" />
+    <title>预交金扣款</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <uc1:TitleTool ID="TitleTool1" runat="server" />
+        <asp:HiddenField ID="hidHospitalID" runat="server" />
+        <asp:HiddenField ID="hidPatientID" runat="server" />
+        <asp:HiddenField ID="hidFlag" runat="server" />
+        <asp:HiddenField ID="hidModuleFlag" runat="server" />
+        <asp:HiddenField ID="h_FeeRight" runat="server" />
+        <asp:HiddenField ID="hidRegist" runat="server" />
+        <asp:HiddenField ID="h_System_Money" runat="server" />
+        <asp:HiddenField ID="h_InvoiceNoFlag" runat="server" />
+        <asp:HiddenField ID="h_InsurServiceList" runat="server" />
+        <asp:HiddenField ID="h_HISYBPath" runat="server" />
+        <asp:HiddenField ID="hidInvoiceNum" runat="server" />
+        <asp:HiddenField ID="hidDrugFlag" runat="server" />
+        <asp:HiddenField ID="hidItemFlag" runat="server" />
+        <asp:HiddenField ID="h_HaveInvoice" runat="server" />
+        <asp:HiddenField ID="h_FCSURL" runat="server" />
+        <asp:HiddenField ID="h_FCSUSEFlag" runat="server" />
+        <asp:HiddenField ID="h_More" runat="server" />
+        <asp:HiddenField ID="h_DoctorID" runat="server" />
+        <asp:HiddenField ID="h_DeptID" runat="server" />
+        <table>
+            <tr id="trSearchInfo" runat="server">
+                <td>就诊号：<asp:TextBox ID="txt_VisitNos" runat="server" />
+                    病人ID：<asp:TextBox ID="txt_PatientID" runat="server" />
+                    <asp:LinkButton ID="lb_Search" runat="server" Text="查询" OnClick="lb_Search_Click" /></td>
+            </tr>
+            <tr id="trSearchInfo2" runat="server">
+                <td>就诊日期：<asp:TextBox ID="txt_FirstVisitDate" runat="server" />至<asp:TextBox ID="txt_LastVisitDate" runat="server" />
+                    就诊号：<asp:TextBox ID="txt_FirstVisitNo" runat="server" />至<asp:TextBox ID="txt_LastVisitNo" runat="server" />
+                    费别：<asp:DropDownList ID="drop_FeeTypes" runat="server" />
+                    医生：<asp:TextBox ID="txt_OrderDoctor" runat="server" />
+                    科室：<asp:TextBox ID="txt_OrderDept" runat="server" />
+                    姓名：<asp:TextBox ID="txt_PatientNames" runat="server" /></td>
+            </tr>
+            <tr>
+                <td>费别：<asp:DropDownList ID="drop_FeeType" runat="server" />
+                    支付方式：<asp:DropDownList ID="drop_PayType" runat="server" />
+                    预交金余额：<input id="txt_InActMoney" type="text" runat="server" /></td>
+            </tr>
+            <tr>
+                <td>当前发票号：<asp:Label ID="lb_CurrentNo" runat="server" />
+                    起始号：<asp:Label ID="lb_FirstNo" runat="server" />
+                    终止号：<asp:Label ID="lb_LastNo" runat="server" /></td>
+            </tr>
+        </table>
+    </form>
+</body>
+</html>
