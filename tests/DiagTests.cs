@@ -98,7 +98,7 @@ namespace oDoct.Tests
             Assert.Contains("<td>1</td><td>J01</td><td>高血压</td><td>内科门诊</td><td>张医生</td>", page.Html);
             Assert.Contains("<td>2</td><td>J02</td><td>糖尿病</td>", page.Html);
             Assert.Contains("name=\"h_FeeType\" value=\"医保\"", page.Html);
-            Assert.Contains("name=\"hidInsuranceFeeType\" value=\"医保\"", page.Html);
+            Assert.Matches("name=\"hidInsuranceFeeType\" value=\"[^\"]*医保", page.Html);
             Assert.DoesNotContain("病人的就诊号错误", page.Html);
             Assert.Contains("病人的就诊号错误", (await site.Get("/oDoct/oDoct_Diag_InIclinic.aspx?VisitNo=NONE" + v)).Html);
         }

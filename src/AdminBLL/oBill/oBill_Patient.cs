@@ -27,5 +27,13 @@ namespace AdminBLL.oBill
                 throw new Exception("没有该卡号的患者！$GetPatByCard: CardNo=" + CardNo);
             return BLL.oDoct.oDoct_Operator.PatRow(dt.Rows[0]);
         }
+
+        /// <summary>
+        /// 按卡号读患者：病人ID|姓名|性别|出生日期|费别|民族|住址|卡号；无此卡的患者时抛出（Flag 调用者传 "0"，此处不用）
+        /// </summary>
+        public static string GetPatByCard(string CardNo, string Flag, string HospitalID)
+        {
+            return GetPatByCard(CardNo, Flag, HospitalID, "0");
+        }
     }
 }

@@ -27,5 +27,14 @@ namespace AdminBLL.oBill
             al.Add("gbft.HospitalID='" + HospitalID.Replace("'", "''") + "'");
             return BLL.DBSelect.SeletDataTable(tables, fields, al, "gbft.No", true);
         }
+        /// <summary>
+        /// 支付方式（G_B_Pay_Type）：Flag 1 门诊、2 住院，通用的（UseRange 0）总在其中
+        /// </summary>
+        public static DataTable GetPayType(ArrayList al, int Flag)
+        {
+            ArrayList where = new ArrayList(al);
+            where.Add("(UseRange='" + Flag + "' or isnull(UseRange,'0')='0')");
+            return BLL.DBSelect.SeletDataTable(new string[] { "G_B_Pay_Type" }, new string[] { "PaymentType", "No" }, where, "No", true);
+        }
     }
 }
