@@ -191,15 +191,7 @@ namespace oDoct.Tests
             Site.Sql($"delete from oDoct_Diag_Templet where TempletNo={no} delete from oDoct_Diag_Templet_Detail where TempletNo={no}");
         }
 
-        static async Task<string> Soap(string method, string xml)
-        {
-            using var http = new HttpClient { BaseAddress = new Uri(Site.BaseUrl), Timeout = TimeSpan.FromSeconds(120) };
-            var body = "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
-                       $"<{method} xmlns=\"http://tempuri.org/\"><xml>{WebUtility.HtmlEncode(xml)}</xml></{method}></soap:Body></soap:Envelope>";
-            var req = new HttpRequestMessage(HttpMethod.Post, "/oDoct/oDoct_Pat_FeeAndDiag.asmx") { Content = new StringContent(body, Encoding.UTF8, "text/xml") };
-            req.Headers.Add("SOAPAction", "\"http://tempuri.org/" + method + "\"");
-            return await (await http.SendAsync(req)).Content.ReadAsStringAsync();
-        }
+        static Task<string> Soap(string method, string xml) => new Site().Soap("/oDoct/oDoct_Pat_FeeAndDiag.asmx", method, xml);
 
         [Fact]
         public async Task FeeAndDiagServiceReturnsAPatientsHistory()

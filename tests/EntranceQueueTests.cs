@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -46,15 +45,8 @@ namespace oDoct.Tests
 
         static async Task<XmlDocument> Soap(Site site, string method, string xml)
         {
-            var client = (HttpClient)typeof(Site).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(site);
-            string body = "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><" + method
-                + " xmlns=\"http://tempuri.org/\"><xml>" + WebUtility.HtmlEncode(xml) + "</xml></" + method + "></soap:Body></soap:Envelope>";
-            var req = new HttpRequestMessage(HttpMethod.Post, "/oDoct/oDoct_C.asmx") { Content = new StringContent(body, Encoding.UTF8, "text/xml") };
-            req.Headers.Add("SOAPAction", "\"http://tempuri.org/" + method + "\"");
-            var r = await client.SendAsync(req);
             var doc = new XmlDocument();
-            doc.LoadXml(await r.Content.ReadAsStringAsync());
-            Assert.True(r.IsSuccessStatusCode, doc.OuterXml);
+            doc.LoadXml(await site.Soap("/oDoct/oDoct_C.asmx", method, xml));
             return doc;
         }
 

@@ -65,6 +65,18 @@ namespace oDoct.Tests
         }
 
         /// <summary>
+        /// 调用 ASMX 服务的方法（SOAP 1.1），方法的参数为一个 xml 串（本项目服务方法的形式）；返回应答正文
+        /// </summary>
+        public async Task<string> Soap(string path, string method, string xml)
+        {
+            string body = "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><" + method
+                + " xmlns=\"http://tempuri.org/\"><xml>" + WebUtility.HtmlEncode(xml) + "</xml></" + method + "></soap:Body></soap:Envelope>";
+            var req = new HttpRequestMessage(HttpMethod.Post, path) { Content = new StringContent(body, Encoding.UTF8, "text/xml") };
+            req.Headers.Add("SOAPAction", "\"http://tempuri.org/" + method + "\"");
+            return await (await client.SendAsync(req)).Content.ReadAsStringAsync();
+        }
+
+        /// <summary>
         /// 通过 SQL Server 替身执行 T-SQL（测试造数据、读回结果），返回第一个结果集
         /// </summary>
         public static DataTable Sql(string sql)
