@@ -13,8 +13,6 @@ namespace oDoct.Tests
 
         static string Key() => "A" + Guid.NewGuid().ToString("N")[..9];
 
-        static async Task<Site> Doctor() { var s = new Site(); await s.Login(); return s; }
-
         static int Count(string sql) => Convert.ToInt32(Site.Sql("select count(*) from " + sql).Rows[0][0]);
 
         /// <summary>造就诊 v 的一条检验、一条检查申请（各带医嘱 1/2 及其费用）与一条手术申请</summary>
@@ -31,7 +29,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task PageListsTheLabExamAndSurgeryRequestsOfTheVisit()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string v = Key(), other = Key();
             Seed(v); Seed(other);
             var html = (await s.Get($"/oDoct/oDoct_Apply.aspx?VisitNo={v}&PatientID=P{v}")).Html;
@@ -47,7 +45,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task DeletingLabAndExamRequestsRemovesThemWithTheirOrdersAndFees()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string v = Key();
             Seed(v);
             Assert.True((await s.Ajax(Type, "DelLisInfo", new { strLisNo = "L" + v, strHospitalID = "1", sParameter = "0" })).GetProperty("value").GetBoolean());
@@ -62,7 +60,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task CancellingLabAndExamRequestsMarksThemVoidByTheDoctor()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string v = Key();
             Seed(v, result: 1, bill: "1");
             Assert.True((await s.Ajax(Type, "CancelLAB", new { strLisNo = "L" + v, strHospitalID = "1", sParameter = "0" })).GetProperty("value").GetBoolean());
@@ -74,7 +72,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task DeletingASurgeryRequestRemovesIt()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string v = Key();
             Seed(v);
             var r = await s.Ajax(Type, "DeleteOperation", new { strPatientID = "P" + v, strAdmissionID = "0", strVisitNo = v, strApplyID = "O" + v, strHospitalID = "1" });
@@ -89,7 +87,7 @@ namespace oDoct.Tests
         [InlineData(0, "0", "3", 9)]
         public async Task DeletingIsRefusedOnceARequestIsUnderWay(int result, string bill, string orderFlag, int operStatus)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string v = Key();
             Seed(v, result, bill, orderFlag, operStatus);
             Assert.False((await s.Ajax(Type, "DelExamInfo", new { strExamNo = "E" + v, strHospitalID = "1", sParameter = "0" })).GetProperty("value").GetBoolean());
@@ -108,7 +106,7 @@ namespace oDoct.Tests
         [InlineData(9, "0", false)]
         public async Task CancellingFollowsTheExamBillingParameter(int result, string parameter, bool cancelled)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string v = Key();
             Seed(v, result);
             Assert.Equal(cancelled, (await s.Ajax(Type, "CancelExam", new { strExamNo = "E" + v, strHospitalID = "1", sParameter = parameter })).GetProperty("value").GetBoolean());

@@ -17,8 +17,6 @@ namespace oDoct.Tests
 
         static string Key() => Guid.NewGuid().ToString("N")[..8];
 
-        static async Task<Site> Doctor(string account = Site.Account) { var s = new Site(); await s.Login(account); return s; }
-
         /// <summary>张医生（1001，内科门诊）接诊的就诊；可会诊的科室 C{k} 及其主治医师 W{k}</summary>
         static string Seed(string k)
         {
@@ -43,7 +41,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task RequestedConsultationIsListedOnTheApplicationPage()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string k = Key(), v = Seed(k);
             var page = (await s.Get($"{Apply}?VisitNo={v}&PatientID=P{k}")).Html;
             Assert.Contains($"<option value=\"C{k}\">会诊科{k}</option>", page);
@@ -60,7 +58,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task RequestingTheSameDepartmentAgainReplacesTheRequest()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string k = Key(), v = Seed(k);
             Assert.Equal(" 操作成功！", await Request(s, v, Row("C" + k, "W" + k, "初次")));
             Assert.Equal(" 操作成功！", await Request(s, v, Row("C" + k, "", "修改") + "^" + Row("0102", "1002", "外科"), "1"));
@@ -72,7 +70,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task DoctorDeletesHisRequestAndListsTheDoctorsOfADepartment()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string k = Key(), v = Seed(k);
             await Request(s, v, Row("C" + k, "W" + k, ""));
             const string type = "Web.oDOCT.oDoct_ConsulApplication,Web";
@@ -86,10 +84,10 @@ namespace oDoct.Tests
         [Fact]
         public async Task ConsultedDoctorRepliesAndBothPagesShowTheConsultationDone()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string k = Key(), v = Seed(k);
             await Request(s, v, Row("0102", "1002", "请外科会诊"));
-            var d2 = await Doctor("doctor2");
+            var d2 = await Site.Doctor("doctor2");
             var page = (await d2.Get($"{Operate}?VisitNo={v}")).Html;
             Assert.Contains("<td>外科门诊</td><td>主治医师</td><td>2026-12-10</td><td>&nbsp;</td><td>李医生</td><td>未会诊</td>", page);
             Assert.Contains("onclick='Revert();'/>", page);
@@ -113,7 +111,7 @@ namespace oDoct.Tests
         [InlineData("", "请选择会诊意见！$ConsultRspFlag=", "", " 操作成功！")]
         public async Task ReplyRules(string flag, string first, string consultFlag, string second)
         {
-            var s = await Doctor("doctor2");
+            var s = await Site.Doctor("doctor2");
             string k = Key(), v = Seed(k);
             await Request(s, v, Row("0102", "1002", ""));
             Assert.Equal(first, await Reply(s, v, "0102", "1002", flag));
@@ -126,7 +124,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task ConsultedDoctorSeesTheRecordFilesHeHasCheckedOut()
         {
-            var s = await Doctor("doctor2");
+            var s = await Site.Doctor("doctor2");
             string k = Key(), v = Seed(k);
             int n = new Random().Next(100000000, 2000000000);
             Site.Sql($"insert into MR_File_Index (HospitalID,SerialNo,MRKey1,MrClass,VisitNo,AdmissionID,UsedState,CheckoutID) values ('1',{n},'K1{k}',2,'{v}',0,1,'1002') "
@@ -141,7 +139,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task TransferRecordIsFoundBySearchOnceAndRefusedTwice()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string k = Key(), v = Seed(k);
             var form = new System.Collections.Generic.Dictionary<string, string> { ["Flag"] = "2", ["VisitNo"] = v, ["HospitalID"] = "1", ["PatientID"] = "P" + k, ["Dept"] = "0101", ["WorkerID"] = "1001", ["ApplyDate"] = "2026-12-10" };
             Assert.Equal(" 操作成功！", (await s.PostBack("/oDoct/oDoct_ConsulApplication1.ashx", Blank, form)).Html);
@@ -158,7 +156,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task ConsultationChildPageOpens()
         {
-            var page = await (await Doctor()).Get("/oDoct/oDoct_Consultation_Child.aspx");
+            var page = await (await Site.Doctor()).Get("/oDoct/oDoct_Consultation_Child.aspx");
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains("id=\"form1\"", page.Html);
         }

@@ -40,13 +40,6 @@ namespace oDoct.Tests
             return c;
         }
 
-        static async Task<Site> Doctor(string account = Site.Account)
-        {
-            var site = new Site();
-            Assert.Equal(HttpStatusCode.Found, (await site.Login(account)).Status);
-            return site;
-        }
-
         static string Hidden(string html, string id) => WebUtility.HtmlDecode(Regex.Match(html, "id=\"" + id + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value);
 
         /// <summary>表格 grv 中含 key 的行：(行的开始标签, 各单元格文本)</summary>
@@ -75,7 +68,7 @@ namespace oDoct.Tests
                 + "insert into G_B_Worker_Invoice (HospitalID,WorkerID,SubSysID,FirstNo,LastNo,CurrentNo,UseFlag) select '1','1001','oBill','0001','0100','0002','1' where not exists (select 1 from G_B_Worker_Invoice where WorkerID='1001');"
                 + $"insert into G_S_InsuranceType (HospitalID,InsuranceType,FeeType,OutpHandleFlag,ServerInt) values ('1',N'医保{c.Id}',N'{c.Id}','1','S');"
                 + $"insert into G_B_Fee_Type (HospitalID,FeeType,No,InvoicePrintFlag) values ('1','{c.Id}',9,'0');");
-            var site = await Doctor(account);
+            var site = await Site.Doctor(account);
             var page = await site.Get($"/oDoct/oDoct_Fee_Affirm.aspx?PatientID={c.P}&VisitNo={c.V}&ModuleFlag=0");
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains("预交金扣款", page.Html);
@@ -101,7 +94,7 @@ namespace oDoct.Tests
         public async Task AjaxMethodsGiveTheBalanceAndWhetherTheRecipeIsAlreadyDeducted()
         {
             var c = Make();
-            var site = await Doctor();
+            var site = await Site.Doctor();
             await site.Get("/oDoct/oDoct_Fee_Affirm.aspx?PatientID=" + c.P);
             const string type = "oDOCT.oDoct_Fee_Affirm,Web";
             Assert.Equal("100.00", (await site.Ajax(type, "GetPrePayFee", new { PatientID = c.P, HospitalID = "1" })).GetProperty("value").GetString());
@@ -117,7 +110,7 @@ namespace oDoct.Tests
             Site.Sql(clear);
             try
             {
-                var site = await Doctor();
+                var site = await Site.Doctor();
                 var page = await site.Get("/oDoct/oDoct_Fee_Affirm.aspx?PatientID=x");
                 Assert.Equal("0", Hidden(page.Html, "h_FCSUSEFlag"));
                 Assert.Equal("", Hidden(page.Html, "h_InsurServiceList"));
@@ -134,7 +127,7 @@ namespace oDoct.Tests
         public async Task FeeAffirmDetailListsTodaysRecipesByModeWithTheirAttributes()
         {
             var c = Make();
-            var site = await Doctor();
+            var site = await Site.Doctor();
             var page = await site.Get("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.V);
             Assert.Equal(HttpStatusCode.OK, page.Status);
             var r1 = Row(page.Html, $"RecipeNo=\"{c.R1}\"");
@@ -175,7 +168,7 @@ namespace oDoct.Tests
             Site.Sql($"update G_B_Parameter set ParaValue='{para}' where ParaName=N'门诊医生可扣款的类型'");
             try
             {
-                var page = await (await Doctor()).Get("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.V);
+                var page = await (await Site.Doctor()).Get("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.V);
                 Assert.Equal(drug, Row(page.Html, $"RecipeNo=\"{c.R1}\"").Cells[0]);
                 Assert.Equal(exam, Row(page.Html, $"RecipeNo=\"{c.R2}\"").Cells[0]);
             }
@@ -189,7 +182,7 @@ namespace oDoct.Tests
             Site.Sql($"insert into Prepay_Deduction (HospitalID,DeductionNo,PatientID,VisitNo,RecipeNo,DeductionCost,DeductionDate,OperatorNo,HandleType,sourceFlag) values "
                 + $"('1','E{c.Id}','{c.P}','{c.V}','{c.R2}',5,getdate(),'1001',3,0),('1','F{c.Id}','{c.P}','{c.V}','{c.R3}',5,getdate(),'1002',1,0),('1','G{c.Id}','{c.P}','{c.V}','{c.R3}',5,getdate(),'1001',1,1),"
                 + $"('1','H{c.Id}','{c.P}','{c.V}','{c.R3}',5,dateadd(dd,-1,getdate()),'1001',1,0)");
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string url = $"/oDoct/oDoct_PrePay_Deduct_Detail.aspx?CardNo={c.C}&Name=病人{c.Id}&StartDate={DateTime.Now:yyyy-MM-dd}";
             var page = await site.Get(url);
             Assert.Equal(HttpStatusCode.OK, page.Status);
@@ -211,7 +204,7 @@ namespace oDoct.Tests
         public async Task RefeeDialogListsTheLinesOfTheDeduction()
         {
             var c = Make();
-            var page = await (await Doctor()).Get($"/oDoct/oDoct_PrePay_Deduct_ReFee.aspx?DeductionNo={c.D}&PatientID={c.P}&VisitNo={c.V}&RecipeNo={c.R1}");
+            var page = await (await Site.Doctor()).Get($"/oDoct/oDoct_PrePay_Deduct_ReFee.aspx?DeductionNo={c.D}&PatientID={c.P}&VisitNo={c.V}&RecipeNo={c.R1}");
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Equal("2", Hidden(page.Html, "h_System_Money"));
             Assert.Equal(2, Regex.Matches(page.Html, $"recipeno='{c.R1}'").Count);
@@ -227,7 +220,7 @@ namespace oDoct.Tests
             var c = Make();
             Site.Sql($"insert into Drug_Presc_Record (HospitalID,VisitNo,RecipeNo,HandleFlag) values ('1','{c.V}','{c.R1}',NULL),('1','{c.V}','{c.R2}','1'),('1','{c.V}','{c.R3}','2');"
                 + $"insert into Insurance_Outp_Cost_Detail (HospitalID,InsuranceNo,VisitNo,RecipeNo) values ('1','Y{c.Id}','{c.V}','{c.R2}')");
-            var site = await Doctor();
+            var site = await Site.Doctor();
             Assert.Equal($"{c.P}|病人{c.Id}|男||自费|||{c.C}", await Handler(site, new() { ["Flag"] = "1", ["CardNo"] = c.C }));
             Assert.Equal("没有该卡号的患者！", await Handler(site, new() { ["Flag"] = "14", ["CardNo"] = "none" + c.Id }));
             Assert.Equal($"处方：{c.R1},{c.R2} 已经配药或发药，不能退费。", await Handler(site, new() { ["Flag"] = "22", ["VisitNo"] = c.V, ["RecipeNos"] = $"{c.R1},{c.R2},{c.R3}" }));
@@ -245,7 +238,7 @@ namespace oDoct.Tests
         public async Task RefundReturnsTheDifferenceAndRedeductsTheRest(string info, string refund, decimal balance, string rows, decimal amount)
         {
             var c = Make();
-            var site = await Doctor();
+            var site = await Site.Doctor();
             Assert.Equal($"退费成功，退还预交金 {refund} 元。", await Handler(site, Refund(c, info)));
             Assert.Equal(balance, Site.Sql($"select Balance from Pat_PrePay where PatientID='{c.P}'").Rows[0][0]);
             var dt = Site.Sql($"select HandleType,DeductionCost,ReturnDeductionNo from Prepay_Deduction where PatientID='{c.P}'");
@@ -263,7 +256,7 @@ namespace oDoct.Tests
         public async Task RefundRefusesWrongAmounts(string info, string message)
         {
             var c = Make();
-            Assert.Equal(message, await Handler(await Doctor(), Refund(c, info)));
+            Assert.Equal(message, await Handler(await Site.Doctor(), Refund(c, info)));
             Assert.Equal(100m, Site.Sql($"select Balance from Pat_PrePay where PatientID='{c.P}'").Rows[0][0]);
             Assert.Equal("1", Site.Sql($"select HandleType from Prepay_Deduction where DeductionNo='{c.D}'").Rows[0][0].ToString());
         }

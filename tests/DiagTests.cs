@@ -39,14 +39,12 @@ namespace oDoct.Tests
             return no;
         }
 
-        static async Task<Site> Doctor() { var s = new Site(); await s.Login(); return s; }
-
         static string Col(string sql) => string.Join("|", Site.Sql(sql).Rows.Cast<DataRow>().Select(r => string.Join(",", r.ItemArray)));
 
         [Fact]
         public async Task DiagnoseHandlerNumbersSavesAndListsDiagnoses()
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string v = Visit();
             async Task<string> Post(Dictionary<string, string> f) { f["VisitNo"] = v; f["HospitalID"] = "1"; return (await site.PostBack("/oDoct/oDoct_Diagnose.ashx", Blank, f)).Html; }
 
@@ -75,7 +73,7 @@ namespace oDoct.Tests
         [InlineData("5", null, null)]   // 本科室出院诊断
         public async Task DiagnoseHandlerListsTempletsByScopeAndDischargeDiagnoses(string type, string dept, string doctor)
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string t = "范" + Guid.NewGuid().ToString("N").Substring(0, 8);
             int no = 0;
             if (dept != null) no = Templet(t, dept, doctor, t);
@@ -92,7 +90,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task DiagPaneShowsTheVisitsDiagnosesAndFeeType()
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string v = Visit(diags: new[] { "1:高血压", "2:糖尿病" });
             var page = await site.Get("/oDoct/oDoct_Diag_InIclinic.aspx?VisitNo=" + v);
             Assert.Contains("<td>1</td><td>J01</td><td>高血压</td><td>内科门诊</td><td>张医生</td>", page.Html);
@@ -109,7 +107,7 @@ namespace oDoct.Tests
         [InlineData(false, 1, "成功", 0)]
         public async Task DeletingADiagnosisKeepsTheLastOneForInsuredPatients(bool insur, int count, string answer, int left)
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string v = Visit(diags: new[] { "1:甲", "2:乙" }.Take(count).ToArray());
             var r = await site.Ajax("Web.oDOCT.WebForm1,Web", "oDoctDiag_Delete", new { VisitNo = v, DiagNo = "1", InsurFlag = insur });
             Assert.Equal(answer, r.GetProperty("value").GetString());
@@ -122,7 +120,7 @@ namespace oDoct.Tests
         [InlineData("/oDoct/oDoct_VisitExtenData.aspx", "txt_TimeStart")]
         public async Task ShellPagesOpenForADoctor(string path, string text)
         {
-            var page = await (await Doctor()).Get(path);
+            var page = await (await Site.Doctor()).Get(path);
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains(text, page.Html);
         }
@@ -130,7 +128,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task DiagSelReturnsTheTickedTempletsDiagnosesAndOpensADetail()
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string t = "选" + Guid.NewGuid().ToString("N").Substring(0, 8);
             int no = Templet(t, "0101", "1001", "肺炎", "支气管炎");
             int other = Templet(t + "科", "0101", "", "鼻炎");
@@ -156,7 +154,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task DiagMaintenanceEditsAndDeletesATemplet()
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string t = "维" + Guid.NewGuid().ToString("N").Substring(0, 8);
             int no = Templet(t, "0101", "", "胆囊炎");
             var page = await site.Get("/ClinicBase/ClinicBase_DiagMaintenance.aspx");
@@ -238,7 +236,7 @@ namespace oDoct.Tests
         [InlineData("昨天", "日期时间格式错误：昨天", 0)]
         public async Task ExtenDataHandlerSavesTheFeverScreening(string start, string answer, int rows)
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string v = Visit();
             var r = await site.PostBack("/oDoct/oDoct_VisitExtenData_Add.ashx", Blank, new()
             { ["PatientID"] = v, ["VisitNo"] = v, ["HeatStartDate"] = start, ["VisitHeat"] = "38.5", ["LaxDesc"] = "正常", ["ContactDesc"] = "无", ["Memo"] = "", ["OperatorNo"] = "1001", ["HospitalID"] = "1", ["Flag"] = "Add" });
@@ -249,7 +247,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task OutpatientLogListsTheDoctorsVisitsWithSymptoms()
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string v = Visit(date: "2031-01-02 10:00", diags: new[] { "1:胃炎" }), bare = Visit(date: "2031-01-02 11:00");
             Site.Sql($"insert into oDoct_VisitSymptom (HospitalID,VisitNo,SerialNo,SymptomName,SymptomDesc) values ('1','{v}',1,N'腹痛',N'一天')");
             Site.Sql($"insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderText,OrderFlag) values ('1','{v}',1,1,N'奥美拉唑','1')");
@@ -272,7 +270,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task PreVisitListsThePatientsOtherFinishedVisits()
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string p = "P5" + Guid.NewGuid().ToString("N").Substring(0, 8);
             string cur = Visit(p), done = Visit(p, "6", diags: new[] { "1:痛风" }), open = Visit(p, "2");
             var page = await site.Get($"/oDoct/oDoct_Templet_PreVisit.aspx?PatientID={p}&VisitNo={cur}");
@@ -288,7 +286,7 @@ namespace oDoct.Tests
             string d = "原" + Guid.NewGuid().ToString("N").Substring(0, 8), v = Visit("", "3", "1990-01-01", "1:" + d);
             try
             {
-                var page = await (await Doctor()).Get("/oDoct/oDoct_SelectOriginalVisit.aspx");
+                var page = await (await Site.Doctor()).Get("/oDoct/oDoct_SelectOriginalVisit.aspx");
                 Assert.Matches($"<td>内科门诊</td><td>1001</td><td>已就诊</td><td>[^<]*1990[^<]*</td><td>{d}</td>", page.Html);
             }
             finally { Site.Sql($"delete from Regist_Visit where VisitNo='{v}'"); }

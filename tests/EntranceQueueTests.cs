@@ -21,13 +21,6 @@ namespace oDoct.Tests
         static readonly string Today = DateTime.Now.ToString("yyyy-MM-dd");
         static readonly Site.Page Empty = new(HttpStatusCode.OK, "", "");
 
-        static async Task<Site> Doctor(string account = Site.Account)
-        {
-            var site = new Site();
-            await site.Login(account);
-            return site;
-        }
-
         static Task<Site.Page> Post(Site site, string path, Dictionary<string, string> form) => site.PostBack(path, Empty, form);
 
         /// <summary>就诊记录（今日），可带分诊队列行</summary>
@@ -57,7 +50,7 @@ namespace oDoct.Tests
         [InlineData("/oDoct/oDoct_Index_New.aspx", "value=\",医嘱,\"")]
         public async Task ShellPagesOpenForADoctor(string path, string text)
         {
-            var page = await (await Doctor()).Get(path);
+            var page = await (await Site.Doctor()).Get(path);
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains(text, page.Html);
         }
@@ -67,7 +60,7 @@ namespace oDoct.Tests
         {
             string st = U("S"), rid = U("R");
             Site.Sql($"insert into oDisp_Doctor_Station (HospitalID,Doctor,TimeSlice,Station,RegistID) values ('1','1001',N'上午',N'{st}','{rid}')");
-            var page = await (await Doctor()).Get("/oDoct/oDoct_Entrance.aspx");
+            var page = await (await Site.Doctor()).Get("/oDoct/oDoct_Entrance.aspx");
             Assert.Contains($"value=\"{st}\"", page.Html);
             Assert.Contains($"value=\"{rid}\"", page.Html);
             Assert.Contains("value=\"下午\"", page.Html);
@@ -84,7 +77,7 @@ namespace oDoct.Tests
                 Site.Sql($"insert into Regist_Sche_Doctor (HospitalID,Doctor,RegistDate,TimeSlice,RegistID,ClassCode) values ('1','1002','{Today}',N'下午','{rid}','A')");
             else // 无当日医生排班时取科室周排班
                 Site.Sql($"delete from Regist_Sche_Doctor where Doctor='1002';insert into Regist_Sche_Dept (HospitalID,Dept,WeekDay,TimeSlice,RegistID) values ('1','0102','{DateTime.Now.DayOfWeek}',N'晚上','{rid}')");
-            var page = await (await Doctor("doctor2")).Get("/oDoct/oDoct_Entrance.aspx?EntranceFlag=2");
+            var page = await (await Site.Doctor("doctor2")).Get("/oDoct/oDoct_Entrance.aspx?EntranceFlag=2");
             Assert.Contains($"value=\"{rid}\"", page.Html);
             Assert.Contains(doctorSchedule ? "value=\"下午\"" : "value=\"晚上\"", page.Html);
         }
@@ -96,7 +89,7 @@ namespace oDoct.Tests
         {
             string rid = U("D");
             Site.Sql($"insert into Regist_ID_Dict (HospitalID,RegistID,RegistName,Dept,DirectFlag) values ('1','{rid}',N'直接','0101','1')");
-            var page = await (await Doctor()).Get("/oDoct/oDoct_Entrance.aspx?EntranceFlag=" + flag);
+            var page = await (await Site.Doctor()).Get("/oDoct/oDoct_Entrance.aspx?EntranceFlag=" + flag);
             Assert.Contains($"value=\"{button}\"", page.Html);
             Assert.Equal(flag == "3", page.Html.Contains($"value=\"{rid}\""));
             Assert.Contains($"name=\"h_EntranceFlag\" value=\"{flag}\"", page.Html);
@@ -110,7 +103,7 @@ namespace oDoct.Tests
             string st = U("S"), rid = U("R");
             Site.Sql($"insert into oDisp_Doctor_Station (HospitalID,Doctor,TimeSlice,Station,RegistID) values ('1','1001',N'上午',N'{st}','{rid}')");
             Site.Sql($"insert into Regist_ID_Dict (HospitalID,RegistID,RegistName,Dept,DirectFlag) values ('1','{rid}',N'直接','0101','1')");
-            var site = await Doctor();
+            var site = await Site.Doctor();
             var entrance = await site.Get("/oDoct/oDoct_Entrance.aspx?EntranceFlag=" + flag);
             var fields = flag == "1" ? new Dictionary<string, string> { ["drop_TimeSlice"] = "上午", ["drop_Station"] = st, ["drop_RegistID"] = rid }
                 : new Dictionary<string, string> { ["drop_DirectRegistID"] = rid };
@@ -130,7 +123,7 @@ namespace oDoct.Tests
         [InlineData("/oDoct/oDoct_Index.aspx?EntranceFlag=4", "会诊就诊", "oDoct_PatientQueue.aspx?EntranceFlag=4&\"", "0")]
         public async Task WorkstationByQueryStringForReferralAndConsultation(string path, string title, string src, string feeRight)
         {
-            var site = await Doctor(feeRight == "1" ? "doctor" : "doctor2");
+            var site = await Site.Doctor(feeRight == "1" ? "doctor" : "doctor2");
             var page = await site.Get(path);
             Assert.Contains(title, page.Html);
             Assert.Contains(src, page.Html);
@@ -145,7 +138,7 @@ namespace oDoct.Tests
         {
             string st = U("S"), slice = U("T");
             Site.Sql($"insert into oDisp_Doctor_Station (HospitalID,Doctor,TimeSlice,Station,RegistID) values ('1','1001',N'{slice}',N'{st}','R1')");
-            var site = await Doctor();
+            var site = await Site.Doctor();
             var page = await Post(site, "/oDoct/oDoct_EntranceHandler.ashx", new() { ["TimeSlice"] = slice });
             Assert.Equal("{\"RegistStation\":[{\"Station\":\"" + st + "\",\"RegistID\":\"R1\"}]}", page.Html);
             Assert.Equal("", (await Post(site, "/oDoct/oDoct_EntranceHandler.ashx", new() { ["TimeSlice"] = U("N") })).Html);
@@ -166,7 +159,7 @@ namespace oDoct.Tests
             Site.Sql($"insert into oDisp_Doctor_Station (HospitalID,Doctor,TimeSlice,Station,RegistID) values ('1','1001',N'上午',N'{st}','{rid}')");
             Site.Sql($"insert into Regist_Sche_Doctor (HospitalID,Doctor,RegistDate,TimeSlice,RegistID,ClassCode) values ('1','{rid}','{Today}',N'上午','{rid}','B')");
             Site.Sql($"insert into Regist_ID_Dict (HospitalID,RegistID,RegistName,Dept,DirectFlag) values ('1','{rid}',N'直接','0102','1')");
-            var page = await Post(await Doctor(), "/oDoct/oDoct_Time_New.ashx?type=" + type, new()
+            var page = await Post(await Site.Doctor(), "/oDoct/oDoct_Time_New.ashx?type=" + type, new()
             { ["Flag"] = flag, ["DoctorID"] = rid, ["TimeStart"] = Today, ["TimeEnd"] = Today });
             Assert.Contains(expected.Replace("{st}", st).Replace("{rid}", rid).Replace("{today}", Today), page.Html);
         }
@@ -192,7 +185,7 @@ namespace oDoct.Tests
             string v = Visit(registID: rid, queue: flag == "1" ? st : null);
             if (flag == "4")
                 Site.Sql($"delete from oDoct_Consultation where RequiredDoctor='1002';insert into oDoct_Consultation (HospitalID,VisitNo,SerialNo,RequiredDept,RequiredDoctor,RequiredDate,ApplyDoctor) values ('1','{v}',1,'0102','1002',getdate(),'1001')");
-            var page = await (await Doctor(flag == "4" ? "doctor2" : "doctor")).Get($"/oDoct/oDoct_PatientQueue.aspx?EntranceFlag={flag}&Station={st}&VisitDate={Today}&TimeSlice=上午&RegistID={rid}");
+            var page = await (await Site.Doctor(flag == "4" ? "doctor2" : "doctor")).Get($"/oDoct/oDoct_PatientQueue.aspx?EntranceFlag={flag}&Station={st}&VisitDate={Today}&TimeSlice=上午&RegistID={rid}");
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains($"VisitNo=\"{v}\"", page.Html);
             Assert.Contains(flag == "4" ? "张医生" : "患者" + v, page.Html);
@@ -203,7 +196,7 @@ namespace oDoct.Tests
         {
             string rid = U("R");
             string waiting = Visit(registID: rid), done = Visit("6", "1001", rid);
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string path = $"/oDoct/oDoct_PatientQueue.aspx?EntranceFlag=2&VisitDate={Today}&TimeSlice=上午&RegistID={rid}";
             var page = await site.Get(path);
             Assert.Contains(waiting, page.Html);
@@ -217,7 +210,7 @@ namespace oDoct.Tests
         public async Task PatientQueueSortsByAGridColumnAndGivesTheServerTime()
         {
             string rid = U("R"), a = Visit(registID: rid), b = Visit(registID: rid);
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string path = $"/oDoct/oDoct_PatientQueue.aspx?EntranceFlag=2&VisitDate={Today}&TimeSlice=上午&RegistID={rid}";
             var page = await site.Get(path);
             foreach (bool asc in new[] { true, false })
@@ -232,7 +225,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task StartingCancellingAndFinishingAVisit()
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string st = U("S"), v = Visit(queue: st);
             var f = new Dictionary<string, string> { ["Flag"] = "1", ["VisitNo"] = v, ["EntranceFlag"] = "1" };
             Assert.Equal("", (await Post(site, "/oDoct/oDoct_OperatorHandler.ashx", f)).Html);
@@ -260,7 +253,7 @@ namespace oDoct.Tests
             string v = doctor == "nosuch" ? "NOSUCH" : Visit(status, doctor);
             if (flag == "6")
                 Site.Sql($"insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo) values ('1','{v}',1,1)");
-            var page = await Post(await Doctor(), "/oDoct/oDoct_OperatorHandler.ashx", new() { ["Flag"] = flag, ["VisitNo"] = v, ["EntranceFlag"] = "2" });
+            var page = await Post(await Site.Doctor(), "/oDoct/oDoct_OperatorHandler.ashx", new() { ["Flag"] = flag, ["VisitNo"] = v, ["EntranceFlag"] = "2" });
             Assert.Equal(message, page.Html);
             if (v != "NOSUCH") Assert.Equal(status, Status(v));
         }
@@ -272,7 +265,7 @@ namespace oDoct.Tests
         [InlineData("12", "1", "30.00", "预交金余额不足！余额30.00，本次费用40.00", "30.00")]
         public async Task FinishingDeductsTheVisitsFeesFromThePrepayment(string flag, string prePay, string balance, string answer, string left)
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string v = Visit("4", "1001");
             Site.Sql($"insert into Pat_PrePay (HospitalID,PatientID,Balance) values ('1','{v}',{balance})");
             Site.Sql($"insert into oDoct_Fee_Detail (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderItemNo,Fee,FeeFlag) values ('1','{v}',1,1,1,25,'0'),('1','{v}',1,1,2,15,null),('1','{v}',1,1,3,9,'1')");
@@ -286,12 +279,12 @@ namespace oDoct.Tests
         [Fact]
         public async Task DirectVisitRegistrationCreatesThePatientAndTheVisit()
         {
-            var page = await Post(await Doctor(), "/oDoct/oDoct_OperatorHandler.ashx", new()
+            var page = await Post(await Site.Doctor(), "/oDoct/oDoct_OperatorHandler.ashx", new()
             { ["Flag"] = "13", ["str"] = "|王五|女|40", ["RegistID"] = "R13", ["FeeType"] = "自费", ["Birthday"] = "1986-02-03", ["Nation"] = "汉族", ["Address"] = "北京" });
             Assert.StartsWith("Z", page.Html);
             var r = Site.Sql($"select v.RegistStatus,v.Doctor,v.RegistID,p.Name,p.Address from Regist_Visit v inner join Pat_Master_Info p on p.PatientID=v.PatientID where v.VisitNo='{page.Html}'").Rows[0];
             Assert.Equal("1|1001|R13|王五|北京", string.Join("|", r.ItemArray));
-            page = await Post(await Doctor(), "/oDoct/oDoct_OperatorHandler.ashx", new()
+            page = await Post(await Site.Doctor(), "/oDoct/oDoct_OperatorHandler.ashx", new()
             { ["Flag"] = "13", ["str"] = "|||", ["RegistID"] = "R13", ["FeeType"] = "", ["Birthday"] = "", ["Nation"] = "", ["Address"] = "" });
             Assert.Equal("请输入患者姓名！", page.Html);
         }
@@ -305,7 +298,7 @@ namespace oDoct.Tests
         {
             string p = U("P"), card = U("C");
             Site.Sql($"insert into Pat_Master_Info (HospitalID,PatientID,CardNo,Name,Sex,Birthday,FeeType,Nation,Address) values ('1','{p}','{card}',N'赵六',N'男','1980-01-02',N'医保',N'汉族',N'上海')");
-            var page = await Post(await Doctor(), "/oDoct/oDoct_OperatorHandler.ashx", new() { ["Flag"] = flag, [key] = value.Replace("{p}", p).Replace("{card}", card) });
+            var page = await Post(await Site.Doctor(), "/oDoct/oDoct_OperatorHandler.ashx", new() { ["Flag"] = flag, [key] = value.Replace("{p}", p).Replace("{card}", card) });
             Assert.Equal(expected.Replace("{p}", p).Replace("{card}", card), page.Html);
         }
 
@@ -319,7 +312,7 @@ namespace oDoct.Tests
             feeType = feeType.Replace("{c}", c);
             Site.Sql($"insert into G_B_Fee_Type (HospitalID,FeeType,No,PriceNumerator,PriceDenominator) values ('1','{c}',99,1,2)");
             Site.Sql($"insert into Price_List (HospitalID,Class,Code,Name,Specification,Unit,Price,PerformDept) values ('1','C','{c}',N'血常规',N'次',N'次',20,'0301')");
-            var page = await Post(await Doctor(), "/oDoct/oDoct_OperatorHandler.ashx", new()
+            var page = await Post(await Site.Doctor(), "/oDoct/oDoct_OperatorHandler.ashx", new()
             { ["Flag"] = "10", ["DefaultID"] = "C", ["IDClass"] = feeType == "无此项" ? "NOITEM" : c, ["FeeType"] = feeType });
             Site.Sql($"delete from G_B_Fee_Type where FeeType='{c}'");
             Assert.Equal(expected.Replace("{c}", c), page.Html);
@@ -328,7 +321,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task ServiceGivesPageDataPatientInfoAndVisitOrders()
         {
-            var site = await Doctor();
+            var site = await Site.Doctor();
             var data = await Soap(site, "GetPageData", "<root/>");
             Assert.Equal("1", data.SelectSingleNode("//root/feeright").InnerText);
             Assert.Equal("1001", data.SelectSingleNode("//root/workerid").InnerText);
@@ -354,7 +347,7 @@ namespace oDoct.Tests
             foreach (var v in new[] { a, b })
                 Site.Sql($"insert into oDoct_Consultation (HospitalID,VisitNo,SerialNo,RequiredDept,RequiredDoctor,RequiredDate) values ('1','{v}',1,'0101','1001',getdate())");
             string where = flag == "1" ? $"oDisp_Pat_Queue.RegistID='{rid}'" : $"Regist_Visit.RegistID='{rid}'";
-            var doc = await Soap(await Doctor(), "GetoPatList",
+            var doc = await Soap(await Site.Doctor(), "GetoPatList",
                 $"<root><entrflag>{flag}</entrflag><orderfield>Regist_Visit.VisitNo</orderfield><ordertype>desc</ordertype><pageindex>2</pageindex><pagesize>1</pagesize><where>{WebUtility.HtmlEncode(where)}</where></root>");
             Assert.Equal("2", doc.SelectSingleNode("//root/tpage").InnerText);
             var pats = doc.SelectNodes("//root/pat");
@@ -368,7 +361,7 @@ namespace oDoct.Tests
         {
             string v = Visit("4", "1001");
             Site.Sql($"insert into oDoct_Diag (HospitalID,VisitNo,DiagNo,DiagCode,DiagDesc) values ('1','{v}',1,'I10',N'高血压')");
-            var doc = await Soap(await Doctor(), "GetoChronicXml", $"<root><visitno>{v}</visitno><patientid>{v}</patientid></root>");
+            var doc = await Soap(await Site.Doctor(), "GetoChronicXml", $"<root><visitno>{v}</visitno><patientid>{v}</patientid></root>");
             Assert.Equal("示例人民医院", doc.SelectSingleNode("//root/hospital").InnerText);
             Assert.Equal("张医生", doc.SelectSingleNode("//root/doctor").InnerText);
             Assert.Equal("I10", doc.SelectSingleNode("//root/diags/diag/@code").Value);

@@ -18,8 +18,6 @@ namespace oDoct.Tests
 
         static string Key(string prefix = "H") => prefix + Guid.NewGuid().ToString("N")[..8];
 
-        static async Task<Site> Doctor() { var s = new Site(); await s.Login(); return s; }
-
         static string Url(string pid, string visitNo = "", string extra = "") => App + "?PatientID=" + pid + "&Name=" + Uri.EscapeDataString("王五") + "&Sex="
             + Uri.EscapeDataString("男") + "&FeeType=" + Uri.EscapeDataString("自费") + "&VisitNo=" + visitNo + "&Birthday=1980-02-03" + extra;
 
@@ -53,7 +51,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task FilingARequestForANewPatientStoresTheRequestAndThePatient()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Key(), visit = Key("V");
             Site.Sql($"insert into oDoct_Diag (HospitalID,VisitNo,DiagNo,DiagCode,DiagDesc) values ('1','{visit}',1,'J18',N'肺炎')");
             string url = Url(pid, visit);
@@ -77,7 +75,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task AnExistingPatientFillsTheFormAndKeepsOneMasterRow()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Key();
             Site.Sql($"insert into Pat_Master_Info (HospitalID,PatientID,InpNo,Name,Sex,Birthday,Country,Native,Nation,CertificateNo,Address,FeeType) "
                 + $"values ('1','{pid}','Z77',N'钱七',N'女','1990-05-06','156','310000','03','310101199005060022',N'淮海路',N'医保')");
@@ -95,7 +93,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task DeletingRemovesTheLatestRequestOfThePatient()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Key();
             SeedApply(pid); SeedApply(pid);
             var page = await s.Get(Url(pid));
@@ -111,7 +109,7 @@ namespace oDoct.Tests
         [InlineData("1", true)]
         public async Task DirectAdmissionIsOfferedOnlyWhenTheParameterAllowsIt(string value, bool shown)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             Parameter(value);
             Assert.Equal(shown, (await s.Get(Url(Key()))).Html.Contains("id=\"rbtnInHos\""));
         }
@@ -121,7 +119,7 @@ namespace oDoct.Tests
         [InlineData("&ApplyNo=1")]
         public async Task AdmittingAtOnceRegistersTheAdmissionAndThePatientIsThenInHospital(string applyNo)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Key();
             Parameter("1");
             var page = await s.Get(Url(pid, "", applyNo));
@@ -141,7 +139,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task SavingAgainstARequestFiledMeanwhileIsRefused()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Key();
             var page = await s.Get(Url(pid));
             SeedApply(pid);
@@ -153,7 +151,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task AFieldWithACommaSendsToTheErrorPageAndStoresNothing()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Key();
             var done = await Save(s, Url(pid), await s.Get(Url(pid)), address: "人民路,1号");
             Assert.Equal(HttpStatusCode.Redirect, done.Status);
@@ -165,7 +163,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task AdmittingAPatientAdmittedMeanwhileIsRefused()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Key();
             Parameter("1");
             var page = await s.Get(Url(pid));
@@ -185,7 +183,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task HandlerFilesABedApplicationAndDeletesTheLastOne()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Key();
             Assert.Equal(" 操作成功！", (await Post(s, pid, "0")).Html);
             Assert.Equal("孙八|危|0902|2024-03-04", string.Join("|", Site.Sql($"select Name,IllnessState,ApplyDept,convert(varchar(10),OperateDate,120) from Pat_Apply_Bed where PatientID='{pid}'").Rows[0].ItemArray));
@@ -196,7 +194,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task HandlerRegistersAnInHospitalRowInTheDoctorsDepartment()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Key();
             Assert.Equal(" 操作成功！", (await Post(s, pid, "1")).Html);
             Assert.Equal("0101|危|孙九", string.Join("|", Site.Sql($"select Dept,IllnessState,Guarantor from Pat_In_Hospital where PatientID='{pid}'").Rows[0].ItemArray));
@@ -207,7 +205,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task HandlerWritesTheDatabaseErrorAndStoresNothing()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Key();
             var r = await Post(s, pid, "0", birthday: "not a date");
             Assert.DoesNotContain("操作成功", r.Html);
@@ -218,7 +216,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task WardsOfADepartmentComeFromTheMap()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string dept = Key("D");
             Site.Sql($"insert into G_B_Dept_Ward (HospitalID,DeptCode,WardCode) values ('1','{dept}','0911') insert into G_B_Dept_Ward (HospitalID,DeptCode,WardCode) values ('1','{dept}','0912')");
             var r = await s.Ajax("Web.oDOCT.oDoct_hosApplication,Web", "GetWard_DeptID", new { DeptID = dept, HospitalID = "1" });
@@ -231,7 +229,7 @@ namespace oDoct.Tests
         [InlineData(false)]
         public async Task PatientRequestsAreListedByIdOrByNameAndSex(bool byId)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Key(), name = Key("名");
             SeedApply(pid, name);
             string q = byId ? "PatientID=" + pid : "Name=" + Uri.EscapeDataString(name) + "&Sex=" + Uri.EscapeDataString("女");
@@ -245,7 +243,7 @@ namespace oDoct.Tests
         [InlineData("WardCode")]
         public async Task BedApplicationsAreFilteredByDepartmentOrWard(string filter)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string code = Key("C"), mine = Key("甲"), other = Key("乙");
             if (filter == "Dept") { SeedApply(Key(), mine, dept: code); SeedApply(Key(), other); }
             else { SeedApply(Key(), mine, ward: code); SeedApply(Key(), other); }
@@ -257,7 +255,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task BedApplicationsPageOnToTheNextPage()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string ward = Key("P");
             for (int i = 0; i < 16; i++) SeedApply(Key(), "第" + i + "人", ward: ward);
             string url = "/oDoct/oDoct_HosApplyBedSel.aspx?WardCode=" + ward;
@@ -275,7 +273,7 @@ namespace oDoct.Tests
         [InlineData("", new[] { "A", "B" })]
         public async Task FreeBedsAreCountedPerWard(string by, string[] shown)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string k = Key("W"), dept = k + "D";
             Site.Sql($"insert into G_B_Dept (HospitalID,DeptID,DeptName,ClinicFlag) values ('1','{k}A',N'{k}甲病区','3') insert into G_B_Dept_Ward (HospitalID,DeptCode,WardCode) values ('1','{dept}','{k}A') "
                 + $"insert into Bed_List (HospitalID,WardCode,BedNo,BedState) values ('1','{k}A','1','0') insert into Bed_List (HospitalID,WardCode,BedNo,BedState) values ('1','{k}A','2','1') "
@@ -290,7 +288,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task AdmissionInfoPageOpensForADoctor()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var page = await s.Get("/oDoct/oDoct_Pat_Admission_Info.aspx");
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains("id=\"form1\"", page.Html);

@@ -17,8 +17,6 @@ namespace oDoct.Tests
         static readonly Random Rnd = new Random();
         static string Uid(string p) { lock (Rnd) return p + Rnd.Next(10000000, 99999999); }
 
-        static async Task<Site> Doctor() { var s = new Site(); await s.Login(); return s; }
-
         /// <summary>就诊（费别自费，就诊日期为 daysAgo 天前）与患者</summary>
         static string Visit(string pid, int daysAgo = 0, string feeType = "自费")
         {
@@ -63,7 +61,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task OrderPageOpensWithVisitNumbersAndDictionaries()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Uid("P"), vn = Visit(pid);
             Order(vn, pid, 1, "1", "4");
             var page = await s.Get("/oDoct/oDoct_Order_Add.aspx?VisitNo=" + vn);
@@ -78,7 +76,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task SaveOrderWritesOrdersAndFeesOnceAndRegistersThePassCheck()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Uid("P"), vn = Visit(pid);
             string order = $"{vn},{pid},1,1,1,A,D01,阿莫西林,0.25g,2,盒,0.5,g,口服,3,日,bid,2,1,日,0101,0101,1001,1,1,|";
             string fee = $"{vn},{pid},1,1,1,1,1,A,D01,阿莫西林,0.25g,盒,12.5,2,25,25,0101,|";
@@ -94,7 +92,7 @@ namespace oDoct.Tests
         [InlineData("1", true, "已收费")]
         public async Task OnlyNewUnchargedOrdersAreChangedOrDeleted(string flag, bool charged, string expected)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Uid("P"), vn = Visit(pid);
             Order(vn, pid, 1, flag);
             Order(vn, pid, 2, flag);
@@ -108,7 +106,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task SaveUpdateOrderRecipeReplacesTheWholeRecipe()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Uid("P"), vn = Visit(pid);
             Order(vn, pid, 1, "1");
             Order(vn, pid, 2, "1");
@@ -120,7 +118,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task DetailGridShowsStatesAndCancelUndoesTheVoiding()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Uid("P"), vn = Visit(pid);
             Order(vn, pid, 1, "6", "1");
             Order(vn, pid, 2, "3", "2");
@@ -144,7 +142,7 @@ namespace oDoct.Tests
         [InlineData("deductVoid", "0")]
         public async Task ValidReFeeTellsWhetherTheRecipeIsCharged(string how, string expected)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Uid("P"), vn = Visit(pid);
             if (how == "charge") Charge(vn, "1");
             else Site.Sql($"insert into Prepay_Deduction (HospitalID,DeductionNo,PatientID,VisitNo,RecipeNo,HandleType) values ('1','{Uid("D")}','{pid}','{vn}','1',{(how == "deduct" ? 1 : 9)})");
@@ -154,7 +152,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task RecipeFeeLimitCountsPageAndSavedDrugFees()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Uid("P"), vn = Visit(pid);
             Order(vn, pid, 1, "1", "1", price: 30);   // 已开 60
             Order(vn, pid, 2, "5", "1", price: 100);  // 作废的不计
@@ -168,7 +166,7 @@ namespace oDoct.Tests
         [InlineData(1, false)]
         public async Task LastDrugDateIsGivenWhileTheLastSupplyLasts(int duration, bool given)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Uid("P"), old = Visit(pid, 2), vn = Visit(pid);
             Order(old, pid, 1, "3", duration: duration);
             string r = Value(await s.Ajax(AddPage, "GetLastDurgDate", new { MaxMedicationAdvance = "0", PatientID = pid, DrugClass = "A", DrugCode = "D01", HospitalID = "1", BillFlag = "1", VisitNo = vn, OrderNo = "1", OrderSubNo = "1" }));
@@ -178,7 +176,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task PricesFollowTheFeeTypeAndThePerformDepartment()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string code = Uid("C");
             Site.Sql($"insert into G_B_Fee_Type (HospitalID,FeeType,PriceNumerator,PriceDenominator) values ('1',N'{code}',1,2);" +
                 $"insert into Price_List (HospitalID,Class,Code,Name,Unit,Price,outpInvoiceClass,PerformDept) values ('1','E','{code}',N'换药',N'次',10,'ZL','+');" +
@@ -201,7 +199,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task DrugChecksStockDepartmentsRoutesAndDiagnoses()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string code = Uid("D"), pid = Uid("P"), vn = Visit(pid);
             Site.Sql($"insert into DrugPASS_Rule (HospitalID,DrugCode,DrugSpec,Administration,WarnLevel,WarnText) values ('1','{code}','0.25g','',2,N'孕妇慎用');" +
                 $"insert into DrugPASS_Rule (HospitalID,DrugCode,DrugSpec,Administration,WarnLevel,WarnText) values ('1','{code}','0.25g',N'静脉滴注',3,N'禁止静滴');" +
@@ -223,7 +221,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task TemplatesAndThePreviousVisitBringOrdersWithFees()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string t = Uid(""), code = Uid("D"), pid = Uid("P"), old = Visit(pid, 7);
             Pharmacy();
             Site.Sql(
@@ -243,7 +241,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task ExecutedRecipeIsChangedAndDrugsAreReturned()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Uid("P"), vn = Visit(pid);
             Order(vn, pid, 1, "3", amount: 4);
             var page = await s.Get($"/oDoct/oDoct_Order_Update.aspx?VisitNo={vn}&PatientID={pid}&RecipeNo=1&OrderNo=1&OrderSubNo=1");
@@ -269,7 +267,7 @@ namespace oDoct.Tests
         [InlineData("0", "DisImg/delete.gif")]
         public async Task OrderFeeGridAndFeeDeletion(string entr, string mark)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Uid("P"), vn = Visit(pid);
             Order(vn, pid, 1, "1");
             var page = await s.Get($"/oDoct/oDoct_Order_Fee.aspx?VisitNo={vn}&OrderNo=1&OrderSubNo=1&EntrFlag={entr}");
@@ -283,7 +281,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task VisitFeeListIsPagedAndReloaded()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string pid = Uid("P"), vn = Visit(pid);
             Order(vn, pid, 1, "1", price: 7);
             var page = await s.Get("/oDoct/oDoct_Fee_Child.aspx?VisitNo=" + vn);
@@ -298,7 +296,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task FeeAndPriceDialogsPrepareClassesAndDepartments()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             Pharmacy();
             var fu = await s.Get("/oDoct/oDoct_OrderFeeUpdate.aspx");
             Assert.Contains("<option value=\"E\">治疗费</option>", fu.Html);
@@ -312,7 +310,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task ClinicItemIsPickedIntoHiddenFields()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             int no = Rnd.Next(1000000, 9999999);
             Site.Sql($"delete from Clinic_Item where ClinicClass='0';insert into Clinic_Item (HospitalID,ClinicNo,ClinicClass,ClinicCode,ClinicName) values ('1',{no},'0','{no}',N'血常规{no}')");
             var page = await s.Get("/oDoct/oDoct_Clinic_ItemCodeAndClass.aspx?OrderClass=E&EntranceFlag=1");
@@ -327,7 +325,7 @@ namespace oDoct.Tests
         [InlineData("/oDoct/oDoct_Order_Child.aspx", "form1")]
         public async Task ShellPagesOpen(string path, string control)
         {
-            var page = await (await Doctor()).Get(path);
+            var page = await (await Site.Doctor()).Get(path);
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains(control, page.Html);
         }
@@ -335,7 +333,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task StubHandlersKeepTheirAnswers()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             Assert.Equal("Hello World", await Post(s, "/oDoct/oDoct_OrderPriceDel.ashx", new() { ["SubmitData"] = "1" }));
             Assert.Equal("", await Post(s, "/oDoct/oDoct_OrderHandler.ashx", new() { ["EntranceFlag"] = "1" }));
         }

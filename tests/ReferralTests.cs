@@ -17,8 +17,6 @@ namespace oDoct.Tests
 
         static string Key() => Guid.NewGuid().ToString("N")[..8];
 
-        static async Task<Site> Doctor() { var s = new Site(); await s.Login(); return s; }
-
         static Dictionary<string, string> Form(string k, string date = "2026-12-10") => new()
         {
             ["txt_TransferHospital"] = "转出院" + k, ["txt_TransferDoctor"] = "王医生", ["txt_TransferDate"] = "2026-12-01", ["txt_TransferAim"] = "进一步治疗",
@@ -38,7 +36,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task ReferredPatientIsRegisteredWithVisitAndTransferAndNumberedWithinTheDay()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string k = Key(), url = $"{Page}?do=ReferRegist&PatientRegistID=R{k}&VisitDate=2026-12-10&TimeSlice=AM";
             var page = await s.Get(url);
             Assert.Matches("<option value=\"回族\"[^>]*>回族</option>", page.Html);
@@ -67,7 +65,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task NothingIsRegisteredWhenTheClientCheckFails()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string k = Key(), url = $"{Page}?do=ReferRegist&PatientRegistID=R{k}&VisitDate=2026-12-10&TimeSlice=AM";
             var form = Form(k);
             form["hid_flag"] = "false";
@@ -79,7 +77,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task EditModeUpdatesVisitAndTransferAndReturnsToTheSearch()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string k = Key(), v = "F" + k, url = $"{Page}?do=RegistReferSearch&VisitNo={v}";
             Seed(v, k);
             var page = await s.Get(url);
@@ -95,7 +93,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task PatientInfoFillsNationAndAddress()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string k = Key();
             Site.Sql($"insert into Pat_Master_Info (HospitalID,PatientID,Name,Nation) values ('1','P{k}',N'病人{k}',N'回族') insert into Pat_Extension_Info (PatientID,Address) values ('P{k}',N'长江路{k}')");
             Assert.Equal($"回族,长江路{k}", Ajax(await s.Ajax(Type, "Get_Pat_Info", new { PatientID = "P" + k })));
@@ -108,7 +106,7 @@ namespace oDoct.Tests
             string k = Key();
             Site.Sql("delete from oDoct_Transfer where TransferHospital like N'列表院%' and VisitNo like '0%'");
             Seed($"0{k}1", k, registStatus: 3); Seed($"0{k}2", k); Seed($"0{k}3", k, receiveFlag: 0);
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var list = await s.Get(List);
             string Tr(string html, string v) => Regex.Match(html, $"<tr>(?:(?!</tr>).)*<td>{v}</td>(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
             Assert.DoesNotContain("btnDel", Tr(list.Html, $"0{k}1"));
@@ -134,7 +132,7 @@ namespace oDoct.Tests
         {
             string k = Key(), v = "S" + k;
             Seed(v, k);
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var search = await s.Get("/oDoct/oDoct_ReferRegistSearcht.aspx");
             await s.PostBack("/oDoct/oDoct_ReferRegistSearcht.aspx", search, new() { ["txt_VisitNo"] = v, ["drop_ReceiveFlag"] = "", [field] = value + (field == "txt_TransferHospital" ? k : "") }, "btn_Fresh");
             Assert.Equal(found, (await s.Get(List)).Html.Contains($"<td>{v}</td>"));

@@ -88,6 +88,17 @@ namespace oDoct.Tests
             return dt;
         }
 
+        /// <summary>
+        /// 已登录的医生（默认 doctor）的会话
+        /// </summary>
+        public static async Task<Site> Doctor(string account = Account)
+        {
+            var site = new Site();
+            if ((await site.Login(account)).Status != HttpStatusCode.Found)
+                throw new InvalidOperationException("登录失败：" + account);
+            return site;
+        }
+
         static string Attr(string tag, string name)
         {
             var m = Regex.Match(tag, "\\b" + name + "\\s*=\\s*\"([^\"]*)\"", RegexOptions.IgnoreCase);

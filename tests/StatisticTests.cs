@@ -40,13 +40,6 @@ namespace oDoct.Tests
             return new Scenario(d, "甲" + id, r, "乙" + id, id, year);
         }
 
-        static async Task<Site> Doctor()
-        {
-            var site = new Site();
-            Assert.Equal(HttpStatusCode.Found, (await site.Login()).Status);
-            return site;
-        }
-
         /// <summary>表 sgv1 的各行（单元格去掉标签）</summary>
         static List<string[]> Grid(string html)
         {
@@ -72,7 +65,7 @@ namespace oDoct.Tests
         public async Task WorkloadGridCountsVisitsOfTheCheckedStatusAndConsultations(bool finished, string d, string r)
         {
             var s = Make();
-            var site = await Doctor();
+            var site = await Site.Doctor();
             var page = await Stat(site, s, "LinkButton1", finished);
             Assert.Equal(HttpStatusCode.OK, page.Status);
             var rows = Grid(page.Html);
@@ -86,7 +79,7 @@ namespace oDoct.Tests
         public async Task PrintShowsTheReportAndResetHidesIt()
         {
             var s = Make();
-            var site = await Doctor();
+            var site = await Site.Doctor();
             var page = await Stat(site, s, "LinkButton2", true);
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Matches(@"<caption>\s*接诊病人工作量表\s*</caption>", page.Html);
@@ -112,7 +105,7 @@ namespace oDoct.Tests
         {
             var s = Make();
             string Fill(string t) => t.Replace("{DName}", s.DName).Replace("{RName}", s.RName).Replace("{D}", s.D).Replace("{R}", s.R).Replace("{Id}", s.Id);
-            var site = await Doctor();
+            var site = await Site.Doctor();
             var r = await site.Get("/oDoct/" + page + ".aspx?" + Range(s) + Fill(query));
             Assert.Equal(HttpStatusCode.OK, r.Status);
             var rows = Grid(r.Html).Skip(1).ToList();
@@ -128,7 +121,7 @@ namespace oDoct.Tests
         public async Task PatientsReceivedListIsSortedBothWaysOnPostBack()
         {
             var s = Make();
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string url = "/oDoct/oDoct_jz_rs.aspx?" + Range(s) + "&Doctor=" + s.D;
             var page = await site.Get(url);
             Assert.Equal(new[] { s.Id + "1", s.Id + "2" }, Grid(page.Html).Skip(1).Select(r => r[0]));
@@ -144,7 +137,7 @@ namespace oDoct.Tests
             string id = Guid.NewGuid().ToString("N")[..10];
             Site.Sql(string.Concat(Enumerable.Range(10, 21).Select(i =>
                 $"insert into Regist_Visit (HospitalID,VisitNo,PatientName,Doctor,RegistStatus,VisitDate) values ('1','{id}{i}',N'病人','P{id}','9','1999-01-{i:00}');")));
-            var site = await Doctor();
+            var site = await Site.Doctor();
             string url = "/oDoct/oDoct_jz_rs.aspx?start_date=1999-01-01&stop_date=1999-01-31&Doctor=P" + id;
             var page = await site.Get(url);
             Assert.Equal(20, Regex.Matches(page.Html, ">" + id + @"\d\d<").Count);
@@ -181,7 +174,7 @@ namespace oDoct.Tests
         [InlineData("oDoct_jz_fy", false)]
         public async Task PagesOpenForADoctorAndStatisticsSendOthersToLogin(string page, bool loggedIn)
         {
-            var site = loggedIn ? await Doctor() : new Site();
+            var site = loggedIn ? await Site.Doctor() : new Site();
             var r = await site.Get("/oDoct/" + page + ".aspx");
             if (loggedIn) Assert.Equal(HttpStatusCode.OK, r.Status);
             else Assert.EndsWith("/Login.aspx", r.Location);

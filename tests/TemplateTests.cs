@@ -35,8 +35,6 @@ namespace oDoct.Tests
             $"values ('1',{no},'A','Y{no}',N'常用药{no}','10mg','片',1,'mg',N'口服',3,N'日','bid',2,1,N'日',1,'I10',{dept},{doctor},1,1,'CY{no}','WY{no}');" +
             $"insert into Price_List (HospitalID,Class,Code,Name,Specification,Unit,Price) values ('1','A','Y{no}',N'常用药{no}','10mg','片',4)");
 
-        static async Task<Site> Doctor() { var s = new Site(); await s.Login(); return s; }
-
         /// <summary>向处理程序 POST 表单（如页面脚本所为）</summary>
         static async Task<string> Post(Site s, string path, Dictionary<string, string> form) =>
             (await s.PostBack(path, new Site.Page(HttpStatusCode.OK, "", ""), form)).Html;
@@ -48,7 +46,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task ShellAndTreePagesOpenForADoctor()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var shell = await s.Get("/oDoct/oDoct_Templete.aspx?SrcFlag=1");
             Assert.Equal(HttpStatusCode.OK, shell.Status);
             Assert.Contains("SrcFlag=1", shell.Html);
@@ -59,7 +57,7 @@ namespace oDoct.Tests
         public async Task TemplateDialogListsTheDoctorsTemplatesAndBringsDetailWithFee()
         {
             int no = Key(); DrugTemplet(no, "选择模板" + no);
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string url = "/oDoct/oDoct_Drug_Template.aspx?FeeType=" + Uri.EscapeDataString("自费");
             var page = await s.PostBack(url, await s.Get(url), new() { ["h_TempNo"] = no.ToString(), ["ck_Condition$0"] = "个人模板" }, "lb_Search");
             Assert.Contains("选择模板" + no, page.Html);
@@ -79,7 +77,7 @@ namespace oDoct.Tests
         {
             int no = Key();
             if (tabFlag == "1") DrugTemplet(no, "树" + no); else ClinicTemplet(no, "树" + no);
-            var s = await Doctor();
+            var s = await Site.Doctor();
             await s.Get("/oDoct/oDoct_TempleteListTree.aspx");
             var r = await s.Ajax("Web.oDOCT.oDoct_TempleteListTree,Web", "GetTemplateDetail",
                 new { TabFlag = tabFlag, TempNo = no.ToString(), TempDetailNo = "1", FeeType = "自费", TempFeeFlag = "1", DefaultDrugStock = "" });
@@ -92,7 +90,7 @@ namespace oDoct.Tests
         public async Task TemplateTreeBringsDailyDrugAndItsFee_AndABadNumberComesBackAsAMessage()
         {
             int no = Key(); DailyTemplet(no);
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var r = await s.Ajax("Web.oDOCT.oDoct_TempleteListTree,Web", "GetDailyOrderDetail", new { TempNo = no.ToString(), FeeType = "自费", DefaultDrugStock = "" });
             Assert.Contains("常用药" + no, Value(r).Split('@')[0]);
             Assert.Contains($",A,Y{no},常用药{no},10mg,片,4,", Value(r).Split('@')[1]);
@@ -108,7 +106,7 @@ namespace oDoct.Tests
         {
             int no = Key();
             if (tabFlag == "1") DrugTemplet(no, "明细" + no); else ClinicTemplet(no, "明细" + no);
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var page = await s.Get($"/oDoct/oDoct_Drug_TemplateDetail.aspx?TempletNo={no}&TempletName=T{no}&TabFlag={tabFlag}");
             Assert.Contains(title, page.Html);
             Assert.Contains(itemName + no, page.Html);
@@ -118,7 +116,7 @@ namespace oDoct.Tests
         public async Task DoctorSavesOrdersAsDrugAndClinicTemplates()
         {
             int no = Key();
-            var s = await Doctor();
+            var s = await Site.Doctor();
             await s.Get("/oDoct/oDoct_Templete_Add.aspx?EntrFlag=1");
             var r = await s.Ajax("Web.oDOCT.oDoct_Templete_Add,Web", "SaveTemplet", new
             {
@@ -140,7 +138,7 @@ namespace oDoct.Tests
         [InlineData("名,C,,门诊", "1,C,C1,,次", "模板数据格式错误")]
         public async Task SavingATemplateRefusesBadInputAndSavesNothing(string master, string detail, string message)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             int before = Count("select count(*) from Doct_Clinic_Templet");
             var r = await s.Ajax("Web.oDOCT.oDoct_Templete_Add,Web", "SaveTemplet", new { strMaster = master, strDetail = detail, EntrFlag = "0" });
             Assert.StartsWith("中科友情提示：" + message, Value(r));
@@ -153,7 +151,7 @@ namespace oDoct.Tests
             string visit = "T7" + Key();
             Site.Sql($"insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderClass,OrderCode) values ('1','{visit}',1,1,'A','X1');" +
                      $"insert into oDoct_Fee_Detail (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderItemNo,PriceClass,PriceCode,PriceSpec,Unit) values ('1','{visit}',1,1,1,'A','X1','10mg',N'片')");
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var r = await s.Ajax("Web.oDOCT.oDoct_Templete_Add,Web", "GetSaveTempletSpec", new { VisitNo = visit });
             Assert.Contains("{\"dtorder\":[{\"OrderNo\":\"1\",\"OrderSubNo\":\"1\",\"OrderClass\":\"A\",\"OrderCode\":\"X1\",\"PriceSpec\":\"10mg\",\"Unit\":\"片\"}]}", Value(r));
             Assert.Equal("", Value(await s.Ajax("Web.oDOCT.oDoct_Templete_Add,Web", "GetSaveTempletSpec", new { VisitNo = visit + "none" })));
@@ -167,7 +165,7 @@ namespace oDoct.Tests
             int no = Key();
             if (kind == 0) DrugTemplet(no, "选" + no); else ClinicTemplet(no, "选" + no);
             Site.Sql($"update {(kind == 0 ? "Doct_Drug_Templet" : "Doct_Clinic_Templet")} set PhoneticCode='PK{no}' where TempletNo={no} and HospitalID='1'");
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var page = await s.Get("/oDoct/oDoct_OrderTemplateSel.aspx?Flag=1");
             var form = new Dictionary<string, string> { ["txt_DrugName"] = "PK" + no, ["h_Flag"] = "1", ["rad_TempDrug"] = kind == 0 ? "药品" : "项目", ["rad_TempHos"] = "1", ["ck_Condition$0"] = "个人模板", ["btn_Search"] = "查询" };
             var found = await s.PostBack("/oDoct/oDoct_OrderTemplateSel.aspx?Flag=1", page, form);
@@ -185,7 +183,7 @@ namespace oDoct.Tests
         public async Task DailyDrugPickersFindTheDoctorsTemplateByCode(string url, string rowMark)
         {
             int no = Key(); DailyTemplet(no);
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var page = await s.Get("/oDoct/" + url);
             var form = new Dictionary<string, string> { ["txt_DrugName"] = "CY" + no, ["h_Flag"] = "1", ["rad_Out"] = "门诊", ["ck_Condition$0"] = "个人模板", ["btn_Search"] = "查询" };
             var found = await s.PostBack("/oDoct/" + url, page, form);
@@ -203,7 +201,7 @@ namespace oDoct.Tests
         {
             int no = Key();
             if (type == "0") DrugTemplet(no, "看" + no); else ClinicTemplet(no, "看" + no);
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var page = await s.Get($"/oDoct/oDoct_RegBook.aspx?Type={type}&TempletNo={no}");
             Assert.Contains(itemName + no, page.Html);
             Assert.Contains(type == "0" ? "一次剂量" : "医嘱名称", page.Html);
@@ -213,7 +211,7 @@ namespace oDoct.Tests
         public async Task DrugTemplateAdminQueriesAndOpensATemplateForEditing()
         {
             int no = Key(); DrugTemplet(no, "维护" + no, "''", "'1001'");
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var page = await s.Get("/oDoct/oDoct_Drug_Templet_Admin.aspx?entr=0");
             Assert.Contains("门诊药品模板维护", page.Html);
             Assert.Contains(">tid</option>", page.Html);
@@ -234,7 +232,7 @@ namespace oDoct.Tests
         public async Task DrugTemplateHandlerAddsUpdatesAndDeletes()
         {
             int no = Key();
-            var s = await Doctor();
+            var s = await Site.Doctor();
             const string url = "/oDoct/oDoct_DrugTemplet_Admin.ashx";
             var form = new Dictionary<string, string>
             {
@@ -264,7 +262,7 @@ namespace oDoct.Tests
         public async Task DrugTemplateHandlerAnswersTheErrorAndKeepsNothingWhenADetailRowIsBad()
         {
             int no = Key();
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string answer = await Post(s, "/oDoct/oDoct_DrugTemplet_Admin.ashx", new()
             {
                 ["ActMothed"] = "Add", ["oDoct_TempletNo"] = no.ToString(), ["hospitalID"] = "1", ["Dept"] = "", ["Doctor"] = "1001",
@@ -278,7 +276,7 @@ namespace oDoct.Tests
         public async Task ClinicTemplateAdminOpensAndReadsATemplateThroughAjax()
         {
             int no = Key(); ClinicTemplet(no, "诊维" + no);
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var page = await s.Get("/oDoct/oDoct_Clinic_Templet_Admin.aspx?entr=1&Admin_Flag=1");
             Assert.Contains("住院诊疗项目模板维护", page.Html);
             Assert.Matches("name=\"hidTempletNo\" value=\"\\d+\"", page.Html);
@@ -294,7 +292,7 @@ namespace oDoct.Tests
         public async Task ClinicTemplateHandlerAddsUpdatesAndDeletes()
         {
             int no = Key();
-            var s = await Doctor();
+            var s = await Site.Doctor();
             const string url = "/oDoct/oDoct_ClinicTemplet_Admin.ashx";
             var form = new Dictionary<string, string>
             {
@@ -317,7 +315,7 @@ namespace oDoct.Tests
         public async Task DailyTemplateAdminListsPersonalTemplatesAndDeletesOne()
         {
             int no = Key(); DailyTemplet(no);
-            var s = await Doctor();
+            var s = await Site.Doctor();
             var page = await s.Get("/oDoct/oDoct_DrugDaily_Templet_Admin.aspx?useflag=0");
             Assert.Contains("常用药模板维护", page.Html);
             var list = await s.PostBack("/oDoct/oDoct_DrugDaily_Templet_Admin.aspx?useflag=0", page, new() { ["hid_OrderCode_Drug"] = "Y" + no, ["UseFlag"] = "radPerson" }, "btnQuery");
@@ -333,7 +331,7 @@ namespace oDoct.Tests
         public async Task DailyTemplateHandlerAddsUpdatesAndDeletes()
         {
             int no = Key();
-            var s = await Doctor();
+            var s = await Site.Doctor();
             const string url = "/oDoct/oDoct_DrugDaily_Templet_Admin.ashx";
             var form = new Dictionary<string, string>
             {
@@ -359,7 +357,7 @@ namespace oDoct.Tests
         public async Task DailyDrugChooserListsTemplatesAndBringsTheirFee()
         {
             int no = Key(); DailyTemplet(no);
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string url = "/oDoct/oDoct_Drug_DailyTemplete.aspx?FeeType=" + Uri.EscapeDataString("自费");
             var page = await s.PostBack(url, await s.Get(url), new() { ["h_TempNo"] = no.ToString(), ["ck_Condition$0"] = "个人模板" }, "lb_Search");
             Assert.Contains("OrderCode=\"Y" + no + "\"", page.Html);

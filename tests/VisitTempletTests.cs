@@ -18,8 +18,6 @@ namespace oDoct.Tests
 
         static string Key(string prefix = "V") => prefix + Guid.NewGuid().ToString("N")[..8];
 
-        static async Task<Site> Doctor() { var s = new Site(); await s.Login(); return s; }
-
         /// <summary>输入框（按 id）的值</summary>
         static string Val(string html, string id)
         {
@@ -48,7 +46,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task AddedTemplateIsFoundAndLoadedForEditOnTheAdminPage()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string no = Val((await s.Get(Admin)).Html, "hidTempletNo"), name = Key("感冒");
             Assert.Equal("数据： 添加操作成功！", await Post(s, "Add", no, name + "|J00|GM|AW", "1|药品|1|D01|感冒药^2|诊断|9|G01|感冒诊断"));
 
@@ -69,7 +67,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task UpdateReplacesMasterAndDetailAndDeleteRemovesBoth()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string no = Key(), name = Key("旧");
             Seed(no, name);
             Assert.Equal("更新操作成功！", await Post(s, "Update", no, name + "新|J01||", "1|病历|3|M9|门诊病历", "Dept"));
@@ -96,7 +94,7 @@ namespace oDoct.Tests
         [InlineData("ALL", "", "")]
         public async Task ScopeDecidesDeptAndDoctorAndTheAdminQueryFiltersByIt(string scope, string dept, string doctor)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string no = Key(), name = Key("范围");
             Assert.Equal("数据： 添加操作成功！", await Post(s, "Add", no, name, "", scope));
             var row = Site.Sql($"select DeptCode,Doctor from oDoct_Visit_Templet where TempletNo='{no}'").Rows[0];
@@ -115,7 +113,7 @@ namespace oDoct.Tests
         [InlineData("Delete", "Person", null, null, "删除操作失败！")]
         public async Task HandlerRefusesBadInputAndMissingTemplates(string act, string scope, string master, string data, string message)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string no = Key();
             bool exists = data == "exists";
             if (exists) { Seed(no, Key()); data = ""; }
@@ -130,7 +128,7 @@ namespace oDoct.Tests
         [InlineData("chkPerson", "", "doctor", true)]
         public async Task SubPageSearchesByNameAndScopeAndReturnsTheTickedTemplets(string radio, string dept, string doctor, bool found)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string no = Key(), name = Key("子");
             Seed(no, name, dept, doctor);
             const string sub = "/oDoct/oDoct_Visit_Templet_Sub.aspx";
@@ -148,7 +146,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task SubDetailListsTheSubTempletLinesAndAdminDetailOpens()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string no = Key();
             Seed(no, Key());
             var page = await s.Get("/oDoct/oDoct_Visit_Templet_SubDetail.aspx?DeTemplentNo=" + no);
@@ -164,7 +162,7 @@ namespace oDoct.Tests
         [InlineData("9", "GridViewDiag", "insert into oDoct_Diag_Templet (HospitalID,TempletNo,TempletText) values ('1',{0},N'{1}')")]
         public async Task ZcmxListsTheSubTempletsOfAClassAndDoubleClickPicksOne(string orderClass, string grid, string insert)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             // 键排在最前，保证落在第一页（各类模板号与病历流水号为整数）
             string no = "-" + Random.Shared.Next(1, int.MaxValue), name = Key("组套");
             Site.Sql(string.Format(insert, no, name));
@@ -184,7 +182,7 @@ namespace oDoct.Tests
         [InlineData(2, true)]
         public async Task TempleteVisitPicksByOwnerDeptOrAllAndReturnsTheContent(int item, bool found)
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string no = Key(), name = Key("就诊");
             Seed(no, name, "0101", "1002");
             const string path = "/oDoct/oDoct_Templete_Visit.aspx?FeeType=%E8%87%AA%E8%B4%B9";
@@ -203,7 +201,7 @@ namespace oDoct.Tests
         [Fact]
         public async Task TemAllItemListsAllItemsPagedAndSorted()
         {
-            var s = await Doctor();
+            var s = await Site.Doctor();
             string no = Key();
             Seed(no, Key(), n: 12);
             string path = "/oDoct/oDoct_TemAll_item.aspx?TempletNo=" + no;
