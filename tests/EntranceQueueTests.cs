@@ -96,6 +96,18 @@ namespace oDoct.Tests
         }
 
         [Theory]
+        [InlineData("btn_Disp", "转诊登记", "id=\"txt_TransferHospital\"")]
+        [InlineData("btn_RegistSearch", "转诊查询", "id=\"txt_ReceiveHospital\"")]
+        public async Task ReferralModeOpensTheRegistrationOrTheSearch(string button, string text, string mark)
+        {
+            var site = await Site.Doctor();
+            const string url = "/oDoct/oDoct_Entrance.aspx?EntranceFlag=5";
+            var page = await site.PostBack(url, await site.Get(url), new() { [button] = text });
+            Assert.Equal(HttpStatusCode.OK, page.Status);
+            Assert.Contains(mark, page.Html);
+        }
+
+        [Theory]
         [InlineData("1", "btn_Disp", "分诊接诊", "oDoct_PatientQueue.aspx?EntranceFlag=1&Station=")]
         [InlineData("3", "btn_DirectButton", "直接就诊", "oDoct_PatientQueue.aspx?EntranceFlag=3&RegistID=")]
         public async Task ReceivingFromTheEntranceOpensTheWorkstationWithItsQueue(string flag, string button, string title, string src)
