@@ -597,9 +597,7 @@ namespace BLL.oDoct
         /// </summary>
         public static string GetPrePay(string PatientID, string HospitalID)
         {
-            DataTable dt = DAL.CBase.myDataTable("select Balance from Pat_PrePay where PatientID='" + Q(PatientID) + "' and HospitalID='" + Q(HospitalID) + "'");
-            decimal balance = dt.Rows.Count == 0 ? 0 : Convert.ToDecimal(dt.Rows[0][0]);
-            return balance.ToString("0.00", CultureInfo.InvariantCulture);
+            return global::BLL.oBill.CommonManage.GetFeeTypeLeft(PatientID, "0", HospitalID).ToString("0.00", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
