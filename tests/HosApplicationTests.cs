@@ -283,6 +283,8 @@ namespace oDoct.Tests
             foreach (var w in new[] { "A", "B" })
                 Assert.Equal(shown.Contains(w), page.Html.Contains("<td>" + k + w + "</td>"));
             if (shown.Contains("A")) Assert.Contains("<td>" + k + "A</td><td>" + k + "甲病区</td><td>3</td><td>2</td>", page.Html);
+            // 全院列表按病区分页：删去本测试的病区，免得累积的病区把后来的挤出第一页
+            Site.Sql($"delete from Bed_List where WardCode in ('{k}A','{k}B') delete from G_B_Dept_Ward where WardCode='{k}A' delete from G_B_Dept where DeptID='{k}A'");
         }
 
         [Fact]

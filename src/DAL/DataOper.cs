@@ -22,6 +22,14 @@ namespace DAL
         }
 
         /// <summary>
+        /// 字符串放进 SQL 引号内：单引号加倍（null 为空串）
+        /// </summary>
+        public static string SqlText(string value)
+        {
+            return value == null ? "" : value.Replace("'", "''");
+        }
+
+        /// <summary>
         /// 更新：htValues 为 列名→值，条件之间为 and
         /// </summary>
         public static bool UpdateTable(string tableName, Hashtable htValues, string[] conditions)

@@ -12,11 +12,6 @@ namespace BLL.oDOCTBLL
     /// </summary>
     public class oDoct_Deduc
     {
-        private static string Esc(string s)
-        {
-            return (s ?? "").Replace("'", "''");
-        }
-
         /// <summary>
         /// 预交金扣费列表的查询语句（不执行）：扣费记录 Prepay_Deduction、处方主表 m（姓名、性别）、病人档案 f（卡号），
         /// 条件之间为 and；含分页伪列 tempRowNumber
@@ -44,11 +39,11 @@ namespace BLL.oDOCTBLL
             string[] fd = { "d.VisitNo", "d.RecipeNo", "d.RecipeSubNo", "d.PriceClass", "d.PriceCode", "d.PriceName", "d.PriceSpec", "d.Unit",
                 "d.Amount", "d.ItemSet", "d.Price", "d.Cost", "d.Fee", "c.ClassName" };
             ArrayList al = new ArrayList();
-            al.Add("p.DeductionNo='" + Esc(DeductionNo) + "'");
-            al.Add("p.PatientID='" + Esc(PatientID) + "'");
-            al.Add("p.VisitNo='" + Esc(VisitNo) + "'");
-            al.Add("p.RecipeNo='" + Esc(RecipeNo) + "'");
-            al.Add("p.HospitalID='" + Esc(HospitalID) + "'");
+            al.Add("p.DeductionNo='" + DAL.DataOper.SqlText(DeductionNo) + "'");
+            al.Add("p.PatientID='" + DAL.DataOper.SqlText(PatientID) + "'");
+            al.Add("p.VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "'");
+            al.Add("p.RecipeNo='" + DAL.DataOper.SqlText(RecipeNo) + "'");
+            al.Add("p.HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
             return DBSelect.SeletDataTable(fm, fd, al, "d.RecipeSubNo", true);
         }
 
@@ -60,11 +55,11 @@ namespace BLL.oDOCTBLL
         public static string DeducRefund(string PatientID, string VisitNo, string DeductionNo, string DeductionInfo, string RecipeNo, string WorkerID, string HospitalID)
         {
             ArrayList al = new ArrayList();
-            al.Add("HospitalID='" + Esc(HospitalID) + "'");
-            al.Add("DeductionNo='" + Esc(DeductionNo) + "'");
-            al.Add("RecipeNo='" + Esc(RecipeNo) + "'");
-            al.Add("PatientID='" + Esc(PatientID) + "'");
-            al.Add("VisitNo='" + Esc(VisitNo) + "'");
+            al.Add("HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
+            al.Add("DeductionNo='" + DAL.DataOper.SqlText(DeductionNo) + "'");
+            al.Add("RecipeNo='" + DAL.DataOper.SqlText(RecipeNo) + "'");
+            al.Add("PatientID='" + DAL.DataOper.SqlText(PatientID) + "'");
+            al.Add("VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "'");
             al.Add("HandleType='1'");
             al.Add("isnull(ReturnDeductionNo,'')=''");
             DataTable dtDeduc = DBSelect.SeletDataTable(new string[] { "Prepay_Deduction" }, new string[] { "DeductionCost" }, al, "", true);
@@ -106,7 +101,7 @@ namespace BLL.oDOCTBLL
                 newCost += newItemFee;
                 changed++;
                 sql.Append("update oBill_Recipe_Detail_Temp set Amount=" + DAL.DataOper.SqlValue(newAmount) + ",Cost=" + DAL.DataOper.SqlValue(newItemCost) + ",Fee=" + DAL.DataOper.SqlValue(newItemFee)
-                    + " where HospitalID='" + Esc(HospitalID) + "' and VisitNo='" + Esc(VisitNo) + "' and RecipeNo='" + Esc(RecipeNo) + "' and RecipeSubNo=" + subNo + ";");
+                    + " where HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' and VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and RecipeNo='" + DAL.DataOper.SqlText(RecipeNo) + "' and RecipeSubNo=" + subNo + ";");
             }
             if (newAmounts.Count > 0)
                 throw new ApplicationException("处方中没有第 " + string.Join(",", newAmounts.Keys) + " 项！$oDoct_Deduc.DeducRefund: RecipeSubNo " + string.Join(",", newAmounts.Keys));
@@ -116,12 +111,12 @@ namespace BLL.oDOCTBLL
             decimal refund = oldCost - newCost;
             string stamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
             string insert = "insert into Prepay_Deduction (HospitalID,DeductionNo,RecipeNo,PatientID,VisitNo,DeductionCost,DeductionDate,OperatorNo,HandleType,ReturnDeductionNo,sourceFlag) values ('"
-                + Esc(HospitalID) + "','{0}','" + Esc(RecipeNo) + "','" + Esc(PatientID) + "','" + Esc(VisitNo) + "',{1},getdate(),'" + Esc(WorkerID) + "',{2},{3},0);";
+                + DAL.DataOper.SqlText(HospitalID) + "','{0}','" + DAL.DataOper.SqlText(RecipeNo) + "','" + DAL.DataOper.SqlText(PatientID) + "','" + DAL.DataOper.SqlText(VisitNo) + "',{1},getdate(),'" + DAL.DataOper.SqlText(WorkerID) + "',{2},{3},0);";
             sql.Append("update Prepay_Deduction set HandleType='3'" + DAL.DataOper.Where(al) + ";");
             sql.Append(string.Format(insert, stamp + "1", DAL.DataOper.SqlValue(-oldCost), "2", DAL.DataOper.SqlValue(DeductionNo)));
             if (newCost > 0)
                 sql.Append(string.Format(insert, stamp + "2", DAL.DataOper.SqlValue(newCost), "1", "NULL"));
-            sql.Append("update Pat_PrePay set Balance=Balance+" + DAL.DataOper.SqlValue(refund) + " where HospitalID='" + Esc(HospitalID) + "' and PatientID='" + Esc(PatientID) + "';");
+            sql.Append("update Pat_PrePay set Balance=Balance+" + DAL.DataOper.SqlValue(refund) + " where HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' and PatientID='" + DAL.DataOper.SqlText(PatientID) + "';");
             DAL.CBase.myExecuteNonQuery(sql.ToString());
             return "退费成功，退还预交金 " + refund.ToString("0.00") + " 元。";
         }
@@ -132,9 +127,9 @@ namespace BLL.oDOCTBLL
         public static DataTable GetRecipe_IsDrugInfo(string RecipeNos, string VisitNo, string HospitalID)
         {
             ArrayList al = new ArrayList();
-            al.Add("HospitalID='" + Esc(HospitalID) + "'");
-            al.Add("VisitNo='" + Esc(VisitNo) + "'");
-            al.Add("RecipeNo in ('" + string.Join("','", Esc(RecipeNos).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) + "')");
+            al.Add("HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
+            al.Add("VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "'");
+            al.Add("RecipeNo in ('" + string.Join("','", DAL.DataOper.SqlText(RecipeNos).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) + "')");
             return DBSelect.SeletDataTable(new string[] { "Drug_Presc_Record" }, new string[] { "RecipeNo", "isnull(HandleFlag,'') as HandleFlag" }, al, "RecipeNo", true);
         }
 
@@ -144,9 +139,9 @@ namespace BLL.oDOCTBLL
         public static string ValidDeducRefund(string PatientID, string VisitNo, string DeductionNo, string RecipeNo, string WorkerID, string HospitalID)
         {
             ArrayList al = new ArrayList();
-            al.Add("HospitalID='" + Esc(HospitalID) + "'");
-            al.Add("VisitNo='" + Esc(VisitNo) + "'");
-            al.Add("RecipeNo='" + Esc(RecipeNo) + "'");
+            al.Add("HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
+            al.Add("VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "'");
+            al.Add("RecipeNo='" + DAL.DataOper.SqlText(RecipeNo) + "'");
             DataTable dt = DBSelect.SeletDataTable(new string[] { "Insurance_Outp_Cost_Detail" }, new string[] { "InsuranceNo" }, al, "InsuranceNo", true);
             if (dt.Rows.Count == 0)
                 return "";

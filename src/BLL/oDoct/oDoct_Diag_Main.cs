@@ -29,7 +29,7 @@ namespace BLL.oDoct
         /// </summary>
         public static DataTable DiagNo_Get(string VisitNo, string HospitalID)
         {
-            return CBase.myDataTable("select max(DiagNo)+1 as DiagNo from oDoct_Diag where VisitNo='" + Text(VisitNo) + "' and HospitalID='" + Text(HospitalID) + "'");
+            return CBase.myDataTable("select max(DiagNo)+1 as DiagNo from oDoct_Diag where VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace BLL.oDoct
         public static bool oDoct_Diag_Insert(string VisitNo, string HospitalID, string DiagInfo, string Doctor)
         {
             StringBuilder sql = new StringBuilder();
-            string where = " where VisitNo='" + Text(VisitNo) + "' and HospitalID='" + Text(HospitalID) + "'";
+            string where = " where VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'";
             foreach (string row in DiagInfo.Split('|'))
             {
                 if (row.Trim() == "") continue;
@@ -48,19 +48,14 @@ namespace BLL.oDoct
                 if (f.Length < 3 || !int.TryParse(f[0].Trim(), out diagNo))
                     throw new Exception("诊断数据格式错误：" + row + "$oDoct_Diag_Insert: " + DiagInfo);
                 string doct = f.Length > 4 && f[4].Trim() != "" ? f[4].Trim() : Doctor;
-                string dept = f.Length > 3 && f[3].Trim() != "" ? "'" + Text(f[3].Trim()) + "'"
-                    : "(select top 1 DeptID from G_B_Worker where WorkerID='" + Text(doct) + "' and HospitalID='" + Text(HospitalID) + "')";
+                string dept = f.Length > 3 && f[3].Trim() != "" ? "'" + DAL.DataOper.SqlText(f[3].Trim()) + "'"
+                    : "(select top 1 DeptID from G_B_Worker where WorkerID='" + DAL.DataOper.SqlText(doct) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "')";
                 sql.Append("delete from oDoct_Diag" + where + " and DiagNo=" + diagNo + "\r\n");
-                sql.Append("insert into oDoct_Diag (HospitalID,VisitNo,DiagNo,DiagCode,DiagDesc,Dept,Doctor) values ('" + Text(HospitalID) + "','" + Text(VisitNo) + "',"
-                    + diagNo + ",'" + Text(f[1].Trim()) + "','" + Text(f[2].Trim()) + "'," + dept + ",'" + Text(doct) + "')\r\n");
+                sql.Append("insert into oDoct_Diag (HospitalID,VisitNo,DiagNo,DiagCode,DiagDesc,Dept,Doctor) values ('" + DAL.DataOper.SqlText(HospitalID) + "','" + DAL.DataOper.SqlText(VisitNo) + "',"
+                    + diagNo + ",'" + DAL.DataOper.SqlText(f[1].Trim()) + "','" + DAL.DataOper.SqlText(f[2].Trim()) + "'," + dept + ",'" + DAL.DataOper.SqlText(doct) + "')\r\n");
             }
             if (sql.Length == 0) return false;
             return CBase.myExecuteNonQuery(sql.ToString()) > 0;
-        }
-
-        private static string Text(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
         }
 
         /// <summary>

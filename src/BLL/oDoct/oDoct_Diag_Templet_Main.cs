@@ -57,9 +57,9 @@ namespace BLL.oDoct
         public static bool Diag_Templet_Insert(string TempletText, string Dept, string Doctor, string PhoneticCode, string WangCode, string HospitalID, string templetDetail)
         {
             StringBuilder sql = new StringBuilder("declare @TempletNo int\r\n");
-            sql.Append("select @TempletNo=isnull(max(TempletNo),0)+1 from oDoct_Diag_Templet where HospitalID='" + Text(HospitalID) + "'\r\n");
-            sql.Append("insert into oDoct_Diag_Templet (HospitalID,TempletNo,TempletText,Dept,Doctor,PhoneticCode,WangCode) values ('" + Text(HospitalID) + "',@TempletNo,'"
-                + Text(TempletText) + "','" + Text(Dept) + "','" + Text(Doctor) + "','" + Text(PhoneticCode) + "','" + Text(WangCode) + "')\r\n");
+            sql.Append("select @TempletNo=isnull(max(TempletNo),0)+1 from oDoct_Diag_Templet where HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'\r\n");
+            sql.Append("insert into oDoct_Diag_Templet (HospitalID,TempletNo,TempletText,Dept,Doctor,PhoneticCode,WangCode) values ('" + DAL.DataOper.SqlText(HospitalID) + "',@TempletNo,'"
+                + DAL.DataOper.SqlText(TempletText) + "','" + DAL.DataOper.SqlText(Dept) + "','" + DAL.DataOper.SqlText(Doctor) + "','" + DAL.DataOper.SqlText(PhoneticCode) + "','" + DAL.DataOper.SqlText(WangCode) + "')\r\n");
             sql.Append(DetailSql(templetDetail, HospitalID, "@TempletNo"));
             return CBase.myExecuteNonQuery(sql.ToString()) > 0;
         }
@@ -72,10 +72,10 @@ namespace BLL.oDoct
             int no;
             if (!int.TryParse(TempletNo, out no))
                 throw new Exception("模板号错误：" + TempletNo + "$Diag_Templet_Update");
-            string where = " where TempletNo=" + no + " and HospitalID='" + Text(HospitalID) + "'";
+            string where = " where TempletNo=" + no + " and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'";
             StringBuilder sql = new StringBuilder();
-            sql.Append("update oDoct_Diag_Templet set TempletText='" + Text(TempletText) + "',Dept='" + Text(Dept) + "',Doctor='" + Text(Doctor)
-                + "',PhoneticCode='" + Text(PhoneticCode) + "',WangCode='" + Text(WangCode) + "'" + where + "\r\n");
+            sql.Append("update oDoct_Diag_Templet set TempletText='" + DAL.DataOper.SqlText(TempletText) + "',Dept='" + DAL.DataOper.SqlText(Dept) + "',Doctor='" + DAL.DataOper.SqlText(Doctor)
+                + "',PhoneticCode='" + DAL.DataOper.SqlText(PhoneticCode) + "',WangCode='" + DAL.DataOper.SqlText(WangCode) + "'" + where + "\r\n");
             sql.Append("delete from oDoct_Diag_Templet_Detail" + where + "\r\n");
             sql.Append(DetailSql(templetDetail, HospitalID, no.ToString()));
             return CBase.myExecuteNonQuery(sql.ToString()) > 0;
@@ -92,15 +92,11 @@ namespace BLL.oDoct
                 int diagNo;
                 if (f.Length < 3 || !int.TryParse(f[0].Trim(), out diagNo))
                     throw new Exception("模板明细格式错误：" + row + "$templetDetail: " + templetDetail);
-                sql.Append("insert into oDoct_Diag_Templet_Detail (HospitalID,TempletNo,DiagNo,DiagCode,DiagText) values ('" + Text(HospitalID) + "',"
-                    + TempletNo + "," + diagNo + ",'" + Text(f[1].Trim()) + "','" + Text(f[2].Trim()) + "')\r\n");
+                sql.Append("insert into oDoct_Diag_Templet_Detail (HospitalID,TempletNo,DiagNo,DiagCode,DiagText) values ('" + DAL.DataOper.SqlText(HospitalID) + "',"
+                    + TempletNo + "," + diagNo + ",'" + DAL.DataOper.SqlText(f[1].Trim()) + "','" + DAL.DataOper.SqlText(f[2].Trim()) + "')\r\n");
             }
             return sql.ToString();
         }
 
-        private static string Text(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
-        }
     }
 }

@@ -26,14 +26,9 @@ namespace BLL.oDoct
         // 数值列（空串存为 NULL）
         private static readonly string NumCols = ",OrderNo,OrderSubNo,Amount,Dosage,Duration,FreqCounter,FreqInterval,OrderItemNo,RecipeSubNo,Price,Cost,Fee,";
 
-        private static string S(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
-        }
-
         private static string Key(string VisitNo, string OrderNo, string OrderSubNo, string HospitalID)
         {
-            return " where VisitNo='" + S(VisitNo) + "' and OrderNo=" + int.Parse(OrderNo.Trim()) + " and OrderSubNo=" + int.Parse(OrderSubNo.Trim()) + " and HospitalID='" + S(HospitalID) + "'";
+            return " where VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and OrderNo=" + int.Parse(OrderNo.Trim()) + " and OrderSubNo=" + int.Parse(OrderSubNo.Trim()) + " and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'";
         }
 
         #region 就诊信息与编号
@@ -49,7 +44,7 @@ namespace BLL.oDoct
                 + "isnull(t.MaxMedicationAdvance,0) as MaxMedicationAdvance,isnull(t.InsuranceType,'') as InsuranceType"
                 + " from Regist_Visit r left join Pat_Master_Info p on r.PatientID=p.PatientID and r.HospitalID=p.HospitalID"
                 + " left join G_B_Fee_Type t on r.FeeType=t.FeeType and r.HospitalID=t.HospitalID"
-                + " where r.VisitNo='" + S(VisitNo) + "' and r.HospitalID='" + S(HospitalID) + "'";
+                + " where r.VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and r.HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'";
             return DAL.CBase.myDataTable(sql);
         }
 
@@ -58,7 +53,7 @@ namespace BLL.oDoct
         /// </summary>
         public static string GetMaxOrderNo(string VisitNo, string HospitalID)
         {
-            return DAL.CBase.myDataTable("select isnull(max(OrderNo),0)+1 from oDoct_Order where VisitNo='" + S(VisitNo) + "' and HospitalID='" + S(HospitalID) + "'").Rows[0][0].ToString();
+            return DAL.CBase.myDataTable("select isnull(max(OrderNo),0)+1 from oDoct_Order where VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'").Rows[0][0].ToString();
         }
 
         /// <summary>
@@ -66,7 +61,7 @@ namespace BLL.oDoct
         /// </summary>
         public static string GetMaxRecipeNo(string VisitNo, string HospitalID)
         {
-            return DAL.CBase.myDataTable("select isnull(max(cast(RecipeNo as int)),0)+1 from oDoct_Order where VisitNo='" + S(VisitNo) + "' and HospitalID='" + S(HospitalID) + "' and RecipeNo<>''").Rows[0][0].ToString();
+            return DAL.CBase.myDataTable("select isnull(max(cast(RecipeNo as int)),0)+1 from oDoct_Order where VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' and RecipeNo<>''").Rows[0][0].ToString();
         }
 
         /// <summary>
@@ -82,7 +77,7 @@ namespace BLL.oDoct
         /// </summary>
         public static string GetRecipeParam(string HospitalID)
         {
-            DataTable dt = DAL.CBase.myDataTable("select ParaName,ParaValue from G_B_Parameter where HospitalID='" + S(HospitalID) + "' and upper(SubSysID)='ODOCT' and ParaName like N'%处方%' order by ParaName");
+            DataTable dt = DAL.CBase.myDataTable("select ParaName,ParaValue from G_B_Parameter where HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' and upper(SubSysID)='ODOCT' and ParaName like N'%处方%' order by ParaName");
             dt.TableName = "RecipeParam";
             return BLL.DataTable2Json(dt);
         }
@@ -94,7 +89,7 @@ namespace BLL.oDoct
         {
             if (IDBill != "1" || string.IsNullOrEmpty(IDClass))
                 return "";
-            DataTable dt = DAL.CBase.myDataTable("select ClinicClass,ClinicCode from Administration_Default_Fee where IDClass='" + S(IDClass) + "' and HospitalID='" + S(HospitalID) + "' order by ClinicClass,ClinicCode");
+            DataTable dt = DAL.CBase.myDataTable("select ClinicClass,ClinicCode from Administration_Default_Fee where IDClass='" + DAL.DataOper.SqlText(IDClass) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' order by ClinicClass,ClinicCode");
             string param = "";
             foreach (DataRow dr in dt.Rows)
                 param += "-1,-1," + dr["ClinicClass"].ToString().Trim() + "," + dr["ClinicCode"].ToString().Trim() + "|";
@@ -124,7 +119,7 @@ namespace BLL.oDoct
             }
             List<string> sqls = InsertSqls(orders, fees, HospitalID);
             if (!string.IsNullOrEmpty(DrugPASS_Regist))
-                sqls.Add("insert into DrugPASS_Regist (HospitalID,VisitNo,RegistDate,RegistText) values ('" + S(HospitalID) + "','" + S(orders[0][0]) + "',getdate(),N'" + S(DrugPASS_Regist) + "')");
+                sqls.Add("insert into DrugPASS_Regist (HospitalID,VisitNo,RegistDate,RegistText) values ('" + DAL.DataOper.SqlText(HospitalID) + "','" + DAL.DataOper.SqlText(orders[0][0]) + "',getdate(),N'" + DAL.DataOper.SqlText(DrugPASS_Regist) + "')");
             ExecTran(sqls);
             return "1";
         }
@@ -153,7 +148,7 @@ namespace BLL.oDoct
             string refuse = CheckEditable(VisitNo, OrderNo, OrderSubNo, HospitalID);
             if (refuse != "")
                 return refuse;
-            string where = " where VisitNo='" + S(VisitNo) + "' and RecipeNo='" + S(RecipeNo) + "' and HospitalID='" + S(HospitalID) + "'";
+            string where = " where VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and RecipeNo='" + DAL.DataOper.SqlText(RecipeNo) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'";
             if (DAL.CBase.myDataTable("select count(*) from oDoct_Order" + where + " and OrderFlag not in ('0','1')").Rows[0][0].ToString() != "0")
                 return "该处方中有已执行的医嘱，不能修改！";
             List<string> sqls = new List<string>();
@@ -185,7 +180,7 @@ namespace BLL.oDoct
         /// </summary>
         private static bool Charged(string VisitNo, string RecipeNo, string HospitalID)
         {
-            return DAL.CBase.myDataTable("select count(*) from obill_recipe_master where VisitNo='" + S(VisitNo) + "' and RecipeNo='" + S(RecipeNo) + "' and HospitalID='" + S(HospitalID) + "'").Rows[0][0].ToString() != "0";
+            return DAL.CBase.myDataTable("select count(*) from obill_recipe_master where VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and RecipeNo='" + DAL.DataOper.SqlText(RecipeNo) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'").Rows[0][0].ToString() != "0";
         }
 
         private static List<string[]> Parse(string str, int fields)
@@ -214,14 +209,14 @@ namespace BLL.oDoct
 
         private static string Insert(string table, string[] cols, string[] values, string HospitalID, string extraCols, string extraValues)
         {
-            string v = "'" + S(HospitalID) + "'";
+            string v = "'" + DAL.DataOper.SqlText(HospitalID) + "'";
             for (int i = 0; i < cols.Length; i++)
             {
                 string x = values[i].Trim();
                 if (NumCols.Contains("," + cols[i] + ","))
                     v += "," + (x == "" ? "NULL" : decimal.Parse(x, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture));
                 else
-                    v += ",N'" + S(x) + "'";
+                    v += ",N'" + DAL.DataOper.SqlText(x) + "'";
             }
             return "insert into " + table + " (HospitalID," + string.Join(",", cols) + extraCols + ") values (" + v + extraValues + ")";
         }
@@ -274,7 +269,7 @@ namespace BLL.oDoct
                 + "isnull((select top 1 d.DrugForm from Drug_Info d where d.DrugCode=o.OrderCode and d.HospitalID=o.HospitalID),'') as DrugForm,"
                 + "o.ReOrderNo,isnull(r.FeeType,'') as FeeType"
                 + " from oDoct_Order o left join Regist_Visit r on o.VisitNo=r.VisitNo and o.HospitalID=r.HospitalID"
-                + " where o.VisitNo='" + S(VisitNo) + "' and o.HospitalID='" + S(HospitalID) + "' order by o.OrderNo,o.OrderSubNo";
+                + " where o.VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and o.HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' order by o.OrderNo,o.OrderSubNo";
             DataTable dt = DAL.CBase.myDataTable(sql);
             dt.Columns.Add("AmountPrice", typeof(string));
             foreach (DataRow dr in dt.Rows)
@@ -302,7 +297,7 @@ namespace BLL.oDoct
         {
             if (Charged(VisitNo, RecipeNo, HospitalID))
                 return "该处方已收费，不能取消作废！";
-            int n = DAL.CBase.myExecuteNonQuery("update oDoct_Order set OrderFlag='1' where VisitNo='" + S(VisitNo) + "' and RecipeNo='" + S(RecipeNo) + "' and HospitalID='" + S(HospitalID) + "' and OrderFlag='6'");
+            int n = DAL.CBase.myExecuteNonQuery("update oDoct_Order set OrderFlag='1' where VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and RecipeNo='" + DAL.DataOper.SqlText(RecipeNo) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' and OrderFlag='6'");
             return n > 0 ? "1" : "该处方没有作废的医嘱！";
         }
 
@@ -327,7 +322,7 @@ namespace BLL.oDoct
                 + "f.PriceName,f.PriceSpec,f.Unit,f.Price,f.Amount,f.Cost,f.Fee,"
                 + "(select DeptName from G_B_Dept d where d.DeptID=f.PerformDept and d.HospitalID=f.HospitalID) as PerformDeptName,f.FeeFlag,"
                 + "case f.FeeFlag when '0' then '正常交费' when '1' then '未交费' when '2' then '已退费' end as FeeFlagName"
-                + " from oDoct_Fee_Detail f where f.VisitNo='" + S(VisitNo) + "' and f.HospitalID='" + S(HospitalID) + "' ";
+                + " from oDoct_Fee_Detail f where f.VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and f.HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' ";
         }
 
         /// <summary>
@@ -335,8 +330,8 @@ namespace BLL.oDoct
         /// </summary>
         public static DataTable GetOrderFee(string VisitNo, string OrderNo, string OrderSubNo, string HospitalID)
         {
-            return DAL.CBase.myDataTable(FeeFields + " where f.VisitNo='" + S(VisitNo) + "' and f.OrderNo=" + int.Parse(OrderNo) + " and f.OrderSubNo=" + int.Parse(OrderSubNo)
-                + " and f.HospitalID='" + S(HospitalID) + "' order by f.OrderItemNo");
+            return DAL.CBase.myDataTable(FeeFields + " where f.VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and f.OrderNo=" + int.Parse(OrderNo) + " and f.OrderSubNo=" + int.Parse(OrderSubNo)
+                + " and f.HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' order by f.OrderItemNo");
         }
 
         /// <summary>
@@ -372,14 +367,14 @@ namespace BLL.oDoct
         /// </summary>
         public static string SaveUpdate(string VisitNo, string PatientID, string RecipeNo, int Flag, string DrugFlag, string strOrder, string strFee, string strNewRecipe, string DrugAmountChange, string WorkerID, string HospitalID, string DeptID)
         {
-            string scope = "VisitNo='" + S(VisitNo) + "' and HospitalID='" + S(HospitalID) + "' and OrderFlag='3'" + (Flag == 1 ? "" : " and RecipeNo='" + S(RecipeNo) + "'");
+            string scope = "VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' and OrderFlag='3'" + (Flag == 1 ? "" : " and RecipeNo='" + DAL.DataOper.SqlText(RecipeNo) + "'");
             DataTable dtOrder = DAL.CBase.myDataTable("select * from oDoct_Order where " + scope + " order by OrderNo,OrderSubNo");
             if (dtOrder.Rows.Count == 0)
                 return "没有可修改的已执行医嘱！";
             List<string> sqls = new List<string>();
             foreach (string[] o in Parse(strOrder, 7))
             {
-                sqls.Add("update oDoct_Order set Frequecy=N'" + S(o[2].Trim()) + "',FreqCounter=" + Int(o[3]) + ",FreqInterval=" + Int(o[4]) + ",FreqIntervalUnit=N'" + S(o[5].Trim())
+                sqls.Add("update oDoct_Order set Frequecy=N'" + DAL.DataOper.SqlText(o[2].Trim()) + "',FreqCounter=" + Int(o[3]) + ",FreqInterval=" + Int(o[4]) + ",FreqIntervalUnit=N'" + DAL.DataOper.SqlText(o[5].Trim())
                     + "',Duration=" + Int(o[6]) + " where " + scope + " and OrderNo=" + int.Parse(o[0]) + " and OrderSubNo=" + int.Parse(o[1]));
             }
             bool reissue = DrugFlag == "1" && !string.IsNullOrEmpty(strNewRecipe);
@@ -399,8 +394,8 @@ namespace BLL.oDoct
                     if (date == "")
                         return "处方 " + recipe + " 尚未收费，不能退药退费！";
                     decimal amount = Convert.ToDecimal(fr["Amount"]);
-                    decimal cut = Convert.ToDecimal(DAL.CBase.myDataTable("select isnull(sum(Amount),0) from Drug_ReRecipe_Detail where VisitNo='" + S(VisitNo) + "' and RecipeNo='" + S(recipe)
-                        + "' and ItemNo=" + Convert.ToInt32(fr["RecipeSubNo"]) + " and HospitalID='" + S(HospitalID) + "' and RecipeDate='" + S(date) + "'").Rows[0][0]);
+                    decimal cut = Convert.ToDecimal(DAL.CBase.myDataTable("select isnull(sum(Amount),0) from Drug_ReRecipe_Detail where VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and RecipeNo='" + DAL.DataOper.SqlText(recipe)
+                        + "' and ItemNo=" + Convert.ToInt32(fr["RecipeSubNo"]) + " and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' and RecipeDate='" + DAL.DataOper.SqlText(date) + "'").Rows[0][0]);
                     decimal left = amount - cut;
                     decimal keep = newAmount.ContainsKey(k) ? (decimal)newAmount[k] : left;
                     if (keep < 0 || keep > left)
@@ -408,9 +403,9 @@ namespace BLL.oDoct
                     decimal back = reissue ? left : left - keep;
                     if (back > 0)
                     {
-                        sqls.Add("insert into Drug_ReRecipe_Detail (HospitalID,VisitNo,RecipeNo,ItemNo,RecipeDate,Amount,Cost,Fee,OperatorNo,OperDept,OperDate) values ('" + S(HospitalID) + "','" + S(VisitNo)
-                            + "','" + S(recipe) + "'," + Convert.ToInt32(fr["RecipeSubNo"]) + ",'" + S(date) + "'," + Dec(back) + "," + Dec(Part(fr["Cost"], back, amount)) + "," + Dec(Part(fr["Fee"], back, amount))
-                            + ",'" + S(WorkerID) + "','" + S(DeptID) + "',getdate())");
+                        sqls.Add("insert into Drug_ReRecipe_Detail (HospitalID,VisitNo,RecipeNo,ItemNo,RecipeDate,Amount,Cost,Fee,OperatorNo,OperDept,OperDate) values ('" + DAL.DataOper.SqlText(HospitalID) + "','" + DAL.DataOper.SqlText(VisitNo)
+                            + "','" + DAL.DataOper.SqlText(recipe) + "'," + Convert.ToInt32(fr["RecipeSubNo"]) + ",'" + DAL.DataOper.SqlText(date) + "'," + Dec(back) + "," + Dec(Part(fr["Cost"], back, amount)) + "," + Dec(Part(fr["Fee"], back, amount))
+                            + ",'" + DAL.DataOper.SqlText(WorkerID) + "','" + DAL.DataOper.SqlText(DeptID) + "',getdate())");
                         if (back == left)
                             sqls.Add("update oDoct_Fee_Detail set FeeFlag='2'" + Key(VisitNo, fr["OrderNo"].ToString(), fr["OrderSubNo"].ToString(), HospitalID) + " and OrderItemNo=" + fr["OrderItemNo"]);
                     }
@@ -418,7 +413,7 @@ namespace BLL.oDoct
                     {
                         decimal price = Convert.ToDecimal(fr["Price"]);
                         sqls.Add("insert into oDoct_Fee_Detail (HospitalID,VisitNo,PatientID,OrderNo,OrderSubNo,OrderItemNo,RecipeNo,RecipeSubNo,PriceClass,PriceCode,PriceName,PriceSpec,Unit,Price,Amount,Cost,Fee,PerformDept,ItemSet,FeeFlag)"
-                            + " select HospitalID,VisitNo,PatientID,OrderNo+" + OrderOffset(VisitNo, HospitalID) + ",OrderSubNo,OrderItemNo,'" + S(strNewRecipe) + "',RecipeSubNo,PriceClass,PriceCode,PriceName,PriceSpec,Unit,Price,"
+                            + " select HospitalID,VisitNo,PatientID,OrderNo+" + OrderOffset(VisitNo, HospitalID) + ",OrderSubNo,OrderItemNo,'" + DAL.DataOper.SqlText(strNewRecipe) + "',RecipeSubNo,PriceClass,PriceCode,PriceName,PriceSpec,Unit,Price,"
                             + Dec(keep) + "," + Dec(Math.Round(price * keep, 2)) + "," + Dec(Part(fr["Fee"], keep, amount)) + ",PerformDept,ItemSet,'1' from oDoct_Fee_Detail"
                             + Key(VisitNo, fr["OrderNo"].ToString(), fr["OrderSubNo"].ToString(), HospitalID) + " and OrderItemNo=" + fr["OrderItemNo"]);
                     }
@@ -430,9 +425,9 @@ namespace BLL.oDoct
                 // 重开的医嘱：原医嘱号加偏移，指回原处方与原医嘱号；原医嘱退费
                 sqls.Insert(0, "insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,PatientID,RecipeNo,ReRecipeNo,OrderClass,OrderCode,OrderText,Specification,Amount,Unit,Dosage,DosageUnit,Administration,"
                     + "Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,FreqDesc,PerformDept,Dept,Doctor,OrderDate,Memo,OrderFlag,BillFlag,ReOrderNo,InsurRecipeFlag,ItemSet)"
-                    + " select HospitalID,VisitNo,OrderNo+" + offset + ",OrderSubNo,PatientID,'" + S(strNewRecipe) + "',RecipeNo,OrderClass,OrderCode,OrderText,Specification,Amount,Unit,Dosage,DosageUnit,Administration,"
-                    + "Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,FreqDesc,PerformDept,'" + S(DeptID) + "','" + S(WorkerID) + "',getdate(),Memo,'1','0',OrderNo,InsurRecipeFlag,ItemSet from oDoct_Order where " + scope);
-                sqls.Add("update oDoct_Order set OrderFlag='6' where " + scope + " and RecipeNo<>'" + S(strNewRecipe) + "'");
+                    + " select HospitalID,VisitNo,OrderNo+" + offset + ",OrderSubNo,PatientID,'" + DAL.DataOper.SqlText(strNewRecipe) + "',RecipeNo,OrderClass,OrderCode,OrderText,Specification,Amount,Unit,Dosage,DosageUnit,Administration,"
+                    + "Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,FreqDesc,PerformDept,'" + DAL.DataOper.SqlText(DeptID) + "','" + DAL.DataOper.SqlText(WorkerID) + "',getdate(),Memo,'1','0',OrderNo,InsurRecipeFlag,ItemSet from oDoct_Order where " + scope);
+                sqls.Add("update oDoct_Order set OrderFlag='6' where " + scope + " and RecipeNo<>'" + DAL.DataOper.SqlText(strNewRecipe) + "'");
             }
             ExecTran(sqls);
             return "1";
@@ -445,7 +440,7 @@ namespace BLL.oDoct
         {
             DataTable dt = DAL.CBase.myDataTable("select bm.FeeDate from obill_master bm inner join obill_recipe_master m on m.oBillID=bm.oBillID and m.HospitalID=bm.HospitalID"
                 + " inner join obill_Invoice i on m.InvoiceNo=i.InvoiceNo and m.oBillID=i.oBillID and m.HospitalID=i.HospitalID"
-                + " where m.VisitNo='" + S(VisitNo) + "' and m.RecipeNo='" + S(RecipeNo) + "' and i.FeeFlag=1 and bm.HospitalID='" + S(HospitalID) + "'");
+                + " where m.VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and m.RecipeNo='" + DAL.DataOper.SqlText(RecipeNo) + "' and i.FeeFlag=1 and bm.HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
             return dt.Rows.Count > 0 ? Convert.ToDateTime(dt.Rows[0][0]).ToString("yyyy-MM-dd HH:mm:ss") : "";
         }
 
@@ -454,7 +449,7 @@ namespace BLL.oDoct
         /// </summary>
         private static int OrderOffset(string VisitNo, string HospitalID)
         {
-            return Convert.ToInt32(DAL.CBase.myDataTable("select isnull(max(OrderNo),0) from oDoct_Order where VisitNo='" + S(VisitNo) + "' and HospitalID='" + S(HospitalID) + "'").Rows[0][0]);
+            return Convert.ToInt32(DAL.CBase.myDataTable("select isnull(max(OrderNo),0) from oDoct_Order where VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'").Rows[0][0]);
         }
 
         private static decimal Part(object total, decimal part, decimal amount)
@@ -473,14 +468,9 @@ namespace BLL.oDoct
         }
 
         #endregion
-        private static string Q(string s)
-        {
-            return (s ?? "").Trim().Replace("'", "''");
-        }
-
         private static string VisitKey(string VisitNo, string HospitalID)
         {
-            return " where VisitNo='" + Q(VisitNo) + "' and HospitalID='" + Q(HospitalID) + "'";
+            return " where VisitNo='" + DAL.DataOper.SqlText(VisitNo).Trim() + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID).Trim() + "'";
         }
 
         /// <summary>
@@ -507,9 +497,9 @@ namespace BLL.oDoct
             if (status == "4" && doctor != "" && doctor != WorkerID)
                 throw new Exception("该患者正在由其他医生就诊！$VisitNo=" + VisitNo + " Doctor=" + doctor);
             StringBuilder sql = new StringBuilder();
-            sql.Append("update Regist_Visit set RegistStatus='4',Doctor='" + Q(WorkerID) + "',BeginVisitDate=isnull(BeginVisitDate,getdate())" + VisitKey(VisitNo, HospitalID) + ";");
+            sql.Append("update Regist_Visit set RegistStatus='4',Doctor='" + DAL.DataOper.SqlText(WorkerID).Trim() + "',BeginVisitDate=isnull(BeginVisitDate,getdate())" + VisitKey(VisitNo, HospitalID) + ";");
             if (EntranceFlag == "1")
-                sql.Append("update oDisp_Pat_Queue set VisitFlag='2',Doctor='" + Q(WorkerID) + "'" + VisitKey(VisitNo, HospitalID) + ";");
+                sql.Append("update oDisp_Pat_Queue set VisitFlag='2',Doctor='" + DAL.DataOper.SqlText(WorkerID).Trim() + "'" + VisitKey(VisitNo, HospitalID) + ";");
             DAL.CBase.myExecuteNonQuery(sql.ToString());
         }
 
@@ -568,9 +558,9 @@ namespace BLL.oDoct
             DataRow dr = GetVisit(VisitNo, HospitalID);
             if (dr["RegistStatus"].ToString().Trim() == "6")
                 throw new Exception("该患者已就诊结束！$VisitNo=" + VisitNo);
-            string begin = string.IsNullOrEmpty(BeginVisitDate) || BeginVisitDate.Trim() == "" ? "isnull(BeginVisitDate,'" + Q(Now) + "')" : "'" + Q(BeginVisitDate) + "'";
-            string sql = "update Regist_Visit set RegistStatus='6',Doctor='" + Q(WorkerID) + "',Dept='" + Q(DeptID) + "',BeginVisitDate=" + begin
-                + ",EndVisitDate='" + Q(Now) + "'" + VisitKey(VisitNo, HospitalID) + ";";
+            string begin = string.IsNullOrEmpty(BeginVisitDate) || BeginVisitDate.Trim() == "" ? "isnull(BeginVisitDate,'" + DAL.DataOper.SqlText(Now).Trim() + "')" : "'" + DAL.DataOper.SqlText(BeginVisitDate).Trim() + "'";
+            string sql = "update Regist_Visit set RegistStatus='6',Doctor='" + DAL.DataOper.SqlText(WorkerID).Trim() + "',Dept='" + DAL.DataOper.SqlText(DeptID).Trim() + "',BeginVisitDate=" + begin
+                + ",EndVisitDate='" + DAL.DataOper.SqlText(Now).Trim() + "'" + VisitKey(VisitNo, HospitalID) + ";";
             if (EntrFlag == "1")
                 sql += "update oDisp_Pat_Queue set VisitFlag='3'" + VisitKey(VisitNo, HospitalID) + ";";
             return sql;
@@ -588,7 +578,7 @@ namespace BLL.oDoct
             decimal balance = Convert.ToDecimal(GetPrePay(PatientID, HospitalID), CultureInfo.InvariantCulture);
             if (balance < fee)
                 throw new Exception("预交金余额不足！余额" + balance.ToString("0.00") + "，本次费用" + fee.ToString("0.00") + "$VisitNo=" + VisitNo + " PatientID=" + PatientID);
-            return "update Pat_PrePay set Balance=Balance-" + fee.ToString(CultureInfo.InvariantCulture) + " where PatientID='" + Q(PatientID) + "' and HospitalID='" + Q(HospitalID) + "';"
+            return "update Pat_PrePay set Balance=Balance-" + fee.ToString(CultureInfo.InvariantCulture) + " where PatientID='" + DAL.DataOper.SqlText(PatientID).Trim() + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID).Trim() + "';"
                 + "update oDoct_Fee_Detail set FeeFlag='1'" + VisitKey(VisitNo, HospitalID) + " and isnull(FeeFlag,'0')<>'1';";
         }
 
@@ -612,19 +602,19 @@ namespace BLL.oDoct
                 throw new Exception("请选择号别！$SetoDoctVisit: RegistID 为空");
             string stamp = DateTime.Now.ToString("yyMMddHHmmssfff");
             string patientID = p[0].Trim();
-            string birthday = string.IsNullOrEmpty(Birthday) || Birthday.Trim() == "" ? "null" : "'" + Q(Birthday) + "'";
+            string birthday = string.IsNullOrEmpty(Birthday) || Birthday.Trim() == "" ? "null" : "'" + DAL.DataOper.SqlText(Birthday).Trim() + "'";
             StringBuilder sql = new StringBuilder();
             if (patientID == "")
             {
                 patientID = "P" + stamp;
-                sql.Append("insert into Pat_Master_Info (HospitalID,PatientID,Name,Sex,Birthday,Nation,Address,FeeType) values ('" + Q(HospitalID) + "','" + patientID + "','"
-                    + Q(p[1]) + "','" + Q(p[2]) + "'," + birthday + ",'" + Q(Nation) + "','" + Q(Address) + "','" + Q(FeeType) + "');");
+                sql.Append("insert into Pat_Master_Info (HospitalID,PatientID,Name,Sex,Birthday,Nation,Address,FeeType) values ('" + DAL.DataOper.SqlText(HospitalID).Trim() + "','" + patientID + "','"
+                    + DAL.DataOper.SqlText(p[1]).Trim() + "','" + DAL.DataOper.SqlText(p[2]).Trim() + "'," + birthday + ",'" + DAL.DataOper.SqlText(Nation).Trim() + "','" + DAL.DataOper.SqlText(Address).Trim() + "','" + DAL.DataOper.SqlText(FeeType).Trim() + "');");
             }
             string visitNo = "Z" + stamp;
             sql.Append("insert into Regist_Visit (HospitalID,VisitNo,PatientID,PatientName,Sex,Age,Birthday,NationName,Address,FeeType,RegistID,RegistType,RegistDate,VisitDate,Dept,Doctor,RegistStatus,FirstVisitFlag,EmergencyFlag,SerialNo)"
-                + " select '" + Q(HospitalID) + "','" + visitNo + "','" + Q(patientID) + "','" + Q(p[1]) + "','" + Q(p[2]) + "','" + Q(p[3]) + "'," + birthday + ",'" + Q(Nation) + "','" + Q(Address) + "','"
-                + Q(FeeType) + "','" + Q(RegistID) + "',N'直接就诊',getdate(),getdate(),'" + Q(DeptID) + "','" + Q(WorkerID) + "','1','1','0',"
-                + "isnull(max(SerialNo),0)+1 from Regist_Visit where HospitalID='" + Q(HospitalID) + "' and datediff(day,VisitDate,getdate())=0;");
+                + " select '" + DAL.DataOper.SqlText(HospitalID).Trim() + "','" + visitNo + "','" + DAL.DataOper.SqlText(patientID).Trim() + "','" + DAL.DataOper.SqlText(p[1]).Trim() + "','" + DAL.DataOper.SqlText(p[2]).Trim() + "','" + DAL.DataOper.SqlText(p[3]).Trim() + "'," + birthday + ",'" + DAL.DataOper.SqlText(Nation).Trim() + "','" + DAL.DataOper.SqlText(Address).Trim() + "','"
+                + DAL.DataOper.SqlText(FeeType).Trim() + "','" + DAL.DataOper.SqlText(RegistID).Trim() + "',N'直接就诊',getdate(),getdate(),'" + DAL.DataOper.SqlText(DeptID).Trim() + "','" + DAL.DataOper.SqlText(WorkerID).Trim() + "','1','1','0',"
+                + "isnull(max(SerialNo),0)+1 from Regist_Visit where HospitalID='" + DAL.DataOper.SqlText(HospitalID).Trim() + "' and datediff(day,VisitDate,getdate())=0;");
             DAL.CBase.myExecuteNonQuery(sql.ToString());
             return visitNo;
         }

@@ -14,11 +14,6 @@ namespace BLL.oDoct
     /// </summary>
     public class oDoct_Main
     {
-        private static string S(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
-        }
-
         /// <summary>
         /// 医嘱频次字典（FreqID、每次数、间隔、间隔单位）
         /// </summary>
@@ -42,7 +37,7 @@ namespace BLL.oDoct
         public static DataTable GetPriceClass()
         {
             ArrayList al = new ArrayList();
-            al.Add("HospitalID='" + S(HttpContext.Current.Session["HospitalID"].ToString().Trim()) + "'");
+            al.Add("HospitalID='" + DAL.DataOper.SqlText(HttpContext.Current.Session["HospitalID"].ToString().Trim()) + "'");
             return DBSelect.SeletDataTable(new string[] { "G_B_Price_Class" }, new string[] { "ClassCode", "ClassName" }, al, "ClassCode", true);
         }
 
@@ -52,15 +47,15 @@ namespace BLL.oDoct
         public static DataTable GetDrug_Date_Duration(string PatientID, string DrugClass, string DrugCode, string HospitalID, string BillFlag, string VisitNo, string OrderNo, string OrderSubNo)
         {
             ArrayList al = new ArrayList();
-            al.Add("o.PatientID='" + S(PatientID) + "'");
-            al.Add("o.OrderClass='" + S(DrugClass) + "'");
-            al.Add("o.OrderCode='" + S(DrugCode) + "'");
-            al.Add("o.HospitalID='" + S(HospitalID) + "'");
+            al.Add("o.PatientID='" + DAL.DataOper.SqlText(PatientID) + "'");
+            al.Add("o.OrderClass='" + DAL.DataOper.SqlText(DrugClass) + "'");
+            al.Add("o.OrderCode='" + DAL.DataOper.SqlText(DrugCode) + "'");
+            al.Add("o.HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
             al.Add("o.OrderFlag not in ('5','6')");
             if (!string.IsNullOrEmpty(BillFlag))
-                al.Add("o.BillFlag='" + S(BillFlag) + "'");
+                al.Add("o.BillFlag='" + DAL.DataOper.SqlText(BillFlag) + "'");
             if (!string.IsNullOrEmpty(OrderNo) && !string.IsNullOrEmpty(OrderSubNo))
-                al.Add("not (o.VisitNo='" + S(VisitNo) + "' and o.OrderNo=" + int.Parse(OrderNo) + " and o.OrderSubNo=" + int.Parse(OrderSubNo) + ")");
+                al.Add("not (o.VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and o.OrderNo=" + int.Parse(OrderNo) + " and o.OrderSubNo=" + int.Parse(OrderSubNo) + ")");
             string sql = "select top 1 r.VisitDate,isnull(o.Duration,0) as Duration from oDoct_Order o inner join Regist_Visit r on o.VisitNo=r.VisitNo and o.HospitalID=r.HospitalID"
                 + DAL.DataOper.Where(al) + "order by r.VisitDate desc";
             return DAL.CBase.myDataTable(sql);
@@ -88,16 +83,16 @@ namespace BLL.oDoct
                 if (string.CompareOrdinal(cls, "D") < 0)
                 {
                     sql = "select p.Class,p.Code,p.Name,isnull(p.Specification,'') as Specification,isnull(p.Unit,'') as Unit,isnull(p.Price,0) as Price,1 as Amount,"
-                        + "isnull(p.PerformDept,'') as PerformDept,isnull(p.outpInvoiceClass,'') as outpInvoiceClass from Price_List p where p.HospitalID='" + S(HospitalID)
-                        + "' and p.Class='" + S(cls) + "' and p.Code='" + S(code) + "'";
-                    if (f.Length > 4 && f[4].Trim() != "") sql += " and p.Specification='" + S(f[4].Trim()) + "'";
-                    if (f.Length > 5 && f[5].Trim() != "") sql += " and p.Unit='" + S(f[5].Trim()) + "'";
+                        + "isnull(p.PerformDept,'') as PerformDept,isnull(p.outpInvoiceClass,'') as outpInvoiceClass from Price_List p where p.HospitalID='" + DAL.DataOper.SqlText(HospitalID)
+                        + "' and p.Class='" + DAL.DataOper.SqlText(cls) + "' and p.Code='" + DAL.DataOper.SqlText(code) + "'";
+                    if (f.Length > 4 && f[4].Trim() != "") sql += " and p.Specification='" + DAL.DataOper.SqlText(f[4].Trim()) + "'";
+                    if (f.Length > 5 && f[5].Trim() != "") sql += " and p.Unit='" + DAL.DataOper.SqlText(f[5].Trim()) + "'";
                 }
                 else
                 {
                     sql = "select p.Class,p.Code,p.Name,isnull(p.Specification,'') as Specification,isnull(p.Unit,'') as Unit,isnull(p.Price,0) as Price,isnull(v.Amount,1) as Amount,"
                         + "isnull(p.PerformDept,'') as PerformDept,isnull(p.outpInvoiceClass,'') as outpInvoiceClass from Price_VS_Clinic v inner join Price_List p on v.PriceClass=p.Class and v.PriceCode=p.Code and v.HospitalID=p.HospitalID"
-                        + " where v.HospitalID='" + S(HospitalID) + "' and v.ClinicClass='" + S(cls) + "' and v.ClinicCode='" + S(code) + "'";
+                        + " where v.HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' and v.ClinicClass='" + DAL.DataOper.SqlText(cls) + "' and v.ClinicCode='" + DAL.DataOper.SqlText(code) + "'";
                 }
                 DataTable dt = DAL.CBase.myDataTable(sql + " order by p.Class,p.Code");
                 foreach (DataRow dr in dt.Rows)
@@ -126,7 +121,7 @@ namespace BLL.oDoct
         /// </summary>
         private static decimal FeeRatio(string FeeType, string HospitalID)
         {
-            DataTable dt = DAL.CBase.myDataTable("select isnull(PriceNumerator,1) as N,isnull(PriceDenominator,1) as D from G_B_Fee_Type where FeeType='" + S(FeeType) + "' and HospitalID='" + S(HospitalID) + "'");
+            DataTable dt = DAL.CBase.myDataTable("select isnull(PriceNumerator,1) as N,isnull(PriceDenominator,1) as D from G_B_Fee_Type where FeeType='" + DAL.DataOper.SqlText(FeeType) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
             if (dt.Rows.Count == 0 || Convert.ToDecimal(dt.Rows[0]["D"]) == 0)
                 return 1;
             return Convert.ToDecimal(dt.Rows[0]["N"]) / Convert.ToDecimal(dt.Rows[0]["D"]);
@@ -134,7 +129,7 @@ namespace BLL.oDoct
 
         private static string GetDeptName(string DeptID, string HospitalID)
         {
-            DataTable dt = DAL.CBase.myDataTable("select DeptName from G_B_Dept where DeptID='" + S(DeptID) + "' and HospitalID='" + S(HospitalID) + "'");
+            DataTable dt = DAL.CBase.myDataTable("select DeptName from G_B_Dept where DeptID='" + DAL.DataOper.SqlText(DeptID) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
             return dt.Rows.Count > 0 ? dt.Rows[0][0].ToString().Trim() : "";
         }
 

@@ -53,11 +53,6 @@ namespace BLL.oDoct
                 al.Add(dr["FeeType"].ToString().Trim());
             return string.Join(",", (string[])al.ToArray(typeof(string)));
         }
-        private static string Q(string s)
-        {
-            return (s ?? "").Trim().Replace("'", "''");
-        }
-
         /// <summary>
         /// 查询并给结果表命名（表名作 JSON/XML 的根）
         /// </summary>
@@ -71,10 +66,10 @@ namespace BLL.oDoct
         private static ArrayList Where(string hospitalID, string doctorColumn, string doctorID)
         {
             ArrayList al = new ArrayList();
-            al.Add("HospitalID='" + Q(hospitalID) + "'");
+            al.Add("HospitalID='" + DAL.DataOper.SqlText(hospitalID).Trim() + "'");
             // 医生为空时不限医生
             if (!string.IsNullOrEmpty(doctorID) && doctorID.Trim() != "")
-                al.Add(doctorColumn + "='" + Q(doctorID) + "'");
+                al.Add(doctorColumn + "='" + DAL.DataOper.SqlText(doctorID).Trim() + "'");
             return al;
         }
         /// <summary>
@@ -109,7 +104,7 @@ namespace BLL.oDoct
             if (string.IsNullOrEmpty(TimeSlice) || TimeSlice.Trim() == "")
                 throw new Exception("请选择出诊时段！$GetRegistStation: TimeSlice 为空，WorkerID=" + WorkerID);
             ArrayList al = Where(HospitalID, "Doctor", WorkerID);
-            al.Add("TimeSlice='" + Q(TimeSlice) + "'");
+            al.Add("TimeSlice='" + DAL.DataOper.SqlText(TimeSlice).Trim() + "'");
             return Select("RegistStation", new string[] { "oDisp_Doctor_Station" }, new string[] { "Station", "RegistID" }, al, "Station");
         }
         /// <summary>
@@ -118,7 +113,7 @@ namespace BLL.oDoct
         public static DataTable GetRegistIDByRegistScheDoc(string RegistDate, string DoctorID, string HospitalID)
         {
             ArrayList al = Where(HospitalID, "Doctor", DoctorID);
-            al.Add("datediff(day,RegistDate,'" + Q(RegistDate) + "')=0");
+            al.Add("datediff(day,RegistDate,'" + DAL.DataOper.SqlText(RegistDate).Trim() + "')=0");
             return Select("RegistID", new string[] { "Regist_Sche_Doctor" }, new string[] { "distinct RegistID" }, al, "RegistID");
         }
 
@@ -128,7 +123,7 @@ namespace BLL.oDoct
         public static DataTable GetTimeSliceByRegistScheDoc(string RegistDate, string DoctorID, string HospitalID)
         {
             ArrayList al = Where(HospitalID, "Doctor", DoctorID);
-            al.Add("datediff(day,RegistDate,'" + Q(RegistDate) + "')=0");
+            al.Add("datediff(day,RegistDate,'" + DAL.DataOper.SqlText(RegistDate).Trim() + "')=0");
             return Select("TimeSlice", new string[] { "Regist_Sche_Doctor" }, new string[] { "distinct TimeSlice" }, al, "TimeSlice");
         }
 
@@ -139,9 +134,9 @@ namespace BLL.oDoct
         {
             ArrayList al = Where(HospitalID, "Doctor", DoctorID);
             if (!string.IsNullOrEmpty(TimeStart) && TimeStart.Trim() != "")
-                al.Add("RegistDate>='" + Q(TimeStart) + "'");
+                al.Add("RegistDate>='" + DAL.DataOper.SqlText(TimeStart).Trim() + "'");
             if (!string.IsNullOrEmpty(TimeEnd) && TimeEnd.Trim() != "")
-                al.Add("datediff(day,RegistDate,'" + Q(TimeEnd) + "')>=0");
+                al.Add("datediff(day,RegistDate,'" + DAL.DataOper.SqlText(TimeEnd).Trim() + "')>=0");
             return Select("RegistID", new string[] { "Regist_Sche_Doctor" },
                 new string[] { "RegistID", "convert(varchar(10),RegistDate,120) as RegistDate", "TimeSlice", "ClassCode" }, al, "RegistDate");
         }
@@ -153,9 +148,9 @@ namespace BLL.oDoct
         {
             ArrayList al = Where(HospitalID, "Doctor", DoctorID);
             if (!string.IsNullOrEmpty(ClassCode) && ClassCode.Trim() != "")
-                al.Add("ClassCode='" + Q(ClassCode) + "'");
+                al.Add("ClassCode='" + DAL.DataOper.SqlText(ClassCode).Trim() + "'");
             if (!string.IsNullOrEmpty(ResDate) && ResDate.Trim() != "")
-                al.Add("datediff(day,RegistDate,'" + Q(ResDate) + "')=0");
+                al.Add("datediff(day,RegistDate,'" + DAL.DataOper.SqlText(ResDate).Trim() + "')=0");
             return Select("TimeSlice", new string[] { "Regist_Sche_Doctor" }, new string[] { "distinct TimeSlice" }, al, "TimeSlice");
         }
 
@@ -165,7 +160,7 @@ namespace BLL.oDoct
         public static DataTable GetRegistIDByRegist(string Day, string DeptID, string HospitalID)
         {
             ArrayList al = Where(HospitalID, "Dept", DeptID);
-            al.Add("WeekDay='" + Q(Day) + "'");
+            al.Add("WeekDay='" + DAL.DataOper.SqlText(Day).Trim() + "'");
             return Select("RegistID", new string[] { "Regist_Sche_Dept" }, new string[] { "distinct RegistID" }, al, "RegistID");
         }
 
@@ -175,7 +170,7 @@ namespace BLL.oDoct
         public static DataTable GetTimeSliceByRegist(string Day, string DeptID, string HospitalID)
         {
             ArrayList al = Where(HospitalID, "Dept", DeptID);
-            al.Add("WeekDay='" + Q(Day) + "'");
+            al.Add("WeekDay='" + DAL.DataOper.SqlText(Day).Trim() + "'");
             return Select("TimeSlice", new string[] { "Regist_Sche_Dept" }, new string[] { "distinct TimeSlice" }, al, "TimeSlice");
         }
 
@@ -238,8 +233,8 @@ namespace BLL.oDoct
         public static string GetPatInfo(string PatientID, string HospitalID)
         {
             ArrayList al = new ArrayList();
-            al.Add("HospitalID='" + Q(HospitalID) + "'");
-            al.Add("PatientID='" + Q(PatientID) + "'");
+            al.Add("HospitalID='" + DAL.DataOper.SqlText(HospitalID).Trim() + "'");
+            al.Add("PatientID='" + DAL.DataOper.SqlText(PatientID).Trim() + "'");
             DataTable dt = DBSelect.SeletDataTable(new string[] { "Pat_Master_Info" }, PatFields, al, "", true);
             if (dt.Rows.Count == 0)
                 throw new Exception("没有该患者的信息！$GetPatInfo: PatientID=" + PatientID);

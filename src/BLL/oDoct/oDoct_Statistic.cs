@@ -19,9 +19,9 @@ namespace BLL.oDoct
         /// <param name="isused">就诊状态 RegistStatus</param>
         public static DataTable get_statistic_dt(string start, string stop, string isused, string hospitalID)
         {
-            string h = Esc(hospitalID), t0 = Esc(start), t1 = Esc(stop);
+            string h = DAL.DataOper.SqlText(hospitalID), t0 = DAL.DataOper.SqlText(start), t1 = DAL.DataOper.SqlText(stop);
             // 接诊：本院、状态、就诊日期在范围内的就诊
-            string visit = "v.HospitalID='" + h + "' and v.RegistStatus='" + Esc(isused) + "' and v.VisitDate>='" + t0 + "' and v.VisitDate<dateadd(day,1,'" + t1 + "')";
+            string visit = "v.HospitalID='" + h + "' and v.RegistStatus='" + DAL.DataOper.SqlText(isused) + "' and v.VisitDate>='" + t0 + "' and v.VisitDate<dateadd(day,1,'" + t1 + "')";
             // 会诊：本院、会诊日期在范围内
             string consult = "hz.HospitalID='" + h + "' and hz.ConsultDate>='" + t0 + "' and hz.ConsultDate<dateadd(day,1,'" + t1 + "')";
             string visitOrder = " from oDoct_Order o inner join Regist_Visit v on v.HospitalID=o.HospitalID and v.VisitNo=o.VisitNo and v.Doctor=o.Doctor where " + visit;
@@ -156,13 +156,9 @@ namespace BLL.oDoct
             if (context == null || context.Session == null || context.Session["HospitalID"] == null)
                 throw new Exception("请先登录！$统计查询需要会话中的 HospitalID");
             ArrayList al = where == null ? new ArrayList() : new ArrayList(where);
-            al.Add(table + ".HospitalID='" + Esc(context.Session["HospitalID"].ToString()) + "'");
+            al.Add(table + ".HospitalID='" + DAL.DataOper.SqlText(context.Session["HospitalID"].ToString()) + "'");
             return al;
         }
 
-        private static string Esc(string value)
-        {
-            return (value ?? "").Replace("'", "''");
-        }
     }
 }

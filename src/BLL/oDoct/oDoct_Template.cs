@@ -16,14 +16,9 @@ namespace BLL.oDoct
     {
         private const string DetailFields = "ItemNo,ItemSubNo,OrderClass,OrderCode,OrderText,Specification,Unit,Dosage,DosageUnit,Administration,Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit";
 
-        private static string S(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
-        }
-
         private static string ItemWhere(string TempletNo, string TempDetailNo, string HospitalID, string alias)
         {
-            string w = " where " + alias + "TempletNo='" + S(TempletNo) + "' and " + alias + "HospitalID='" + S(HospitalID) + "'";
+            string w = " where " + alias + "TempletNo='" + DAL.DataOper.SqlText(TempletNo) + "' and " + alias + "HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'";
             if (!string.IsNullOrEmpty(TempDetailNo))
                 w += " and " + alias + "ItemNo=" + int.Parse(TempDetailNo);
             return w;
@@ -95,7 +90,7 @@ namespace BLL.oDoct
 
         private static string PreVisitWhere(string VisitNo, string HospitalID)
         {
-            return " where VisitNo='" + S(VisitNo) + "' and HospitalID='" + S(HospitalID) + "' and OrderFlag not in ('5','6') order by OrderNo,OrderSubNo";
+            return " where VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' and OrderFlag not in ('5','6') order by OrderNo,OrderSubNo";
         }
 
         /// <summary>
@@ -122,10 +117,10 @@ namespace BLL.oDoct
         public static string GetPrice_PerformDept(string PriceClass, string PriceCode, string PriceSpec, string PriceUnit, string HospitalID)
         {
             string sql = "select s.StorageDept,d.DeptName,sum(s.Quantity) as Quantity from Drug_Stock s inner join G_B_Dept d on s.StorageDept=d.DeptID and s.HospitalID=d.HospitalID"
-                + " inner join Price_List p on p.Code=s.DrugCode and p.HospitalID=s.HospitalID and p.Class='" + S(PriceClass) + "'"
-                + " where s.DrugCode='" + S(PriceCode) + "' and s.HospitalID='" + S(HospitalID) + "' and s.Quantity>0";
-            if (!string.IsNullOrEmpty(PriceSpec)) sql += " and s.DrugSpec='" + S(PriceSpec) + "'";
-            if (!string.IsNullOrEmpty(PriceUnit)) sql += " and s.Unit='" + S(PriceUnit) + "'";
+                + " inner join Price_List p on p.Code=s.DrugCode and p.HospitalID=s.HospitalID and p.Class='" + DAL.DataOper.SqlText(PriceClass) + "'"
+                + " where s.DrugCode='" + DAL.DataOper.SqlText(PriceCode) + "' and s.HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "' and s.Quantity>0";
+            if (!string.IsNullOrEmpty(PriceSpec)) sql += " and s.DrugSpec='" + DAL.DataOper.SqlText(PriceSpec) + "'";
+            if (!string.IsNullOrEmpty(PriceUnit)) sql += " and s.Unit='" + DAL.DataOper.SqlText(PriceUnit) + "'";
             return Join(DAL.CBase.myDataTable(sql + " group by s.StorageDept,d.DeptName order by s.StorageDept"));
         }
 
@@ -151,7 +146,7 @@ namespace BLL.oDoct
         /// </summary>
         public static string GetDrugDailyDetail(string TempNo, string HospitalID)
         {
-            return Join(DAL.CBase.myDataTable("select " + DetailFields.Replace("ItemSubNo", "0 as ItemSubNo") + " from Doct_Drug_Templet_Daily where ItemNo=" + Num(TempNo) + " and HospitalID='" + S(HospitalID) + "'"));
+            return Join(DAL.CBase.myDataTable("select " + DetailFields.Replace("ItemSubNo", "0 as ItemSubNo") + " from Doct_Drug_Templet_Daily where ItemNo=" + Num(TempNo) + " and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'"));
         }
 
         /// <summary>
@@ -173,7 +168,7 @@ namespace BLL.oDoct
         private static string DrugDailyFee(string TempNo, string FeeType, string PriceHospitalID, string StockDeptClass, string HospitalID)
         {
             string[] dept = Pharmacy(HospitalID, StockDeptClass);
-            DataTable dt = DAL.CBase.myDataTable("select ItemNo,0 as ItemSubNo,OrderClass,OrderCode from Doct_Drug_Templet_Daily where ItemNo=" + Num(TempNo) + " and HospitalID='" + S(HospitalID) + "'");
+            DataTable dt = DAL.CBase.myDataTable("select ItemNo,0 as ItemSubNo,OrderClass,OrderCode from Doct_Drug_Templet_Daily where ItemNo=" + Num(TempNo) + " and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
             return oDoct_Main.GetPriceParam(PriceParam(dt), FeeType, dept[0], dept[1], PriceHospitalID, "1");
         }
 
@@ -182,8 +177,8 @@ namespace BLL.oDoct
         /// </summary>
         private static string[] Pharmacy(string DeptHospitalID, string StockDeptClass)
         {
-            string classes = "'" + S(StockDeptClass).Replace(",", "','") + "'";
-            DataTable dept = DAL.CBase.myDataTable("select top 1 DeptID,DeptName from G_B_Dept where HospitalID='" + S(DeptHospitalID) + "' and ClinicFlag='4' and StockDeptClass in (" + classes + ") order by StockDeptClass,DeptID");
+            string classes = "'" + DAL.DataOper.SqlText(StockDeptClass).Replace(",", "','") + "'";
+            DataTable dept = DAL.CBase.myDataTable("select top 1 DeptID,DeptName from G_B_Dept where HospitalID='" + DAL.DataOper.SqlText(DeptHospitalID) + "' and ClinicFlag='4' and StockDeptClass in (" + classes + ") order by StockDeptClass,DeptID");
             return dept.Rows.Count > 0 ? new string[] { dept.Rows[0]["DeptID"].ToString().Trim(), dept.Rows[0]["DeptName"].ToString().Trim() } : new string[] { "", "" };
         }
 
