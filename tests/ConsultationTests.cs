@@ -13,7 +13,6 @@ namespace oDoct.Tests
     public class ConsultationTests
     {
         const string Apply = "/oDoct/oDoct_ConsulApplication.aspx", Operate = "/oDoct/oDoct_ConsulOperate.aspx";
-        static readonly Site.Page Blank = new(HttpStatusCode.OK, "", "");
 
         static string Key() => Guid.NewGuid().ToString("N")[..8];
 
@@ -28,11 +27,11 @@ namespace oDoct.Tests
 
         /// <summary>如申请页脚本那样提交会诊申请（Flag 1）</summary>
         static async Task<string> Request(Site s, string v, string data, string remote = "0") =>
-            (await s.PostBack("/oDoct/oDoct_ConsulApplication1.ashx", Blank, new() { ["Flag"] = "1", ["VisitNo"] = v, ["HospitalID"] = "1", ["consultationData"] = data, ["Remote"] = remote })).Html;
+            (await s.PostBack("/oDoct/oDoct_ConsulApplication1.ashx", Site.Blank, new() { ["Flag"] = "1", ["VisitNo"] = v, ["HospitalID"] = "1", ["consultationData"] = data, ["Remote"] = remote })).Html;
 
         /// <summary>如回复页脚本那样提交会诊回复</summary>
         static async Task<string> Reply(Site s, string v, string dept, string doctor, string flag, string memo = "") =>
-            (await s.PostBack("/oDoct/oDoct_ConsulOperate.ashx", Blank, new() { ["VisitNo"] = v, ["RequiredDept"] = dept, ["RequiredDoctor"] = doctor, ["ConsultRspFlag"] = flag, ["Memo"] = memo, ["HospitalID"] = "1" })).Html;
+            (await s.PostBack("/oDoct/oDoct_ConsulOperate.ashx", Site.Blank, new() { ["VisitNo"] = v, ["RequiredDept"] = dept, ["RequiredDoctor"] = doctor, ["ConsultRspFlag"] = flag, ["Memo"] = memo, ["HospitalID"] = "1" })).Html;
 
         static string Row(string dept, string doctor, string memo) => $"{dept}|3|{doctor}|2026-12-20|2026-12-10|1001|{memo}";
 
@@ -142,8 +141,8 @@ namespace oDoct.Tests
             var s = await Site.Doctor();
             string k = Key(), v = Seed(k);
             var form = new System.Collections.Generic.Dictionary<string, string> { ["Flag"] = "2", ["VisitNo"] = v, ["HospitalID"] = "1", ["PatientID"] = "P" + k, ["Dept"] = "0101", ["WorkerID"] = "1001", ["ApplyDate"] = "2026-12-10" };
-            Assert.Equal(" 操作成功！", (await s.PostBack("/oDoct/oDoct_ConsulApplication1.ashx", Blank, form)).Html);
-            Assert.Equal($"该就诊已有转诊记录！$VisitNo={v}", (await s.PostBack("/oDoct/oDoct_ConsulApplication1.ashx", Blank, form)).Html);
+            Assert.Equal(" 操作成功！", (await s.PostBack("/oDoct/oDoct_ConsulApplication1.ashx", Site.Blank, form)).Html);
+            Assert.Equal($"该就诊已有转诊记录！$VisitNo={v}", (await s.PostBack("/oDoct/oDoct_ConsulApplication1.ashx", Site.Blank, form)).Html);
 
             var search = await s.Get("/oDoct/oDoct_ReferRegistSearcht.aspx");
             await s.PostBack("/oDoct/oDoct_ReferRegistSearcht.aspx", search, new() { ["txt_VisitNo"] = v, ["drop_ReceiveFlag"] = "0" }, "btn_Fresh");

@@ -16,7 +16,6 @@ namespace oDoct.Tests
     /// </summary>
     public class DiagTests
     {
-        static readonly Site.Page Blank = new(HttpStatusCode.OK, "", "");
 
         // 一次就诊（医生 1001，内科门诊 0101）及其诊断 "序号:名称"，返回就诊号
         static string Visit(string patientId = null, string status = "2", string date = "2024-03-05 09:00", params string[] diags)
@@ -46,7 +45,7 @@ namespace oDoct.Tests
         {
             var site = await Site.Doctor();
             string v = Visit();
-            async Task<string> Post(Dictionary<string, string> f) { f["VisitNo"] = v; f["HospitalID"] = "1"; return (await site.PostBack("/oDoct/oDoct_Diagnose.ashx", Blank, f)).Html; }
+            async Task<string> Post(Dictionary<string, string> f) { f["VisitNo"] = v; f["HospitalID"] = "1"; return (await site.PostBack("/oDoct/oDoct_Diagnose.ashx", Site.Blank, f)).Html; }
 
             Assert.Equal("1", await Post(new() { ["Flag"] = "1" }));
             Assert.StartsWith(" 操作成功！", await Post(new() { ["oDoct_DiagInfo"] = "1,J01,上感,,|2,J02,发热,0102,1002|" }));
@@ -82,7 +81,7 @@ namespace oDoct.Tests
                 Site.Sql($"insert into Pat_Admission_Info (HospitalID,PatientID,AdmissionID,DischargeDept) values ('1','{t}',1,'0101')");
                 Site.Sql($"insert into Pat_Diagnosis (HospitalID,PatientID,AdmissionID,DiagnosisNo,DiagnosisCode,DiagnosisDesc) values ('1','{t}',1,1,'{t}',N'{t}')");
             }
-            var list = (await site.PostBack("/oDoct/oDoct_Diagnose.ashx", Blank, new() { ["xml"] = $"<root><dept>0101</dept><doctor>1002</doctor><type>{type}</type><hospitalid>1</hospitalid><nums>1000</nums></root>" })).Html;
+            var list = (await site.PostBack("/oDoct/oDoct_Diagnose.ashx", Site.Blank, new() { ["xml"] = $"<root><dept>0101</dept><doctor>1002</doctor><type>{type}</type><hospitalid>1</hospitalid><nums>1000</nums></root>" })).Html;
             Assert.Contains($"<code>{(dept != null ? "K1" : t)}</code><desc>{t}</desc>", list);
             if (dept != null) Site.Sql($"delete from oDoct_Diag_Templet where TempletNo={no} delete from oDoct_Diag_Templet_Detail where TempletNo={no}");
         }
@@ -176,7 +175,7 @@ namespace oDoct.Tests
         {
             var site = new Site();
             string t = "存" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            async Task<string> Save(string no, string detail) => (await site.PostBack("/ClinicBase/ClinicBase_DiagMaintenance1.ashx", Blank, new()
+            async Task<string> Save(string no, string detail) => (await site.PostBack("/ClinicBase/ClinicBase_DiagMaintenance1.ashx", Site.Blank, new()
             { ["TempletNo"] = no, ["TempletText"] = t, ["Dept"] = "0101", ["Doctor"] = "1001", ["PhoneticCode"] = "C", ["WangCode"] = "D", ["HospitalID"] = "1", ["templetDetail"] = detail })).Html;
 
             Assert.Equal(" 操作成功！", await Save("", "1,I10,高血压|2,E11,糖尿病|"));
@@ -218,7 +217,7 @@ namespace oDoct.Tests
         {
             var site = new Site();
             string v = Visit();
-            async Task<string> Act(string flag, string serial, string name) => (await site.PostBack("/oDoct/oDoct_VisitSymptom_Add.ashx", Blank, new()
+            async Task<string> Act(string flag, string serial, string name) => (await site.PostBack("/oDoct/oDoct_VisitSymptom_Add.ashx", Site.Blank, new()
             { ["PatientID"] = v, ["VisitNo"] = v, ["serialno"] = serial, ["SymptomID"] = "S1", ["SymptomName"] = name, ["SymptomDesc"] = "两天", ["Dept"] = "0101", ["OperatorNo"] = "1001", ["HospitalID"] = "1", ["Flag"] = flag })).Html;
 
             Assert.Equal("添加成功！", await Act("Add", "1", "头痛"));
@@ -238,7 +237,7 @@ namespace oDoct.Tests
         {
             var site = await Site.Doctor();
             string v = Visit();
-            var r = await site.PostBack("/oDoct/oDoct_VisitExtenData_Add.ashx", Blank, new()
+            var r = await site.PostBack("/oDoct/oDoct_VisitExtenData_Add.ashx", Site.Blank, new()
             { ["PatientID"] = v, ["VisitNo"] = v, ["HeatStartDate"] = start, ["VisitHeat"] = "38.5", ["LaxDesc"] = "正常", ["ContactDesc"] = "无", ["Memo"] = "", ["OperatorNo"] = "1001", ["HospitalID"] = "1", ["Flag"] = "Add" });
             Assert.Equal(answer, r.Html.Split('$')[0]);
             Assert.Equal(rows == 1 ? "2024-03-01 08:30,38.5" : "", Col($"select convert(varchar(16),HeatStartDate,120),VisitHeat from oDoct_VisitExtenData where VisitNo='{v}'"));

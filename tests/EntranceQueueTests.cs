@@ -19,9 +19,8 @@ namespace oDoct.Tests
         /// <summary>本次运行唯一的键（≤ 12 位）</summary>
         static string U(string p) => p + (DateTime.Now.Ticks / 10000 % 100000000).ToString("D8") + (Interlocked.Increment(ref seq) % 100).ToString("D2");
         static readonly string Today = DateTime.Now.ToString("yyyy-MM-dd");
-        static readonly Site.Page Empty = new(HttpStatusCode.OK, "", "");
 
-        static Task<Site.Page> Post(Site site, string path, Dictionary<string, string> form) => site.PostBack(path, Empty, form);
+        static Task<Site.Page> Post(Site site, string path, Dictionary<string, string> form) => site.PostBack(path, Site.Blank, form);
 
         /// <summary>就诊记录（今日），可带分诊队列行</summary>
         static string Visit(string status = "1", string doctor = "", string registID = "R4", string patient = "", string queue = null, string feeType = "自费")

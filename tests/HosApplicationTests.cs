@@ -14,7 +14,6 @@ namespace oDoct.Tests
     public class HosApplicationTests
     {
         const string App = "/oDoct/oDoct_hosApplication.aspx", Handler = "/oDoct/oDoct_HosApplication.ashx";
-        static readonly Site.Page Blank = new(HttpStatusCode.OK, "", "");
 
         static string Key(string prefix = "H") => prefix + Guid.NewGuid().ToString("N")[..8];
 
@@ -174,7 +173,7 @@ namespace oDoct.Tests
         }
 
         static Task<Site.Page> Post(Site s, string pid, string type, string flag = "0", string birthday = "1975-01-01") =>
-            s.PostBack(Handler, Blank, new()
+            s.PostBack(Handler, Site.Blank, new()
             {
                 ["PatientID"] = pid, ["Name"] = "孙八", ["Sex"] = "男", ["Birthday"] = birthday, ["Country"] = "156", ["Nation"] = "01", ["VisitNo"] = "", ["HospitalID"] = "1",
                 ["PatientCondition"] = "危", ["ApplyDept"] = "0902", ["ApplyDoctor"] = "1001", ["OperateDate"] = "2024-03-04", ["Guarantor"] = "孙九", ["Type"] = type, ["Flag"] = flag, ["FeeType"] = "自费"

@@ -24,6 +24,11 @@ namespace oDoct.Tests
 
         public record Page(HttpStatusCode Status, string Location, string Html);
 
+        /// <summary>
+        /// 空页面：向处理程序（.ashx 等）直接 POST 表单时用作 PostBack 的“上一页”
+        /// </summary>
+        public static readonly Page Blank = new(HttpStatusCode.OK, "", "");
+
         public async Task<Page> Get(string path) => await Read(await client.GetAsync(path));
 
         /// <summary>

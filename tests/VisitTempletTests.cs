@@ -14,7 +14,6 @@ namespace oDoct.Tests
     public class VisitTempletTests
     {
         const string Admin = "/oDoct/oDoct_Visit_Templet_Admin.aspx", Handler = "/oDoct/oDoct_Templet_Admin.ashx";
-        static readonly Site.Page Blank = new(HttpStatusCode.OK, "", "");
 
         static string Key(string prefix = "V") => prefix + Guid.NewGuid().ToString("N")[..8];
 
@@ -27,7 +26,7 @@ namespace oDoct.Tests
 
         /// <summary>如维护页脚本那样向处理程序提交</summary>
         static async Task<string> Post(Site s, string act, string no, string master, string data, string scope = "Person") =>
-            (await s.PostBack(Handler, Blank, new() { ["ActMothed"] = act, ["oDoct_TempletNo"] = no, ["hospitalID"] = "1", ["Dept"] = "0101",
+            (await s.PostBack(Handler, Site.Blank, new() { ["ActMothed"] = act, ["oDoct_TempletNo"] = no, ["hospitalID"] = "1", ["Dept"] = "0101",
                 ["Doctor"] = "1001", ["AddAct"] = scope, ["oDoc_templet_Master"] = master, ["data"] = data })).Html.Trim();
 
         /// <summary>造一个就诊模板及 n 行组套明细</summary>
