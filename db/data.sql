@@ -89,6 +89,15 @@ INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag, OutInFlag) VALUE
 INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag, OutInFlag) VALUES ('1', '0911', N'内科一病区', '3', '2')
 INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag, OutInFlag) VALUES ('1', '0912', N'外科一病区', '3', '2')
 GO
+-- 科室所属病区，病区床位（BedState '0' 空床，'1' 占用）
+INSERT INTO G_B_Dept_Ward (HospitalID, DeptCode, WardCode) VALUES ('1', '0901', '0911')
+INSERT INTO G_B_Dept_Ward (HospitalID, DeptCode, WardCode) VALUES ('1', '0902', '0912')
+INSERT INTO Bed_List (HospitalID, WardCode, BedNo, BedState) VALUES ('1', '0911', '01', '0')
+INSERT INTO Bed_List (HospitalID, WardCode, BedNo, BedState) VALUES ('1', '0911', '02', '0')
+INSERT INTO Bed_List (HospitalID, WardCode, BedNo, BedState) VALUES ('1', '0911', '03', '1')
+INSERT INTO Bed_List (HospitalID, WardCode, BedNo, BedState) VALUES ('1', '0912', '01', '0')
+INSERT INTO Bed_List (HospitalID, WardCode, BedNo, BedState) VALUES ('1', '0912', '02', '1')
+GO
 INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'门诊医生是否允许直接入院标志', '0', N'1 门诊医生可申请入院并直接入院')
 INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'PrePay', N'打印预缴金收据标志', '0', N'1 入院后打印预缴金收据')
 GO

@@ -84,10 +84,11 @@ namespace oDoct.Tests
             if (invoice == "") Assert.Contains("未找到发票，请设置票段", page.Html);
             else Assert.Matches("id=\"lb_CurrentNo\">0002<", page.Html);
 
-            // 查询回发：费别列表按视图状态重绑
-            var back = await site.PostBack($"/oDoct/oDoct_Fee_Affirm.aspx?PatientID={c.P}&ModuleFlag=1", page, new() { ["txt_VisitNos"] = "12", ["h_More"] = "1", ["txt_PatientNames"] = "病人" }, "lb_Search");
+            // 查询：跨页回发到预约挂收费的处方列表
+            Assert.Contains("oDoct_Fee_Affirm_Detail.aspx?ModuleFlag=1", page.Html);
+            var back = await site.PostBack("/oDoct/oDoct_Fee_Affirm_Detail.aspx?ModuleFlag=1", page, new() { ["txt_PatientID"] = c.P }, "lb_Search");
             Assert.Equal(HttpStatusCode.OK, back.Status);
-            Assert.Matches($"<option[^>]*value=\"{c.Id}\"", back.Html);
+            Assert.Contains($"RecipeNo=\"{c.R3}\"", back.Html);
         }
 
         [Fact]

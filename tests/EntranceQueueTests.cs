@@ -66,6 +66,18 @@ namespace oDoct.Tests
             Assert.Contains($"value=\"{Today}\"", page.Html);
         }
 
+        [Fact]
+        public async Task EntranceServesItsAjaxScriptAndClosesToTheBlankPage()
+        {
+            var site = await Site.Doctor();
+            var page = await site.Get("/oDoct/oDoct_Entrance.aspx");
+            string script = System.Text.RegularExpressions.Regex.Match(page.Html, "src=\"([^\"]*ajaxpro/Web\\.oDOCT\\.oDoct_Entrance[^\"]*)\"").Groups[1].Value;
+            Assert.Equal(HttpStatusCode.OK, (await site.Get(script)).Status);
+            var closed = await site.PostBack("/oDoct/oDoct_Entrance.aspx", page, new() { ["img_btn_Close.x"] = "5", ["img_btn_Close.y"] = "5" });
+            Assert.Equal(HttpStatusCode.OK, closed.Status);
+            Assert.Contains("<body></body>", closed.Html);
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -270,21 +282,24 @@ namespace oDoct.Tests
         }
 
         [Theory]
-        [InlineData("12", "1", "100.00", "1", "60.00")]
-        [InlineData("16", "0", "100.00", "60.00", "60.00")]
-        [InlineData("17", "0", "100.00", "60.00", "60.00")]
-        [InlineData("12", "1", "30.00", "预交金余额不足！余额30.00，本次费用40.00", "30.00")]
-        public async Task FinishingDeductsTheVisitsFeesFromThePrepayment(string flag, string prePay, string balance, string answer, string left)
+        [InlineData("12", "1", "100.00", "1", "60.00", "1")]
+        [InlineData("16", "0", "100.00", "60.00", "60.00", "1")]
+        [InlineData("17", "0", "100.00", "60.00", "60.00", "1")]
+        [InlineData("12", "1", "30.00", "预交金余额不足！余额30.00，本次费用40.00", "30.00", "1")]
+        [InlineData("16", "0", "100.00", "100.00", "100.00", "0")]
+        public async Task FinishingDeductsTheVisitsFeesFromThePrepayment(string flag, string prePay, string balance, string answer, string left, string unpaid)
         {
             var site = await Site.Doctor();
             string v = Visit("4", "1001");
             Site.Sql($"insert into Pat_PrePay (HospitalID,PatientID,Balance) values ('1','{v}',{balance})");
-            Site.Sql($"insert into oDoct_Fee_Detail (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderItemNo,Fee,FeeFlag) values ('1','{v}',1,1,1,25,'0'),('1','{v}',1,1,2,15,null),('1','{v}',1,1,3,9,'1')");
+            // 未交费（FeeFlag 1）的费用才扣款；0 正常交费、2 已退费不扣
+            Site.Sql($"insert into oDoct_Fee_Detail (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderItemNo,Fee,FeeFlag) values ('1','{v}',1,1,1,25,'{unpaid}'),('1','{v}',1,1,2,15,'{unpaid}'),('1','{v}',1,1,3,9,'0'),('1','{v}',1,1,4,7,'2')");
             var page = await Post(site, "/oDoct/oDoct_OperatorHandler.ashx", new()
             { ["Flag"] = flag, ["VisitNo"] = v, ["PatientID"] = v, ["EntrFlag"] = "2", ["PrePayFlag"] = prePay, ["RegistID"] = "R4", ["BeginVisitDate"] = Today + " 08:00:00" });
             Assert.Equal(answer, page.Html);
             Assert.Equal(left, (await Post(site, "/oDoct/oDoct_OperatorHandler.ashx", new() { ["Flag"] = "15", ["PatientID"] = v })).Html);
             Assert.Equal(flag == "16" || left == "30.00" ? "4" : "6", Status(v));
+            Assert.Equal(left == balance ? unpaid : "0", Site.Sql($"select FeeFlag from oDoct_Fee_Detail where VisitNo='{v}' and OrderItemNo=1").Rows[0][0]);
         }
 
         [Fact]

@@ -223,6 +223,15 @@ namespace oDoct.Tests
             Assert.Equal(new[] { "内科一病区", "外科一病区" }, rows);
         }
 
+        [Fact]
+        public async Task SeededDepartmentsHaveTheirWardsAndFreeBeds()
+        {
+            var s = await Site.Doctor();
+            var r = await s.Ajax("Web.oDOCT.oDoct_hosApplication,Web", "GetWard_DeptID", new { DeptID = "0902", HospitalID = "1" });
+            Assert.Equal(new[] { "外科一病区" }, r.GetProperty("value").GetProperty("Rows").EnumerateArray().Select(x => x.GetProperty("DeptName").GetString()));
+            Assert.Contains("<td>0911</td><td>内科一病区</td><td>3</td><td>2</td>", (await s.Get("/oDoct/oDoct_HosApplyNullBedSel.aspx?Dept=0901")).Html);
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]

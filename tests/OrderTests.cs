@@ -59,6 +59,14 @@ namespace oDoct.Tests
         }
 
         [Fact]
+        public async Task GridButtonIconsOfTheOrderPagesAreServed()
+        {
+            var s = await Site.Doctor();
+            foreach (var icon in new[] { "dot_6", "delete", "add", "chongxiao", "DisImg/dot_6", "DisImg/delete", "DisImg/add" })
+                Assert.Equal(HttpStatusCode.OK, (await s.Get("/Image/Gridbutton/" + icon + ".gif")).Status);
+        }
+
+        [Fact]
         public async Task OrderPageOpensWithVisitNumbersAndDictionaries()
         {
             var s = await Site.Doctor();

@@ -171,6 +171,9 @@ namespace oDoct.Tests
             var found = await s.PostBack("/oDoct/oDoct_OrderTemplateSel.aspx?Flag=1", page, form);
             Assert.Contains("选" + no, found.Html);
             Assert.Contains("ondblclick=\"SetOrder()\"", found.Html);
+            // 按计算列（别名）排序
+            foreach (var col in new[] { "Class", "DeptName" })
+                Assert.Contains("选" + no, (await s.PostBack("/oDoct/oDoct_OrderTemplateSel.aspx?Flag=1", found, new() { ["__EVENTARGUMENT"] = "Sort$" + col }, "TempGridView")).Html);
 
             // 住院模板中没有它
             form["rad_TempHos"] = "3";

@@ -125,19 +125,22 @@ namespace oDoct.Tests
         [InlineData("chkDept", "0101", "", true)]
         [InlineData("chkAll", "0101", "", false)]
         [InlineData("chkPerson", "", "doctor", true)]
+        [InlineData("", "0101", "", true)]
         public async Task SubPageSearchesByNameAndScopeAndReturnsTheTickedTemplets(string radio, string dept, string doctor, bool found)
         {
             var s = await Site.Doctor();
             string no = Key(), name = Key("子");
             Seed(no, name, dept, doctor);
             const string sub = "/oDoct/oDoct_Visit_Templet_Sub.aspx";
-            var list = await s.PostBack(sub, await s.Get(sub), new() { ["txtTempletName"] = name, ["Scope"] = radio, ["btnQuery"] = "查询" });
+            // 未选范围（页面打开时无单选选中）：不按范围筛选
+            var scope = radio == "" ? new Dictionary<string, string>() : new() { ["Scope"] = radio };
+            var list = await s.PostBack(sub, await s.Get(sub), new(scope) { ["txtTempletName"] = name, ["btnQuery"] = "查询" });
             Assert.Equal(found, list.Html.Contains(">" + no + "<"));
             if (!found) return;
 
-            var ok = await s.PostBack(sub, list, new() { ["Scope"] = radio, ["TempletGridView$ctl02$cb_item"] = "on", ["btnSelOK"] = "确定" });
+            var ok = await s.PostBack(sub, list, new(scope) { ["TempletGridView$ctl02$cb_item"] = "on", ["btnSelOK"] = "确定" });
             Assert.Equal(no + "|", Val(ok.Html, "hidReturnMainNO"));
-            var detail = await s.PostBack(sub, list, new() { ["Scope"] = radio }, "TempletGridView$ctl02$lbDetail");
+            var detail = await s.PostBack(sub, list, scope, "TempletGridView$ctl02$lbDetail");
             Assert.Equal(no, Val(detail.Html, "hidTempletNO"));
             Assert.Contains("OpenZCMXSel();", detail.Html);
         }
@@ -213,6 +216,32 @@ namespace oDoct.Tests
             page = await s.PostBack(path, page, new() { ["__EVENTARGUMENT"] = "Sort$TSNo" }, "sgv1");
             page = await s.PostBack(path, page, new() { ["__EVENTARGUMENT"] = "Page$2" }, "sgv1");
             Assert.Equal(new[] { "2", "1" }, Regex.Matches(page.Html, "<td>(\\d+)</td><td>药品</td>").Select(m => m.Groups[1].Value));
+        }
+
+        [Fact]
+        public async Task BrowserShowsAClickedTemplatesLinesAndSavesAChangedOne()
+        {
+            string no = Key(), name = Key("浏览");
+            Seed(no, name, n: 3);
+            using var b = new Browser();
+            b.Open(Admin);
+            b.Find("txtTempletMx").SendKeys(name);
+            b.Find("btnQuery").Click();
+            // 点击模板行：列出其组套
+            b.Driver.FindElement(OpenQA.Selenium.By.XPath($"//table[@id='GriDViewVisitTemplet']//td[text()='{no}']")).Click();
+            b.Until(() => b.Find("tbDetail").Text.Contains("组套3"));
+            Assert.Equal(3, b.Driver.FindElements(OpenQA.Selenium.By.CssSelector("#tbDetail tbody tr")).Count);
+
+            // 修改：删去第一行、改写诊断后保存，明细按次序重编号，诊断取改写的
+            b.Driver.FindElement(OpenQA.Selenium.By.XPath($"//table[@id='GriDViewVisitTemplet']//tr[td[text()='{no}']]//input[contains(@name,'ImgBEdit')]")).Click();
+            b.Until(() => b.Find("hid_AddOrUpdate").GetAttribute("value") == "Update");
+            b.Driver.FindElement(OpenQA.Selenium.By.CssSelector("#tbDetail tbody tr img[onclick='DeleteTable()']")).Click();
+            b.Find("txtClinic").Clear();
+            b.Find("txtClinic").SendKeys("J01");
+            b.Find("btnSave").Click();
+            Assert.Equal("更新操作成功！", b.Alert().Trim());
+            Assert.Equal("1:D2|2:D3", string.Join("|", Site.Sql($"select TSNo,TSTempletNo from oDoct_Visit_Templet_Detail where TempletNo='{no}' order by TSNo").Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1])));
+            Assert.Equal("J01", Site.Sql($"select DiagCode from oDoct_Visit_Templet where TempletNo='{no}'").Rows[0][0]);
         }
     }
 }

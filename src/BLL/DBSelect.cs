@@ -30,13 +30,14 @@ namespace BLL
         }
 
         /// <summary>
-        /// 分页数据源：把语句中的伪列 tempRowNumber 换成按 order orderType 的行号，并按同一顺序返回
+        /// 分页数据源：去掉语句中的伪列 tempRowNumber，在外层把语句作为派生表按 order orderType 编行号 tempRowNumber，并按同一顺序返回
+        /// （排序列可为语句中的别名；外层只见派生表的列，故去掉列名的表前缀）
         /// </summary>
         public static DataTable GetOnePageData(string strSQL, string order, string orderType)
         {
-            string orderBy = (order ?? "").Trim() + " " + (orderType ?? "").Trim();
-            string sql = new Regex(@"\btempRowNumber\b").Replace(strSQL, "row_number() over(order by " + orderBy + ") as tempRowNumber", 1);
-            return DAL.CBase.myDataTable(sql + " order by " + orderBy);
+            string orderBy = new Regex(@"\b\w+\.(?=\w)").Replace((order ?? "").Trim(), "") + " " + (orderType ?? "").Trim();
+            string sql = new Regex(@"\btempRowNumber\b\s*,|,\s*\btempRowNumber\b").Replace(strSQL, "", 1);
+            return DAL.CBase.myDataTable("select row_number() over(order by " + orderBy + ") as tempRowNumber,t.* from (" + sql + ") t order by " + orderBy);
         }
     }
 }

@@ -180,7 +180,7 @@ namespace AjaxPro
                     if (found != null) break;
                 }
             }
-            if (found == null || !AjaxMethods(found).Any()) return null;
+            if (found == null) return null;   // 无 [AjaxMethod] 的已注册类型照样有（空的）代理脚本
             Types[name] = found;
             return found;
         }

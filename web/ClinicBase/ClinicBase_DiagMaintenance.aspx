@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.ClinicBase.ClinicBase_DiagMaintenance" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.ClinicBase.ClinicBase_DiagMaintenance" EnableEventValidation="false" %>
 <%@ Register Src="~/UserCtrl/TitleTool.ascx" TagName="TitleTool" TagPrefix="uc1" %>
 <!DOCTYPE html>
 <html>

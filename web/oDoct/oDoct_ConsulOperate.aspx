@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_ConsulOperate" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_ConsulOperate" EnableEventValidation="false" %>
 <!DOCTYPE html>
 <html>
 <head id="Head1" runat="server">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_DrugDaily_Templet_Admin" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_DrugDaily_Templet_Admin" EnableEventValidation="false" %>
 <%@ Register Src="~/UserCtrl/TitleTool.ascx" TagName="TitleTool" TagPrefix="uc1" %>
 <!DOCTYPE html>
 <html>

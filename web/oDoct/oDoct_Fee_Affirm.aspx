@@ -32,7 +32,7 @@
             <tr id="trSearchInfo" runat="server">
                 <td>就诊号：<asp:TextBox ID="txt_VisitNos" runat="server" />
                     病人ID：<asp:TextBox ID="txt_PatientID" runat="server" />
-                    <asp:LinkButton ID="lb_Search" runat="server" Text="查询" OnClick="lb_Search_Click" /></td>
+                    <asp:LinkButton ID="lb_Search" runat="server" Text="查询" OnClick="lb_Search_Click" PostBackUrl="oDoct_Fee_Affirm_Detail.aspx?ModuleFlag=1" /></td>
             </tr>
             <tr id="trSearchInfo2" runat="server">
                 <td>就诊日期：<asp:TextBox ID="txt_FirstVisitDate" runat="server" />至<asp:TextBox ID="txt_LastVisitDate" runat="server" />

@@ -13,7 +13,8 @@
                 hospitalID: $v('hidHospitalID').value, Dept: $v('hidDeptCode').value, Doctor: $v('hidAccountID').value, AddAct: $v('CheckAct').value,
                 oDoc_templet_Master: [$v('txtTempletMx').value, $v('hid_DiagnosisCode').value || $v('txtClinic').value, $v('txtPhonecticCode').value, $v('txtWangCode').value].join('|') };
             var d = [];
-            for (var i = 0; i < rows().length; i++) { var c = rows()[i].cells; d.push([c[0].innerText, c[1].innerText, rows()[i].getAttribute('submitData'), c[2].innerText, c[3].innerText].join('|')); }
+            // 序号按行的次序重编：改动、删除过的行号会重复
+            for (var i = 0; i < rows().length; i++) { var c = rows()[i].cells; d.push([i + 1, c[1].innerText, rows()[i].getAttribute('submitData'), c[2].innerText, c[3].innerText].join('|')); }
             if (act != 'Delete') f.data = d.join('^');
             var x = new XMLHttpRequest(), b = [];
             for (var k in f) b.push(k + '=' + encodeURIComponent(f[k]));
@@ -37,7 +38,19 @@
         }
         function DeleteTable() { var tr = event.target.closest('tr'); tr.parentNode.removeChild(tr); }
         function Edit() { var c = event.target.closest('tr').cells; $v('txtZCTempletNo').value = c[2].innerText; $v('txtZCTempletMx').value = c[3].innerText; DeleteTable(); }
-        function TR_ondblclick(f) { }
+        // 点击模板行：在 tbDetail 中列出该模板的组套（GetData_Detail）
+        function TR_ondblclick(f) {
+            var r = Web.oDOCT.oDoct_Visit_Templet_Admin.GetData_Detail(event.target.closest('tr').cells[0].innerText, $v('hidHospitalID').value);
+            if (r.error) { alert(r.error.Message); return; }
+            var b = $v('tbDetail').tBodies[0], t = r.value.Rows;
+            b.innerHTML = '';
+            for (var i = 0; i < t.length; i++) {
+                var tr = b.insertRow(-1);
+                tr.setAttribute('submitData', t[i].STSClass);
+                tr.innerHTML = '<td>' + t[i].TSNo + '</td><td>' + t[i].TSClass + '</td><td>' + t[i].TSTempletNo + '</td><td><span>' + t[i].TempletName + '</span></td>'
+                    + '<td><label><img onclick="DeleteTable()" alt="点击删除此行信息" src="../Image/Gridbutton/delete.gif" /></label></td><td><label><img onclick="Edit()" alt="点击修改此行信息" src="../Image/Gridbutton/dot_6.gif" /></label></td>';
+            }
+        }
     </script>
 </head>
 <body>
@@ -62,7 +75,7 @@
             </yyc:SmartGridView>
         </asp:Panel>
         模板名称：<asp:TextBox ID="txtTempletMx" runat="server" />
-        诊断：<asp:TextBox ID="txtClinic" runat="server" />
+        诊断：<asp:TextBox ID="txtClinic" runat="server" oninput="$v('hid_DiagnosisCode').value = ''" />
         <cc1:AutoCompleteExtender ID="acName_DruName" runat="server" TargetControlID="txtClinic" />
         <asp:Button ID="btnReset" runat="server" Text="重置" OnClick="btnReset_Click" />
         <asp:Button ID="btnQuery" runat="server" Text="查询" OnClick="btnQuery_Click" />

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_Visit_Templet_Sub" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_Visit_Templet_Sub" EnableEventValidation="false" %>
 <!DOCTYPE html>
 <html>
 <head runat="server">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_hosApplication" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Web.oDOCT.oDoct_hosApplication" EnableEventValidation="false" %>
 <!DOCTYPE html>
 <html>
 <head id="Head1" runat="server">

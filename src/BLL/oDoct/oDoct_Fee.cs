@@ -537,7 +537,9 @@ namespace BLL.oDoct
         public static string SaveFee_Card(string VisitNo, string PatientID, string Now, string WorkerID, string DeptID, string EntrFlag, string HospitalID, string PrePayFlag, string BeginVisitDate)
         {
             GetVisit(VisitNo, HospitalID);
-            DAL.CBase.myExecuteNonQuery(DeductSQL(VisitNo, PatientID, HospitalID));
+            string sql = DeductSQL(VisitNo, PatientID, HospitalID);
+            if (sql != "")
+                DAL.CBase.myExecuteNonQuery(sql);
             return GetPrePay(PatientID, HospitalID);
         }
 
@@ -567,11 +569,11 @@ namespace BLL.oDoct
         }
 
         /// <summary>
-        /// 预交金扣款的语句：本次就诊未收费（FeeFlag 非 1）的费用从预交金余额中扣除，费用置为已收费；余额不足时抛出
+        /// 预交金扣款的语句：本次就诊未交费（FeeFlag 为 1）的费用从预交金余额中扣除，费用置为正常交费（0）；余额不足时抛出
         /// </summary>
         private static string DeductSQL(string VisitNo, string PatientID, string HospitalID)
         {
-            DataTable dt = DAL.CBase.myDataTable("select isnull(sum(Fee),0) from oDoct_Fee_Detail" + VisitKey(VisitNo, HospitalID) + " and isnull(FeeFlag,'0')<>'1'");
+            DataTable dt = DAL.CBase.myDataTable("select isnull(sum(Fee),0) from oDoct_Fee_Detail" + VisitKey(VisitNo, HospitalID) + " and FeeFlag='1'");
             decimal fee = Convert.ToDecimal(dt.Rows[0][0]);
             if (fee == 0)
                 return "";
@@ -579,7 +581,7 @@ namespace BLL.oDoct
             if (balance < fee)
                 throw new Exception("预交金余额不足！余额" + balance.ToString("0.00") + "，本次费用" + fee.ToString("0.00") + "$VisitNo=" + VisitNo + " PatientID=" + PatientID);
             return "update Pat_PrePay set Balance=Balance-" + fee.ToString(CultureInfo.InvariantCulture) + " where PatientID='" + DAL.DataOper.SqlText(PatientID).Trim() + "' and HospitalID='" + DAL.DataOper.SqlText(HospitalID).Trim() + "';"
-                + "update oDoct_Fee_Detail set FeeFlag='1'" + VisitKey(VisitNo, HospitalID) + " and isnull(FeeFlag,'0')<>'1';";
+                + "update oDoct_Fee_Detail set FeeFlag='0'" + VisitKey(VisitNo, HospitalID) + " and FeeFlag='1';";
         }
 
         /// <summary>
