@@ -53,10 +53,6 @@ INSERT INTO G_S_InsuranceType (HospitalID, InsuranceType, FeeType, BIZInsuranceF
 UPDATE G_B_Fee_Type SET PriorityFlag = '0' WHERE HospitalID = '1'
 GO
 
--- issue 5
-INSERT INTO G_B_PrintModel (HospitalID, ModelNo, DeptID, ModelName, PrtMPath) VALUES ('1', '35', '', N'门诊日志', N'../PrintModel/oDoct_VisitSymptom_Print.xml')
-GO
-
 -- issue 6
 INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'合理用药服务地址', '', N'合理用药（PASS）服务的地址，空为不用')
 INSERT INTO Order_Default_Time (DefaultTime, FreqID, Administration) VALUES ('08:00', 'qd', N'口服')

@@ -251,7 +251,7 @@ namespace oDoct.Tests
             Site.Sql($"insert into oDoct_VisitSymptom (HospitalID,VisitNo,SerialNo,SymptomName,SymptomDesc) values ('1','{v}',1,N'腹痛',N'一天')");
             Site.Sql($"insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderText,OrderFlag) values ('1','{v}',1,1,N'奥美拉唑','1')");
             var page = await site.Get("/oDoct/oDoct_VisitSymptom_Print.aspx");
-            Assert.Contains("../PrintModel/oDoct_VisitSymptom_Print.xml", page.Html);
+            Assert.Contains("var strPrtMPath = ''", page.Html); // 无打印模板文件，不种路径
             var fields = new Dictionary<string, string> { ["Txt_StartDate"] = "2031-01-02", ["Txt_StopDate"] = "2031-01-02", ["ddl_Dept"] = "0101", ["ddl_Doctor"] = "1001" };
             var log = await site.PostBack("/oDoct/oDoct_VisitSymptom_Print.aspx", page, fields, "btn_Query");
             Assert.Contains($"<患者姓名>王{v}</患者姓名>", log.Html);

@@ -4,6 +4,19 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>诊断模板选择</title>
+    <script type="text/javascript">
+        // 选择（btnSelect）后：s 为所选模板的诊断 "序号,编码,名称,拼音码,五笔码,科室,医生|…"，交回打开本页的诊断页并关闭
+        function closeWin(s) {
+            if (s == '') { alert('请勾选诊断模板'); return; }
+            window.returnValue = s;
+            if (window.opener && window.opener.SetDiag) window.opener.SetDiag(s);
+            window.close();
+        }
+        // 点模板名称：打开该模板的诊断明细
+        function openwin_TempletDetail(templetNo) {
+            window.open('oDoct_DiagSelDetail.aspx?TempletNo=' + encodeURIComponent(templetNo), 'DiagSelDetail', 'width=600,height=400,resizable=yes,scrollbars=yes');
+        }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">

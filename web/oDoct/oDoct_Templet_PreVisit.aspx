@@ -5,6 +5,15 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>病人原就诊</title>
+    <script type="text/javascript">
+        // 双击就诊行：交回该次就诊的就诊号（开医嘱页以 GetPreVisitTemplet 取其医嘱），关闭
+        function SetCheck() {
+            var visitNo = event.target.closest('tr').getAttribute('VisitNo');
+            window.returnValue = visitNo;
+            if (window.opener && window.opener.SetPreVisitTemplet) window.opener.SetPreVisitTemplet(visitNo);
+            window.close();
+        }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
