@@ -52,7 +52,7 @@
             x.open('POST', 'ClinicBase_DiagMaintenance1.ashx', false);
             x.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
             x.send(b.join('&'));
-            alert(x.responseText);
+            alert(x.responseText.split('$')[0]);
             if (x.responseText.indexOf('操作成功') >= 0) location.href = location.pathname;
             return false;
         }

@@ -20,13 +20,14 @@
         function NextDiagNo() { return parseInt(postDiag({ Flag: '1' }), 10); }
         // 录入诊断：rows 为 [序号, 编码, 名称]，科室、医生取本页的；成功后重新列出
         function SaveRows(rows) {
+            if ($v('hidVisitNo').value == '') { alert('没有就诊号'); return false; }
             var d = [];
             for (var i = 0; i < rows.length; i++) {
                 if (/[,|]/.test(rows[i].join(''))) { alert('诊断中不能含有逗号或竖线：' + rows[i].join(' ')); return false; }
                 d.push(rows[i].concat([$v('hidDeptID').value, $v('hidDoctorID').value]).join(','));
             }
             var r = postDiag({ oDoct_DiagInfo: d.join('|') });
-            if (r.indexOf('操作成功') < 0) { alert(r); return false; }
+            if (r.indexOf('操作成功') < 0) { alert(r.split('$')[0]); return false; }
             location.href = location.href;
             return false;
         }

@@ -24,7 +24,7 @@
             x.open('POST', 'oDoct_VisitSymptom_Add.ashx', false);
             x.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
             x.send(b.join('&'));
-            alert(x.responseText);
+            alert(x.responseText.split('$')[0]);
             return false;
         }
     </script>
