@@ -131,7 +131,7 @@ namespace oDoct.Tests
             using var b = new Browser();
             b.Open("/oDoct/oDoct_VisitExtenData.aspx");
             string opener = b.Driver.CurrentWindowHandle;
-            b.Js($"window.SetPreVisitTemplet = function (v) {{ document.title = 'got:' + v; }}; window.open('oDoct_Templet_PreVisit.aspx?PatientID={p}&VisitNo={cur}');");
+            b.Js($"window.SetPreVisit = function (v) {{ document.title = 'got:' + v; }}; window.open('oDoct_Templet_PreVisit.aspx?PatientID={p}&VisitNo={cur}');");
             b.LastWindow();
             new Actions(b.Driver).DoubleClick(X(b, $"//tr[@visitno='{done}']")).Perform();
             b.Until(() => b.Driver.WindowHandles.Count == 1);

@@ -10,7 +10,7 @@
         function SetCheck() {
             var visitNo = event.target.closest('tr').getAttribute('VisitNo');
             window.returnValue = visitNo;
-            if (window.opener && window.opener.SetPreVisitTemplet) window.opener.SetPreVisitTemplet(visitNo);
+            if (window.opener && window.opener.SetPreVisit) window.opener.SetPreVisit(visitNo);
             window.close();
         }
     </script>
