@@ -5,9 +5,31 @@
 <head id="Head1" runat="server">
     <meta charset="utf-8" />
     <title>预交金扣款</title>
+    <script type="text/javascript">
+        function $v(id) { return document.getElementById(id); }
+        // 扣费：处方列表（fraDetail 中的 oDoct_Fee_Affirm_Detail）点“扣费”时交来该行。
+        // 预约患者挂收费（ModuleFlag=1）时先查挂号是否已扣费，已扣费则停止；否则取病人的预交金余额，列出本次费用。
+        // 扣款本身（收费、发票打印、医保 FCS）由收费组件完成，本项目没有该组件：此处只做浏览器的部分，列出待扣费用。
+        function Deduct(tr) {
+            var visitNo = tr.getAttribute('VisitNo'), feeType = tr.getAttribute('FeeType');
+            if ($v('hidModuleFlag').value == '1') {
+                var r = oDOCT.oDoct_Fee_Affirm.GetVisitFlag(visitNo, tr.getAttribute('RecipeNo'), feeType, $v('hidHospitalID').value);
+                if (r.error) { alert(r.error.Message); return; }
+                if (r.value == '1') { alert('该患者已挂号完成，不允许重复挂号扣费！'); return; }
+                var b = oDOCT.oDoct_Fee_Affirm.GetPrePayFee(tr.getAttribute('PatientID'), $v('hidHospitalID').value);
+                if (b.error) { alert(b.error.Message); return; }
+                $v('txt_InActMoney').value = b.value;
+            }
+            $v('txt_VisitNo').value = visitNo;
+            $v('h_FeeType').value = feeType;
+            $v('drop_FeeType').value = feeType;
+            $v('txt_AllCost').value = tr.cells[8].innerText;
+            $v('txt_AllFee').value = tr.cells[9].innerText;
+        }
+    </script>
 </head>
 <body>
-    <form id="form1" runat="server">
+    <form id="form1" runat="server" target="fraDetail">
         <uc1:TitleTool ID="TitleTool1" runat="server" />
         <asp:HiddenField ID="hidHospitalID" runat="server" />
         <asp:HiddenField ID="hidPatientID" runat="server" />
@@ -28,6 +50,8 @@
         <asp:HiddenField ID="h_More" runat="server" />
         <asp:HiddenField ID="h_DoctorID" runat="server" />
         <asp:HiddenField ID="h_DeptID" runat="server" />
+        <asp:HiddenField ID="txt_VisitNo" runat="server" />
+        <asp:HiddenField ID="h_FeeType" runat="server" />
         <table>
             <tr id="trSearchInfo" runat="server">
                 <td>就诊号：<asp:TextBox ID="txt_VisitNos" runat="server" />
@@ -45,7 +69,9 @@
             <tr>
                 <td>费别：<asp:DropDownList ID="drop_FeeType" runat="server" />
                     支付方式：<asp:DropDownList ID="drop_PayType" runat="server" />
-                    预交金余额：<input id="txt_InActMoney" type="text" runat="server" /></td>
+                    预交金余额：<input id="txt_InActMoney" type="text" runat="server" />
+                    费用：<asp:TextBox ID="txt_AllCost" runat="server" ReadOnly="true" />
+                    实收：<asp:TextBox ID="txt_AllFee" runat="server" ReadOnly="true" /></td>
             </tr>
             <tr>
                 <td>当前发票号：<asp:Label ID="lb_CurrentNo" runat="server" />
@@ -53,6 +79,7 @@
                     终止号：<asp:Label ID="lb_LastNo" runat="server" /></td>
             </tr>
         </table>
+        <iframe id="fraDetail" name="fraDetail" style="width:100%;height:400px" src="<%= ModuleFlag == "1" ? "" : "oDoct_Fee_Affirm_Detail.aspx" + Request.Url.Query %>"></iframe>
     </form>
 </body>
 </html>

@@ -4,6 +4,16 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>预交金扣费明细</title>
+    <script type="text/javascript">
+        // 处方号单元格：打开该扣费的退费对话框；退费后对话框调用 RefreshList，列表重新显示
+        function GetDetail() {
+            var tr = event.target.closest('tr');
+            window.open('oDoct_PrePay_Deduct_ReFee.aspx?DeductionNo=' + encodeURIComponent(tr.getAttribute('DeductionNo'))
+                + '&PatientID=' + encodeURIComponent(tr.getAttribute('PatientID')) + '&VisitNo=' + encodeURIComponent(tr.getAttribute('VisitNo'))
+                + '&RecipeNo=' + encodeURIComponent(tr.getAttribute('RecipeNo')), 'ReFee', 'width=900,height=500');
+        }
+        function RefreshList() { location.href = location.href; }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
