@@ -4,6 +4,18 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>检查检验手术申请</title>
+    <script type="text/javascript">
+        function $v(id) { return document.getElementById(id); }
+        // 行按钮：删除或撤销该行的申请（申请号在第一列），成功后重新列出；手术申请的住院ID门诊为 0
+        function Apply(b, method, what) {
+            var no = b.closest('tr').cells[0].innerText.trim(), h = $v('hid_HospitalID').value, o = Web.oDOCT.oDoct_Apply;
+            if (!confirm('确定' + what + '申请 ' + no + '？')) return;
+            var r = method == 'DeleteOperation' ? o.DeleteOperation($v('hid_PatientID').value, '0', $v('hid_VisitNo').value, no, h) : o[method](no, h, $v('hidsParameter').value);
+            if (r.error) { alert(r.error.Message); return; }
+            if (!r.value) { alert('申请 ' + no + ' 不能' + what + '！'); return; }
+            location.href = location.href;
+        }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -18,6 +30,7 @@
                 <asp:BoundField DataField="PerformDeptName" HeaderText="执行科室" />
                 <asp:BoundField DataField="ResultFlagName" HeaderText="状态" />
                 <asp:BoundField DataField="BillFlagName" HeaderText="缴费" />
+                <asp:TemplateField><ItemTemplate><input type="button" value="删除" onclick="Apply(this, 'DelLisInfo', '删除')" /><input type="button" value="撤销" onclick="Apply(this, 'CancelLAB', '撤销')" /></ItemTemplate></asp:TemplateField>
             </Columns>
         </yyc:SmartGridView>
         <asp:CheckBox ID="cb_Exam" runat="server" Text="检查申请" Checked="true" />
@@ -32,6 +45,7 @@
                 <asp:BoundField DataField="PerformDeptName" HeaderText="执行科室" />
                 <asp:BoundField DataField="ResultFlagName" HeaderText="状态" />
                 <asp:BoundField DataField="BillFlagName" HeaderText="缴费" />
+                <asp:TemplateField><ItemTemplate><input type="button" value="删除" onclick="Apply(this, 'DelExamInfo', '删除')" /><input type="button" value="撤销" onclick="Apply(this, 'CancelExam', '撤销')" /></ItemTemplate></asp:TemplateField>
             </Columns>
         </yyc:SmartGridView>
         <asp:CheckBox ID="cb_Surgry" runat="server" Text="手术申请" Checked="true" />
@@ -45,6 +59,7 @@
                 <asp:BoundField DataField="ScheduledDate" HeaderText="拟手术时间" />
                 <asp:BoundField DataField="ReqDoctorName" HeaderText="申请医生" />
                 <asp:BoundField DataField="ApplyStatusName" HeaderText="状态" />
+                <asp:TemplateField><ItemTemplate><input type="button" value="删除" onclick="Apply(this, 'DeleteOperation', '删除')" /></ItemTemplate></asp:TemplateField>
             </Columns>
         </yyc:SmartGridView>
         <asp:HiddenField ID="hid_HospitalID" runat="server" />

@@ -4,10 +4,33 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>转诊记录</title>
+    <script type="text/javascript">
+        function $v(id) { return document.getElementById(id); }
+        // 刷新：以 Get_DataTable 重列已接收的转诊（科室、医生为编码）；服务器列出过的行保留其删除按钮
+        function Refresh() {
+            var r = Web.oDOCT.oDoct_ReferRegist_List.Get_DataTable();
+            if (r.error) { alert(r.error.Message); return; }
+            var t = $v('sgv1'), del = {};
+            if (!t) {
+                t = document.createElement('table'); t.id = 'sgv1'; t.border = 1;
+                t.insertRow(-1).innerHTML = '<th></th><th>姓名</th><th>就诊号</th><th>转出医院</th><th>转出医生</th><th>转诊目的</th><th>转出日期</th><th>诊断</th><th>科室</th><th>医生</th><th>接收医院</th><th>接收日期</th><th>接收状态</th>';
+                $v('form1').appendChild(t);
+            }
+            while (t.rows.length > 1) { var c = t.rows[1].cells; if (c.length > 2) del[c[2].innerText.trim()] = c[0].innerHTML; t.deleteRow(1); }
+            var f = ['PatientName', 'VisitNo', 'TransferHospital', 'TransferDoctor', 'TransferAim', 'TransferDate', 'DiagDesc', 'RegistDept', 'RegistDoctor', 'ReceiveHospital', 'ReceiveDate'];
+            for (var i = 0; i < r.value.Rows.length; i++) {
+                var d = r.value.Rows[i], tr = t.insertRow(-1);
+                tr.insertCell(-1).innerHTML = del[d.VisitNo] || '';
+                for (var j = 0; j < f.length; j++) tr.insertCell(-1).innerText = d[f[j]] == null ? '' : String(d[f[j]]).replace(/^(\d{4}-\d\d-\d\d)T00:00:00$/, '$1');
+                tr.insertCell(-1).innerText = d.ReceiveFlag == 1 ? '已接收' : '未接收';
+            }
+        }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
         <asp:Label ID="lab_Msg" runat="server" />
+        <input type="button" id="btnRefresh" value="刷新" onclick="Refresh()" />
         <yyc:SmartGridView ID="sgv1" runat="server" AutoGenerateColumns="false" AllowSorting="true" AllowPaging="true" PageSize="20"
             OnSorting="sgv1_Sorting" OnPageIndexChanging="sgv1_PageIndexChanging" OnRowDataBound="sgv1_RowDataBound1">
             <Columns>

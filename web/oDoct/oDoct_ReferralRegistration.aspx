@@ -5,6 +5,38 @@
 <head id="Head1" runat="server">
     <meta charset="utf-8" />
     <title>转诊登记</title>
+    <script type="text/javascript">
+        function $v(id) { return document.getElementById(id); }
+        function ajax(r) { if (r.error) { alert(r.error.Message); return null; } return r.value; }
+        // 逗号分隔的值依次填入各控件（空 id 跳过），最后一个控件取余下的部分
+        function fill(ids, s) {
+            var v = s.split(',');
+            for (var i = 0; i < ids.length; i++) if (ids[i]) $v(ids[i]).value = i == ids.length - 1 ? v.slice(i).join(',') : v[i];
+        }
+        // 修改转诊（hid_VisitNo 有值）：载入其转诊记录与挂号记录
+        window.addEventListener('load', function () {
+            var v = $v('hid_VisitNo').value, o = Web.oDOCT.oDoct_ReferralRegistration, s;
+            if (!v) return;
+            if ((s = ajax(o.Get_oDoct_Transfer(v))) != null)
+                fill(['txt_TransferHospital', 'txt_TransferDoctor', 'txt_TransferDate', 'txt_TransferAim', 'txt_DiagDesc', 'txt_DiagCode', 'txt_ReceiveHospital', '', 'txt_ReceiveDate', 'txt_ReceiveDoctor'], s);
+            if ((s = ajax(o.Get_regist_visit(v))) != null)
+                fill(['txt_PatientRegistID', 'txt_PatientID', 'drop_FeeType', 'txt_Name', 'drop_Sex', 'txt_Age', 'txt_Birthday', 'drop_Nation', 'txt_Address'], s);
+        });
+        // 确定前：病人已就诊（挂号状态大于 2，同转诊列表不许删除的规则）则不保存
+        function Check() {
+            var v = $v('hid_VisitNo').value, s;
+            $v('hid_flag').value = 'true';
+            if (!v) return true;
+            if ((s = ajax(Web.oDOCT.oDoct_ReferralRegistration.Get_RegistStatus(v))) == null) return false;
+            if (parseInt(s, 10) > 2) { $v('hid_flag').value = 'false'; alert('该病人已就诊，不能修改转诊登记！'); return false; }
+            return true;
+        }
+        // 输入病人ID：带出民族与住址
+        function PatInfo() {
+            var id = $v('txt_PatientID').value.trim(), s;
+            if (id && (s = ajax(Web.oDOCT.oDoct_ReferralRegistration.Get_Pat_Info(id))) != null) fill(['drop_Nation', 'txt_Address'], s);
+        }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -31,7 +63,7 @@
             <tr><td>接收日期：</td><td><asp:TextBox ID="txt_ReceiveDate" runat="server" /></td>
                 <td>号别：</td><td><asp:TextBox ID="txt_PatientRegistID" runat="server" /><cc1:AutoCompleteExtender ID="acPatientRegistID" runat="server" TargetControlID="txt_PatientRegistID" /></td></tr>
             <tr><td>科室：</td><td><asp:TextBox ID="txt_RegistDeptID" runat="server" /></td>
-                <td>病人ID：</td><td><asp:TextBox ID="txt_PatientID" runat="server" /><cc1:AutoCompleteExtender ID="acPatientID" runat="server" TargetControlID="txt_PatientID" /></td></tr>
+                <td>病人ID：</td><td><asp:TextBox ID="txt_PatientID" runat="server" onchange="PatInfo()" /><cc1:AutoCompleteExtender ID="acPatientID" runat="server" TargetControlID="txt_PatientID" /></td></tr>
             <tr><td>费别：</td><td><asp:DropDownList ID="drop_FeeType" runat="server" /></td>
                 <td>姓名：</td><td><asp:TextBox ID="txt_Name" runat="server" /></td></tr>
             <tr><td>性别：</td><td><asp:DropDownList ID="drop_Sex" runat="server"><asp:ListItem Value="" Text="" /><asp:ListItem Text="男" /><asp:ListItem Text="女" /></asp:DropDownList></td>
@@ -41,7 +73,7 @@
             <tr><td>住址：</td><td colspan="3"><asp:TextBox ID="txt_Address" runat="server" /></td></tr>
         </table>
         <asp:Label ID="lb_mx" runat="server" />
-        <asp:Button ID="btnConfrim" runat="server" Text="确定" OnClick="btnConfrim_Click" />
+        <asp:Button ID="btnConfrim" runat="server" Text="确定" OnClick="btnConfrim_Click" OnClientClick="return Check();" />
         <asp:Button ID="btnCancel" runat="server" Text="重置" OnClick="btnCancel_Click" />
     </form>
 </body>

@@ -24,6 +24,7 @@ namespace Web.oDOCT
             AjaxPro.Utility.RegisterTypeForAjax(typeof(oDoct_ConsulOperate));
 
             sesHID = Session["HospitalID"].ToString();
+            hidHospitalID.Value = sesHID;
             WorkerID = Session["WorkerID"].ToString();
             if (Request.QueryString["VisitNo"] != null)
             {

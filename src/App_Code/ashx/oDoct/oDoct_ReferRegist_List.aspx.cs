@@ -179,7 +179,7 @@ namespace Web.oDOCT
         [AjaxMethod]
         public DataTable Get_DataTable()
         {
-            string worker_sql = "Select od.VisitNo,TransferHospital,TransferDoctor,TransferAim,TransferDate,DiagDesc,RegistDept,ReceiveHospital,RegistDoctor,ReceiveDate,ReceiveFlag ,PatientName  from oDoct_Transfer od left join regist_visit re on od.HospitalID=re.HospitalID and od.VisitNo=re.VisitNo where od.HospitalID='11' and ReceiveFlag='1' order by VisitNo";
+            string worker_sql = "Select od.VisitNo,TransferHospital,TransferDoctor,TransferAim,TransferDate,DiagDesc,RegistDept,ReceiveHospital,RegistDoctor,ReceiveDate,ReceiveFlag ,PatientName  from oDoct_Transfer od left join regist_visit re on od.HospitalID=re.HospitalID and od.VisitNo=re.VisitNo where od.HospitalID='" + Session["HospitalID"] + "' and ReceiveFlag='1' order by VisitNo";
 
             DataTable dt_worker = DAL.CBase.myDataTable(worker_sql);
             return dt_worker;
