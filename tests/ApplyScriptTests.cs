@@ -14,7 +14,6 @@ namespace oDoct.Tests
         static string Sql1(string sql) => Site.Sql(sql).Rows[0][0].ToString();
 
         /// <summary>等到条件成立；页面重新载入之际读不到元素时再等</summary>
-        static void Wait(Browser b, Func<bool> condition) => b.Until(() => { try { return condition(); } catch (WebDriverException) { return false; } });
 
         /// <summary>点击 id 为 id 的下拉框中值为 value 的选项（触发 onchange）</summary>
         static void Pick(Browser b, string id, string value) => b.Driver.FindElement(By.CssSelector($"#{id} option[value='{value}']")).Click();
@@ -34,13 +33,13 @@ namespace oDoct.Tests
             b.Open($"/oDoct/oDoct_Apply.aspx?VisitNo={v}&PatientID=P{v}");
             RowButton(b, "L" + v, "删除").Click();
             b.Alert();
-            Wait(b, () => !b.Driver.PageSource.Contains("L" + v));
+            b.Until(() => !b.Driver.PageSource.Contains("L" + v));
             RowButton(b, "E" + v, "撤销").Click();
             b.Alert();
-            Wait(b, () => b.Driver.PageSource.Contains("作废"));
+            b.Until(() => b.Driver.PageSource.Contains("作废"));
             RowButton(b, "O" + v, "删除").Click();
             b.Alert();
-            Wait(b, () => !b.Driver.PageSource.Contains("O" + v));
+            b.Until(() => !b.Driver.PageSource.Contains("O" + v));
             Assert.Equal("0|9|0", Sql1($"select concat((select count(*) from Lis_Apply where VisitNo='{v}'),'|',(select ResultFlag from Exam_Apply where VisitNo='{v}'),'|',(select count(*) from Operation_Apply where VisitNo='{v}'))"));
         }
 
@@ -59,7 +58,7 @@ namespace oDoct.Tests
             b.Find("txtMemo").SendKeys("请会诊");
             b.Find("btnSubmit").Click();
             Assert.Equal(" 操作成功！", b.Alert());
-            Wait(b, () => b.Find("tbConsultation").Text.Contains("会诊医" + k));
+            b.Until(() => b.Find("tbConsultation").Text.Contains("会诊医" + k));
 
             // 修改：载入该申请，改备注再提交，替换原申请
             RowButton(b, "会诊科" + k, "修改").Click();
@@ -67,12 +66,12 @@ namespace oDoct.Tests
             b.Find("txtMemo").SendKeys("，加急");
             b.Find("btnSubmit").Click();
             b.Alert();
-            Wait(b, () => b.Find("txtMemo").GetAttribute("value") == "");
+            b.Until(() => b.Find("txtMemo").GetAttribute("value") == "");
             Assert.Equal($"1:W{k}:请会诊，加急", Sql1($"select concat(count(*),':',max(RequiredDoctor),':',max(Memo)) from oDoct_Consultation where VisitNo='{v}'"));
 
             RowButton(b, "会诊科" + k, "删除").Click();
             b.Alert();
-            Wait(b, () => !b.Find("tbConsultation").Text.Contains("会诊医" + k));
+            b.Until(() => !b.Find("tbConsultation").Text.Contains("会诊医" + k));
             Assert.Equal("0", Sql1($"select count(*) from oDoct_Consultation where VisitNo='{v}'"));
 
             b.Find("btnTransfer").Click();
@@ -95,7 +94,7 @@ namespace oDoct.Tests
             b.Find("btn_Change").Click();
             Assert.Contains("K" + k, b.Alert());
             Assert.Equal(" 操作成功！", b.Alert());
-            Wait(b, () => b.Find("tbConsultation").Text.Contains("已会诊"));
+            b.Until(() => b.Find("tbConsultation").Text.Contains("已会诊"));
             Assert.Equal($"1:1:1002:同意会诊{k}", Sql1($"select concat(ConsultFlag,':',ConsultRspFlag,':',ConsultDoctor,':',Memo) from oDoct_Consultation where VisitNo='{v}'"));
         }
 

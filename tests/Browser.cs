@@ -53,11 +53,17 @@ namespace oDoct.Tests
             Driver.SwitchTo().Window(Driver.WindowHandles.Last());
         }
 
-        /// <summary>等待条件成立（至多 20 秒）</summary>
+        /// <summary>等待条件成立（至多 20 秒）；页面重载中元素失效或尚未出现时再等</summary>
         public void Until(Func<bool> condition)
         {
-            for (var end = DateTime.Now.AddSeconds(20); !condition(); Thread.Sleep(100))
+            for (var end = DateTime.Now.AddSeconds(20); !Holds(condition); Thread.Sleep(100))
                 if (DateTime.Now > end) throw new TimeoutException("等待超时：" + Driver.Url);
+        }
+
+        static bool Holds(Func<bool> condition)
+        {
+            try { return condition(); }
+            catch (WebDriverException) { return false; }
         }
 
         public void Dispose() => Driver.Quit();
