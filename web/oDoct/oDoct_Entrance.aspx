@@ -11,6 +11,32 @@
             document.getElementById("tbRegist").style.display = direct ? "none" : "";
             document.getElementById("tbDirect").style.display = direct ? "" : "none";
         }
+        // 分诊接诊：换时段时按该时段的诊室与号别（oDoct_EntranceHandler.ashx）重填 诊室、号别
+        function TimeSliceChange() {
+            if (document.getElementById("h_EntranceFlag").value != "1") return;
+            var x = new XMLHttpRequest();
+            x.open("POST", "oDoct_EntranceHandler.ashx", false);
+            x.setRequestHeader("Content-Type", "application/x-www-form-urlencoded");
+            x.send("TimeSlice=" + encodeURIComponent(document.getElementById("drop_TimeSlice").value));
+            var rows = [];
+            if (x.responseText != "") {
+                try { var json = JSON.parse(x.responseText); for (var k in json) rows = json[k]; }
+                catch (e) { alert(x.responseText); return; }
+            }
+            Refill("drop_Station", rows, "Station");
+            Refill("drop_RegistID", rows, "RegistID");
+        }
+        // 以各行某列的不重复值重填下拉框
+        function Refill(id, rows, col) {
+            var d = document.getElementById(id), seen = {};
+            d.options.length = 0;
+            for (var i = 0; i < rows.length; i++) {
+                if (seen[rows[i][col]]) continue;
+                seen[rows[i][col]] = 1;
+                d.options.add(new Option(rows[i][col], rows[i][col]));
+            }
+        }
+        window.addEventListener("load", function () { document.getElementById("drop_TimeSlice").onchange = TimeSliceChange; });
     </script>
 </head>
 <body>

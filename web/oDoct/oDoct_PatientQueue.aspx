@@ -6,6 +6,31 @@
     <title>候诊队列</title>
     <script type="text/javascript">
         function Hide() { document.getElementById("divFilter").style.display = "none"; }
+        // 点击队列行：选中该行，工作站（oDoct_Index.aspx）据其 VisitNo 属性接诊、取消、结束
+        document.addEventListener("click", function (e) {
+            var tr = e.target.closest("tr[VisitNo]");
+            if (!tr) return;
+            var rows = document.querySelectorAll("tr[picked]");
+            for (var i = 0; i < rows.length; i++) { rows[i].removeAttribute("picked"); rows[i].style.backgroundColor = ""; }
+            tr.setAttribute("picked", "1");
+            tr.style.backgroundColor = "#cde";
+        });
+        // 自动刷新：勾选时每 10 秒取一次服务器时间（GetDate）并刷新队列
+        var flushTimer = null;
+        function AutoFlush() {
+            clearTimeout(flushTimer);
+            if (!document.getElementById("ck_Reflush").checked) return;
+            flushTimer = setTimeout(function () {
+                var r = Web.oDOCT.oDoct_PatientQueue.GetDate();
+                if (r.error) { alert(r.error.Message); return; }
+                document.getElementById("sp_Time").innerHTML = r.value;
+                document.getElementById("btn_Reflush").click();
+            }, 10000);
+        }
+        window.addEventListener("load", function () {
+            document.getElementById("ck_Reflush").onclick = AutoFlush;
+            AutoFlush();
+        });
     </script>
 </head>
 <body>
@@ -28,6 +53,7 @@
             </asp:RadioButtonList>
         </div>
         <asp:CheckBox ID="ck_Reflush" runat="server" Text="自动刷新" />
+        <span id="sp_Time"></span>
         <asp:Button ID="btn_Reflush" runat="server" Text="刷新" OnClick="btn_Reflush_Click" />
         <yyc:SmartGridView ID="grv" runat="server" DataSourceID="objSrcGridView" AutoGenerateColumns="false" AllowPaging="true" AllowSorting="true" PageSize="20"
             OnPageIndexChanging="grv_PageIndexChanging" OnSorted="grv_Sorted" OnSorting="grv_Sorting" OnRowCreated="grv_RowCreated" OnRowDataBound="grv_RowDataBound">
