@@ -5,7 +5,18 @@
     <meta charset="utf-8" />
     <title>诊疗项目</title>
     <script type="text/javascript">
-        function CloseWin() { window.close(); }
+        function ClickRowCss(i) {
+            var trs = document.querySelectorAll('#GridViewDrug tr[id]');
+            for (var k = 0; k < trs.length; k++) trs[k].style.backgroundColor = trs[k].id == String(i) ? '#c8dcff' : '';
+        }
+        // 交回所选诊疗项目：window.returnValue，再调用打开者的 SetClinicItem（门诊医嘱页）
+        function CloseWin() {
+            var v = { ItemName: document.getElementById('hidItemName').value, ItemCode: document.getElementById('hidItemCode').value,
+                ItemClass: document.getElementById('hidItemClass').value, No: document.getElementById('hidNo').value };
+            window.returnValue = v;
+            if (window.opener && window.opener.SetClinicItem) window.opener.SetClinicItem(v);
+            window.close();
+        }
     </script>
 </head>
 <body>

@@ -4,6 +4,21 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>价表明细</title>
+    <script type="text/javascript">
+        function ClickRowCss(i) {
+            var trs = document.querySelectorAll('#OrderPriceDetailGridView tr[id]');
+            for (var k = 0; k < trs.length; k++) trs[k].style.backgroundColor = trs[k].id == String(i) ? '#c8dcff' : '';
+        }
+        // 双击：交回该价表项目（window.returnValue，再调用打开者的 SetPrice），关闭
+        function Click(i) {
+            var tr = document.getElementById(String(i)), v = { submitData: tr.getAttribute('submitData'), ComplexFlag: tr.getAttribute('ComplexFlag'),
+                PerformDeptID: tr.getAttribute('PerformDeptID'), PerformDeptName: tr.getAttribute('PerformDeptName'), cells: [] };
+            for (var k = 0; k < tr.cells.length; k++) v.cells.push(tr.cells[k].innerText);
+            window.returnValue = v;
+            if (window.opener && window.opener.SetPrice) window.opener.SetPrice(v);
+            window.close();
+        }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">

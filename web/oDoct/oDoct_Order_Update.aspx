@@ -5,6 +5,41 @@
 <head id="Head1" runat="server">
     <meta charset="utf-8" />
     <title>门诊医嘱修改</title>
+    <script type="text/javascript">
+        function $v(id) { return document.getElementById(id); }
+        // 金额按门诊收费舍入原则（小数位数）取整
+        function money(n) { var d = parseInt($v('h_System_Money').value, 10), k = Math.pow(10, isNaN(d) ? 2 : d); return Math.round(n * k) / k; }
+        // 新数量不超过可退余量；金额、应收按比例重算
+        function SetCost(inp) {
+            var tr = inp.closest('tr'), count = parseFloat(tr.getAttribute('Count')), n = parseFloat(inp.value);
+            if (isNaN(n) || n < 0 || n > count) { alert('新数量应在 0 到 ' + count + ' 之间！'); inp.value = count; n = count; }
+            tr.cells[9].innerText = count ? money(tr.getAttribute('LeftCost') * n / count) : 0;
+            tr.cells[10].innerText = count ? money(tr.getAttribute('LeftFee') * n / count) : 0;
+        }
+        // 保存：各医嘱的新频次、天数与各费用的新数量（SaveUpdate），数量有改动时退药
+        function SaveUpdate() {
+            var o = [], f = [], changed = false;
+            document.querySelectorAll('#grv_Order tr[OrderNo]').forEach(function (tr) {
+                var fq = tr.querySelector('select'), op = fq && fq.options[fq.selectedIndex], d = tr.querySelector('input[name=txtDuration]');
+                var a = function (n) { return op ? op.getAttribute(n) : tr.getAttribute(n); };
+                o.push([tr.getAttribute('OrderNo'), tr.getAttribute('OrderSubNo'), op ? op.value : tr.getAttribute('Frequecy'), a('FreqCounter'), a('FreqInterval'), a('FreqIntervalUnit'), d ? d.value : tr.getAttribute('Duration')].join(','));
+            });
+            document.querySelectorAll('#grv_Fee tr[OrderNo]').forEach(function (tr) {
+                var n = tr.querySelector('input[name=txtNewAmount]').value;
+                if (parseFloat(n) != parseFloat(tr.getAttribute('Count'))) changed = true;
+                f.push([tr.getAttribute('OrderNo'), tr.getAttribute('OrderSubNo'), tr.getAttribute('OrderItemNo'), n].join(','));
+            });
+            var q = new URLSearchParams(location.search);
+            var r = Web.oDOCT.oDoct_Order_Update.SaveUpdate($v('h_VisitNo').value, $v('h_PatientID').value, $v('h_RecipeNo').value, q.get('Flag') == '1' ? 1 : 0, '0',
+                o.join('|') + '|', f.join('|') + '|', '', changed ? '1' : '0');
+            if (r.error) { alert(r.error.Message); return; }
+            if (r.value != '1') { alert(r.value); return; }
+            alert('保存成功！');
+            window.returnValue = '1';
+            if (window.opener && window.opener.Refresh) window.opener.Refresh();
+            window.close();
+        }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -51,6 +86,7 @@
                 <asp:BoundField DataField="FeeFlagName" HeaderText="状态" />
             </Columns>
         </yyc:SmartGridView>
+        <input type="button" id="btnSave" value="保存" onclick="SaveUpdate()" />
     </form>
 </body>
 </html>

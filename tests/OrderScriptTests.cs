@@ -1,0 +1,138 @@
+using System;
+using System.Linq;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Interactions;
+using Xunit;
+
+namespace oDoct.Tests
+{
+    /// <summary>
+    /// 开医嘱、改医嘱与计价页面的脚本（issue 18），在浏览器中点击
+    /// </summary>
+    public class OrderScriptTests
+    {
+        static readonly Random Rnd = new Random();
+        static string Uid(string p) { lock (Rnd) return p + Rnd.Next(10000000, 99999999); }
+        static string One(string sql) => Site.Sql(sql).Rows[0][0].ToString();
+
+        /// <summary>就诊与患者（自费）</summary>
+        static (string vn, string pid) Visit()
+        {
+            string pid = Uid("P"), vn = Uid("V");
+            Site.Sql($"insert into Pat_Master_Info (HospitalID,PatientID,Name,Sex) values ('1','{pid}',N'赵六',N'女');" +
+                $"insert into Regist_Visit (HospitalID,VisitNo,PatientID,PatientName,Sex,Age,FeeType,VisitDate,Dept,Doctor) values ('1','{vn}','{pid}',N'赵六',N'女','30',N'自费',getdate(),'0101','1001')");
+            return (vn, pid);
+        }
+
+        /// <summary>一条医嘱（状态 flag）及一条费用</summary>
+        static void Order(string vn, string pid, int no, string flag, string cls = "A", string code = "D01", string name = "阿莫西林", decimal amount = 4, decimal price = 5)
+        {
+            Site.Sql($"insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,PatientID,RecipeNo,OrderClass,OrderCode,OrderText,Amount,Unit,Duration,Frequecy,Dept,Doctor,OrderFlag,BillFlag) " +
+                $"values ('1','{vn}',{no},1,'{pid}','{no}','{cls}','{code}',N'{name}',{amount},N'盒',3,'bid','0101','1001','{flag}','1');" +
+                $"insert into oDoct_Fee_Detail (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderItemNo,PatientID,RecipeNo,RecipeSubNo,PriceClass,PriceCode,PriceName,Unit,Price,Amount,Cost,Fee,PerformDept,FeeFlag) " +
+                $"values ('1','{vn}',{no},1,1,'{pid}','{no}',1,'{cls}','{code}',N'{name}',N'盒',{price},{amount},{price * amount},{price * amount},'0101','0')");
+        }
+
+        static IWebElement Row(Browser b, string grid, string text) =>
+            b.Driver.FindElement(By.XPath($"//table[@id='{grid}']//tr[td[contains(text(),'{text}')]]"));
+
+        [Fact]
+        public void OrderIsPickedWrittenSavedAndListed()
+        {
+            var (vn, _) = Visit();
+            string code = "0" + Uid("");
+            Site.Sql($"insert into Clinic_Item (HospitalID,ClinicClass,ClinicCode,ClinicName) values ('1','A','{code}',N'头孢{code}');" +
+                $"insert into Price_List (HospitalID,Class,Code,Name,Specification,Unit,Price) values ('1','A','{code}',N'头孢{code}','0.5g--1',N'盒',12.5);" +
+                $"insert into Drug_Stock (HospitalID,StorageDept,DrugCode,DrugSpec,Unit,Quantity) values ('1','0301','{code}','0.5g--1',N'盒',40);" +
+                $"insert into Order_Administration_Count (HospitalID,OrderCode,Administration,[COUNT]) values ('1','{code}',N'口服',1);" +
+                $"insert into oDoct_Diag (HospitalID,VisitNo,DiagNo,DiagCode,DiagDesc) values ('1','{vn}',1,'J06',N'上呼吸道感染')");
+            using var b = new Browser();
+            b.Open("/oDoct/oDoct_Order_Add.aspx?VisitNo=" + vn);
+            // 选项目：在诊疗项目对话框中选中该药品
+            string main = b.Driver.CurrentWindowHandle;
+            b.Find("btnPick").Click();
+            b.LastWindow();
+            Row(b, "GridViewDrug", code).FindElement(By.LinkText("选择")).Click();
+            b.Driver.SwitchTo().Window(main);
+            b.Until(() => b.Find("txt_OrderDetails").GetAttribute("value") == "头孢" + code);
+            Assert.Equal("口服", b.Js("var a = document.getElementById('drop_Administration'); return a.options[a.selectedIndex].text;"));
+            Assert.Equal("0301", b.Find("drop_PerformDept").GetAttribute("value"));
+            b.Find("txt_Amount").Clear();
+            b.Find("txt_Amount").SendKeys("2");
+            b.Find("btnAdd").Click();
+            Assert.Contains("25", b.Find("tbFee").Text);
+            b.Find("btnSave").Click();
+            // 保存后重新打开，医嘱列表中有新医嘱
+            b.Until(() => b.Js("var d = document.getElementById('frmDetail').contentDocument; return d && d.body ? d.body.innerText : '';").ToString().Contains("头孢" + code));
+            Assert.Equal("2|口服|0301|25.00", One($"select convert(varchar(10),cast(o.Amount as int))+'|'+o.Administration+'|'+o.PerformDept+'|'+convert(varchar(20),f.Fee) from oDoct_Order o inner join oDoct_Fee_Detail f on f.VisitNo=o.VisitNo and f.OrderNo=o.OrderNo where o.VisitNo='{vn}'"));
+        }
+
+        [Fact]
+        public void NewOrderIsDeletedFromTheList()
+        {
+            var (vn, pid) = Visit();
+            Order(vn, pid, 1, "1", name: "维生素C");
+            Order(vn, pid, 2, "1", name: "葡萄糖");
+            using var b = new Browser();
+            b.Open("/oDoct/oDoct_Order_Detail.aspx?VisitNo=" + vn);
+            Row(b, "grv", "葡萄糖").FindElement(By.Name("btn_Del")).Click();
+            Assert.Contains("删除", b.Alert());
+            b.Until(() => !b.Find("grv").Text.Contains("葡萄糖"));
+            Assert.Equal("维生素C", One($"select max(OrderText) from oDoct_Order where VisitNo='{vn}'"));
+        }
+
+        [Fact]
+        public void SavedFeeLineIsDeleted()
+        {
+            var (vn, pid) = Visit();
+            Order(vn, pid, 1, "1", name: "雾化吸入");
+            using var b = new Browser();
+            b.Open($"/oDoct/oDoct_Order_Fee.aspx?VisitNo={vn}&OrderNo=1&OrderSubNo=1&EntrFlag=1");
+            Row(b, "grv", "雾化吸入").FindElement(By.Name("btn_Del")).Click();
+            b.Alert();
+            b.Until(() => !b.Find("grv").Text.Contains("雾化吸入"));
+            Assert.Equal("0", One($"select count(*) from oDoct_Fee_Detail where VisitNo='{vn}'"));
+        }
+
+        [Fact]
+        public void PickedPriceItemBecomesANewFeeLine()
+        {
+            var (vn, pid) = Visit();
+            string code = Uid("T");
+            Site.Sql($"insert into Price_List (HospitalID,Class,Code,Name,Unit,Price,outpInvoiceClass,PerformDept) values ('1','E','{code}',N'换药{code}',N'次',8,'ZL','+');" +
+                $"insert into Price_VS_Clinic (HospitalID,ClinicClass,ClinicCode,PriceClass,PriceCode,Amount) values ('1','E','{code}','E','{code}',1)");
+            Order(vn, pid, 1, "1", "E", code, "换药");
+            using var b = new Browser();
+            b.Open($"/oDoct/oDoct_Order_Fee.aspx?VisitNo={vn}&OrderNo=1&OrderSubNo=1&EntrFlag=1");
+            string main = b.Driver.CurrentWindowHandle;
+            Row(b, "grv", "换药").FindElement(By.Name("btn_Up")).Click();
+            b.LastWindow();
+            new Actions(b.Driver).DoubleClick(Row(b, "OrderPriceDetailGridView", "换药" + code)).Perform();
+            b.Driver.SwitchTo().Window(main);
+            b.Until(() => b.Find("grv").Text.Contains("换药" + code));
+            var added = Row(b, "grv", "换药" + code);
+            Assert.Equal("Yes", added.GetAttribute("NewRow"));
+            Assert.Equal("0101", added.GetAttribute("PerformDeptID"));
+        }
+
+        [Fact]
+        public void ExecutedOrderAmountIsReducedAndDrugsReturned()
+        {
+            var (vn, pid) = Visit();
+            Order(vn, pid, 1, "3", amount: 4, price: 5);
+            string bill = Uid("B");
+            Site.Sql($"insert into obill_master (HospitalID,oBillID,FeeDate) values ('1','{bill}','2024-05-01 10:00:00');" +
+                $"insert into obill_recipe_master (HospitalID,oBillID,VisitNo,RecipeNo,InvoiceNo) values ('1','{bill}','{vn}','1','{bill}');" +
+                $"insert into obill_Invoice (HospitalID,InvoiceNo,oBillID,FeeFlag) values ('1','{bill}','{bill}',1)");
+            using var b = new Browser();
+            b.Open($"/oDoct/oDoct_Order_Update.aspx?VisitNo={vn}&PatientID={pid}&RecipeNo=1&OrderNo=1&OrderSubNo=1");
+            var amount = b.Driver.FindElement(By.Name("txtNewAmount"));
+            amount.SendKeys(Keys.Control + "a");
+            amount.SendKeys("3" + Keys.Tab);   // 失去焦点：金额按新数量重算
+            Assert.Equal("15", b.Js("return document.querySelector('#grv_Fee tr[OrderNo]').cells[9].innerText;"));
+            b.Find("btnSave").Click();
+            Assert.Contains("成功", b.Alert());
+            Assert.Equal("1.0000|5.00", One($"select convert(varchar(20),Amount)+'|'+convert(varchar(20),Cost) from Drug_ReRecipe_Detail where VisitNo='{vn}'"));
+        }
+    }
+}
