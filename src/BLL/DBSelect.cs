@@ -30,6 +30,20 @@ namespace BLL
         }
 
         /// <summary>
+        /// 输入提示（AutoCompleteExtender 的服务）：表 table 中 match 各列之一以 prefix 开头（不分大小写）的前 count 行，
+        /// 列为 fields（第一列为提示的文字，其余为选中项带回的编码），HospitalID 不为 null 时只取本院的行，按第一列排序
+        /// </summary>
+        public static DataTable GetCompletionList(string table, string[] fields, string[] match, string prefix, int count, string HospitalID)
+        {
+            // 输入中的通配符按原字符匹配
+            string like = " like N'" + DAL.DataOper.SqlText(Regex.Replace(prefix ?? "", @"[\\%_\[]", @"\$0")) + "%' escape '\\'";
+            ArrayList where = new ArrayList();
+            if (HospitalID != null) where.Add("HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
+            where.Add("(" + string.Join(" or ", Array.ConvertAll(match, c => c + like)) + ")");
+            return DAL.CBase.myDataTable("select top " + count + " " + string.Join(",", fields) + " from " + table + DAL.DataOper.Where(where) + "order by 1");
+        }
+
+        /// <summary>
         /// 分页数据源：去掉语句中的伪列 tempRowNumber，在外层把语句作为派生表按 order orderType 编行号 tempRowNumber，并按同一顺序返回
         /// （排序列可为语句中的别名；外层只见派生表的列，故去掉列名的表前缀）
         /// </summary>

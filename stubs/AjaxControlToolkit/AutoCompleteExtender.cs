@@ -2,8 +2,11 @@
 // registry serves: as the user types into the target TextBox it POSTs {"prefixText","count"
 // [,"contextKey"]} as JSON to ServicePath/ServiceMethod (an ASMX [ScriptService] method or a page
 // method returning string[], answered as {"d":[...]}) and offers the strings in an HTML5 <datalist>
-// bound to the TextBox. The CSS-class and FirstRowSelected properties are accepted but have no
-// effect (a datalist is drawn by the browser); no ScriptManager is needed.
+// bound to the TextBox. An item made by CreateAutoCompleteItem(text, value) (a JSON string
+// {"First":text,"Second":value}, as in the original) is offered as its text; when it is chosen, the
+// OnClientItemSelected function gets its value from get_value() (a plain string is its own value).
+// The CSS-class and FirstRowSelected properties are accepted but have no effect (a datalist is drawn
+// by the browser); no ScriptManager is needed.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -22,22 +25,26 @@ namespace AjaxControlToolkit
   var el = document.getElementById(o.target), dl = document.getElementById(o.list);
   if (!el || !dl) return;
   el.setAttribute('list', o.list); el.setAttribute('autocomplete', 'off');
-  var cache = {}, timer = null, last = null, shown = [];
+  var cache = {}, timer = null, last = null, shown = [], values = [];
   function split(v) {
     var i = -1;
     for (var k = 0; k < o.delims.length; k++) i = Math.max(i, v.lastIndexOf(o.delims.charAt(k)));
     return [v.substring(0, i + 1), v.substring(i + 1)];
   }
+  function pair(s) {   // CreateAutoCompleteItem 的项：{""First"":文字,""Second"":值}；不是这样的串时文字即值（原控件同样如此）
+    try { var p = JSON.parse(s); if (p && p.First !== undefined) return [p.First, p.Second]; } catch (e) { }
+    return [s, s];
+  }
   function show(head, items) {
-    dl.innerHTML = ''; shown = [];
+    dl.innerHTML = ''; shown = []; values = [];
     for (var i = 0; i < items.length; i++) {
-      var op = document.createElement('option');
-      op.value = head + items[i]; dl.appendChild(op); shown.push(op.value);
+      var it = pair(items[i]), op = document.createElement('option');
+      op.value = head + it[0]; dl.appendChild(op); shown.push(op.value); values.push(it[1]);
     }
   }
   function query() {
     var p = split(el.value), prefix = p[1];
-    if (prefix.length < o.min) { dl.innerHTML = ''; shown = []; last = null; return; }
+    if (prefix.length < o.min) { dl.innerHTML = ''; shown = []; values = []; last = null; return; }
     if (prefix === last) return;
     last = prefix;
     if (o.cache && cache.hasOwnProperty(prefix)) { show(p[0], cache[prefix]); return; }
@@ -55,9 +62,10 @@ namespace AjaxControlToolkit
     x.send(JSON.stringify(args));
   }
   el.addEventListener('input', function () {
-    if (shown.indexOf(el.value) >= 0) {   // 选中了列表中的一项
-      var f = o.selected && window[o.selected];
-      if (typeof f == 'function') f(el, { get_text: function () { return el.value; }, get_value: function () { return el.value; } });
+    var k = shown.indexOf(el.value);
+    if (k >= 0) {   // 选中了列表中的一项
+      var f = o.selected && window[o.selected], v = values[k];
+      if (typeof f == 'function') f(el, { get_text: function () { return el.value; }, get_value: function () { return v; } });
       return;
     }
     clearTimeout(timer);
@@ -65,6 +73,14 @@ namespace AjaxControlToolkit
   });
 } };
 ";
+
+        /// <summary>
+        /// 带值的提示项（服务方法返回的 string[] 的一项）：JSON 串 {"First":text,"Second":value}
+        /// </summary>
+        public static string CreateAutoCompleteItem(string text, string value)
+        {
+            return new JavaScriptSerializer().Serialize(new Dictionary<string, string> { { "First", text }, { "Second", value } });
+        }
 
         T Get<T>(string key, T def)
         {

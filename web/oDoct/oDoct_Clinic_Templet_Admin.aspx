@@ -5,6 +5,16 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>诊疗项目模板维护</title>
+    <script type="text/javascript">
+        // 选中诊断：记下诊断编码
+        function DiagSelected(s, e) { document.getElementById('hid_DiagnosisCode').value = e.get_value(); }
+        // 选中诊疗项目（类别,代码,规格,单位）
+        function ItemSelected(s, e) {
+            var v = e.get_value().split(',');
+            document.getElementById('DrpSubClass').value = v[0]; document.getElementById('hidItemClass').value = v[0]; document.getElementById('hidItemCode').value = v[1];
+            document.getElementById('hidItemName').value = s.value; document.getElementById('hid_Specification').value = v[2]; document.getElementById('hid_Unit').value = v[3];
+        }
+    </script>
 </head>
 <body>
     <form id="mainForm" runat="server">
@@ -14,7 +24,7 @@
         类别：<asp:DropDownList ID="DrpClass" runat="server" />
         模板名称：<asp:TextBox ID="txtTempletName" runat="server" />
         <asp:CheckBox ID="CheckClinic" runat="server" Text="诊断" /><asp:TextBox ID="txtClinic" runat="server" />
-        <cc1:AutoCompleteExtender ID="acName_Diag" runat="server" TargetControlID="txtClinic" />
+        <cc1:AutoCompleteExtender ID="acName_Diag" runat="server" TargetControlID="txtClinic" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetDiagnosis" MinimumPrefixLength="1" OnClientItemSelected="DiagSelected" />
         <asp:CheckBox ID="chkMZ" runat="server" Text="门诊" /><asp:CheckBox ID="chkJY" runat="server" Text="住院" />
         排序号：<asp:TextBox ID="txtListNo" runat="server" />
         拼音码：<asp:TextBox ID="txtPhonecticCode" runat="server" />
@@ -25,7 +35,7 @@
         <br />
         子类：<asp:DropDownList ID="DrpSubClass" runat="server" />
         项目：<asp:TextBox ID="txtYZ" runat="server" />
-        <cc1:AutoCompleteExtender ID="acName_Item" runat="server" TargetControlID="txtYZ" />
+        <cc1:AutoCompleteExtender ID="acName_Item" runat="server" TargetControlID="txtYZ" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetClinicItem" MinimumPrefixLength="1" OnClientItemSelected="ItemSelected" />
         数量：<asp:TextBox ID="txtStartLian" runat="server" />
         <asp:DropDownList ID="DrpYYFunction" runat="server" />
         <asp:DropDownList ID="DrpJLUnit" runat="server" />

@@ -5,6 +5,16 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>常用药模板维护</title>
+    <script type="text/javascript">
+        // 选中诊断：记下诊断编码
+        function DiagSelected(s, e) { document.getElementById('hid_DiagnosisCode').value = e.get_value(); }
+        // 选中药品（类别,代码,规格,单位）
+        function DrugSelected(s, e) {
+            var v = e.get_value().split(',');
+            document.getElementById('DrpClass').value = v[0]; document.getElementById('hid_OrderCode_Drug').value = v[1]; document.getElementById('hid_OrderText_Drug').value = s.value;
+            document.getElementById('txtOrderSpec1').value = v[2]; document.getElementById('txtOrderUnit1').value = v[3];
+        }
+    </script>
 </head>
 <body>
     <form id="mainForm" runat="server">
@@ -13,7 +23,7 @@
         <asp:Panel ID="PanelMain" runat="server">
         类别：<asp:DropDownList ID="DrpClass" runat="server" />
         药品：<asp:TextBox ID="txtTempletName" runat="server" />
-        <cc1:AutoCompleteExtender ID="acName_DrigName" runat="server" TargetControlID="txtTempletName" />
+        <cc1:AutoCompleteExtender ID="acName_DrigName" runat="server" TargetControlID="txtTempletName" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetPriceItem" MinimumPrefixLength="1" OnClientItemSelected="DrugSelected" />
         <asp:TextBox ID="txtOrderSpec1" runat="server" />
         <asp:TextBox ID="txtOrderUnit1" runat="server" />
         剂量：<asp:TextBox ID="txtDosage" runat="server" />
@@ -24,7 +34,7 @@
         <asp:DropDownList ID="DrpHZ" runat="server" />
         付数：<asp:TextBox ID="txtItemSet" runat="server" />
         <asp:CheckBox ID="CheckClinic" runat="server" Text="诊断" /><asp:TextBox ID="txtClinicCode" runat="server" />
-        <cc1:AutoCompleteExtender ID="acName_Diag" runat="server" TargetControlID="txtClinicCode" />
+        <cc1:AutoCompleteExtender ID="acName_Diag" runat="server" TargetControlID="txtClinicCode" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetDiagnosis" MinimumPrefixLength="1" OnClientItemSelected="DiagSelected" />
         <asp:CheckBox ID="CheckMZ" runat="server" Text="门诊" /><asp:CheckBox ID="CheckJY" runat="server" Text="住院" />
         排序号：<asp:TextBox ID="txtListNo" runat="server" />
         <asp:RadioButton ID="radPerson" runat="server" GroupName="UseFlag" Text="个人" />

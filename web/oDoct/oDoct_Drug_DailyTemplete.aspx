@@ -5,6 +5,10 @@
 <head id="Head1" runat="server">
     <meta charset="utf-8" />
     <title>常用药模板</title>
+    <script type="text/javascript">
+        // 选中常用药：药品代码填入 txt_Code（查询按之）
+        function TempSelected(s, e) { document.getElementById('txt_Code').value = e.get_value(); }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -27,7 +31,7 @@
             <asp:ListItem Selected="True">全院模板</asp:ListItem>
         </asp:CheckBoxList>
         药品：<asp:TextBox ID="txt_TempName" runat="server" />
-        <cc1:AutoCompleteExtender ID="acTemp" runat="server" TargetControlID="txt_TempName" />
+        <cc1:AutoCompleteExtender ID="acTemp" runat="server" TargetControlID="txt_TempName" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetTemplate" MinimumPrefixLength="1" UseContextKey="true" ContextKey="Daily" OnClientItemSelected="TempSelected" />
         <input type="text" id="txt_Code" runat="server" />
         <asp:LinkButton ID="lb_Search" runat="server" Text="查询" OnClick="lb_Search_Click" />
         <yyc:SmartGridView ID="grv" runat="server" DataSourceID="objSrcGridView" AutoGenerateColumns="false" AllowPaging="true" PageSize="15"

@@ -5,6 +5,10 @@
 <head id="Head1" runat="server">
     <meta charset="utf-8" />
     <title>模版选择</title>
+    <script type="text/javascript">
+        // 选中模板（类别 1 药品 2 诊疗,模板号）：模板类别与模板号（查询按 drop_TempClass、h_TempNo）
+        function TempSelected(s, e) { var v = e.get_value().split(','); document.getElementById('drop_TempClass').value = v[0]; document.getElementById('h_TempNo').value = v[1]; }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -31,7 +35,7 @@
             <asp:ListItem Selected="True">全院模板</asp:ListItem>
         </asp:CheckBoxList>
         模板：<asp:TextBox ID="txt_TempName" runat="server" />
-        <cc1:AutoCompleteExtender ID="acTemp" runat="server" TargetControlID="txt_TempName" />
+        <cc1:AutoCompleteExtender ID="acTemp" runat="server" TargetControlID="txt_TempName" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetTemplate" MinimumPrefixLength="1" UseContextKey="true" ContextKey="Order" OnClientItemSelected="TempSelected" />
         <asp:CheckBox ID="ck_TempFee" runat="server" Text="带入费用" Checked="true" />
         <asp:LinkButton ID="lb_Search" runat="server" Text="查询" OnClick="lb_Search_Click" />
         <yyc:SmartGridView ID="grv" runat="server" DataSourceID="objSrcGridView" AutoGenerateColumns="false" AllowPaging="true" PageSize="15"

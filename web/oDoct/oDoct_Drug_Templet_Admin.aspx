@@ -5,6 +5,16 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>药品模板维护</title>
+    <script type="text/javascript">
+        // 选中诊断：记下诊断编码
+        function DiagSelected(s, e) { document.getElementById('hid_DiagnosisCode').value = e.get_value(); }
+        // 选中药品（类别,代码,规格,单位）
+        function YZSelected(s, e) {
+            var v = e.get_value().split(',');
+            document.getElementById('DrpSubClass').value = v[0]; document.getElementById('hid_YZCode').value = v[1];
+            document.getElementById('txtOrderSpec1').value = v[2]; document.getElementById('txtOrderUnit1').value = v[3];
+        }
+    </script>
 </head>
 <body>
     <form id="mainForm" runat="server">
@@ -14,7 +24,7 @@
         类别：<asp:DropDownList ID="DrpClass" runat="server" />
         模板名称：<asp:TextBox ID="TempletName" runat="server" />
         <asp:CheckBox ID="chkClinic" runat="server" Text="诊断" /><asp:TextBox ID="txtClinicCode" runat="server" />
-        <cc1:AutoCompleteExtender ID="acName_DruName" runat="server" TargetControlID="txtClinicCode" />
+        <cc1:AutoCompleteExtender ID="acName_DruName" runat="server" TargetControlID="txtClinicCode" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetDiagnosis" MinimumPrefixLength="1" OnClientItemSelected="DiagSelected" />
         <asp:CheckBox ID="chkMZ" runat="server" Text="门诊" /><asp:CheckBox ID="chkJY" runat="server" Text="住院" />
         排序号：<asp:TextBox ID="txtListNo" runat="server" />
         拼音码：<asp:TextBox ID="txtPhonecticCode" runat="server" />
@@ -25,7 +35,7 @@
         <br />
         子类：<asp:DropDownList ID="DrpSubClass" runat="server" />
         医嘱：<asp:TextBox ID="txtYZContent" runat="server" />
-        <cc1:AutoCompleteExtender ID="acName_YZ" runat="server" TargetControlID="txtYZContent" />
+        <cc1:AutoCompleteExtender ID="acName_YZ" runat="server" TargetControlID="txtYZContent" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetPriceItem" MinimumPrefixLength="1" OnClientItemSelected="YZSelected" />
         <asp:TextBox ID="txtOrderSpec1" runat="server" />
         <asp:TextBox ID="txtOrderUnit1" runat="server" />
         剂量：<asp:TextBox ID="txtStartLian" runat="server" />

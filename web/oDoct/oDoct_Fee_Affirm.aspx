@@ -5,6 +5,11 @@
 <head id="Head1" runat="server">
     <meta charset="utf-8" />
     <title>预交金扣款</title>
+    <script type="text/javascript">
+        // 选中开单医生、科室：记下工号、科室编号（查询按 h_DoctorID、h_DeptID）
+        function DoctorSelected(s, e) { document.getElementById('h_DoctorID').value = e.get_value(); }
+        function DeptSelected(s, e) { document.getElementById('h_DeptID').value = e.get_value(); }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -38,8 +43,8 @@
                 <td>就诊日期：<asp:TextBox ID="txt_FirstVisitDate" runat="server" />至<asp:TextBox ID="txt_LastVisitDate" runat="server" />
                     就诊号：<asp:TextBox ID="txt_FirstVisitNo" runat="server" />至<asp:TextBox ID="txt_LastVisitNo" runat="server" />
                     费别：<asp:DropDownList ID="drop_FeeTypes" runat="server" />
-                    医生：<asp:TextBox ID="txt_OrderDoctor" runat="server" />
-                    科室：<asp:TextBox ID="txt_OrderDept" runat="server" />
+                    医生：<asp:TextBox ID="txt_OrderDoctor" runat="server" /><cc1:AutoCompleteExtender ID="acDoctorName" runat="server" TargetControlID="txt_OrderDoctor" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetDoctor" MinimumPrefixLength="1" OnClientItemSelected="DoctorSelected" />
+                    科室：<asp:TextBox ID="txt_OrderDept" runat="server" /><cc1:AutoCompleteExtender ID="acDeptName" runat="server" TargetControlID="txt_OrderDept" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetDept" MinimumPrefixLength="1" OnClientItemSelected="DeptSelected" />
                     姓名：<asp:TextBox ID="txt_PatientNames" runat="server" /></td>
             </tr>
             <tr>

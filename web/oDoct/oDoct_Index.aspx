@@ -24,7 +24,7 @@
         <asp:HiddenField ID="h_FeeRights" runat="server" />
         <asp:HiddenField ID="h_OtherVisitNo" runat="server" />
         病人ID：<asp:TextBox ID="txt_PatientID" runat="server" />
-        <cc1:AutoCompleteExtender ID="acPatientID" runat="server" TargetControlID="txt_PatientID" />
+        <cc1:AutoCompleteExtender ID="acPatientID" runat="server" TargetControlID="txt_PatientID" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetPatient" MinimumPrefixLength="1" />
         费别：<asp:DropDownList ID="drop_FeeType" runat="server" />
         医保类型：<asp:DropDownList ID="drop_InsurType" runat="server" />
         民族：<asp:DropDownList ID="ddlNation" runat="server" />

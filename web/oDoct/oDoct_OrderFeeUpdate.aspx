@@ -13,6 +13,7 @@
         <asp:HiddenField ID="h_OrderDeptID" runat="server" />
         <asp:HiddenField ID="h_OrderDeptName" runat="server" />
         价表类别：<asp:DropDownList ID="drop_PriceClass" runat="server" />
+        项目：<asp:TextBox ID="txt_PriceName" runat="server" /><cc1:AutoCompleteExtender ID="acName" runat="server" TargetControlID="txt_PriceName" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetPriceItem" MinimumPrefixLength="1" />
     </form>
 </body>
 </html>

@@ -4,6 +4,10 @@
 <head id="Head1" runat="server">
     <meta charset="utf-8" />
     <title>门诊医嘱</title>
+    <script type="text/javascript">
+        // 选中医嘱项目（类别,代码,规格,单位）：类别与代码
+        function ItemSelected(s, e) { var v = e.get_value().split(','); document.getElementById('drop_ClinicClass').value = v[0]; document.getElementById('h_ClinicCode').value = v[1]; }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -36,6 +40,8 @@
         医嘱号：<input type="text" id="txt_OrderNo" runat="server" />
         处方号：<asp:TextBox ID="txt_RecipeNo" runat="server" />
         类别：<asp:DropDownList ID="drop_ClinicClass" runat="server" />
+        医嘱：<asp:TextBox ID="txt_OrderDetails" runat="server" /><cc1:AutoCompleteExtender ID="acName" runat="server" TargetControlID="txt_OrderDetails" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetClinicItem" MinimumPrefixLength="1" OnClientItemSelected="ItemSelected" />
+        <asp:HiddenField ID="h_ClinicCode" runat="server" />
         剂量单位：<asp:DropDownList ID="drop_Dosage_Unit" runat="server" />
         频次：<asp:DropDownList ID="drop_Order_Frequency" runat="server" />
         用法<asp:Label ID="lb_Administration" runat="server" />：<asp:DropDownList ID="drop_Administration" runat="server" />

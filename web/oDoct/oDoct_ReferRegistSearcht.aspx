@@ -5,6 +5,10 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>转诊转出查询</title>
+    <script type="text/javascript">
+        // 选中医生：工号填入 txt_RegistDoctorID（查询按之）
+        function DoctorSelected(s, e) { document.getElementById('txt_RegistDoctorID').value = e.get_value(); }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -16,7 +20,7 @@
         接收医院：<asp:TextBox ID="txt_ReceiveHospital" runat="server" />
         科室：<asp:TextBox ID="txt_RegistDept" runat="server" /><asp:TextBox ID="txt_RegistDeptID" runat="server" />
         医生：<asp:TextBox ID="txt_RegistDoctor" runat="server" /><asp:TextBox ID="txt_RegistDoctorID" runat="server" />
-        <cc1:AutoCompleteExtender ID="acVistalDoctorName" runat="server" TargetControlID="txt_RegistDoctor" />
+        <cc1:AutoCompleteExtender ID="acVistalDoctorName" runat="server" TargetControlID="txt_RegistDoctor" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetDoctor" MinimumPrefixLength="1" OnClientItemSelected="DoctorSelected" />
         转诊目的：<asp:TextBox ID="txt_TransferAim" runat="server" />
         转出医院：<asp:TextBox ID="txt_TransferHospital" runat="server" />
         诊断：<asp:TextBox ID="txt_DiagDesc" runat="server" />

@@ -5,6 +5,10 @@
 <head id="Head1" runat="server">
     <meta charset="utf-8" />
     <title>转诊登记</title>
+    <script type="text/javascript">
+        // 选中诊断：诊断编码填入 txt_DiagCode（btnConfrim_Click 读之）
+        function DiagSelected(s, e) { document.getElementById('txt_DiagCode').value = e.get_value(); }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -24,14 +28,14 @@
                 <td>转出医生：</td><td><asp:TextBox ID="txt_TransferDoctor" runat="server" /></td></tr>
             <tr><td>转出日期：</td><td><asp:TextBox ID="txt_TransferDate" runat="server" /></td>
                 <td>转诊目的：</td><td><asp:TextBox ID="txt_TransferAim" runat="server" /></td></tr>
-            <tr><td>诊断：</td><td><asp:TextBox ID="txt_DiagDesc" runat="server" /><cc1:AutoCompleteExtender ID="acName" runat="server" TargetControlID="txt_DiagDesc" /></td>
+            <tr><td>诊断：</td><td><asp:TextBox ID="txt_DiagDesc" runat="server" /><cc1:AutoCompleteExtender ID="acName" runat="server" TargetControlID="txt_DiagDesc" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetDiagnosis" MinimumPrefixLength="1" OnClientItemSelected="DiagSelected" /></td>
                 <td>诊断编码：</td><td><asp:TextBox ID="txt_DiagCode" runat="server" /></td></tr>
             <tr><td>接收医院：</td><td><asp:TextBox ID="txt_ReceiveHospital" runat="server" /></td>
                 <td>接收医生：</td><td><asp:TextBox ID="txt_ReceiveDoctor" runat="server" /></td></tr>
             <tr><td>接收日期：</td><td><asp:TextBox ID="txt_ReceiveDate" runat="server" /></td>
-                <td>号别：</td><td><asp:TextBox ID="txt_PatientRegistID" runat="server" /><cc1:AutoCompleteExtender ID="acPatientRegistID" runat="server" TargetControlID="txt_PatientRegistID" /></td></tr>
+                <td>号别：</td><td><asp:TextBox ID="txt_PatientRegistID" runat="server" /><cc1:AutoCompleteExtender ID="acPatientRegistID" runat="server" TargetControlID="txt_PatientRegistID" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetRegistID" MinimumPrefixLength="1" /></td></tr>
             <tr><td>科室：</td><td><asp:TextBox ID="txt_RegistDeptID" runat="server" /></td>
-                <td>病人ID：</td><td><asp:TextBox ID="txt_PatientID" runat="server" /><cc1:AutoCompleteExtender ID="acPatientID" runat="server" TargetControlID="txt_PatientID" /></td></tr>
+                <td>病人ID：</td><td><asp:TextBox ID="txt_PatientID" runat="server" /><cc1:AutoCompleteExtender ID="acPatientID" runat="server" TargetControlID="txt_PatientID" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetPatient" MinimumPrefixLength="1" /></td></tr>
             <tr><td>费别：</td><td><asp:DropDownList ID="drop_FeeType" runat="server" /></td>
                 <td>姓名：</td><td><asp:TextBox ID="txt_Name" runat="server" /></td></tr>
             <tr><td>性别：</td><td><asp:DropDownList ID="drop_Sex" runat="server"><asp:ListItem Value="" Text="" /><asp:ListItem Text="男" /><asp:ListItem Text="女" /></asp:DropDownList></td>

@@ -9,7 +9,7 @@
     <form id="form1" runat="server">
         <asp:HiddenField ID="h_KeyDeptID" runat="server" />
         病人ID：<asp:TextBox ID="txt_PatientID" runat="server" />
-        <cc1:AutoCompleteExtender ID="acPatientID" runat="server" TargetControlID="txt_PatientID" />
+        <cc1:AutoCompleteExtender ID="acPatientID" runat="server" TargetControlID="txt_PatientID" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetPatient" MinimumPrefixLength="1" />
         姓名：<asp:TextBox ID="txt_Name" runat="server" />
         性别：<asp:DropDownList ID="drop_Sex" runat="server"><asp:ListItem>男</asp:ListItem><asp:ListItem>女</asp:ListItem></asp:DropDownList>
         年龄：<asp:TextBox ID="txt_Age" runat="server" />

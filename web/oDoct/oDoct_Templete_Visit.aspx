@@ -6,6 +6,8 @@
     <meta charset="utf-8" />
     <title>就诊模板</title>
     <script type="text/javascript">
+        // 选中模板：记下模板号（查询按 h_TempNo）
+        function TempSelected(s, e) { document.getElementById('h_TempNo').value = e.get_value(); }
         function SetCheck() {
             var r = Web.oDOCT.oDoct_Templete_Visit.GetTemplateDetail(event.target.closest('tr').getAttribute('TempletNo'));
             if (r.error) { alert(r.error.Message); return; }
@@ -24,7 +26,7 @@
         <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <uc1:TitleTool ID="TitleTool1" runat="server" />
         模板：<asp:TextBox ID="txt_TempName" runat="server" />
-        <cc1:AutoCompleteExtender ID="acTemp" runat="server" TargetControlID="txt_TempName" />
+        <cc1:AutoCompleteExtender ID="acTemp" runat="server" TargetControlID="txt_TempName" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetTemplate" MinimumPrefixLength="1" UseContextKey="true" ContextKey="Visit" OnClientItemSelected="TempSelected" />
         <asp:HiddenField ID="h_TempNo" runat="server" />
         诊断：<asp:TextBox ID="txt_Disage" runat="server" />
         <asp:CheckBoxList ID="ck_Condition" runat="server" RepeatDirection="Horizontal" RepeatLayout="Flow">

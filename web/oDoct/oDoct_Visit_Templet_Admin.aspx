@@ -6,6 +6,8 @@
     <meta charset="utf-8" />
     <title>就诊模板维护</title>
     <script type="text/javascript">
+        // 选中诊断：记下诊断编码
+        function DiagSelected(s, e) { document.getElementById('hid_DiagnosisCode').value = e.get_value(); }
         function $v(id) { return document.getElementById(id); }
         function rows() { return $v('tbDetail').tBodies[0].rows; }
         function post(act) {
@@ -76,7 +78,7 @@
         </asp:Panel>
         模板名称：<asp:TextBox ID="txtTempletMx" runat="server" />
         诊断：<asp:TextBox ID="txtClinic" runat="server" oninput="$v('hid_DiagnosisCode').value = ''" />
-        <cc1:AutoCompleteExtender ID="acName_DruName" runat="server" TargetControlID="txtClinic" />
+        <cc1:AutoCompleteExtender ID="acName_DruName" runat="server" TargetControlID="txtClinic" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetDiagnosis" MinimumPrefixLength="1" OnClientItemSelected="DiagSelected" />
         <asp:Button ID="btnReset" runat="server" Text="重置" OnClick="btnReset_Click" />
         <asp:Button ID="btnQuery" runat="server" Text="查询" OnClick="btnQuery_Click" />
         <asp:Button ID="btnSave" runat="server" Text="保存" OnClick="btnSave_Click" />

@@ -5,6 +5,8 @@
     <meta charset="utf-8" />
     <title>申请入院</title>
     <script type="text/javascript">
+        // 选中籍贯：记下地区编码（btnSave_Click 读 hidNativeCode）
+        function NativeSelected(s, e) { document.getElementById('hidNativeCode').value = e.get_value(); }
         function $v(id) { return document.getElementById(id); }
         function BindWard() {
             var w = $v('ddlWardCode'), t = Web.oDOCT.oDoct_hosApplication.GetWard_DeptID($v('ddlDept').value, $v('hidHospitalID').value).value;
@@ -29,7 +31,7 @@
                 <td><asp:DropDownList ID="ddlCountry" runat="server" /></td>
                 <td><asp:Label ID="Label4" runat="server" Text="籍贯" /></td>
                 <td><asp:TextBox ID="txtNative" runat="server" /><asp:Label ID="Label43" runat="server" Text="" />
-                    <cc1:AutoCompleteExtender ID="acName_Native" runat="server" TargetControlID="txtNative" /></td>
+                    <cc1:AutoCompleteExtender ID="acName_Native" runat="server" TargetControlID="txtNative" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetArea" MinimumPrefixLength="1" OnClientItemSelected="NativeSelected" /></td>
             </tr>
             <tr>
                 <td><asp:Label ID="Label5" runat="server" Text="民族" /></td>

@@ -10,6 +10,14 @@ namespace BLL.Admin
     public class Dept
     {
         /// <summary>
+        /// 科室输入提示：名称或编号以 prefix 开头的前 count 个本院科室（DeptName, DeptID）
+        /// </summary>
+        public static DataTable GetDeptList(string prefix, int count, string HospitalID)
+        {
+            return DBSelect.GetCompletionList("G_B_Dept", new string[] { "DeptName", "DeptID" }, new string[] { "DeptName", "DeptID" }, prefix, count, HospitalID);
+        }
+
+        /// <summary>
         /// 满足条件的科室（DeptID, DeptName, ClinicFlag, OutInFlag），按科室编号排序
         /// </summary>
         public static DataTable GetDeptInfo(ArrayList where)

@@ -10,6 +10,14 @@ namespace BLL.Admin
     public class Worker_Info
     {
         /// <summary>
+        /// 医生输入提示：姓名或工号以 prefix 开头的前 count 个本院职工（Name, WorkerID）
+        /// </summary>
+        public static DataTable GetWorkerList(string prefix, int count, string HospitalID)
+        {
+            return DBSelect.GetCompletionList("G_B_Worker", new string[] { "Name", "WorkerID" }, new string[] { "Name", "WorkerID" }, prefix, count, HospitalID);
+        }
+
+        /// <summary>
         /// 收费员在某子系统正在使用的票段：oInvoiceNoFlag 1 有可用发票（当前号、起始号、终止号），0 没有
         /// </summary>
         public static Hashtable getShowInvoiceNo(string WorkerID, string HospitalID, string SubSysID)

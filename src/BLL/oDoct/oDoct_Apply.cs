@@ -12,6 +12,22 @@ namespace BLL.oDoct
     public class oDoct_Apply
     {
         /// <summary>
+        /// 籍贯输入提示：名称或编码以 prefix 开头的前 count 个地区（AreaName, AreaCode）
+        /// </summary>
+        public static DataTable GetAreaList(string prefix, int count)
+        {
+            return DBSelect.GetCompletionList("G_S_Area", new string[] { "AreaName", "AreaCode" }, new string[] { "AreaName", "AreaCode" }, prefix, count, null);
+        }
+
+        /// <summary>
+        /// 病人ID输入提示：病人ID或姓名以 prefix 开头的前 count 个本院病人（PatientID）
+        /// </summary>
+        public static DataTable GetPatientIDList(string prefix, int count, string HospitalID)
+        {
+            return DBSelect.GetCompletionList("Pat_Master_Info", new string[] { "PatientID" }, new string[] { "PatientID", "Name" }, prefix, count, HospitalID);
+        }
+
+        /// <summary>
         /// 科室对应的病区（DeptID, DeptName）；条件带别名 a（G_B_Dept_Ward）、b（G_B_Dept 病区）
         /// </summary>
         public static DataTable GetWard_DeptID(ArrayList where)

@@ -11,6 +11,14 @@ namespace BLL.oDoct
     public class oDoct_Operator
     {
         /// <summary>
+        /// 号别输入提示：号别或号别名称以 prefix 开头的前 count 个本院号别（RegistID）
+        /// </summary>
+        public static DataTable GetRegistIDList(string prefix, int count, string HospitalID)
+        {
+            return DBSelect.GetCompletionList("Regist_ID_Dict", new string[] { "RegistID" }, new string[] { "RegistID", "RegistName" }, prefix, count, HospitalID);
+        }
+
+        /// <summary>
         /// DataTable 转为 JSON（客户端按表名取行）
         /// </summary>
         public static string DataTable2Json(DataTable dt)

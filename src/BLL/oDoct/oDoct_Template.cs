@@ -14,6 +14,15 @@ namespace BLL.oDoct
     /// </summary>
     public class oDoct_Template
     {
+        /// <summary>
+        /// 药品（价表项目）输入提示：本院价表中名称、拼音码、五笔码或代码以 prefix 开头的前 count 项（Name, Class, Code, Specification, Unit）
+        /// </summary>
+        public static DataTable GetPriceItemList(string prefix, int count, string HospitalID)
+        {
+            return DBSelect.GetCompletionList("Price_List", new string[] { "Name", "Class", "Code", "isnull(Specification,'') as Specification", "isnull(Unit,'') as Unit" },
+                new string[] { "Name", "PhoneticCode", "WangCode", "Code" }, prefix, count, HospitalID);
+        }
+
         private const string DetailFields = "ItemNo,ItemSubNo,OrderClass,OrderCode,OrderText,Specification,Unit,Dosage,DosageUnit,Administration,Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit";
 
         private static string ItemWhere(string TempletNo, string TempDetailNo, string HospitalID, string alias)

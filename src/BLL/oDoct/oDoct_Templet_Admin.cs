@@ -18,6 +18,50 @@ namespace BLL.oDoct
     /// </summary>
     public class oDoct_Templet_Admin
     {
+        #region 输入提示
+        /// <summary>
+        /// 诊断输入提示：名称、拼音码、五笔码或编码以 prefix 开头的前 count 个诊断（DiagnosisName, DiagnosisCode）
+        /// </summary>
+        public static DataTable GetDiagnosisList(string prefix, int count)
+        {
+            return DBSelect.GetCompletionList("G_S_Diagnosis", new string[] { "DiagnosisName", "DiagnosisCode" },
+                new string[] { "DiagnosisName", "PhoneticCode", "WangCode", "DiagnosisCode" }, prefix, count, null);
+        }
+
+        /// <summary>
+        /// 诊疗项目输入提示：本院 Clinic_Item 中名称、拼音码、五笔码或代码以 prefix 开头的前 count 项（ClinicName, ClinicClass, ClinicCode, Specification, Unit）
+        /// </summary>
+        public static DataTable GetClinicItemList(string prefix, int count, string HospitalID)
+        {
+            return DBSelect.GetCompletionList("Clinic_Item", new string[] { "ClinicName", "ClinicClass", "ClinicCode", "isnull(Specification,'') as Specification", "isnull(Unit,'') as Unit" },
+                new string[] { "ClinicName", "PhoneticCode", "WangCode", "ClinicCode" }, prefix, count, HospitalID);
+        }
+
+        /// <summary>
+        /// 模板输入提示：本院模板中名称、拼音码或五笔码以 prefix 开头的前 count 个。kind：
+        /// Visit 就诊模板（TempletName, TempletNo）；Order 药品与诊疗模板（TempletName, 类别 1 药品 2 诊疗, TempletNo）；
+        /// Daily 常用药（OrderText, OrderCode，也按代码匹配）
+        /// </summary>
+        public static DataTable GetTempletList(string kind, string prefix, int count, string HospitalID)
+        {
+            string[] match = { "TempletName", "PhoneticCode", "WangCode" };
+            switch (kind)
+            {
+                case "Visit":
+                    return DBSelect.GetCompletionList("oDoct_Visit_Templet", new string[] { "TempletName", "TempletNo" }, match, prefix, count, HospitalID);
+                case "Order":
+                    return DBSelect.GetCompletionList("(select '1' as TabFlag,TempletNo,TempletName,PhoneticCode,WangCode,HospitalID from Doct_Drug_Templet"
+                        + " union all select '2',TempletNo,TempletName,PhoneticCode,WangCode,HospitalID from Doct_Clinic_Templet) t",
+                        new string[] { "TempletName", "TabFlag", "TempletNo" }, match, prefix, count, HospitalID);
+                case "Daily":
+                    return DBSelect.GetCompletionList("Doct_Drug_Templet_Daily", new string[] { "OrderText", "OrderCode" },
+                        new string[] { "OrderText", "PhoneticCode", "WangCode", "OrderCode" }, prefix, count, HospitalID);
+                default:
+                    throw new ApplicationException("模板类别不正确！$" + kind);
+            }
+        }
+        #endregion
+
         #region 新模板号
         /// <summary>
         /// 药品模板的下一个模板号
