@@ -57,7 +57,7 @@ namespace oDoct.Tests
             var c = await LoggedIn();
 
             // 诊断：拼音码（不分大小写）、五笔码、名称、编码皆可，项带诊断编码，至多 count 项
-            Assert.Equal(new[] { $"提示{no}甲=Z{no}A", $"提示{no}乙=Z{no}B" }, (await Complete(c, "GetDiagnosis", $"ts{no}")).Select(Pair).Order());
+            Assert.Equal(new[] { $"提示{no}乙=Z{no}B", $"提示{no}甲=Z{no}A" }, (await Complete(c, "GetDiagnosis", $"ts{no}")).Select(Pair).Order(StringComparer.Ordinal));
             Assert.Equal(new[] { $"提示{no}甲=Z{no}A" }, (await Complete(c, "GetDiagnosis", $"RJ{no}A")).Select(Pair));
             Assert.Equal(new[] { $"提示{no}乙=Z{no}B" }, (await Complete(c, "GetDiagnosis", $"提示{no}乙")).Select(Pair));
             Assert.Single(await Complete(c, "GetDiagnosis", $"Z{no}", 1));
