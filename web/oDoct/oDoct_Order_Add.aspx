@@ -35,6 +35,12 @@
 
         // 选项目：诊疗项目对话框经 SetClinicItem 交回所选项目
         function PickItem() { window.open('oDoct_Clinic_ItemCodeAndClass.aspx?OrderClass=' + encodeURIComponent($v('drop_ClinicClass').value), 'ItemPick', 'width=700,height=500'); }
+        // 选中提示的医嘱项目（类别,代码,规格,单位）：同对话框交回
+        function ItemSelected(s, e) {
+            var v = e.get_value().split(',');
+            $v('txtOrderSpec1').value = v[2]; $v('txtOrderUnit1').value = v[3];
+            SetClinicItem({ ItemClass: v[0], ItemCode: v[1], ItemName: e.get_text() });
+        }
         function SetClinicItem(v) {
             item = { cls: v.ItemClass, code: v.ItemCode };
             $v('txt_OrderDetails').value = v.ItemName;
@@ -242,7 +248,7 @@
         用法<asp:Label ID="lb_Administration" runat="server" />：<asp:DropDownList ID="drop_Administration" runat="server" />
         执行时间：<asp:DropDownList ID="drop_DefaultTime" runat="server" />
         <br />
-        项目：<asp:TextBox ID="txt_OrderDetails" runat="server" />
+        项目：<asp:TextBox ID="txt_OrderDetails" runat="server" /><cc1:AutoCompleteExtender ID="acName" runat="server" TargetControlID="txt_OrderDetails" ServicePath="oDoct_AutoComplete.asmx" ServiceMethod="GetClinicItem" MinimumPrefixLength="1" OnClientItemSelected="ItemSelected" />
         <input type="button" id="btnPick" value="选项目" onclick="PickItem()" />
         <asp:HiddenField ID="h_ClinicCode" runat="server" />
         规格：<asp:TextBox ID="txtOrderSpec1" runat="server" />
