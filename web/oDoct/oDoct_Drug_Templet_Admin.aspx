@@ -5,6 +5,100 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>药品模板维护</title>
+    <script type="text/javascript">
+        function $v(id) { return document.getElementById(id); }
+        function nz(v) { return v == null ? '' : String(v); }
+        function rows() { return $v('tabTemplet').rows; }
+        // 明细行，与服务端 Get_DrugTemplet_Detail 写的行相同；d 的字段名同 GetData_Detail 的列
+        function AddRow(d) {
+            var tr = $v('tabTemplet').insertRow(-1), c = [d.ItemNo, d.ItemSubNo, d.OrderClassTep, d.OrderText, d.Dosage, d.DosageUnit, d.Administration, d.Duration, d.DurationUnit, d.Frequecy, d.ItemSet, ''];
+            tr.setAttribute('submitData', [d.FreqCounter, d.FreqInterval, d.FreqIntervalUnit, d.OrderCode, d.OrderClass, d.Specification, d.Unit].map(nz).join(','));
+            for (var i = 0; i < c.length; i++) tr.insertCell(-1).innerText = nz(c[i]);
+            tr.insertCell(-1).innerHTML = "<label><img onclick='DeleteTable()' alt='点击删除此行信息' src='../Image/Gridbutton/delete.gif' /></label>";
+            tr.insertCell(-1).innerHTML = "<label><img onclick='Edit()' alt='点击修改此行信息' src='../Image/Gridbutton/dot_6.gif' /></label>";
+        }
+        function AddtextToHidAct(v) { $v('CheckAct').value = v; }
+        // 新医嘱的序号：现有最大序号加一
+        function Edit_DrugNo_Rest() {
+            var n = 0;
+            for (var i = 0; i < rows().length; i++) n = Math.max(n, parseInt(rows()[i].cells[0].innerText, 10) || 0);
+            $v('hidTempletSubNo').value = $v('hid_ItemNo').value = n + 1;
+            $v('hid_SubYZNo').value = '';
+        }
+        function DeleteTable() { var tr = event.target.closest('tr'); tr.parentNode.removeChild(tr); }
+        // 把一行装回输入框（改后再“添加”），并从表中移去
+        function Edit() {
+            var tr = event.target.closest('tr'), c = tr.cells, s = tr.getAttribute('submitData').split(',');
+            var f = { DrpSubClass: s[4], txtYZContent: c[3].innerText, hid_YZCode: s[3], txtOrderSpec1: s[5], txtOrderUnit1: s[6], txtStartLian: c[4].innerText, DrpJLUnit: c[5].innerText,
+                DrpYYFunction: c[6].innerText, txtStartTime: c[7].innerText, DrpTimeUnit: c[8].innerText, DrpHZ: c[9].innerText, HidFreqCounter: s[0], HidFreqInterval: s[1],
+                HidFreqIntervalUnit: s[2], txtFU: c[10].innerText, hid_ItemNo: c[0].innerText, hid_SubYZNo: c[1].innerText };
+            for (var k in f) $v(k).value = f[k];
+            DeleteTable();
+        }
+        function AddData() {
+            if (!$v('txtYZContent').value) { alert('请输入医嘱！'); return false; }
+            if (!$v('hid_ItemNo').value) Edit_DrugNo_Rest();
+            var s = $v('DrpSubClass');
+            AddRow({ ItemNo: $v('hid_ItemNo').value, ItemSubNo: $v('hid_SubYZNo').value || 1, OrderClass: s.value, OrderClassTep: s.value ? s.options[s.selectedIndex].text : '',
+                OrderCode: $v('hid_YZCode').value, OrderText: $v('txtYZContent').value, Specification: $v('txtOrderSpec1').value, Unit: $v('txtOrderUnit1').value,
+                Dosage: $v('txtStartLian').value, DosageUnit: $v('DrpJLUnit').value, Administration: $v('DrpYYFunction').value, Duration: $v('txtStartTime').value,
+                DurationUnit: $v('DrpTimeUnit').value, Frequecy: $v('DrpHZ').value, FreqCounter: $v('HidFreqCounter').value, FreqInterval: $v('HidFreqInterval').value,
+                FreqIntervalUnit: $v('HidFreqIntervalUnit').value, ItemSet: $v('txtFU').value });
+            ['txtYZContent', 'hid_YZCode', 'txtOrderSpec1', 'txtOrderUnit1'].forEach(function (id) { $v(id).value = ''; });
+            Edit_DrugNo_Rest();
+            return false;
+        }
+        // 频次 → 每次数、间隔、间隔单位
+        function HZ() {
+            var r = Web.oDOCT.oDoct_Drug_Templet_Admin.Get_Data_HZ($v('DrpHZ').value);
+            if (r.error) { alert(r.error.Message); return; }
+            var t = r.value.Rows[0] || {};
+            $v('HidFreqCounter').value = nz(t.FreqCounter); $v('HidFreqInterval').value = nz(t.FreqInterval); $v('HidFreqIntervalUnit').value = nz(t.FreqIntervalUnit);
+        }
+        // 提交 oDoct_DrugTemplet_Admin.ashx；范围未选时为个人模板
+        function post(act) {
+            var scope = $v('CheckAct').value, mz = $v('chkMZ').checked, jy = $v('chkJY').checked;
+            var f = { ActMothed: act, oDoct_TempletNo: act == 'Add' ? $v('hidTempletNo').value : $v('hidTempletNoUpOrDelData').value, hospitalID: $v('hidHospitalID').value,
+                Dept: scope == 'Dept' ? $v('hidDeptCode').value : '', Doctor: scope == 'Dept' || scope == 'ALL' ? '' : $v('hidAccountID').value };
+            if (act != 'Delete') {
+                f.oDoc_templet_Master = [$v('TempletName').value, $v('DrpClass').value, $v('hid_DiagnosisCode').value || $v('txtClinicCode').value,
+                    mz && jy ? 2 : mz ? 1 : jy ? 3 : '', $v('txtListNo').value, $v('txtPhonecticCode').value, $v('txtWangCode').value].join(',');
+                var d = [];
+                for (var i = 0; i < rows().length; i++) {
+                    var c = rows()[i].cells, s = rows()[i].getAttribute('submitData').split(',');
+                    d.push([c[0].innerText, c[1].innerText, s[4], s[3], c[3].innerText, s[5], s[6], c[4].innerText, c[5].innerText, c[6].innerText, c[7].innerText, c[8].innerText,
+                        c[9].innerText, s[0], s[1], s[2], c[10].innerText].join(','));
+                }
+                f.data = d.join('|');
+            }
+            var x = new XMLHttpRequest(), b = [];
+            for (var k in f) b.push(k + '=' + encodeURIComponent(f[k]));
+            x.open('POST', 'oDoct_DrugTemplet_Admin.ashx', false);
+            x.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
+            x.send(b.join('&'));
+            alert(x.responseText.split('$')[0]);
+            if (x.responseText.indexOf('成功') >= 0) location.href = location.pathname + location.search;
+            return false;
+        }
+        function Delete_Visit_Templet() { if (confirm('确定删除此模板？')) post('Delete'); }
+        // 点击模板行：读入模板主表与明细
+        function TR_ondblclick(f) {
+            var no = event.target.closest('tr').cells[0].innerText, h = $v('hidHospitalID').value;
+            var m = Web.oDOCT.oDoct_Drug_Templet_Admin.GetData_Master(no, h), d = Web.oDOCT.oDoct_Drug_Templet_Admin.GetData_Detail(no, h);
+            if (m.error || d.error) { alert((m.error || d.error).Message); return; }
+            var r = m.value.Rows[0];
+            if (!r) return;
+            $v('TempletName').value = r.TempletName; $v('DrpClass').value = nz(r.OrderClass); $v('txtClinicCode').value = nz(r.DiagName); $v('hid_DiagnosisCode').value = nz(r.DiagCode);
+            $v('txtListNo').value = nz(r.ListNo); $v('txtPhonecticCode').value = nz(r.PhoneticCode); $v('txtWangCode').value = nz(r.WangCode);
+            $v('chkMZ').checked = r.OutInFlag == 1 || r.OutInFlag == 2; $v('chkJY').checked = r.OutInFlag == 2 || r.OutInFlag == 3;
+            AddtextToHidAct(r.DeptCode ? 'Dept' : r.Doctor ? 'Person' : 'ALL');
+            $v('hidTempletNoUpOrDelData').value = no;
+            if (f == '1') $v('hid_AddOrUpdate').value = 'Update';
+            $v('tabTemplet').innerHTML = '';
+            d.value.Rows.forEach(AddRow);
+            Edit_DrugNo_Rest();
+        }
+    </script>
 </head>
 <body>
     <form id="mainForm" runat="server">
@@ -13,7 +107,7 @@
         <asp:Panel ID="PanelMain" runat="server">
         类别：<asp:DropDownList ID="DrpClass" runat="server" />
         模板名称：<asp:TextBox ID="TempletName" runat="server" />
-        <asp:CheckBox ID="chkClinic" runat="server" Text="诊断" /><asp:TextBox ID="txtClinicCode" runat="server" />
+        <asp:CheckBox ID="chkClinic" runat="server" Text="诊断" /><asp:TextBox ID="txtClinicCode" runat="server" oninput="$v('hid_DiagnosisCode').value = ''" />
         <cc1:AutoCompleteExtender ID="acName_DruName" runat="server" TargetControlID="txtClinicCode" />
         <asp:CheckBox ID="chkMZ" runat="server" Text="门诊" /><asp:CheckBox ID="chkJY" runat="server" Text="住院" />
         排序号：<asp:TextBox ID="txtListNo" runat="server" />
@@ -21,7 +115,7 @@
         五笔码：<asp:TextBox ID="txtWangCode" runat="server" />
         <asp:Button ID="btnQuery" runat="server" Text="查询" OnClick="btnQuery_Click" />
         <asp:Button ID="btnReset" runat="server" Text="重置" OnClick="btnReset_Click" />
-        <asp:Button ID="btnSave" runat="server" Text="保存" OnClick="btnSave_Click" />
+        <asp:Button ID="btnSave" runat="server" Text="保存" OnClick="btnSave_Click" OnClientClick="return post($v('hid_AddOrUpdate').value)" />
         <br />
         子类：<asp:DropDownList ID="DrpSubClass" runat="server" />
         医嘱：<asp:TextBox ID="txtYZContent" runat="server" />
@@ -33,9 +127,9 @@
         <asp:DropDownList ID="DrpYYFunction" runat="server" />
         时长：<asp:TextBox ID="txtStartTime" runat="server" />
         <asp:DropDownList ID="DrpTimeUnit" runat="server" />
-        <asp:DropDownList ID="DrpHZ" runat="server" />
+        <asp:DropDownList ID="DrpHZ" runat="server" onchange="HZ()" />
         付数：<asp:TextBox ID="txtFU" runat="server" />
-        <asp:Button ID="btnAdd" runat="server" Text="添加" />
+        <asp:Button ID="btnAdd" runat="server" Text="添加" OnClientClick="return AddData()" />
         <table id="tabTemplet"><%= strTempRow %></table>
         <yyc:SmartGridView ID="GriDViewDrugTemplet" runat="server" AutoGenerateColumns="false" OnRowDataBound="GriDViewVisitTemplet_RowDataBound">
             <Columns>
