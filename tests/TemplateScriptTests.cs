@@ -59,5 +59,62 @@ namespace oDoct.Tests
             Assert.Equal("删除操作成功！", b.Alert().Trim());
             Assert.Equal(0, Convert.ToInt32(One($"select count(*) from Doct_Drug_Templet where TempletNo={no}")));
         }
+
+        [Fact]
+        public void ClinicTemplateAdminAddsPickedItemsAndSavesANewTemplate()
+        {
+            int no = Key();
+            using var b = new Browser();
+            b.Open("/oDoct/oDoct_Clinic_Templet_Admin.aspx?entr=0");
+            b.Find("txtTempletName").SendKeys("脚本诊" + no);
+            X(b, "//select[@id='DrpClass']/option[@value='C']").Click();
+            b.Find("chkMZ").Click();
+            // 项目选择页交回的项目（hidItemCode 等），添加后改一次再添加
+            b.Js($"hidItemCode.value = 'C{no}'; hidItemName.value = '检查{no}'; hid_Unit.value = '次'");
+            X(b, "//select[@id='DrpSubClass']/option[@value='C']").Click();
+            b.Find("btnAdd").Click();
+            X(b, "//table[@id='tabTemplet']//img[@onclick='Edit()']").Click();
+            Assert.Equal("C" + no, b.Find("hidItemCode").GetAttribute("value"));
+            b.Find("btnAdd").Click();
+            X(b, "//select[@id='DrpHZ']/option[@value='tid']").Click();
+            Assert.Equal("3", b.Find("HidFreqCounter").GetAttribute("value"));
+            b.Find("btnSave").Click();
+            Assert.Equal("添加操作成功！", b.Alert().Trim());
+            var row = Site.Sql($"select t.Doctor,t.OutInFlag,d.ItemNo,d.ItemClass,d.ItemCode,d.Unit from Doct_Clinic_Templet t inner join Doct_Clinic_Templet_Detail d on d.TempletNo=t.TempletNo and d.HospitalID=t.HospitalID where t.TempletName=N'脚本诊{no}'").Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal($"1001|1|1|C|C{no}|次", string.Join("|", row.ItemArray));
+        }
+        [Fact]
+        public void DailyTemplateAdminSavesChangesAndDeletesAndListsAgain()
+        {
+            string name = "脚本常用" + Key();
+            using var b = new Browser();
+            b.Open("/oDoct/oDoct_DrugDaily_Templet_Admin.aspx?useflag=0");
+            X(b, "//select[@id='DrpClass']/option[@value='A']").Click();
+            b.Find("txtTempletName").SendKeys(name);
+            b.Js("hid_OrderCode_Drug.value = 'Y1'");  // 药品的选择（自动完成）填入编码
+            foreach (var (id, v) in new[] { ("txtDosage", "1"), ("txtDuration", "3"), ("txtItemSet", "1"), ("txtListNo", "1") }) b.Find(id).SendKeys(v);
+            X(b, "//select[@id='DrpHZ']/option[@value='tid']").Click();
+            b.Find("CheckMZ").Click();
+            b.Find("btnSave").Click();
+            Assert.Equal("数据：添加操作成功！", b.Alert().Trim());
+            Assert.Equal(3, Convert.ToInt32(One($"select FreqCounter from Doct_Drug_Templet_Daily where OrderText=N'{name}' and Doctor='1001'")));
+
+            // 重新列出后点击这一条，改剂量后“修改”
+            X(b, $"//table[@id='GriDViewVisitTemplet']//td[text()='{name}']").Click();
+            b.Find("txtDosage").SendKeys("2");
+            b.Js("hid_OrderCode_Drug.value = 'Y1'");
+            X(b, "//select[@id='DrpHZ']/option[@value='bid']").Click();
+            b.Find("CheckMZ").Click();
+            foreach (var (id, v) in new[] { ("txtDuration", "3"), ("txtItemSet", "1"), ("txtListNo", "1") }) b.Find(id).SendKeys(v);
+            b.Find("txtTempletName").SendKeys(name);
+            b.Find("btnUpdate").Click();
+            Assert.Equal("更新操作成功！", b.Alert().Trim());
+            Assert.Equal(2m, Convert.ToDecimal(One($"select Dosage from Doct_Drug_Templet_Daily where OrderText=N'{name}'")));
+
+            // 删除：提示后按使用范围重新列出，不再有它
+            X(b, $"//table[@id='GriDViewVisitTemplet']//tr[td[text()='{name}']]//input[contains(@name,'ImageButton6')]").Click();
+            Assert.Equal("常用药模板删除成功！", b.Alert());
+            b.Until(() => !b.Driver.PageSource.Contains(name));
+        }
     }
 }
