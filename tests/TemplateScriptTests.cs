@@ -23,6 +23,31 @@ namespace oDoct.Tests
 
         static IWebElement X(Browser b, string xpath) => b.Driver.FindElement(By.XPath(xpath));
 
+        /// <summary>常用药模板一条：药品 Y{no}，bid，单价 4</summary>
+        static void DailyTemplet(int no) => Site.Sql(
+            "insert into Doct_Drug_Templet_Daily (HospitalID,ItemNo,OrderClass,OrderCode,OrderText,Specification,Unit,Dosage,DosageUnit,Administration,Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,ItemSet,DeptCode,Doctor,ListNo,OutInFlag,PhoneticCode) " +
+            $"values ('1',{no},'A','Y{no}',N'常用药{no}','10mg','片',1,'mg',N'口服',3,N'日','bid',2,1,N'日',1,NULL,'1001',1,1,'CY{no}');" +
+            $"insert into Price_List (HospitalID,Class,Code,Name,Specification,Unit,Price) values ('1','A','Y{no}',N'常用药{no}','10mg','片',4)");
+
+        /// <summary>从网站的一页以 window.open 打开选择页（其 opener 有函数 fn，收下交回的值）；search 在选择页上查出要选的行</summary>
+        static void OpenPicker(Browser b, string fn, string url, Action search = null)
+        {
+            b.Open("/OtherPage/black.htm");
+            b.Js($"window.{fn} = function () {{ window.got = [].slice.call(arguments).join('~'); }}; window.open('{url}', 'pick');");
+            b.LastWindow();
+            search?.Invoke();
+        }
+
+        /// <summary>双击选择页上的一行，等它关闭，回到 opener 读它收到的值</summary>
+        static string Choose(Browser b, string rowXpath)
+        {
+            string opener = b.Driver.WindowHandles.First(), picker = b.Driver.CurrentWindowHandle;
+            new OpenQA.Selenium.Interactions.Actions(b.Driver).DoubleClick(X(b, rowXpath)).Perform();
+            b.Until(() => !b.Driver.WindowHandles.Contains(picker));
+            b.Driver.SwitchTo().Window(opener);
+            return (string)b.Js("return window.got");
+        }
+
         [Fact]
         public void DrugTemplateAdminShowsAClickedTemplateAndSavesAChangedLineThenDeletesIt()
         {
@@ -115,6 +140,87 @@ namespace oDoct.Tests
             X(b, $"//table[@id='GriDViewVisitTemplet']//tr[td[text()='{name}']]//input[contains(@name,'ImageButton6')]").Click();
             Assert.Equal("常用药模板删除成功！", b.Alert());
             b.Until(() => !b.Driver.PageSource.Contains(name));
+        }
+
+        [Fact]
+        public void DrugTemplatePickerOpensTheDetailAndHandsBackDetailAndFee()
+        {
+            int no = Key(); DrugTemplet(no);
+            Site.Sql($"insert into Price_List (HospitalID,Class,Code,Name,Specification,Unit,Price) values ('1','A','D{no}',N'药品{no}','0.25g','盒',2.5)");
+            using var b = new Browser();
+            OpenPicker(b, "SetTempletDetail", "/oDoct/oDoct_Drug_Template.aspx?FeeType=" + Uri.EscapeDataString("自费"), () => { b.Js($"h_TempNo.value = '{no}'"); b.Find("lb_Search").Click(); });
+            var picker = b.Driver.CurrentWindowHandle;
+            X(b, $"//tr[@templetno='{no}']/td[3]").Click();
+            b.Until(() => b.Driver.WindowHandles.Count == 3);
+            b.Driver.SwitchTo().Window(b.Driver.WindowHandles.Last());
+            b.Until(() => b.Driver.PageSource.Contains("药品" + no));
+            b.Driver.SwitchTo().Window(picker);
+            string got = Choose(b, $"//tr[@templetno='{no}']/td[1]");
+            Assert.Contains("药品" + no, got.Split('@')[0]);
+            Assert.Contains($",A,D{no},药品{no},0.25g,盒,2.5,", got.Split('@')[1]);
+            Assert.EndsWith("~1", got);
+        }
+
+        [Fact]
+        public void DailyTemplatePickerHandsBackTheChosenDrugsFee()
+        {
+            int no = Key(); DailyTemplet(no);
+            using var b = new Browser();
+            OpenPicker(b, "SetDailyTempletFee", "/oDoct/oDoct_Drug_DailyTemplete.aspx?FeeType=" + Uri.EscapeDataString("自费"), () => { b.Js($"h_TempNo.value = '{no}'"); b.Find("lb_Search").Click(); });
+            string got = Choose(b, $"//tr[@itemno='{no}']/td[1]");
+            Assert.Contains($",A,Y{no},常用药{no},10mg,片,4,", got);
+            Assert.EndsWith("~" + no, got);
+        }
+
+        [Fact]
+        public void OrderTemplatePickerHandsBackTheTemplateNumberAndKind()
+        {
+            int no = Key(); DrugTemplet(no);
+            Site.Sql($"update Doct_Drug_Templet set PhoneticCode='PS{no}' where TempletNo={no}");
+            using var b = new Browser();
+            OpenPicker(b, "SetOrderTemplet", "/oDoct/oDoct_OrderTemplateSel.aspx?Flag=1", () =>
+            {
+                b.Js("h_Flag.value = '1'");
+                b.Find("txt_DrugName").SendKeys("PS" + no);
+                b.Find("ck_Condition_0").Click();
+                b.Find("btn_Search").Click();
+            });
+            Assert.Equal(no + "~1", Choose(b, $"//table[@id='TempGridView']//td[text()='{no}']"));
+        }
+
+        [Fact]
+        public void DailyDrugPickerHandsBackTheDoubleClickedDrug()
+        {
+            int no = Key(); DailyTemplet(no);
+            using var b = new Browser();
+            OpenPicker(b, "SetDailyDrug", "/oDoct/oDoct_OrderDrugTempsSel.aspx?Flag=1", () =>
+            {
+                b.Js("h_Flag.value = '1'");
+                b.Find("txt_DrugName").SendKeys("CY" + no);
+                b.Find("ck_Condition_0").Click();
+                b.Find("btn_Search").Click();
+            });
+            Assert.Equal($"{no},A,Y{no},常用药{no},1.0000,mg,口服,bid,2,1,日,1", Choose(b, $"//table[@id='DrugTempGridView']//td[text()='{no}']"));
+        }
+
+        [Fact]
+        public void SavingTheOpenersOrdersAsATemplateTakesSpecAndUnitFromTheVisit()
+        {
+            int no = Key(); string visit = "TS" + no;
+            Site.Sql($"insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderClass,OrderCode) values ('1','{visit}',1,1,'A','D{no}');" +
+                     $"insert into oDoct_Fee_Detail (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderItemNo,PriceClass,PriceCode,PriceSpec,Unit) values ('1','{visit}',1,1,1,'A','D{no}','10mg',N'片')");
+            using var b = new Browser();
+            b.Open("/OtherPage/black.htm");
+            b.Js($"window.TempletOrders = function (f) {{ return {{ VisitNo: '{visit}', Orders: [{{ OrderNo: 1, OrderSubNo: 1, OrderClass: 'A', OrderCode: 'D{no}', OrderText: '药品{no}', Dosage: 0.5, DosageUnit: 'g', " +
+                 "Administration: '口服', Duration: 3, DurationUnit: '日', Frequecy: 'tid', FreqCounter: 3, FreqInterval: 1, FreqIntervalUnit: '日', ItemSet: 1 }] }; };" +
+                 "window.open('/oDoct/oDoct_Templete_Add.aspx?EntrFlag=1', 'add');");
+            b.LastWindow();
+            b.Find("txt_TempName").SendKeys("存脚本" + no);
+            b.Find("ck_Condition_1").Click();
+            b.Find("btnSave").Click();
+            Assert.Equal("模板保存成功！", b.Alert());
+            var row = Site.Sql($"select t.DeptCode,t.Doctor,t.OrderClass,d.OrderText,d.Specification,d.Unit,d.Frequecy from Doct_Drug_Templet t inner join Doct_Drug_Templet_Detail d on d.TempletNo=t.TempletNo and d.HospitalID=t.HospitalID where t.TempletName=N'存脚本{no}'").Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal($"0101||A|药品{no}|10mg|片|tid", string.Join("|", row.ItemArray));
         }
     }
 }

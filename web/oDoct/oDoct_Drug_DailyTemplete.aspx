@@ -5,6 +5,18 @@
 <head id="Head1" runat="server">
     <meta charset="utf-8" />
     <title>常用药模板</title>
+    <script type="text/javascript">
+        // 双击常用药行：其费用串（GetTemplateDetail）交回开医嘱页 SetDailyTempletFee(值, 序号)
+        function SetDailyTemplet() {
+            var tr = event.target.closest('tr[ItemNo]');
+            if (!tr) return;
+            var r = Web.oDOCT.oDoct_Drug_DailyTemplete.GetTemplateDetail(tr.getAttribute('ItemNo'), document.getElementById('h_FeeType').value);
+            if (r.error) { alert(r.error.Message); return; }
+            window.returnValue = r.value;
+            if (window.opener && window.opener.SetDailyTempletFee) window.opener.SetDailyTempletFee(r.value, tr.getAttribute('ItemNo'));
+            window.close();
+        }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -31,7 +43,7 @@
         <input type="text" id="txt_Code" runat="server" />
         <asp:LinkButton ID="lb_Search" runat="server" Text="查询" OnClick="lb_Search_Click" />
         <yyc:SmartGridView ID="grv" runat="server" DataSourceID="objSrcGridView" AutoGenerateColumns="false" AllowPaging="true" PageSize="15"
-            OnPageIndexChanging="grv_PageIndexChanging" OnRowDataBound="grv_RowDataBound">
+            OnPageIndexChanging="grv_PageIndexChanging" OnRowDataBound="grv_RowDataBound" ondblclick="SetDailyTemplet()">
             <Columns>
                 <asp:BoundField DataField="ItemNo" HeaderText="序号" SortExpression="ItemNo" />
                 <asp:BoundField DataField="ClassName" HeaderText="类别" SortExpression="ClassName" />

@@ -5,6 +5,27 @@
 <head id="Head1" runat="server">
     <meta charset="utf-8" />
     <title>模版选择</title>
+    <script type="text/javascript">
+        function $v(id) { return document.getElementById(id); }
+        // 模板明细（点击第 3 列）
+        function GetTempSubDetail() {
+            var tr = event.target.closest('tr'), no = tr.getAttribute('TempletNo');
+            if (!no) return;
+            window.open('oDoct_Drug_TemplateDetail.aspx?TempletNo=' + no + '&TempletName=' + encodeURIComponent(tr.cells[1].innerText) + '&TabFlag=' + $v('drop_TempClass').value, 'TempDetail', 'width=700,height=400');
+        }
+        // 双击模板行：“明细@费用”交回开医嘱页 SetTempletDetail(值, TabFlag)；药房取门诊药房的库存类别（oDoct_Order_Add 同此）
+        function SetTemplet() {
+            var tr = event.target.closest('tr[TempletNo]');
+            if (!tr) return;
+            var flag = $v('drop_TempClass').value;
+            var r = Web.oDOCT.oDoct_Drug_Template.GetTemplateDetail(flag, tr.getAttribute('TempletNo'), '', $v('h_FeeType').value, $v('ck_TempFee').checked ? '1' : '0', '1,2,4,7');
+            if (r.error) { alert(r.error.Message); return; }
+            if (r.value.indexOf('友情提示') >= 0 && r.value.indexOf('友情提示') < r.value.indexOf('@')) { alert(r.value.split('@')[0]); return; }
+            window.returnValue = r.value;
+            if (window.opener && window.opener.SetTempletDetail) window.opener.SetTempletDetail(r.value, flag);
+            window.close();
+        }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
@@ -35,7 +56,7 @@
         <asp:CheckBox ID="ck_TempFee" runat="server" Text="带入费用" Checked="true" />
         <asp:LinkButton ID="lb_Search" runat="server" Text="查询" OnClick="lb_Search_Click" />
         <yyc:SmartGridView ID="grv" runat="server" DataSourceID="objSrcGridView" AutoGenerateColumns="false" AllowPaging="true" PageSize="15"
-            OnPageIndexChanging="grv_PageIndexChanging" OnRowDataBound="grv_RowDataBound">
+            OnPageIndexChanging="grv_PageIndexChanging" OnRowDataBound="grv_RowDataBound" ondblclick="SetTemplet()">
             <Columns>
                 <asp:BoundField DataField="TempletNo" HeaderText="模板号" SortExpression="TempletNo" />
                 <asp:BoundField DataField="TempletName" HeaderText="模板名称" SortExpression="TempletName" />

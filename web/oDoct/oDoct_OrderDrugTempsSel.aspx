@@ -4,6 +4,17 @@
 <head runat="server">
     <meta charset="utf-8" />
     <title>用药模板选择</title>
+    <script type="text/javascript">
+        // 双击常用药行：“序号,类别,编码,医嘱,剂量,剂量单位,用法,频次,每次数,间隔,间隔单位,付数”交回开医嘱页 SetDailyDrug(值)
+        function GetDrug() {
+            var tr = event.target.closest('tr'), c = tr.cells, a = function (n) { return tr.getAttribute(n); };
+            var v = [c[0].innerText, a('OrderClass'), a('OrderCode'), c[2].innerText, c[3].innerText, c[4].innerText, c[5].innerText, c[6].innerText,
+                a('FreqCounter'), a('FreqInterval'), a('FreqIntervalUnit'), c[7].innerText].join(',');
+            window.returnValue = v;
+            if (window.opener && window.opener.SetDailyDrug) window.opener.SetDailyDrug(v);
+            window.close();
+        }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">

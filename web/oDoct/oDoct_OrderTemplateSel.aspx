@@ -4,6 +4,15 @@
 <head id="Head1" runat="server">
     <meta charset="utf-8" />
     <title>医嘱模板选择</title>
+    <script type="text/javascript">
+        // 双击模板行：“模板号,类别”（1 药品、2 诊疗项目）交回开医嘱页 SetOrderTemplet(模板号, 类别)
+        function SetOrder() {
+            var no = event.target.closest('tr').cells[0].innerText, flag = document.getElementById('rad_TempDrug_0').checked ? '1' : '2';
+            window.returnValue = no + ',' + flag;
+            if (window.opener && window.opener.SetOrderTemplet) window.opener.SetOrderTemplet(no, flag);
+            window.close();
+        }
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">
