@@ -12,16 +12,8 @@ namespace oDoct.Tests
     /// </summary>
     public class DiagScriptTests
     {
-        // 一次医保就诊（医生 1001，内科门诊 0101）及其诊断 "序号:名称"，返回就诊号
-        static string Visit(string patientId = null, string status = "2", string date = "2024-03-05 09:00", params string[] diags)
-        {
-            string v = "V17" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            Site.Sql($"insert into Regist_Visit (HospitalID,VisitNo,PatientID,PatientName,Sex,Age,FeeType,RegistType,VisitDate,Dept,Doctor,RegistStatus,FirstVisitFlag) " +
-                     $"values ('1','{v}','{patientId ?? v}','王{v}','男','30',N'医保',N'普通','{date}','0101','1001','{status}','1')");
-            foreach (var d in diags)
-                Site.Sql($"insert into oDoct_Diag (HospitalID,VisitNo,DiagNo,DiagCode,DiagDesc,Dept,Doctor) values ('1','{v}',{d.Split(':')[0]},'J0{d.Split(':')[0]}',N'{d.Split(':')[1]}','0101','1001')");
-            return v;
-        }
+        // 一次医保就诊及其诊断（同 DiagTests）
+        static string Visit(string patientId = null, string status = "2", string date = "2024-03-05 09:00", params string[] diags) => DiagTests.Visit(patientId, status, date, diags);
 
         static string Col(string sql) => string.Join("|", Site.Sql(sql).Rows.Cast<DataRow>().Select(r => string.Join(",", r.ItemArray)));
 

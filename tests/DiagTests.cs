@@ -18,7 +18,7 @@ namespace oDoct.Tests
     {
 
         // 一次就诊（医生 1001，内科门诊 0101）及其诊断 "序号:名称"，返回就诊号
-        static string Visit(string patientId = null, string status = "2", string date = "2024-03-05 09:00", params string[] diags)
+        internal static string Visit(string patientId = null, string status = "2", string date = "2024-03-05 09:00", params string[] diags)
         {
             string v = "V5" + Guid.NewGuid().ToString("N").Substring(0, 10);
             Site.Sql($"insert into Regist_Visit (HospitalID,VisitNo,PatientID,PatientName,Sex,Age,FeeType,RegistType,VisitDate,Dept,Doctor,RegistStatus,FirstVisitFlag) " +

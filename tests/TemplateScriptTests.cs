@@ -7,8 +7,9 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 医嘱模板、就诊模板的维护页与选择页在浏览器中的脚本（issue 19）
+    /// 医嘱模板、就诊模板的维护页与选择页在浏览器中的脚本（issue 19）；与 TemplateTests 同一集合，不并行（常用药的序号取现有最大号加一）
     /// </summary>
+    [Collection("Templates")]
     public class TemplateScriptTests
     {
         static int seq = (int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() % 20_000_000) * 100 + 50;  // 每次运行各用一段模板号
@@ -124,7 +125,15 @@ namespace oDoct.Tests
             Assert.Equal("数据：添加操作成功！", b.Alert().Trim());
             Assert.Equal(3, Convert.ToInt32(One($"select FreqCounter from Doct_Drug_Templet_Daily where OrderText=N'{name}' and Doctor='1001'")));
 
-            // 重新列出后点击这一条，改剂量后“修改”
+            // 保存后页面重新列出：按药品查出这一条（列表按序号分页）
+            void Query()
+            {
+                b.Until(() => b.Find("hid_OrderCode_Drug").GetAttribute("value") == "");
+                b.Js("hid_OrderCode_Drug.value = 'Y1'");
+                b.Find("btnQuery").Click();
+            }
+            // 点击这一条，改剂量后“修改”
+            Query();
             X(b, $"//table[@id='GriDViewVisitTemplet']//td[text()='{name}']").Click();
             b.Find("txtDosage").SendKeys("2");
             b.Js("hid_OrderCode_Drug.value = 'Y1'");
@@ -137,6 +146,7 @@ namespace oDoct.Tests
             Assert.Equal(2m, Convert.ToDecimal(One($"select Dosage from Doct_Drug_Templet_Daily where OrderText=N'{name}'")));
 
             // 删除：提示后按使用范围重新列出，不再有它
+            Query();
             X(b, $"//table[@id='GriDViewVisitTemplet']//tr[td[text()='{name}']]//input[contains(@name,'ImageButton6')]").Click();
             Assert.Equal("常用药模板删除成功！", b.Alert());
             b.Until(() => !b.Driver.PageSource.Contains(name));

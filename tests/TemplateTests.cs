@@ -11,6 +11,7 @@ namespace oDoct.Tests
     /// <summary>
     /// 医嘱模板：药品模板、诊疗模板、常用药模板的维护、选择与带入
     /// </summary>
+    [Collection("Templates")]
     public class TemplateTests
     {
         static int seq = (int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() % 20_000_000) * 100;  // 每次运行各用一段模板号
