@@ -55,6 +55,8 @@ namespace oDoct.Tests
             Choose(b, "drop_DirectRegistID", rid);
             b.Find("btn_DirectButton").Click();
             b.Until(() => b.Driver.FindElements(By.Id("btn_Regist")).Count == 1);
+            // 队列框架载入后才可刷新（Flush 点其中的“刷新”）
+            b.Until(() => (bool)b.Js("var d = document.getElementById('ifrQueue').contentDocument; return d.readyState == 'complete' && !!d.getElementById('btn_Reflush');"));
 
             // 直接就诊登记（Flag 13）：登记区的姓名、性别、年龄、住址
             b.Find("txt_Name").SendKeys(name);
