@@ -106,7 +106,7 @@ namespace oDoct.Tests
             string v = Visit(U("R"));
             using var b = new Browser();
             b.Open($"/oDoct/oDoct_OperateDetail.aspx?VisitNo={v}&PatientID=P{v}&FeeType=%E8%87%AA%E8%B4%B9&Name=%E5%BC%A0%E4%B8%89&Sex=%E7%94%B7");
-            foreach (var (link, field, value) in new[] { ("a_Diag", "hidVisitNo", v), ("a_HosApply", "hidName", "张三"), ("a_FeeAffirm", "hidPatientID", "P" + v) })
+            foreach (var (link, field, value) in new[] { ("a_Diag", "hidVisitNo", v), ("a_HosApply", "hidName", "张三"), ("a_FeeAffirm", "hidPatientID", "P" + v), ("a_ConsulOperate", "hidHospitalID", "1") })
             {
                 b.Find(link).Click();
                 b.Driver.SwitchTo().Frame("ifrWork");

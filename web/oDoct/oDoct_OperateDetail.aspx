@@ -21,6 +21,7 @@
             ExtenData: ["oDoct_VisitExtenData.aspx", "VisitNo,PatientID"],
             Apply: ["oDoct_Apply.aspx", "VisitNo,PatientID"],
             Consul: ["oDoct_ConsulApplication.aspx", "VisitNo,PatientID"],
+            ConsulOperate: ["oDoct_ConsulOperate.aspx", "VisitNo"],
             HosApply: ["oDoct_hosApplication.aspx", "VisitNo,PatientID,Name,Sex,FeeType,Birthday,Nation"],
             Referral: ["oDoct_ReferralRegistration.aspx?do=RegistReferSearch", "VisitNo"],
             FeeAffirm: ["oDoct_Fee_Affirm.aspx?ModuleFlag=0", "VisitNo,PatientID"],
@@ -54,6 +55,7 @@
             <a href="#" id="a_ExtenData" onclick="return OpenPage('ExtenData')">发热记录</a>
             <a href="#" id="a_Apply" onclick="return OpenPage('Apply')">检查检验申请</a>
             <a href="#" id="a_Consul" onclick="return OpenPage('Consul')">会诊申请</a>
+            <a href="#" id="a_ConsulOperate" onclick="return OpenPage('ConsulOperate')">会诊回复</a>
             <a href="#" id="a_HosApply" onclick="return OpenPage('HosApply')">入院申请</a>
             <a href="#" id="a_Referral" onclick="return OpenPage('Referral')">转诊</a>
             <a href="#" id="a_FeeAffirm" onclick="return OpenPage('FeeAffirm')">预交金扣款</a>
