@@ -7,8 +7,10 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 开医嘱、改医嘱与计价页面的脚本（issue 18），在浏览器中点击
+    /// 开医嘱、改医嘱与计价页面的脚本（issue 18），在浏览器中点击；开医嘱页接模板选择、存为模板（issue 23）。
+    /// 与模板测试同一集合，不并行：存模板取现有最大模板号加一
     /// </summary>
+    [Collection("Templates")]
     public class OrderScriptTests
     {
         static readonly Random Rnd = new Random();
@@ -35,6 +37,9 @@ namespace oDoct.Tests
 
         static IWebElement Row(Browser b, string grid, string text) =>
             b.Driver.FindElement(By.XPath($"//table[@id='{grid}']//tr[td[contains(text(),'{text}')]]"));
+
+        /// <summary>医嘱列表框架的文字</summary>
+        static string Listed(Browser b) => b.Js("var d = document.getElementById('frmDetail').contentDocument; return d && d.body ? d.body.innerText : '';").ToString();
 
         [Fact]
         public void OrderIsPickedWrittenSavedAndListed()
@@ -63,7 +68,7 @@ namespace oDoct.Tests
             Assert.Contains("25", b.Find("tbFee").Text);
             b.Find("btnSave").Click();
             // 保存后重新打开，医嘱列表中有新医嘱
-            b.Until(() => b.Js("var d = document.getElementById('frmDetail').contentDocument; return d && d.body ? d.body.innerText : '';").ToString().Contains("头孢" + code));
+            b.Until(() => Listed(b).Contains("头孢" + code));
             Assert.Equal("2|口服|0301|25.00", One($"select convert(varchar(10),cast(o.Amount as int))+'|'+o.Administration+'|'+o.PerformDept+'|'+convert(varchar(20),f.Fee) from oDoct_Order o inner join oDoct_Fee_Detail f on f.VisitNo=o.VisitNo and f.OrderNo=o.OrderNo where o.VisitNo='{vn}'"));
         }
 
@@ -133,6 +138,53 @@ namespace oDoct.Tests
             b.Find("btnSave").Click();
             Assert.Contains("成功", b.Alert());
             Assert.Equal("1.0000|5.00", One($"select convert(varchar(20),Amount)+'|'+convert(varchar(20),Cost) from Drug_ReRecipe_Detail where VisitNo='{vn}'"));
+        }
+
+        [Fact]
+        public void DrugTemplateChosenOnTheOrderPageIsWrittenPricedAndSaved()
+        {
+            var (vn, _) = Visit();
+            int no = (int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() % 20_000_000) * 100 + 99;  // 模板测试各用一段模板号之外的一个
+            Site.Sql($"insert into Doct_Drug_Templet (HospitalID,TempletNo,TempletName,OrderClass,DeptCode,Doctor,ListNo,OutInFlag) values ('1',{no},N'开药模板{no}','A','','1001',1,1);" +
+                $"insert into Doct_Drug_Templet_Detail (HospitalID,TempletNo,ItemNo,ItemSubNo,OrderClass,OrderCode,OrderText,Specification,Unit,Dosage,DosageUnit,Administration,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit) " +
+                $"values ('1',{no},1,1,'A','M{no}',N'模板药{no}','0.25g',N'盒',0.5,'g',N'口服','tid',3,1,N'日');" +
+                $"insert into Price_List (HospitalID,Class,Code,Name,Specification,Unit,Price) values ('1','A','M{no}',N'模板药{no}','0.25g',N'盒',7.5);" +
+                $"insert into oDoct_Diag (HospitalID,VisitNo,DiagNo,DiagCode,DiagDesc) values ('1','{vn}',1,'J06',N'上呼吸道感染')");
+            using var b = new Browser();
+            b.Open("/oDoct/oDoct_Order_Add.aspx?VisitNo=" + vn);
+            string main = b.Driver.CurrentWindowHandle;
+            b.Find("btnDrugTemplate").Click();
+            b.LastWindow();
+            b.Js($"h_TempNo.value = '{no}'; window.old = 1");   // 同选中模板名的输入提示；查询回发后页面换新
+            b.Find("lb_Search").Click();
+            b.Until(() => b.Js("return window.old") == null);
+            new Actions(b.Driver).DoubleClick(b.Driver.FindElement(By.XPath($"//tr[@templetno='{no}']/td[1]"))).Perform();
+            b.Driver.SwitchTo().Window(main);
+            b.Until(() => b.Find("tbOrder").Text.Contains("模板药" + no));
+            Assert.Contains("0.5g 口服 tid", b.Find("tbOrder").Text);
+            Assert.Contains("7.5", b.Find("tbFee").Text);
+            b.Find("btnSave").Click();
+            b.Until(() => Listed(b).Contains("模板药" + no));
+            Assert.Equal("0.25g|tid|7.50", One($"select o.Specification+'|'+o.Frequecy+'|'+convert(varchar(20),f.Fee) from oDoct_Order o inner join oDoct_Fee_Detail f on f.VisitNo=o.VisitNo and f.OrderNo=o.OrderNo where o.VisitNo='{vn}'"));
+        }
+
+        [Fact]
+        public void SavedOrdersOfTheVisitAreSavedAsATemplate()
+        {
+            var (vn, pid) = Visit();
+            string name = Uid("存医嘱");
+            Order(vn, pid, 1, "1", name: "维生素C");
+            Order(vn, pid, 2, "6", name: "葡萄糖");   // 作废的不存
+            using var b = new Browser();
+            b.Open("/oDoct/oDoct_Order_Add.aspx?VisitNo=" + vn);
+            b.Until(() => Listed(b).Contains("维生素C"));
+            b.Find("btnTempleteAdd").Click();
+            b.LastWindow();
+            b.Find("txt_TempName").SendKeys(name);
+            b.Find("btnSave").Click();
+            Assert.Equal("模板保存成功！", b.Alert());
+            Assert.Equal("1001|维生素C|bid|3", One($"select t.Doctor+'|'+d.OrderText+'|'+d.Frequecy+'|'+convert(varchar(10),d.Duration) from Doct_Drug_Templet t inner join Doct_Drug_Templet_Detail d on d.TempletNo=t.TempletNo and d.HospitalID=t.HospitalID where t.TempletName=N'{name}'"));
+            Assert.Equal("1", One($"select count(*) from Doct_Drug_Templet_Detail d inner join Doct_Drug_Templet t on d.TempletNo=t.TempletNo and d.HospitalID=t.HospitalID where t.TempletName=N'{name}'"));
         }
     }
 }

@@ -49,8 +49,7 @@
             drop.options.length = 0;
             if (isDrug(v.ItemClass)) {
                 // 常用给药途径预置用法
-                var adm = post('oDoct_Order_Add.ashx', { OrderCode: v.ItemCode }).split(',')[0], a = $v('drop_Administration');
-                for (var i = 0; adm && i < a.options.length; i++) if (a.options[i].text == adm) a.selectedIndex = i;
+                choose('drop_Administration', post('oDoct_Order_Add.ashx', { OrderCode: v.ItemCode }).split(',')[0]);
                 var s = call('GetPriceDept', v.ItemClass, v.ItemCode, $v('txtOrderSpec1').value, $v('txtOrderUnit1').value);
                 if (s.indexOf('$') >= 0) { alert(s.split('$')[0]); return; }
                 depts = rows(s).map(function (r) { return [r[0], r[1] + '（库存' + r[2] + '）']; });
@@ -61,6 +60,9 @@
             }
             depts.forEach(function (d) { drop.options.add(new Option(d[1], d[0])); });
         }
+
+        // 下拉框选中文字为 text 的项（text 为空时不动）
+        function choose(id, text) { var s = $v(id); for (var i = 0; text && i < s.options.length; i++) if (s.options[i].text == text) s.selectedIndex = i; }
 
         // 一条医嘱及其费用记入医嘱串与费用串；prices 为 GetPriceParam 格式，extra 为用法的默认费用（不随数量）
         function addLine(d, prices, extra) {
@@ -122,6 +124,46 @@
         function SetPreVisit(VisitNo) {
             var v = call('GetPreVisitTemplet', VisitNo, feeType()).split('@');
             AddDetails(v[0], v[1]);
+        }
+
+        // 药品/诊疗模板（oDoct_Drug_Template 交回“明细@费用”）；未带入费用时按本页的模板计价（oDoct_OrderTempPricesHandler.ashx）
+        function OpenDrugTemplate() { window.open('oDoct_Drug_Template.aspx?FeeType=' + encodeURIComponent(feeType()), 'DrugTemplate', 'width=800,height=500'); }
+        function SetTempletDetail(value, TabFlag) {
+            var v = value.split('@');
+            if (!v[1]) v[1] = post('oDoct_OrderTempPricesHandler.ashx', { Flag: '1', FeeType: feeType(), param: rows(v[0]).map(function (t) { return t.slice(0, 4).join(','); }).join('|') });
+            AddDetails(v[0], v[1]);
+        }
+        // 常用药：药品放到录入行（p 为价表行：类别、编码在第 3、4 列，规格、单位在第 8、9 列），医生定剂量、用法、数量后“添加”
+        function DailyItem(p, name) {
+            if (!p) { alert('该药品没有价表，不能开立！'); return false; }
+            $v('txtOrderSpec1').value = p[7]; $v('txtOrderUnit1').value = p[8];
+            SetClinicItem({ ItemClass: p[2], ItemCode: p[3], ItemName: name || p[6] });
+            return true;
+        }
+        // oDoct_Drug_DailyTemplete 只交回常用药的费用行，本页没有取其剂量、用法的方法：这些由医生在录入行补
+        function OpenDailyTemplete() { window.open('oDoct_Drug_DailyTemplete.aspx?FeeType=' + encodeURIComponent(feeType()), 'DailyTemplete', 'width=800,height=500'); }
+        function SetDailyTempletFee(value, ItemNo) { DailyItem(rows(value)[0]); }
+        // oDoct_OrderDrugTempsSel 交回“序号,类别,编码,医嘱,剂量,剂量单位,用法,频次,…”：规格、单位按价表取（GetPriceDetail），剂量、用法、频次带入录入行
+        function OpenDailyDrug() { window.open('oDoct_OrderDrugTempsSel.aspx?Flag=1', 'DailyDrug', 'width=800,height=500'); }
+        function SetDailyDrug(v) {
+            var t = v.split(',');
+            if (!DailyItem(rows(call('GetPriceDetail', feeType(), t[1], t[2], '', '', hid()))[0], t[3])) return;
+            $v('txt_Dosage').value = +t[4] || '';
+            choose('drop_Dosage_Unit', t[5]); choose('drop_Administration', t[6]); choose('drop_Order_Frequency', t[7]);
+        }
+        // 存为模板（oDoct_Templete_Add）：按所选类别存药品模板（EntrFlag 1）或诊疗模板（2）；模板页向本页要医嘱列表中本次就诊已存的医嘱（不含作废、退费的）
+        function OpenTempleteAdd() { window.open('oDoct_Templete_Add.aspx?EntrFlag=' + (isDrug($v('drop_ClinicClass').value) ? '1' : '2'), 'TempleteAdd', 'width=600,height=300'); }
+        function TempletOrders(EntrFlag) {
+            var a = function (tr, n) { return tr.getAttribute(n) || ''; };
+            var trs = Array.prototype.filter.call($v('frmDetail').contentDocument.querySelectorAll('tr[OrderNo]'), function (tr) {
+                return isDrug(a(tr, 'ClinicClass')) == (EntrFlag == '1') && ['5', '6'].indexOf(a(tr, 'OrderStatus')) < 0;
+            });
+            return { VisitNo: $v('h_VisitNo').value, Orders: trs.map(function (tr) {
+                var c = tr.cells;
+                return { OrderNo: a(tr, 'OrderNo'), OrderSubNo: a(tr, 'OrderSubNo'), OrderClass: a(tr, 'ClinicClass'), OrderCode: a(tr, 'OrderCode'), OrderText: c[6].innerText, Dosage: a(tr, 'Dosage'),
+                    DosageUnit: c[9].innerText, Administration: c[10].innerText, Duration: a(tr, 'Duration'), DurationUnit: a(tr, 'Duration') ? '日' : '', Frequecy: c[11].innerText,
+                    FreqCounter: a(tr, 'FreqCounter'), FreqInterval: a(tr, 'FreqInterval'), FreqIntervalUnit: a(tr, 'FreqIntervalUnit'), ItemSet: '' };
+            }) };
         }
 
         // 修改医嘱列表（oDoct_Order_Detail）中新开的医嘱：各行重新计价（oDoct_OrderTempPricesHandler.ashx），保存时替换原医嘱（多行为整张处方）
@@ -261,6 +303,10 @@
         <input type="button" id="btnAdd" value="添加" onclick="AddOrder()" />
         <input type="button" id="btnTemplet" value="模板" onclick="OpenTemplet()" />
         <input type="button" id="btnPreVisit" value="前次就诊" onclick="OpenPreVisit()" />
+        <input type="button" id="btnDrugTemplate" value="模板选择" onclick="OpenDrugTemplate()" />
+        <input type="button" id="btnDailyTemplete" value="常用药" onclick="OpenDailyTemplete()" />
+        <input type="button" id="btnDailyDrug" value="用药模板" onclick="OpenDailyDrug()" />
+        <input type="button" id="btnTempleteAdd" value="存为模板" onclick="OpenTempleteAdd()" />
         <asp:HiddenField ID="h_TempOrderList" runat="server" />
         <asp:HiddenField ID="h_TempPriceList" runat="server" />
         <table id="tbOrder" border="1"><thead><tr><th>处方号</th><th>医嘱号</th><th>子号</th><th>医嘱内容</th><th>规格</th><th>剂量</th><th>用法</th><th>频次</th><th>天数</th><th>数量</th><th>单位</th><th>执行科室</th><th></th></tr></thead><tbody></tbody></table>
