@@ -43,7 +43,8 @@ namespace oDoct.Tests
         static string Choose(Browser b, string rowXpath)
         {
             string opener = b.Driver.WindowHandles.First(), picker = b.Driver.CurrentWindowHandle;
-            new OpenQA.Selenium.Interactions.Actions(b.Driver).DoubleClick(X(b, rowXpath)).Perform();
+            // 查询回发中行可能失效：双击到成功为止
+            b.Until(() => { new OpenQA.Selenium.Interactions.Actions(b.Driver).DoubleClick(X(b, rowXpath)).Perform(); return true; });
             b.Until(() => !b.Driver.WindowHandles.Contains(picker));
             b.Driver.SwitchTo().Window(opener);
             return (string)b.Js("return window.got");
