@@ -46,12 +46,25 @@ namespace oDoct.Tests
         }
 
         [Fact]
+        public void EntranceMenuOpensTheModesAndTheUpkeepAndStatisticsPages()
+        {
+            using var b = new Browser();
+            foreach (var (link, title) in new[] { ("挂号接诊", "接诊入口2"), ("会诊就诊", "接诊入口4"), ("转诊", "接诊入口5"), ("医生工作站", "门诊医生工作站"), ("就诊模板", "就诊模板维护"),
+                ("药品模板", "药品模板维护"), ("诊疗项目模板", "诊疗项目模板维护"), ("常用药模板", "常用药模板维护"), ("诊断模板", "诊断模板维护"), ("工作统计", "工作统计"), ("门诊日志", "门诊日志查询打印") })
+            {
+                b.Open("/oDoct/oDoct_Entrance.aspx");
+                b.Driver.FindElement(By.LinkText(link)).Click();
+                b.Until(() => b.Driver.Title == title || b.Driver.Title + b.Find("h_EntranceFlag").GetAttribute("value") == title);
+            }
+        }
+
+        [Fact]
         public void WorkstationRegistersAWalkInReceivesCancelsAndFinishes()
         {
             string rid = U("D"), name = U("王");
             Site.Sql($"insert into Regist_ID_Dict (HospitalID,RegistID,RegistName,Dept,DirectFlag) values ('1','{rid}',N'直接','0101','1')");
-            using var b = new Browser();
-            b.Open("/oDoct/oDoct_Entrance.aspx?EntranceFlag=3");
+            using var b = new Browser();   // 登录后到接诊入口，从菜单进入直接就诊
+            b.Driver.FindElement(By.LinkText("直接就诊")).Click();
             Choose(b, "drop_DirectRegistID", rid);
             b.Find("btn_DirectButton").Click();
             b.Until(() => b.Driver.FindElements(By.Id("btn_Regist")).Count == 1);

@@ -44,6 +44,16 @@
         <asp:HiddenField ID="h_CurrentDate" runat="server" />
         <asp:HiddenField ID="h_EntranceFlag" runat="server" />
         <asp:HiddenField ID="h_RegistValidDay" runat="server" />
+        <!-- 门诊医生站的菜单（原由 HIS 主界面给出，本项目没有）：各接诊方式与维护、统计页 -->
+        <div id="divMenu">
+            <a href="oDoct_Entrance.aspx?EntranceFlag=1">分诊接诊</a> <a href="oDoct_Entrance.aspx?EntranceFlag=2">挂号接诊</a>
+            <a href="oDoct_Entrance.aspx?EntranceFlag=3">直接就诊</a> <a href="oDoct_Entrance.aspx?EntranceFlag=4">会诊就诊</a>
+            <a href="oDoct_Entrance.aspx?EntranceFlag=5">转诊</a> <a href="oDoct_Index_New.aspx">医生工作站</a> |
+            <a href="oDoct_Visit_Templet_Admin.aspx">就诊模板</a> <a href="oDoct_Drug_Templet_Admin.aspx">药品模板</a>
+            <a href="oDoct_Clinic_Templet_Admin.aspx">诊疗项目模板</a> <a href="oDoct_DrugDaily_Templet_Admin.aspx">常用药模板</a>
+            <a href="../ClinicBase/ClinicBase_DiagMaintenance.aspx">诊断模板</a> |
+            <a href="oDoct_Statistic_Index.aspx">工作统计</a> <a href="oDoct_VisitSymptom_Print.aspx">门诊日志</a>
+        </div>
         <asp:ImageButton ID="img_btn_Close" runat="server" AlternateText="关闭" OnClick="img_btn_Close_Click" />
         就诊日期：<asp:TextBox ID="txt_VisitDate" runat="server" />
         <table id="tbRegist">
