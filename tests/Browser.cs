@@ -36,6 +36,14 @@ namespace oDoct.Tests
         /// <summary>执行页面脚本并返回其值</summary>
         public object Js(string script, params object[] args) => Driver.ExecuteScript(script, args);
 
+        /// <summary>做 act（引起回发或跳转），等到换了新页面并载入完成：免得在旧页面上找到元素</summary>
+        public void Reload(Action act)
+        {
+            Js("document.documentElement.setAttribute('data-old', '1')");
+            act();
+            Until(() => (bool)Js("return document.readyState == 'complete' && !document.documentElement.hasAttribute('data-old')"));
+        }
+
         /// <summary>等到 alert 出现，返回其文字并按“确定”</summary>
         public string Alert()
         {

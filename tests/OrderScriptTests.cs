@@ -155,9 +155,8 @@ namespace oDoct.Tests
             string main = b.Driver.CurrentWindowHandle;
             b.Find("btnDrugTemplate").Click();
             b.LastWindow();
-            b.Js($"h_TempNo.value = '{no}'; window.old = 1");   // 同选中模板名的输入提示；查询回发后页面换新
-            b.Find("lb_Search").Click();
-            b.Until(() => b.Js("return window.old") == null);
+            b.Js($"h_TempNo.value = '{no}'");   // 同选中模板名的输入提示
+            b.Reload(b.Find("lb_Search").Click);
             new Actions(b.Driver).DoubleClick(b.Driver.FindElement(By.XPath($"//tr[@templetno='{no}']/td[1]"))).Perform();
             b.Driver.SwitchTo().Window(main);
             b.Until(() => b.Find("tbOrder").Text.Contains("模板药" + no));

@@ -36,15 +36,14 @@ namespace oDoct.Tests
             b.Open("/OtherPage/black.htm");
             b.Js($"window.{fn} = function () {{ window.got = [].slice.call(arguments).join('~'); }}; window.open('{url}', 'pick');");
             b.LastWindow();
-            search?.Invoke();
+            if (search != null) b.Reload(search);
         }
 
         /// <summary>双击选择页上的一行，等它关闭，回到 opener 读它收到的值</summary>
         static string Choose(Browser b, string rowXpath)
         {
             string opener = b.Driver.WindowHandles.First(), picker = b.Driver.CurrentWindowHandle;
-            // 查询回发中行可能失效：双击到成功为止
-            b.Until(() => { new OpenQA.Selenium.Interactions.Actions(b.Driver).DoubleClick(X(b, rowXpath)).Perform(); return true; });
+            new OpenQA.Selenium.Interactions.Actions(b.Driver).DoubleClick(X(b, rowXpath)).Perform();
             b.Until(() => !b.Driver.WindowHandles.Contains(picker));
             b.Driver.SwitchTo().Window(opener);
             return (string)b.Js("return window.got");
@@ -57,7 +56,7 @@ namespace oDoct.Tests
             using var b = new Browser();
             b.Open("/oDoct/oDoct_Drug_Templet_Admin.aspx?entr=0");
             b.Find("TempletName").SendKeys("脚本药" + no);
-            b.Find("btnQuery").Click();
+            b.Reload(b.Find("btnQuery").Click);
             // 点击模板行：主表与明细读入
             X(b, $"//table[@id='GriDViewDrugTemplet']//td[text()='{no}']").Click();
             b.Until(() => b.Find("tabTemplet").Text.Contains("药品" + no));
@@ -80,7 +79,7 @@ namespace oDoct.Tests
             // 删除：确认后删去
             b.Find("TempletName").Clear();
             b.Find("TempletName").SendKeys("脚本药" + no);
-            b.Find("btnQuery").Click();
+            b.Reload(b.Find("btnQuery").Click);
             X(b, $"//table[@id='GriDViewDrugTemplet']//tr[td[text()='{no}']]//input[contains(@name,'ImgBDel')]").Click();
             Assert.Equal("确定删除此模板？", b.Alert());
             Assert.Equal("删除操作成功！", b.Alert().Trim());
@@ -131,7 +130,7 @@ namespace oDoct.Tests
             {
                 b.Until(() => b.Find("hid_OrderCode_Drug").GetAttribute("value") == "");
                 b.Js("hid_OrderCode_Drug.value = 'Y1'");
-                b.Find("btnQuery").Click();
+                b.Reload(b.Find("btnQuery").Click);
             }
             // 点击这一条，改剂量后“修改”
             Query();

@@ -226,7 +226,7 @@ namespace oDoct.Tests
             using var b = new Browser();
             b.Open(Admin);
             b.Find("txtTempletMx").SendKeys(name);
-            b.Find("btnQuery").Click();
+            b.Reload(b.Find("btnQuery").Click);
             // 点击模板行：列出其组套
             b.Driver.FindElement(OpenQA.Selenium.By.XPath($"//table[@id='GriDViewVisitTemplet']//td[text()='{no}']")).Click();
             b.Until(() => b.Find("tbDetail").Text.Contains("组套3"));
