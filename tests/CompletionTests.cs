@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
-using System.Text;
 using System.Text.Json;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -20,24 +16,12 @@ namespace oDoct.Tests
 
         static string No() => Guid.NewGuid().ToString("N")[..6].ToUpperInvariant();
 
-        /// <summary>经登录页登录的会话（保留 Cookie），如浏览器那样以 JSON 调用服务方法</summary>
-        static async Task<HttpClient> LoggedIn()
-        {
-            var c = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(Site.BaseUrl) };
-            var form = Regex.Matches(await c.GetStringAsync("/Login.aspx"), "<input[^>]*type=\"hidden\"[^>]*>")
-                .ToDictionary(m => Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value, m => WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value));
-            form["txtAccount"] = Site.Account; form["txtPassword"] = Site.Password; form["btnLogin"] = "登录";
-            Assert.DoesNotContain("Login.aspx", (await c.PostAsync("/Login.aspx", new FormUrlEncodedContent(form))).RequestMessage.RequestUri.AbsolutePath);
-            return c;
-        }
-
         /// <summary>POST {"prefixText","count"} 到服务方法，返回应答 d 中的各项</summary>
-        static async Task<string[]> Complete(HttpClient c, string method, string prefix, int count = 10)
+        static async Task<string[]> Complete(Site c, string method, string prefix, int count = 10)
         {
-            var r = await c.PostAsync(Service + method, new StringContent(JsonSerializer.Serialize(new { prefixText = prefix, count }), Encoding.UTF8, "application/json"));
-            string body = await r.Content.ReadAsStringAsync();
-            Assert.True(r.IsSuccessStatusCode, body);
-            return JsonDocument.Parse(body).RootElement.GetProperty("d").EnumerateArray().Select(x => x.GetString()).ToArray();
+            var r = await c.Json(Service + method, new { prefixText = prefix, count });
+            Assert.True(r.Status == HttpStatusCode.OK, r.Html);
+            return JsonDocument.Parse(r.Html).RootElement.GetProperty("d").EnumerateArray().Select(x => x.GetString()).ToArray();
         }
 
         /// <summary>带编码的项（CreateAutoCompleteItem）读作“文字=编码”</summary>
@@ -54,7 +38,7 @@ namespace oDoct.Tests
             Site.Sql($"insert into G_S_Diagnosis (DiagnosisCode,DiagnosisName,PhoneticCode,WangCode) values ('Z{no}A',N'提示{no}甲','TS{no}A','RJ{no}A');"
                 + $"insert into G_S_Diagnosis (DiagnosisCode,DiagnosisName,PhoneticCode,WangCode) values ('Z{no}B',N'提示{no}乙','TS{no}B','RJ{no}B');"
                 + $"insert into Pat_Master_Info (HospitalID,PatientID,Name) values ('1','P{no}1',N'本院{no}'),('2','P{no}2',N'他院{no}')");
-            var c = await LoggedIn();
+            var c = await Site.Doctor();
 
             // 诊断：拼音码（不分大小写）、五笔码、名称、编码皆可，项带诊断编码，至多 count 项
             Assert.Equal(new[] { $"提示{no}乙=Z{no}B", $"提示{no}甲=Z{no}A" }, (await Complete(c, "GetDiagnosis", $"ts{no}")).Select(Pair).Order(StringComparer.Ordinal));

@@ -82,6 +82,12 @@ namespace oDoct.Tests
         }
 
         /// <summary>
+        /// 以 JSON 调用 ASMX 脚本服务的方法（如 AutoCompleteExtender 所为）：参数为一个对象，应答为 {"d":…}
+        /// </summary>
+        public async Task<Page> Json(string path, object args) =>
+            await Read(await client.PostAsync(path, new StringContent(JsonSerializer.Serialize(args), Encoding.UTF8, "application/json")));
+
+        /// <summary>
         /// 通过 SQL Server 替身执行 T-SQL（测试造数据、读回结果），返回第一个结果集
         /// </summary>
         public static DataTable Sql(string sql)
