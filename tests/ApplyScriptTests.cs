@@ -107,7 +107,13 @@ namespace oDoct.Tests
                 + $"values ('1','{v}','P{k}',N'转出院{k}',N'赵医生','2026-11-01',N'会诊',N'高血压','0101','1001','2026-11-02','1') "
                 + $"insert into Pat_Master_Info (HospitalID,PatientID,Name,Nation) values ('1','Q{k}',N'病人{k}',N'回族') insert into Pat_Extension_Info (PatientID,Address) values ('Q{k}',N'长江路{k}')");
             using var b = new Browser();
-            b.Open(url);
+            // 转诊查询：按就诊号查出，列表中的“修改”打开转诊登记
+            b.Open("/oDoct/oDoct_ReferRegistSearcht.aspx");
+            b.Find("txt_VisitNo").SendKeys(v);
+            b.Reload(b.Find("btn_Fresh").Click);
+            b.Driver.SwitchTo().Frame("frmList");
+            b.Driver.FindElement(By.XPath($"//table[@id='sgv1']//tr[td='{v}']//a[text()='修改']")).Click();
+            b.Driver.SwitchTo().DefaultContent();
             b.Until(() => b.Find("txt_TransferHospital").GetAttribute("value") == "转出院" + k);
             Assert.Equal(("病人" + k, "医保", "张医生"), (b.Find("txt_Name").GetAttribute("value"), b.Find("drop_FeeType").GetAttribute("value"), b.Find("txt_ReceiveDoctor").GetAttribute("value")));
 
@@ -116,7 +122,8 @@ namespace oDoct.Tests
             b.Find("txt_PatientID").SendKeys("Q" + k + Keys.Tab);
             b.Until(() => b.Find("txt_Address").GetAttribute("value") == "长江路" + k);
             b.Find("btnConfrim").Click();
-            b.Alert();
+            Assert.Equal("修改成功", b.Alert().Trim());
+            b.Until(() => b.Driver.FindElements(By.Id("frmList")).Count == 1);   // 回到转诊查询
             Assert.Equal($"Q{k}:回族:长江路{k}:病人{k}:转出院{k}:高血压", Sql1($"select concat(v.PatientID,':',v.NationName,':',v.Address,':',v.PatientName,':',t.TransferHospital,':',t.DiagDesc) from Regist_Visit v inner join oDoct_Transfer t on t.VisitNo=v.VisitNo where v.VisitNo='{v}'"));
 
             // 病人已就诊：不再保存
@@ -128,6 +135,12 @@ namespace oDoct.Tests
             Assert.Contains("已就诊", b.Alert());
             Assert.Equal("false", b.Find("hid_flag").GetAttribute("value"));
             Assert.Equal("病人" + k, Sql1($"select PatientName from Regist_Visit where VisitNo='{v}'"));
+
+            // 从接诊入口的转诊登记进入（Server.Transfer）：页面也带 AjaxPro 脚本，输入病人ID带出住址
+            b.Open("/oDoct/oDoct_Entrance.aspx?EntranceFlag=5");
+            b.Reload(b.Find("btn_Disp").Click);
+            b.Find("txt_PatientID").SendKeys("Q" + k + Keys.Tab);
+            b.Until(() => b.Find("txt_Address").GetAttribute("value") == "长江路" + k);
         }
 
         [Fact]

@@ -45,7 +45,8 @@ namespace oDoct.Tests
         {
             var c = Make();
             using var b = new Browser();
-            b.Open("/oDoct/oDoct_Fee_Affirm.aspx?ModuleFlag=1");
+            b.Open("/oDoct/oDoct_Entrance.aspx");
+            b.Reload(b.Driver.FindElement(By.LinkText("预约患者挂收费")).Click);
             b.Find("txt_PatientID").SendKeys(c.P);
             b.Find("lb_Search").Click();
             b.Driver.SwitchTo().Frame("fraDetail");
@@ -62,6 +63,12 @@ namespace oDoct.Tests
             Assert.Equal("该患者已挂号完成，不允许重复挂号扣费！", b.Alert());
             b.Driver.SwitchTo().DefaultContent();
             Assert.Equal("", b.Find("txt_AllFee").GetAttribute("value"));
+
+            // 第二行条件也起作用：姓名不符则查无
+            b.Find("txt_PatientNames").SendKeys("无此人");
+            b.Find("lb_Search").Click();
+            b.Driver.SwitchTo().Frame("fraDetail");
+            b.Until(() => b.Driver.FindElements(By.CssSelector("tr[recipeno]")).Count == 0);
         }
 
         [Fact]

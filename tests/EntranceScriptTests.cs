@@ -126,6 +126,7 @@ namespace oDoct.Tests
                 b.Until(() => b.Driver.FindElements(By.Id(field)).Count == 1 && b.Find(field).GetAttribute("value") == value);
                 b.Driver.SwitchTo().DefaultContent();
             }
+            Assert.Empty(b.Driver.FindElements(By.Id("a_Referral")));   // 转诊的修改从转诊查询的列表打开
         }
 
         [Fact]

@@ -45,31 +45,58 @@ namespace oDoct.Tests
         public void OrderIsPickedWrittenSavedAndListed()
         {
             var (vn, _) = Visit();
-            string code = "0" + Uid("");
+            string code = "0" + Uid(""), route = "皮下" + code;
             Site.Sql($"insert into Clinic_Item (HospitalID,ClinicClass,ClinicCode,ClinicName) values ('1','A','{code}',N'头孢{code}');" +
-                $"insert into Price_List (HospitalID,Class,Code,Name,Specification,Unit,Price) values ('1','A','{code}',N'头孢{code}','0.5g--1',N'盒',12.5);" +
+                $"insert into Price_List (HospitalID,Class,Code,Name,Specification,Unit,Price) values ('1','A','{code}',N'头孢{code}','0.5g--1',N'盒',12.5),('1','E','U{code}',N'注射费{code}','',N'次',3);" +
                 $"insert into Drug_Stock (HospitalID,StorageDept,DrugCode,DrugSpec,Unit,Quantity) values ('1','0301','{code}','0.5g--1',N'盒',40);" +
-                $"insert into Order_Administration_Count (HospitalID,OrderCode,Administration,[COUNT]) values ('1','{code}',N'口服',1);" +
+                $"insert into Order_Administration (Administration,IDClass) values (N'{route}','{code}');" +
+                $"insert into Administration_Default_Fee (HospitalID,IDClass,ClinicClass,ClinicCode) values ('1','{code}','E','U{code}');" +
+                $"insert into Price_VS_Clinic (HospitalID,ClinicClass,ClinicCode,PriceClass,PriceCode,Amount) values ('1','E','U{code}','E','U{code}',1);" +
+                $"insert into Order_Administration_Count (HospitalID,OrderCode,Administration,[COUNT]) values ('1','{code}',N'{route}',1);" +
                 $"insert into oDoct_Diag (HospitalID,VisitNo,DiagNo,DiagCode,DiagDesc) values ('1','{vn}',1,'J06',N'上呼吸道感染')");
             using var b = new Browser();
             b.Open("/oDoct/oDoct_Order_Add.aspx?VisitNo=" + vn);
-            // 选项目：在诊疗项目对话框中选中该药品
+            // 选项目：在诊疗项目对话框中选中该药品，添加（用法带默认的注射费）
             string main = b.Driver.CurrentWindowHandle;
-            b.Find("btnPick").Click();
-            b.LastWindow();
-            Row(b, "GridViewDrug", code).FindElement(By.LinkText("选择")).Click();
-            b.Driver.SwitchTo().Window(main);
-            b.Until(() => b.Find("txt_OrderDetails").GetAttribute("value") == "头孢" + code);
-            Assert.Equal("口服", b.Js("var a = document.getElementById('drop_Administration'); return a.options[a.selectedIndex].text;"));
-            Assert.Equal("0301", b.Find("drop_PerformDept").GetAttribute("value"));
-            b.Find("txt_Amount").Clear();
-            b.Find("txt_Amount").SendKeys("2");
-            b.Find("btnAdd").Click();
+            void Add(string amount)
+            {
+                b.Find("btnPick").Click();
+                b.LastWindow();
+                Row(b, "GridViewDrug", code).FindElement(By.LinkText("选择")).Click();
+                b.Driver.SwitchTo().Window(main);
+                b.Until(() => b.Find("txt_OrderDetails").GetAttribute("value") == "头孢" + code);
+                Assert.Equal(route, b.Js("var a = document.getElementById('drop_Administration'); return a.options[a.selectedIndex].text;"));
+                Assert.Equal("0301", b.Find("drop_PerformDept").GetAttribute("value"));
+                b.Find("txt_Amount").Clear();
+                b.Find("txt_Amount").SendKeys(amount);
+                b.Find("btnAdd").Click();
+            }
+            Add("1");
+            Add("2");
             Assert.Contains("25", b.Find("tbFee").Text);
+            // 删去第一条再添加：处方内费用子号不重
+            b.Driver.FindElement(By.XPath("//table[@id='tbOrder']/tbody/tr[1]//a")).Click();
+            Add("1");
+            var subs = b.Find("h_TempPriceList").GetAttribute("value").Split('|', StringSplitOptions.RemoveEmptyEntries).Select(r => r.Split(',')[6]).ToList();
+            Assert.Equal(4, subs.Distinct().Count());
             b.Find("btnSave").Click();
             // 保存后重新打开，医嘱列表中有新医嘱
             b.Until(() => Listed(b).Contains("头孢" + code));
-            Assert.Equal("2|口服|0301|25.00", One($"select convert(varchar(10),cast(o.Amount as int))+'|'+o.Administration+'|'+o.PerformDept+'|'+convert(varchar(20),f.Fee) from oDoct_Order o inner join oDoct_Fee_Detail f on f.VisitNo=o.VisitNo and f.OrderNo=o.OrderNo where o.VisitNo='{vn}'"));
+            string Saved() => string.Join(";", Site.Sql($"select convert(varchar(10),cast(o.Amount as int))+'|'+o.Administration+'|'+convert(varchar(20),f.Fee) from oDoct_Order o inner join oDoct_Fee_Detail f on f.VisitNo=o.VisitNo and f.OrderNo=o.OrderNo where o.VisitNo='{vn}' order by o.OrderNo,f.OrderItemNo")
+                .Rows.Cast<System.Data.DataRow>().Select(r => r[0]));
+            string saved = $"2|{route}|25.00;2|{route}|3.00;1|{route}|12.50;1|{route}|3.00";
+            Assert.Equal(saved, Saved());
+            Assert.Equal("0301", One($"select max(PerformDept) from oDoct_Order where VisitNo='{vn}'"));
+            // 改：整张处方载入，用法的注射费仍在，保存后不丢
+            b.Driver.SwitchTo().Frame("frmDetail");
+            b.Driver.FindElement(By.Name("btn_Up")).Click();
+            b.Driver.SwitchTo().DefaultContent();
+            b.Until(() => b.Find("tbFee").Text.Contains("注射费" + code));
+            b.Find("btnSave").Click();
+            Assert.Contains("用药期内", b.Alert());   // 同一药品两条医嘱，各问一次
+            Assert.Contains("用药期内", b.Alert());
+            b.Until(() => Listed(b).Contains("头孢" + code));
+            Assert.Equal(saved, Saved());
         }
 
         [Fact]
@@ -80,6 +107,7 @@ namespace oDoct.Tests
             Order(vn, pid, 2, "1", name: "葡萄糖");
             using var b = new Browser();
             b.Open("/oDoct/oDoct_Order_Detail.aspx?VisitNo=" + vn);
+            Assert.Equal(16L, b.Js("return document.querySelector('#grv img[name=btn_Del]').naturalWidth"));   // 行按钮看得见
             Row(b, "grv", "葡萄糖").FindElement(By.Name("btn_Del")).Click();
             Assert.Contains("删除", b.Alert());
             b.Until(() => !b.Find("grv").Text.Contains("葡萄糖"));
@@ -138,6 +166,7 @@ namespace oDoct.Tests
             b.Find("btnSave").Click();
             Assert.Contains("成功", b.Alert());
             Assert.Equal("1.0000|5.00", One($"select convert(varchar(20),Amount)+'|'+convert(varchar(20),Cost) from Drug_ReRecipe_Detail where VisitNo='{vn}'"));
+            Assert.Equal("bid", One($"select Frequecy from oDoct_Order where VisitNo='{vn}'"));   // 只改数量：频次不变
         }
 
         [Fact]
@@ -149,10 +178,21 @@ namespace oDoct.Tests
                 $"insert into Doct_Drug_Templet_Detail (HospitalID,TempletNo,ItemNo,ItemSubNo,OrderClass,OrderCode,OrderText,Specification,Unit,Dosage,DosageUnit,Administration,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit) " +
                 $"values ('1',{no},1,1,'A','M{no}',N'模板药{no}','0.25g',N'盒',0.5,'g',N'口服','tid',3,1,N'日');" +
                 $"insert into Price_List (HospitalID,Class,Code,Name,Specification,Unit,Price) values ('1','A','M{no}',N'模板药{no}','0.25g',N'盒',7.5);" +
-                $"insert into oDoct_Diag (HospitalID,VisitNo,DiagNo,DiagCode,DiagDesc) values ('1','{vn}',1,'J06',N'上呼吸道感染')");
+                $"insert into oDoct_Diag (HospitalID,VisitNo,DiagNo,DiagCode,DiagDesc) values ('1','{vn}',1,'J06',N'上呼吸道感染');" +
+                "insert into Doct_Drug_Templet_Daily (HospitalID,ItemNo,OrderClass,OrderCode,OrderText,Specification,Unit,Dosage,DosageUnit,Administration,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,Doctor,OutInFlag) " +
+                $"values ('1',{no},'A','M{no}',N'模板药{no}','0.25g',N'盒',2,'g',N'静脉滴注','bid',2,1,N'日','1001',1)");
             using var b = new Browser();
             b.Open("/oDoct/oDoct_Order_Add.aspx?VisitNo=" + vn);
             string main = b.Driver.CurrentWindowHandle;
+            // 常用药：药品连同剂量、用法、频次带入录入行
+            b.Find("btnDailyTemplete").Click();
+            b.LastWindow();
+            b.Js($"h_TempNo.value = '{no}'");
+            b.Reload(b.Find("lb_Search").Click);
+            new Actions(b.Driver).DoubleClick(b.Driver.FindElement(By.XPath($"//tr[@itemno='{no}']/td[1]"))).Perform();
+            b.Driver.SwitchTo().Window(main);
+            b.Until(() => b.Find("txt_OrderDetails").GetAttribute("value") == "模板药" + no);
+            Assert.Equal("2|g|静脉滴注|bid", b.Js("function t(id) { var s = document.getElementById(id); return s.options[s.selectedIndex].text; } return [txt_Dosage.value, t('drop_Dosage_Unit'), t('drop_Administration'), t('drop_Order_Frequency')].join('|');"));
             b.Find("btnDrugTemplate").Click();
             b.LastWindow();
             b.Js($"h_TempNo.value = '{no}'");   // 同选中模板名的输入提示

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using OpenQA.Selenium;
 using Xunit;
 
 namespace oDoct.Tests
@@ -165,6 +166,25 @@ namespace oDoct.Tests
             var page = await Stat(site, s, "LinkButton2", true);
             Assert.Equal(HttpStatusCode.InternalServerError, page.Status);
             Assert.Contains("未设置报表模板路径", page.Html);
+        }
+
+        [Fact]
+        public void AFigureOfTheGridOpensItsDrillDownForThatDoctor()
+        {
+            var s = Make();
+            using var b = new Browser();
+            b.Open("/oDoct/oDoct_Statistic_Index.aspx");
+            b.Find("txtGHStartTime").Clear();
+            b.Find("txtGHStartTime").SendKeys(s.Year + "-03-01");
+            b.Find("txtGHStopTime").Clear();
+            b.Find("txtGHStopTime").SendKeys(s.Year + "-03-31");
+            b.Find("ckb_isused").Click();
+            b.Reload(() => b.Find("LinkButton1").Click());
+            // 医生 D 一行的接诊人数：接诊病人清单只列状态 9 的 V1
+            b.Driver.FindElement(By.XPath($"//table[@id='sgv1']//tr[td='{s.DName}']/td[2]")).Click();
+            b.LastWindow();
+            Assert.Contains("/oDoct/oDoct_jz_rs.aspx", b.Driver.Url);
+            Assert.Equal(new[] { s.Id + "1", "P" + s.Id + "1", "B" + s.Id }, Assert.Single(Grid(b.Driver.PageSource).Skip(1)).Take(3));
         }
 
         [Theory]

@@ -90,6 +90,7 @@ namespace oDoct.Tests
         public void ClinicTemplateAdminAddsPickedItemsAndSavesANewTemplate()
         {
             int no = Key();
+            Site.Sql($"insert into Doct_Clinic_Templet (HospitalID,TempletNo,TempletName,ItemClass,DeptCode,Doctor) values ('1',{no},N'脚本诊{no}李','C','','1002'),('1',{Key()},N'全院诊{no}','C','','')");  // 别的医生的个人模板，全院模板
             using var b = new Browser();
             b.Open("/oDoct/oDoct_Clinic_Templet_Admin.aspx?entr=0");
             b.Find("txtTempletName").SendKeys("脚本诊" + no);
@@ -104,10 +105,26 @@ namespace oDoct.Tests
             b.Find("btnAdd").Click();
             X(b, "//select[@id='DrpHZ']/option[@value='tid']").Click();
             Assert.Equal("3", b.Find("HidFreqCounter").GetAttribute("value"));
-            b.Find("btnSave").Click();
-            Assert.Equal("添加操作成功！", b.Alert().Trim());
+            b.Reload(() => { b.Find("btnSave").Click(); Assert.Equal("添加操作成功！", b.Alert().Trim()); });
             var row = Site.Sql($"select t.Doctor,t.OutInFlag,d.ItemNo,d.ItemClass,d.ItemCode,d.Unit from Doct_Clinic_Templet t inner join Doct_Clinic_Templet_Detail d on d.TempletNo=t.TempletNo and d.HospitalID=t.HospitalID where t.TempletName=N'脚本诊{no}'").Rows.Cast<System.Data.DataRow>().Single();
             Assert.Equal($"1001|1|1|C|C{no}|次", string.Join("|", row.ItemArray));
+
+            // 列出本人的与全院的，不列别的医生的个人模板；按名称查询，点“修改”读入，改名保存
+            string list = b.Find("GriDViewClinicTemplet").Text;
+            Assert.True(list.Contains($"脚本诊{no}") && list.Contains($"全院诊{no}") && !list.Contains($"脚本诊{no}李"), list);
+            b.Find("txtTempletName").SendKeys("脚本诊" + no);
+            b.Reload(b.Find("btnQuery").Click);
+            Assert.DoesNotContain($"全院诊{no}", b.Find("GriDViewClinicTemplet").Text);
+            X(b, $"//table[@id='GriDViewClinicTemplet']//tr[td[text()='脚本诊{no}']]/td[text()='修改']").Click();
+            b.Until(() => b.Find("tabTemplet").Text.Contains("C" + no));
+            b.Find("txtTempletName").SendKeys("改");
+            b.Reload(() => { b.Find("btnSave").Click(); Assert.Equal("更新操作成功！", b.Alert().Trim()); });
+            // 重新列出的改后模板：删除后再列出，不再有它
+            X(b, $"//table[@id='GriDViewClinicTemplet']//tr[td[text()='脚本诊{no}改']]//input[contains(@name,'ImgBDel')]").Click();
+            Assert.Equal("确定删除此模板？", b.Alert());
+            Assert.Equal("删除操作成功！", b.Alert().Trim());
+            b.Until(() => !b.Driver.PageSource.Contains($">脚本诊{no}改<"));
+            Assert.Equal(0, Convert.ToInt32(One($"select count(*) from Doct_Clinic_Templet where TempletName like N'脚本诊{no}%' and Doctor='1001'")));
         }
         [Fact]
         public void DailyTemplateAdminSavesChangesAndDeletesAndListsAgain()
@@ -121,9 +138,11 @@ namespace oDoct.Tests
             foreach (var (id, v) in new[] { ("txtDosage", "1"), ("txtDuration", "3"), ("txtItemSet", "1"), ("txtListNo", "1") }) b.Find(id).SendKeys(v);
             X(b, "//select[@id='DrpHZ']/option[@value='tid']").Click();
             b.Find("CheckMZ").Click();
+            b.Find("radAll").Click();
             b.Find("btnSave").Click();
             Assert.Equal("数据：添加操作成功！", b.Alert().Trim());
-            Assert.Equal(3, Convert.ToInt32(One($"select FreqCounter from Doct_Drug_Templet_Daily where OrderText=N'{name}' and Doctor='1001'")));
+            // 全院模板：科室、医生存为 NULL（用药模板选择页的“全院”按此查）
+            Assert.Equal(3, Convert.ToInt32(One($"select FreqCounter from Doct_Drug_Templet_Daily where OrderText=N'{name}' and Doctor is null and DeptCode is null")));
 
             // 保存后页面重新列出：按药品查出这一条（列表按序号分页）
             void Query()
@@ -179,7 +198,7 @@ namespace oDoct.Tests
             OpenPicker(b, "SetDailyTempletFee", "/oDoct/oDoct_Drug_DailyTemplete.aspx?FeeType=" + Uri.EscapeDataString("自费"), () => { b.Js($"h_TempNo.value = '{no}'"); b.Find("lb_Search").Click(); });
             string got = Choose(b, $"//tr[@itemno='{no}']/td[1]");
             Assert.Contains($",A,Y{no},常用药{no},10mg,片,4,", got);
-            Assert.EndsWith("~" + no, got);
+            Assert.Contains("~" + no + "~", got);   // 其后是该行的剂量、用法、频次
         }
 
         [Fact]

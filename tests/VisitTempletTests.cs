@@ -227,6 +227,10 @@ namespace oDoct.Tests
             b.Open(Admin);
             b.Find("txtTempletMx").SendKeys(name);
             b.Reload(b.Find("btnQuery").Click);
+            // 未选范围就保存：只提示原因（不带 $ 后的细节），页面不重载，已输入的留着
+            b.Find("btnSave").Click();
+            Assert.Equal("请选择模板的使用范围（个人、科室或全院）！", b.Alert());
+            Assert.Equal(name, b.Find("txtTempletMx").GetAttribute("value"));
             // 点击模板行：列出其组套
             b.Driver.FindElement(OpenQA.Selenium.By.XPath($"//table[@id='GriDViewVisitTemplet']//td[text()='{no}']")).Click();
             b.Until(() => b.Find("tbDetail").Text.Contains("组套3"));
@@ -236,11 +240,15 @@ namespace oDoct.Tests
             b.Driver.FindElement(OpenQA.Selenium.By.XPath($"//table[@id='GriDViewVisitTemplet']//tr[td[text()='{no}']]//input[contains(@name,'ImgBEdit')]")).Click();
             b.Until(() => b.Find("hid_AddOrUpdate").GetAttribute("value") == "Update");
             b.Driver.FindElement(OpenQA.Selenium.By.CssSelector("#tbDetail tbody tr img[onclick='DeleteTable()']")).Click();
+            // 改一行：组套类别、组套号、名称回到录入处，再添加到末尾
+            b.Driver.FindElement(OpenQA.Selenium.By.CssSelector("#tbDetail tbody tr img[onclick='Edit()']")).Click();
+            Assert.Equal("1|D2", b.Find("DrpZCClass").GetAttribute("value") + "|" + b.Find("txtZCTempletNo").GetAttribute("value"));
+            b.Find("btnAdd").Click();
             b.Find("txtClinic").Clear();
             b.Find("txtClinic").SendKeys("J01");
             b.Find("btnSave").Click();
             Assert.Equal("更新操作成功！", b.Alert().Trim());
-            Assert.Equal("1:D2|2:D3", string.Join("|", Site.Sql($"select TSNo,TSTempletNo from oDoct_Visit_Templet_Detail where TempletNo='{no}' order by TSNo").Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1])));
+            Assert.Equal("1:D3:1|2:D2:1", string.Join("|", Site.Sql($"select TSNo,TSTempletNo,STSClass from oDoct_Visit_Templet_Detail where TempletNo='{no}' order by TSNo").Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1] + ":" + r[2])));
             Assert.Equal("J01", Site.Sql($"select DiagCode from oDoct_Visit_Templet where TempletNo='{no}'").Rows[0][0]);
         }
     }

@@ -12,12 +12,12 @@ namespace AjaxPro
         internal const string HandlerFolder = "ajaxpro/";
         internal const string CoreFile = "core.ashx";
 
-        /// <summary>为当前页面注册类型的 Ajax 代理脚本（每页每类型一次）</summary>
+        /// <summary>为正在执行的页面注册类型的 Ajax 代理脚本（每页每类型一次；Server.Transfer 时为转入的页面）</summary>
         public static void RegisterTypeForAjax(Type type)
         {
             if (type == null) throw new ArgumentNullException("type");
             HttpContext ctx = HttpContext.Current;
-            Page page = ctx == null ? null : ctx.Handler as Page;
+            Page page = ctx == null ? null : ctx.CurrentHandler as Page;
             if (page == null) return;
             RegisterTypeForAjax(type, page);
         }

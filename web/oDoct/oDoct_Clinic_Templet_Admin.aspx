@@ -106,7 +106,7 @@
         排序号：<asp:TextBox ID="txtListNo" runat="server" />
         拼音码：<asp:TextBox ID="txtPhonecticCode" runat="server" />
         五笔码：<asp:TextBox ID="txtWangCode" runat="server" />
-        <asp:Button ID="btnQuery" runat="server" Text="查询" />
+        <asp:Button ID="btnQuery" runat="server" Text="查询" OnClick="btnQuery_Click" />
         <asp:Button ID="btnReset" runat="server" Text="重置" OnClick="btnReset_Click" />
         <asp:Button ID="btnSave" runat="server" Text="保存" OnClientClick="return post($v('hid_AddOrUpdate').value)" />
         <br />
@@ -129,12 +129,13 @@
                 <asp:BoundField DataField="ClassName" HeaderText="类别" />
                 <asp:BoundField DataField="DiagName" HeaderText="诊断" />
                 <asp:BoundField DataField="DeptCode" HeaderText="科室" />
-                <asp:BoundField DataField="Doctor" HeaderText="医生" />
                 <asp:TemplateField>
                     <ItemTemplate>
                         <asp:ImageButton ID="ImgBDel" runat="server" AlternateText="删除" CommandArgument='<%# Eval("TempletNo") %>' OnCommand="ImgBDel_Command" />
                     </ItemTemplate>
                 </asp:TemplateField>
+                <asp:TemplateField><ItemTemplate>修改</ItemTemplate></asp:TemplateField>
+                <asp:BoundField DataField="Doctor" HeaderText="医生" />
             </Columns>
         </yyc:SmartGridView>
         </asp:Panel>

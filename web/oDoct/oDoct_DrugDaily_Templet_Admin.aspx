@@ -37,13 +37,14 @@
                 OrderText: $v('txtTempletName').value, Dosage: $v('txtDosage').value, DosageUnit: $v('DrpDosageUnit').value, Administration: $v('DrpAdministration').value,
                 Duration: $v('txtDuration').value, DurationUnit: $v('DrpDurationUnit').value, Frequecy: $v('DrpHZ').value, FreqCounter: $v('HidFreqCounter').value,
                 FreqInterVal: $v('HidFreqInterval').value, FreqIntervalUnit: $v('HidFreqIntervalUnit').value, ItemSet: $v('txtItemSet').value,
-                DiagCode: $v('hid_DiagnosisCode').value || $v('txtClinicCode').value, DeptCode: dept ? $v('hidDeptCode').value : '', Doctor: dept || all ? '' : $v('hidAccountID').value,
+                DiagCode: $v('hid_DiagnosisCode').value || $v('txtClinicCode').value, DeptCode: dept ? $v('hidDeptCode').value : null, Doctor: dept || all ? null : $v('hidAccountID').value,
                 ListNo: $v('txtListNo').value, OutInFlag: mz && jy ? 2 : mz ? 1 : jy ? 3 : '', Specification: $v('txtOrderSpec1').value, Unit: $v('txtOrderUnit1').value,
                 PhoneticCode: $v('txtPhonecticCode').value, WangCode: $v('txtWangCode').value, HospitalID: $v('hidHospitalID').value };
             var need = { ItemNo: '要修改的常用药（点击列表中的一条）', OrderCode: '药品', Dosage: '剂量', Duration: '时长', Frequecy: '频次', ItemSet: '付数', ListNo: '排序号', OutInFlag: '门诊或住院' };
             for (var k in need) if (f[k] === '') { alert('请选择或输入' + need[k] + '！'); return false; }
             var x = new XMLHttpRequest(), b = [];
-            for (var k in f) b.push(k + '=' + encodeURIComponent(f[k]));
+            // 所选范围没有的科室、医生不提交：存为 NULL（全院模板两者皆无），同用药模板选择页的查法
+            for (var k in f) if (f[k] != null) b.push(k + '=' + encodeURIComponent(f[k]));
             x.open('POST', 'oDoct_DrugDaily_Templet_Admin.ashx', false);
             x.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
             x.send(b.join('&'));

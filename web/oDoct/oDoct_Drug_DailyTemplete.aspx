@@ -8,14 +8,15 @@
     <script type="text/javascript">
         // 选中常用药：药品代码填入 txt_Code（查询按之）
         function TempSelected(s, e) { document.getElementById('txt_Code').value = e.get_value(); }
-        // 双击常用药行：其费用串（GetTemplateDetail）交回开医嘱页 SetDailyTempletFee(值, 序号)
+        // 双击常用药行：其费用串（GetTemplateDetail）交回开医嘱页 SetDailyTempletFee(值, 序号, 行的剂量、用法、频次)
         function SetDailyTemplet() {
             var tr = event.target.closest('tr[ItemNo]');
             if (!tr) return;
             var r = Web.oDOCT.oDoct_Drug_DailyTemplete.GetTemplateDetail(tr.getAttribute('ItemNo'), document.getElementById('h_FeeType').value);
             if (r.error) { alert(r.error.Message); return; }
             window.returnValue = r.value;
-            if (window.opener && window.opener.SetDailyTempletFee) window.opener.SetDailyTempletFee(r.value, tr.getAttribute('ItemNo'));
+            if (window.opener && window.opener.SetDailyTempletFee) window.opener.SetDailyTempletFee(r.value, tr.getAttribute('ItemNo'),
+                { Dosage: tr.getAttribute('Dosage'), DosageUnit: tr.getAttribute('DosageUnit'), Administration: tr.cells[6].innerText, Frequecy: tr.cells[7].innerText });
             window.close();
         }
     </script>

@@ -48,7 +48,8 @@
         <div id="divMenu">
             <a href="oDoct_Entrance.aspx?EntranceFlag=1">分诊接诊</a> <a href="oDoct_Entrance.aspx?EntranceFlag=2">挂号接诊</a>
             <a href="oDoct_Entrance.aspx?EntranceFlag=3">直接就诊</a> <a href="oDoct_Entrance.aspx?EntranceFlag=4">会诊就诊</a>
-            <a href="oDoct_Entrance.aspx?EntranceFlag=5">转诊</a> <a href="oDoct_Index_New.aspx">医生工作站</a> |
+            <a href="oDoct_Entrance.aspx?EntranceFlag=5">转诊</a> <a href="oDoct_Index_New.aspx">医生工作站</a>
+            <a href="oDoct_Fee_Affirm.aspx?ModuleFlag=1">预约患者挂收费</a> |
             <a href="oDoct_Visit_Templet_Admin.aspx">就诊模板</a> <a href="oDoct_Drug_Templet_Admin.aspx">药品模板</a>
             <a href="oDoct_Clinic_Templet_Admin.aspx">诊疗项目模板</a> <a href="oDoct_DrugDaily_Templet_Admin.aspx">常用药模板</a>
             <a href="../ClinicBase/ClinicBase_DiagMaintenance.aspx">诊断模板</a> |

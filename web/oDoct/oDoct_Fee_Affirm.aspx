@@ -50,7 +50,7 @@
         <asp:HiddenField ID="h_HaveInvoice" runat="server" />
         <asp:HiddenField ID="h_FCSURL" runat="server" />
         <asp:HiddenField ID="h_FCSUSEFlag" runat="server" />
-        <asp:HiddenField ID="h_More" runat="server" />
+        <asp:HiddenField ID="h_More" runat="server" Value="1" /><%-- 第二行查询条件总显示：总按之查询 --%>
         <asp:HiddenField ID="h_DoctorID" runat="server" />
         <asp:HiddenField ID="h_DeptID" runat="server" />
         <asp:HiddenField ID="txt_VisitNo" runat="server" />

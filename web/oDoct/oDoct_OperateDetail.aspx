@@ -23,7 +23,6 @@
             Consul: ["oDoct_ConsulApplication.aspx", "VisitNo,PatientID"],
             ConsulOperate: ["oDoct_ConsulOperate.aspx", "VisitNo"],
             HosApply: ["oDoct_hosApplication.aspx", "VisitNo,PatientID,Name,Sex,FeeType,Birthday,Nation"],
-            Referral: ["oDoct_ReferralRegistration.aspx?do=RegistReferSearch", "VisitNo"],
             FeeAffirm: ["oDoct_Fee_Affirm.aspx?ModuleFlag=0", "VisitNo,PatientID"],
             PrePayDeduct: ["oDoct_PrePay_Deduct.aspx", ""]
         };
@@ -57,7 +56,6 @@
             <a href="#" id="a_Consul" onclick="return OpenPage('Consul')">会诊申请</a>
             <a href="#" id="a_ConsulOperate" onclick="return OpenPage('ConsulOperate')">会诊回复</a>
             <a href="#" id="a_HosApply" onclick="return OpenPage('HosApply')">入院申请</a>
-            <a href="#" id="a_Referral" onclick="return OpenPage('Referral')">转诊</a>
             <a href="#" id="a_FeeAffirm" onclick="return OpenPage('FeeAffirm')">预交金扣款</a>
             <a href="#" id="a_PrePayDeduct" onclick="return OpenPage('PrePayDeduct')">扣款作废</a>
         </div>

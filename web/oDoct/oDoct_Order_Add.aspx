@@ -73,14 +73,16 @@
                 d.duration, d.duration ? '日' : '', clean(d.freq), d.freqCounter, d.freqInterval, clean(d.freqIntervalUnit), dept, $v('h_OrderDeptID').value, $v('h_OrderDoctorID').value, '1', '', clean(d.memo)]);
             prices.concat(extra || []).forEach(function (p, i) {
                 var n = i < prices.length ? +p[10] * d.amount : +p[10], cost = money(+p[9] * n), fee = +p[11] ? money(cost * +p[12] / +p[11]) : cost;
-                var sub = fees.filter(function (f) { return f[5] == recipe; }).length + 1;
+                var sub = fees.filter(function (f) { return f[5] == recipe; }).reduce(function (m, f) { return Math.max(m, +f[6]); }, 0) + 1;
                 fees.push([vn, pid, d.no, d.sub, i + 1, recipe, sub, p[4], p[5], clean(p[6]), clean(p[7]), clean(p[8]), p[9], n, cost, fee, isDrug(d.cls) && i < prices.length ? dept : p[13], '']);
             });
             keep('h_TempOrderList', orders);
             keep('h_TempPriceList', fees);
         }
 
-        // 添加：所选项目按费别计价（GetPriceDetail），用法有默认费用时一并计入（GetDefaultPrice）
+        // 用法（drop_Administration 的项）的默认费用（GetDefaultPrice）：用法带 IDClass 时才有
+        function UsageFees(adm) { return adm && adm.getAttribute('IDClass') ? rows(call('GetDefaultPrice', feeType(), '1', adm.getAttribute('IDClass'), hid())) : []; }
+        // 添加：所选项目按费别计价（GetPriceDetail），用法有默认费用时一并计入
         function AddOrder() {
             if (!item) { alert('请先选择医嘱项目！'); return; }
             var amount = parseFloat($v('txt_Amount').value);
@@ -88,8 +90,7 @@
             var spec = $v('txtOrderSpec1').value, unit = $v('txtOrderUnit1').value;
             var prices = rows(call('GetPriceDetail', feeType(), item.cls, item.code, spec, unit, hid()));
             if (!prices.length) { alert('该项目没有价表，不能开立！'); return; }
-            var a = $v('drop_Administration'), adm = a.options[a.selectedIndex], fq = $v('drop_Order_Frequency'), f = fq.options[fq.selectedIndex], du = $v('drop_Dosage_Unit'), extra = [];
-            if (adm && adm.getAttribute('IDClass')) extra = rows(call('GetDefaultPrice', feeType(), '1', adm.getAttribute('IDClass'), hid()));
+            var a = $v('drop_Administration'), adm = a.options[a.selectedIndex], fq = $v('drop_Order_Frequency'), f = fq.options[fq.selectedIndex], du = $v('drop_Dosage_Unit'), extra = UsageFees(adm);
             var no = $v('txt_OrderNo').value;
             addLine({ no: no, sub: 1, cls: item.cls, code: item.code, text: $v('txt_OrderDetails').value, spec: spec || prices[0][7], unit: unit || prices[0][8], amount: amount,
                 dosage: $v('txt_Dosage').value, dosageUnit: $v('txt_Dosage').value && du.selectedIndex >= 0 ? du.value : '', admin: adm ? adm.text : '', duration: $v('txt_Duration').value,
@@ -140,16 +141,19 @@
             SetClinicItem({ ItemClass: p[2], ItemCode: p[3], ItemName: name || p[6] });
             return true;
         }
-        // oDoct_Drug_DailyTemplete 只交回常用药的费用行，本页没有取其剂量、用法的方法：这些由医生在录入行补
+        // 剂量、剂量单位、用法、频次带入录入行
+        function DailyDose(dosage, unit, admin, freq) {
+            $v('txt_Dosage').value = +dosage || '';
+            choose('drop_Dosage_Unit', unit); choose('drop_Administration', admin); choose('drop_Order_Frequency', freq);
+        }
+        // oDoct_Drug_DailyTemplete 交回常用药的费用行与其行（剂量,剂量单位,用法,频次）
         function OpenDailyTemplete() { window.open('oDoct_Drug_DailyTemplete.aspx?FeeType=' + encodeURIComponent(feeType()), 'DailyTemplete', 'width=800,height=500'); }
-        function SetDailyTempletFee(value, ItemNo) { DailyItem(rows(value)[0]); }
+        function SetDailyTempletFee(value, ItemNo, d) { if (DailyItem(rows(value)[0]) && d) DailyDose(d.Dosage, d.DosageUnit, d.Administration, d.Frequecy); }
         // oDoct_OrderDrugTempsSel 交回“序号,类别,编码,医嘱,剂量,剂量单位,用法,频次,…”：规格、单位按价表取（GetPriceDetail），剂量、用法、频次带入录入行
         function OpenDailyDrug() { window.open('oDoct_OrderDrugTempsSel.aspx?Flag=1', 'DailyDrug', 'width=800,height=500'); }
         function SetDailyDrug(v) {
             var t = v.split(',');
-            if (!DailyItem(rows(call('GetPriceDetail', feeType(), t[1], t[2], '', '', hid()))[0], t[3])) return;
-            $v('txt_Dosage').value = +t[4] || '';
-            choose('drop_Dosage_Unit', t[5]); choose('drop_Administration', t[6]); choose('drop_Order_Frequency', t[7]);
+            if (DailyItem(rows(call('GetPriceDetail', feeType(), t[1], t[2], '', '', hid()))[0], t[3])) DailyDose(t[4], t[5], t[6], t[7]);
         }
         // 存为模板（oDoct_Templete_Add）：按所选类别存药品模板（EntrFlag 1）或诊疗模板（2）；模板页向本页要医嘱列表中本次就诊已存的医嘱（不含作废、退费的）
         function OpenTempleteAdd() { window.open('oDoct_Templete_Add.aspx?EntrFlag=' + (isDrug($v('drop_ClinicClass').value) ? '1' : '2'), 'TempleteAdd', 'width=600,height=300'); }
@@ -166,18 +170,20 @@
             }) };
         }
 
-        // 修改医嘱列表（oDoct_Order_Detail）中新开的医嘱：各行重新计价（oDoct_OrderTempPricesHandler.ashx），保存时替换原医嘱（多行为整张处方）
+        // 修改医嘱列表（oDoct_Order_Detail）中新开的医嘱：各行重新计价（oDoct_OrderTempPricesHandler.ashx），用法的默认费用同“添加”，保存时替换原医嘱（多行为整张处方）
         function LoadOrder(trs) {
             $v('h_TempOrderList').value = $v('h_TempPriceList').value = '';
             var a = function (tr, n) { return tr.getAttribute(n); };
             var fees = rows(post('oDoct_OrderTempPricesHandler.ashx', { Flag: '1', FeeType: feeType(),
                 param: trs.map(function (tr) { return [a(tr, 'OrderNo'), a(tr, 'OrderSubNo'), a(tr, 'ClinicClass'), a(tr, 'OrderCode')].join(','); }).join('|') }));
+            var adms = Array.prototype.slice.call($v('drop_Administration').options);
             trs.forEach(function (tr) {
                 var c = tr.cells;
                 addLine({ no: a(tr, 'OrderNo'), sub: a(tr, 'OrderSubNo'), recipe: a(tr, 'RecipeNo'), cls: a(tr, 'ClinicClass'), code: a(tr, 'OrderCode'), text: c[6].innerText, spec: a(tr, 'OrderSpec'),
                     unit: a(tr, 'OrderUnit'), amount: +a(tr, 'Amount') || 1, dosage: a(tr, 'Dosage'), dosageUnit: c[9].innerText, admin: c[10].innerText, duration: a(tr, 'Duration'), freq: c[11].innerText,
                     freqCounter: a(tr, 'FreqCounter'), freqInterval: a(tr, 'FreqInterval'), freqIntervalUnit: a(tr, 'FreqIntervalUnit') },
-                    fees.filter(function (p) { return p[0] == a(tr, 'OrderNo') && p[1] == a(tr, 'OrderSubNo'); }), []);
+                    fees.filter(function (p) { return p[0] == a(tr, 'OrderNo') && p[1] == a(tr, 'OrderSubNo'); }),
+                    c[10].innerText ? UsageFees(adms.filter(function (o) { return o.text == c[10].innerText; })[0]) : []);
             });
             var t = trs[0];
             editing = { OrderNo: a(t, 'OrderNo'), OrderSubNo: a(t, 'OrderSubNo'), RecipeNo: a(t, 'RecipeNo'), recipe: trs.length > 1 };

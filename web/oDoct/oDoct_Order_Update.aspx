@@ -39,6 +39,10 @@
             if (window.opener && window.opener.Refresh) window.opener.Refresh();
             window.close();
         }
+        // 各药品行的新频次先选中医嘱原来的频次
+        window.onload = function () {
+            document.querySelectorAll('#grv_Order tr[OrderNo] select').forEach(function (s) { s.value = s.closest('tr').getAttribute('Frequecy'); });
+        };
     </script>
 </head>
 <body>

@@ -6,6 +6,11 @@
     <title>转诊记录</title>
     <script type="text/javascript">
         function $v(id) { return document.getElementById(id); }
+        // 修改：能删除的行（病人未就诊）带“修改”，在转诊查询的窗口打开转诊登记修改，保存后回到转诊查询重新列出
+        function Change(a) { parent.location.href = 'oDoct_ReferralRegistration.aspx?do=RegistReferSearch&VisitNo=' + encodeURIComponent(a.closest('tr').cells[2].innerText.trim()); return false; }
+        window.addEventListener('load', function () {
+            document.querySelectorAll('#sgv1 input[name$=btnDel]').forEach(function (b) { b.insertAdjacentHTML('afterend', '<a href="#" onclick="return Change(this)">修改</a>'); });
+        });
         // 刷新：以 Get_DataTable 重列已接收的转诊（科室、医生为编码）；服务器列出过的行保留其删除按钮
         function Refresh() {
             var r = Web.oDOCT.oDoct_ReferRegist_List.Get_DataTable();

@@ -17,10 +17,12 @@
         }
         // 修改转诊（hid_VisitNo 有值）：载入其转诊记录与挂号记录
         window.addEventListener('load', function () {
-            var v = $v('hid_VisitNo').value, o = Web.oDOCT.oDoct_ReferralRegistration, s;
+            var v = $v('hid_VisitNo').value, o, r, s;
             if (!v) return;
-            if ((s = ajax(o.Get_oDoct_Transfer(v))) != null)
-                fill(['txt_TransferHospital', 'txt_TransferDoctor', 'txt_TransferDate', 'txt_TransferAim', 'txt_DiagDesc', 'txt_DiagCode', 'txt_ReceiveHospital', '', 'txt_ReceiveDate', 'txt_ReceiveDoctor'], s);
+            o = Web.oDOCT.oDoct_ReferralRegistration;
+            // 没有转诊记录时（答出错）不填
+            if (!(r = o.Get_oDoct_Transfer(v)).error)
+                fill(['txt_TransferHospital', 'txt_TransferDoctor', 'txt_TransferDate', 'txt_TransferAim', 'txt_DiagDesc', 'txt_DiagCode', 'txt_ReceiveHospital', '', 'txt_ReceiveDate', 'txt_ReceiveDoctor'], r.value);
             if ((s = ajax(o.Get_regist_visit(v))) != null)
                 fill(['txt_PatientRegistID', 'txt_PatientID', 'drop_FeeType', 'txt_Name', 'drop_Sex', 'txt_Age', 'txt_Birthday', 'drop_Nation', 'txt_Address'], s);
         });

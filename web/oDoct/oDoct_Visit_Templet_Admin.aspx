@@ -23,8 +23,8 @@
             x.open('POST', 'oDoct_Templet_Admin.ashx', false);
             x.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
             x.send(b.join('&'));
-            alert(x.responseText);
-            location.href = location.pathname;
+            alert(x.responseText.split('$')[0]);
+            if (x.responseText.indexOf('成功') >= 0) location.href = location.pathname;
             return false;
         }
         function Insert_Visit_Templet() { return post($v('hid_AddOrUpdate').value); }
@@ -39,7 +39,7 @@
             return false;
         }
         function DeleteTable() { var tr = event.target.closest('tr'); tr.parentNode.removeChild(tr); }
-        function Edit() { var c = event.target.closest('tr').cells; $v('txtZCTempletNo').value = c[2].innerText; $v('txtZCTempletMx').value = c[3].innerText; DeleteTable(); }
+        function Edit() { var tr = event.target.closest('tr'), c = tr.cells; $v('DrpZCClass').value = tr.getAttribute('submitData'); $v('txtZCTempletNo').value = c[2].innerText; $v('txtZCTempletMx').value = c[3].innerText; DeleteTable(); }
         // 点击模板行：在 tbDetail 中列出该模板的组套（GetData_Detail）
         function TR_ondblclick(f) {
             var r = Web.oDOCT.oDoct_Visit_Templet_Admin.GetData_Detail(event.target.closest('tr').cells[0].innerText, $v('hidHospitalID').value);

@@ -12,7 +12,7 @@ namespace BLL.oDoct
     public class oDoct_Statistic
     {
         /// <summary>
-        /// 各医生的工作量（14 列：医生；接诊 人数、医嘱数、费用、应收费用、会诊申请人数；会诊 人数、医嘱数、费用、应收费用；合计 人数、医嘱数、费用、应收费用）
+        /// 各医生的工作量（14 列：医生；接诊 人数、医嘱数、费用、应收费用、会诊申请人数；会诊 人数、医嘱数、费用、应收费用；合计 人数、医嘱数、费用、应收费用），末列 WorkerID 为医生编号（页面不显示，供明细页查询）
         /// </summary>
         /// <param name="start">开始日期（含）</param>
         /// <param name="stop">结束日期（含当天）</param>
@@ -31,7 +31,7 @@ namespace BLL.oDoct
                 + "isnull(a.rs,0) as 接诊人数,isnull(b.yz,0) as 接诊医嘱数,isnull(c.fy,0) as 接诊费用,isnull(c.ysfy,0) as 接诊应收费用,isnull(d.rs,0) as 会诊申请人数,"
                 + "isnull(e.rs,0) as 会诊人数,isnull(f.yz,0) as 会诊医嘱数,isnull(g.fy,0) as 会诊费用,isnull(g.ysfy,0) as 会诊应收费用,"
                 + "isnull(a.rs,0)+isnull(e.rs,0) as 合计人数,isnull(b.yz,0)+isnull(f.yz,0) as 合计医嘱数,"
-                + "isnull(c.fy,0)+isnull(g.fy,0) as 合计费用,isnull(c.ysfy,0)+isnull(g.ysfy,0) as 合计应收费用"
+                + "isnull(c.fy,0)+isnull(g.fy,0) as 合计费用,isnull(c.ysfy,0)+isnull(g.ysfy,0) as 合计应收费用,w.WorkerID"
                 + " from G_B_Worker w"
                 + " left join (select v.Doctor,count(*) as rs from Regist_Visit v where " + visit + " group by v.Doctor) a on a.Doctor=w.WorkerID"
                 + " left join (select o.Doctor,count(*) as yz" + visitOrder + " group by o.Doctor) b on b.Doctor=w.WorkerID"

@@ -92,6 +92,7 @@ namespace Web.oDOCT
                     hid_AdminFlag.Value = strFlag;
                 }
 
+                QueryGridViewDB();//列出模板
             }
 
             hidTempletNo.Value = oDoct_Templet_Admin.GetTempletNoFromClinicTemplet(sesHID);
@@ -113,6 +114,33 @@ namespace Web.oDOCT
         }
         protected void btnAdd_Click(object sender, EventArgs e)
         {
+        }
+        protected void btnQuery_Click(object sender, EventArgs e)
+        {
+            QueryGridViewDB();
+        }
+        /// <summary>
+        /// 查询模板绑定到列表：本院本人的、本科室的与全院通用的（管理员不限），按所输模板名称、类别、诊断与个人/科室
+        /// </summary>
+        protected void QueryGridViewDB()
+        {
+            Aquery.Add("HospitalID='" + sesHID + "'");
+            if (hid_AdminFlag.Value.Trim() == "")
+            {
+                Aquery.Add(" ( doctor='" + AccountID + "' OR (doctor='' And DeptCode='') Or( DeptCode='" + DeptID + "' ) )");
+                if (CheckAct.Value == "Person")//个人
+                    Aquery.Add("DeptCode = '' And Doctor = '" + AccountID + "'");
+                if (CheckAct.Value == "Dept")//科室
+                    Aquery.Add("DeptCode = '" + DeptID + "' And Doctor = ''");
+            }
+            if (txtTempletName.Text.Trim() != "")//模板名称
+                Aquery.Add("TempletName LIKE '%" + SqlEscape(txtTempletName.Text.Trim()) + "%'");
+            if (DrpClass.SelectedValue != "")//类别
+                Aquery.Add("ItemClass = '" + SqlEscape(DrpClass.SelectedValue) + "'");
+            if (txtClinic.Text.Trim() != "")//诊断：选中的诊断编码，否则所输
+                Aquery.Add("DiagCode = '" + SqlEscape(hid_DiagnosisCode.Value != "" ? hid_DiagnosisCode.Value : txtClinic.Text.Trim()) + "'");
+            GriDViewClinicTemplet.DataSource = oDoct_Templet_Admin.Get_Clinic_MasterData(Aquery).Tables[0].DefaultView;
+            GriDViewClinicTemplet.DataBind();
         }
 
         /// <summary>

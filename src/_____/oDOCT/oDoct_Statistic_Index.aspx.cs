@@ -255,7 +255,23 @@ namespace Web.oDOCT
 
         protected void sgv1_RowDataBound(object sender, GridViewRowEventArgs e)
         {
-
+            if (e.Row.RowType == DataControlRowType.DataRow)
+            {
+                //末列医生编号不显示（表头为14列），只用于打开明细
+                e.Row.Cells[14].Visible = false;
+                //各项数字打开该医生的明细页：统计的日期范围、就诊状态（同 getdata）
+                string query = ".aspx?start_date=" + HttpUtility.UrlEncode(txtGHStartTime.Text) + "&stop_date=" + HttpUtility.UrlEncode(txtGHStopTime.Text)
+                    + "&isused=" + (ckb_isused.Checked ? "9" : "6") + "&Doctor=" + HttpUtility.UrlEncode(((DataRowView)e.Row.DataItem)["WorkerID"].ToString());
+                string[] pages = { "", "oDoct_jz_rs", "oDoct_jz_yz", "oDoct_jz_fy", "", "oDoct_jz_fzsq", "oDoct_fz_rs", "oDoct_fz_yz", "oDoct_fz_fy" };
+                for (int i = 1; i < pages.Length; i++)
+                {
+                    if (pages[i] != "")
+                    {
+                        e.Row.Cells[i].Attributes.Add("onclick", "window.open('" + pages[i] + query + "')");
+                        e.Row.Cells[i].Style.Value = "cursor:pointer";
+                    }
+                }
+            }
         }
     }
 }
