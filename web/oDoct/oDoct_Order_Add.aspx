@@ -148,7 +148,7 @@
         }
         // oDoct_Drug_DailyTemplete 交回常用药的费用行与其行（剂量,剂量单位,用法,频次）
         function OpenDailyTemplete() { window.open('oDoct_Drug_DailyTemplete.aspx?FeeType=' + encodeURIComponent(feeType()), 'DailyTemplete', 'width=800,height=500'); }
-        function SetDailyTempletFee(value, ItemNo, d) { if (DailyItem(rows(value)[0]) && d) DailyDose(d.Dosage, d.DosageUnit, d.Administration, d.Frequecy); }
+        function SetDailyTempletFee(value, ItemNo, d) { if (DailyItem(rows(value)[0])) DailyDose(d.Dosage, d.DosageUnit, d.Administration, d.Frequecy); }
         // oDoct_OrderDrugTempsSel 交回“序号,类别,编码,医嘱,剂量,剂量单位,用法,频次,…”：规格、单位按价表取（GetPriceDetail），剂量、用法、频次带入录入行
         function OpenDailyDrug() { window.open('oDoct_OrderDrugTempsSel.aspx?Flag=1', 'DailyDrug', 'width=800,height=500'); }
         function SetDailyDrug(v) {
@@ -183,7 +183,7 @@
                     unit: a(tr, 'OrderUnit'), amount: +a(tr, 'Amount') || 1, dosage: a(tr, 'Dosage'), dosageUnit: c[9].innerText, admin: c[10].innerText, duration: a(tr, 'Duration'), freq: c[11].innerText,
                     freqCounter: a(tr, 'FreqCounter'), freqInterval: a(tr, 'FreqInterval'), freqIntervalUnit: a(tr, 'FreqIntervalUnit') },
                     fees.filter(function (p) { return p[0] == a(tr, 'OrderNo') && p[1] == a(tr, 'OrderSubNo'); }),
-                    c[10].innerText ? UsageFees(adms.filter(function (o) { return o.text == c[10].innerText; })[0]) : []);
+                    UsageFees(adms.filter(function (o) { return o.text == c[10].innerText; })[0]));
             });
             var t = trs[0];
             editing = { OrderNo: a(t, 'OrderNo'), OrderSubNo: a(t, 'OrderSubNo'), RecipeNo: a(t, 'RecipeNo'), recipe: trs.length > 1 };
