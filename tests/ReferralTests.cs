@@ -99,7 +99,7 @@ namespace oDoct.Tests
             Assert.Equal($"回族,长江路{k}", Ajax(await s.Ajax(Type, "Get_Pat_Info", new { PatientID = "P" + k })));
         }
 
-        /// <summary>列表：默认为已接收的转诊，挂号状态大于 2 的不能删除；删除去掉转诊与挂号记录</summary>
+        /// <summary>列表：默认为已接收的转诊，挂号状态大于 2 的不能删除（末行亦然）；删除去掉转诊与挂号记录</summary>
         [Fact]
         public async Task ListShowsReceivedReferralsAndDeletesTheDeletableOnes()
         {
@@ -119,6 +119,12 @@ namespace oDoct.Tests
             Assert.Contains("删除成功！", after.Html);
             Assert.Equal("", Tr(after.Html, $"0{k}2"));
             Assert.Equal("0", Site.Sql($"select (select count(*) from Regist_Visit where VisitNo='0{k}2')+(select count(*) from oDoct_Transfer where VisitNo='0{k}2')").Rows[0][0].ToString());
+
+            // 查询只找到已就诊的那一条：它是列表的末行，同样不能删除
+            await s.PostBack("/oDoct/oDoct_ReferRegistSearcht.aspx", await s.Get("/oDoct/oDoct_ReferRegistSearcht.aspx"), new() { ["txt_VisitNo"] = $"0{k}1", ["drop_ReceiveFlag"] = "" }, "btn_Fresh");
+            string only = Tr((await s.Get(List)).Html, $"0{k}1");
+            Assert.Contains("<td>列表院" + k + "</td>", only);
+            Assert.DoesNotContain("btnDel", only);
         }
 
         /// <summary>转诊查询的条件：医院、目的、接收状态与日期范围</summary>

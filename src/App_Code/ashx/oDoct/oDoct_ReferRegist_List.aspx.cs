@@ -160,18 +160,15 @@ namespace Web.oDOCT
         protected void sgv1_RowDataBound1(object sender, GridViewRowEventArgs e)
         {
 
-            for (int i = 0; i < this.sgv1.Rows.Count; i++)
-            {
                 if (e.Row.RowType == DataControlRowType.DataRow)
                 {
-                    string VisitNo = sgv1.Rows[i].Cells[2].Text;
+                    string VisitNo = e.Row.Cells[2].Text;
                     string s = Get_RegistStatus(VisitNo);
                     if (int.Parse(s) > 2)
                     {
-                        ((ImageButton)sgv1.Rows[i].FindControl("btnDel")).Visible = false;
+                        ((ImageButton)e.Row.FindControl("btnDel")).Visible = false;
                     }
                 }
-            }
 
         }
 
