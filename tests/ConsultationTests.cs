@@ -144,9 +144,7 @@ namespace oDoct.Tests
             Assert.Equal(" 操作成功！", (await s.PostBack("/oDoct/oDoct_ConsulApplication1.ashx", Site.Blank, form)).Html);
             Assert.Equal($"该就诊已有转诊记录！$VisitNo={v}", (await s.PostBack("/oDoct/oDoct_ConsulApplication1.ashx", Site.Blank, form)).Html);
 
-            var search = await s.Get("/oDoct/oDoct_ReferRegistSearcht.aspx");
-            await s.PostBack("/oDoct/oDoct_ReferRegistSearcht.aspx", search, new() { ["txt_VisitNo"] = v, ["drop_ReceiveFlag"] = "0" }, "btn_Fresh");
-            var list = (await s.Get("/oDoct/oDoct_ReferRegist_List.aspx")).Html;
+            var list = await ReferralTests.Searched(s, new() { ["txt_VisitNo"] = v, ["drop_ReceiveFlag"] = "0" });
             Assert.Contains($"<td>病人{k}</td><td>{v}</td>", list);
             Assert.Contains("<td>内科门诊</td><td>张医生</td>", list);
             Assert.Contains("<td>未接收</td>", list);

@@ -33,6 +33,14 @@ namespace oDoct.Tests
 
         static string Ajax(System.Text.Json.JsonElement r) => r.GetProperty("value").GetString();
 
+        /// <summary>转诊查询（btn_Fresh）按所给条件查，答其后的转诊列表</summary>
+        internal static async Task<string> Searched(Site s, Dictionary<string, string> fields)
+        {
+            const string Search = "/oDoct/oDoct_ReferRegistSearcht.aspx";
+            await s.PostBack(Search, await s.Get(Search), fields, "btn_Fresh");
+            return (await s.Get(List)).Html;
+        }
+
         [Fact]
         public async Task ReferredPatientIsRegisteredWithVisitAndTransferAndNumberedWithinTheDay()
         {
@@ -121,8 +129,7 @@ namespace oDoct.Tests
             Assert.Equal("0", Site.Sql($"select (select count(*) from Regist_Visit where VisitNo='0{k}2')+(select count(*) from oDoct_Transfer where VisitNo='0{k}2')").Rows[0][0].ToString());
 
             // 查询只找到已就诊的那一条：它是列表的末行，同样不能删除
-            await s.PostBack("/oDoct/oDoct_ReferRegistSearcht.aspx", await s.Get("/oDoct/oDoct_ReferRegistSearcht.aspx"), new() { ["txt_VisitNo"] = $"0{k}1", ["drop_ReceiveFlag"] = "" }, "btn_Fresh");
-            string only = Tr((await s.Get(List)).Html, $"0{k}1");
+            string only = Tr(await Searched(s, new() { ["txt_VisitNo"] = $"0{k}1", ["drop_ReceiveFlag"] = "" }), $"0{k}1");
             Assert.Contains("<td>列表院" + k + "</td>", only);
             Assert.DoesNotContain("btnDel", only);
         }
@@ -139,9 +146,8 @@ namespace oDoct.Tests
             string k = Key(), v = "S" + k;
             Seed(v, k);
             var s = await Site.Doctor();
-            var search = await s.Get("/oDoct/oDoct_ReferRegistSearcht.aspx");
-            await s.PostBack("/oDoct/oDoct_ReferRegistSearcht.aspx", search, new() { ["txt_VisitNo"] = v, ["drop_ReceiveFlag"] = "", [field] = value + (field == "txt_TransferHospital" ? k : "") }, "btn_Fresh");
-            Assert.Equal(found, (await s.Get(List)).Html.Contains($"<td>{v}</td>"));
+            string list = await Searched(s, new() { ["txt_VisitNo"] = v, ["drop_ReceiveFlag"] = "", [field] = value + (field == "txt_TransferHospital" ? k : "") });
+            Assert.Equal(found, list.Contains($"<td>{v}</td>"));
         }
     }
 }
