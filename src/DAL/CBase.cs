@@ -19,13 +19,14 @@ namespace DAL
         }
 
         /// <summary>
-        /// 执行查询（可为多语句批处理），返回第一个结果集
+        /// 执行查询（可为多语句批处理，可带参数），返回第一个结果集
         /// </summary>
-        public static DataTable myDataTable(string sql)
+        public static DataTable myDataTable(string sql, params SqlParameter[] parameters)
         {
             DataTable dt = new DataTable();
             using (SqlDataAdapter da = myDataAdapter(sql))
             {
+                da.SelectCommand.Parameters.AddRange(parameters);
                 da.Fill(dt);
             }
             return dt;
@@ -40,13 +41,14 @@ namespace DAL
         }
 
         /// <summary>
-        /// 执行增删改语句，返回受影响的行数
+        /// 执行增删改语句（可带参数），返回受影响的行数
         /// </summary>
-        public static int myExecuteNonQuery(string sql)
+        public static int myExecuteNonQuery(string sql, params SqlParameter[] parameters)
         {
             using (SqlConnection conn = new SqlConnection(ConnectionString))
             using (SqlCommand cmd = new SqlCommand(sql, conn))
             {
+                cmd.Parameters.AddRange(parameters);
                 conn.Open();
                 return cmd.ExecuteNonQuery();
             }
