@@ -47,11 +47,14 @@ namespace oDoct.Tests
         {
             var s = await Site.Doctor();
             string no = Val((await s.Get(Admin)).Html, "hidTempletNo"), name = Key("感冒");
-            Assert.Equal("数据： 添加操作成功！", await Post(s, "Add", no, name + "|J00|GM|AW", "1|药品|1|D01|感冒药^2|诊断|9|G01|感冒诊断"));
+            Assert.Equal("数据： 添加操作成功！", await Post(s, "Add", no, name + "|J00|GM|AW", "1|药品|1|D01|感冒<b>药^2|诊断|9|G01|感冒诊断"));
 
             var found = await Query(s, name);
             Assert.Contains(">" + name + "<", found.Html);
             Assert.Contains("张医生", found.Html);
+            // 按诊断查询：诊断框显示名称，选中的诊断编码在隐藏域
+            var byDiag = await s.PostBack(Admin, await s.Get(Admin), new() { ["txtTempletMx"] = name, ["txtClinic"] = "感冒", ["hid_DiagnosisCode"] = "J00", ["btnQuery"] = "查询" });
+            Assert.Contains(">" + name + "<", byDiag.Html);
             string edit = Regex.Match(found.Html, "name=\"(GriDViewVisitTemplet\\$ctl\\d+\\$ImgBEdit)\"").Groups[1].Value;
 
             var form = await s.PostBack(Admin, found, new() { [edit + ".x"] = "3", [edit + ".y"] = "3" });
@@ -59,7 +62,7 @@ namespace oDoct.Tests
             Assert.Equal("GM", Val(form.Html, "txtPhonecticCode"));
             Assert.Equal("Update", Val(form.Html, "hid_AddOrUpdate"));
             Assert.Contains("AddtextToHidAct('Person')", form.Html);
-            Assert.Contains("<tr submitData='1'><td >1</td><td>药品</td><td>D01</td><td><span>感冒药</span>", form.Html);
+            Assert.Contains("<tr submitData='1'><td >1</td><td>药品</td><td>D01</td><td><span>感冒&lt;b&gt;药</span>", form.Html);
             Assert.Contains("<tr submitData='9'><td >2</td><td>诊断</td><td>G01</td>", form.Html);
         }
 
@@ -76,6 +79,10 @@ namespace oDoct.Tests
             var detail = await s.Ajax("Web.oDOCT.oDoct_Visit_Templet_Admin,Web", "GetData_Detail", new { str_TempletNo = no, Hid = "1" });
             var row = Assert.Single(detail.GetProperty("value").GetProperty("Rows").EnumerateArray());
             Assert.Equal("M9", row.GetProperty("TSTempletNo").GetString());
+            // 他院的模板：传入他院编号也只按本院（会话）取
+            string other = Key();
+            Site.Sql($"insert into oDoct_Visit_Templet_Detail (HospitalID,TempletNo,TSNo,TSClass,STSClass,TSTempletNo,TempletName) values ('2','{other}',1,N'药品','1','X9',N'他院')");
+            Assert.Empty((await s.Ajax("Web.oDOCT.oDoct_Visit_Templet_Admin,Web", "GetData_Detail", new { str_TempletNo = other, Hid = "2" })).GetProperty("value").GetProperty("Rows").EnumerateArray());
 
             // 删除按钮：记下模板号并调起删除脚本，脚本再向处理程序提交删除
             string del = Regex.Match(found.Html, "name=\"(GriDViewVisitTemplet\\$ctl\\d+\\$ImgBDel)\"").Groups[1].Value;
@@ -214,6 +221,7 @@ namespace oDoct.Tests
             // 点两次“序号”表头（升序→降序），再翻到第一页：按序号降序
             page = await s.PostBack(path, page, new() { ["__EVENTARGUMENT"] = "Sort$TSNo" }, "sgv1");
             page = await s.PostBack(path, page, new() { ["__EVENTARGUMENT"] = "Sort$TSNo" }, "sgv1");
+            Assert.Equal("12", Regex.Match(page.Html, "<td>(\\d+)</td><td>药品</td>").Groups[1].Value);
             page = await s.PostBack(path, page, new() { ["__EVENTARGUMENT"] = "Page$2" }, "sgv1");
             Assert.Equal(new[] { "2", "1" }, Regex.Matches(page.Html, "<td>(\\d+)</td><td>药品</td>").Select(m => m.Groups[1].Value));
         }

@@ -58,6 +58,7 @@ namespace Web.oDOCT
                     ViewState["SortDirection"] = "asc";
                 }
             }
+            Bind(ViewState["arr_AL"] as ArrayList);
         }
         protected void sgv1_PageIndexChanging(object sender, GridViewPageEventArgs e)
         {

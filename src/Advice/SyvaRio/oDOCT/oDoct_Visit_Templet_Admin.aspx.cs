@@ -142,10 +142,10 @@ namespace Web.oDOCT
                 string Delimgbtn = "<img id='btn_Delete' onclick='DeleteTable()' " +
                                         "alt='点击删除此行信息' src='../Image/Gridbutton/delete.gif'  style='cursor:hand'/>";
 
-                strTempRow = strTempRow + "<tr submitData='" + STSClass + "'><td >" + TSNo + "</td>"
-                    + "<td>" + TSClass + "</td>"
-                    + "<td>" + TSTempletNo + "</td>"
-                    + "<td><span>" + TempletName + "</span></td>"
+                strTempRow = strTempRow + "<tr submitData='" + HttpUtility.HtmlEncode(STSClass) + "'><td >" + HttpUtility.HtmlEncode(TSNo) + "</td>"
+                    + "<td>" + HttpUtility.HtmlEncode(TSClass) + "</td>"
+                    + "<td>" + HttpUtility.HtmlEncode(TSTempletNo) + "</td>"
+                    + "<td><span>" + HttpUtility.HtmlEncode(TempletName) + "</span></td>"
                     + "<td><label dir='Updatelal'>" + Delimgbtn + "</label></td>"
                     + "<td><label dir='Deletelab'>" + Payimgbtn + "</label></td></tr>";
 
@@ -201,7 +201,7 @@ namespace Web.oDOCT
             }
             if (txtClinic.Text != "")
             {
-                Aquery.Add("DiagCode = '" + this.txtClinic.Text.Trim().Replace("'", "''") + "'");
+                Aquery.Add("DiagCode = '" + (this.hid_DiagnosisCode.Value != "" ? this.hid_DiagnosisCode.Value : this.txtClinic.Text.Trim()).Replace("'", "''") + "'");
             }
             if (this.CheckAct.Value == "Person")
             {
@@ -245,12 +245,12 @@ namespace Web.oDOCT
             }
         }
 
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public DataTable GetData_Detail(string str_TempletNo, string Hid)
         {
             ArrayList Arr = new ArrayList();
             Arr.Add("TempletNo='" + (str_TempletNo ?? "").Replace("'", "''") + "'");
-            Arr.Add("HospitalID='" + (Hid ?? "").Replace("'", "''") + "'");
+            Arr.Add("HospitalID='" + HttpContext.Current.Session["HospitalID"].ToString().Replace("'", "''") + "'");//只取本院（登录会话）的模板
             DataSet ds_Temp = BLL.oDoct.oDoct_Templet_Admin.GetData_FromDetail_ForTemplet(Arr);
             DataTable dt_Temp = ds_Temp.Tables[0];
             return dt_Temp;
