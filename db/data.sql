@@ -1,4 +1,4 @@
--- oDoct 启动所需的基础数据：一家医院、科室、一名医生及其账号（doctor / doctor123）、参数、民族与费别
+-- oDoct 启动所需的基础数据：一家医院、科室、一名医生及其账号（doctor / doctor123，存密码的散列）、参数、民族与费别
 INSERT INTO G_B_Hospital (HospitalID, HospitalName) VALUES ('1', N'示例人民医院')
 GO
 INSERT INTO G_B_Dept (HospitalID, DeptID, DeptName, ClinicFlag) VALUES ('1', '0101', N'内科门诊', '7')
@@ -9,8 +9,8 @@ GO
 INSERT INTO G_B_Worker (HospitalID, WorkerID, Name, DeptID, DeptIDServe, TitleGrade, job) VALUES ('1', '1001', N'张医生', '0101', '0101', '3', 'ys')
 INSERT INTO G_B_Worker (HospitalID, WorkerID, Name, DeptID, DeptIDServe, TitleGrade, job) VALUES ('1', '1002', N'李医生', '0102', '0102', '2', 'ys')
 GO
-INSERT INTO G_B_Account (HospitalID, AccountID, Password, WorkerID) VALUES ('1', 'doctor', 'doctor123', '1001')
-INSERT INTO G_B_Account (HospitalID, AccountID, Password, WorkerID) VALUES ('1', 'doctor2', 'doctor123', '1002')
+INSERT INTO G_B_Account (HospitalID, AccountID, Password, WorkerID) VALUES ('1', 'doctor', '1iLwf8rjgdu09c5ubzJyCQ==:j1K43u+piQ8MP6ZXCg3vFLs1HwZKxv3Rlh15DnaoR00=', '1001')
+INSERT INTO G_B_Account (HospitalID, AccountID, Password, WorkerID) VALUES ('1', 'doctor2', 'ux5X3VSAhQntGrRcfhRtrw==:hRUlRC2sgg3r0GMz0E1Q/ixQOlQVPiI5Tk9N04+qJNY=', '1002')
 GO
 INSERT INTO G_B_Account_Right (HospitalID, AccountID, SubSysID, RightName) VALUES ('1', 'doctor', 'oBill', N'收费')
 INSERT INTO G_B_Account_Right (HospitalID, AccountID, SubSysID, RightName) VALUES ('1', 'doctor', 'oDOCT', N'医嘱')

@@ -36,7 +36,7 @@ GO
 CREATE TABLE G_B_Account (
     HospitalID varchar(20) NOT NULL,
     AccountID varchar(30) NOT NULL,
-    Password varchar(50) NOT NULL,
+    Password varchar(100) NOT NULL,  -- 密码的加盐散列：Base64 盐:Base64 PBKDF2-SHA256（10000 次）
     WorkerID varchar(20) NOT NULL,
     CONSTRAINT PK_G_B_Account PRIMARY KEY (HospitalID, AccountID)
 )

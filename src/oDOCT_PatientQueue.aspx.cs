@@ -553,7 +553,7 @@ namespace Web.oDOCT
             }
             else
             {
-                visitcond = this.ViewState["Conditions"] as ArrayList;
+                visitcond = SetCondition();//排序时保留所选的就诊状态、医生等过滤条件
             }
 
             if (h_EntranceFlag.Value.Equals("1"))
@@ -571,6 +571,10 @@ namespace Web.oDOCT
             if (h_EntranceFlag.Value.Equals("4"))
             {
                 sql = oDoct_Operator.GetConsultationPatientSQL(visitcond);
+            }
+            if (h_EntranceFlag.Value.Equals("5"))
+            {
+                sql = oDoct_Operator.GetRegistPatientSQL(visitcond);
             }
             string order = this.ViewState["SortExpression"].ToString();
             string orderType = this.ViewState["SortDirection"].ToString(); ;
@@ -658,6 +662,10 @@ namespace Web.oDOCT
                 case "4":
                     sql = oDoct_Operator.GetConsultationPatientSQL(arl_Condition);
                     order = "RequiredDate";
+                    break;
+                case "5":
+                    sql = oDoct_Operator.GetRegistPatientSQL(arl_Condition);
+                    order = "VisitNo";
                     break;
             }
             string oderType = "asc";

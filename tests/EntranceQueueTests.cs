@@ -113,9 +113,11 @@ namespace oDoct.Tests
         {
             var site = await Site.Doctor();
             const string url = "/oDoct/oDoct_Entrance.aspx?EntranceFlag=5";
-            var page = await site.PostBack(url, await site.Get(url), new() { [button] = text });
+            var page = await site.PostBack(url, await site.Get(url), new() { [button] = text, ["txt_VisitDate"] = "2026-01-02" });
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains(mark, page.Html);
+            // 所选的就诊日期带到转诊登记
+            if (button == "btn_Disp") Assert.Contains("value=\"2026-01-02\"", page.Html);
         }
 
         [Theory]
@@ -171,16 +173,17 @@ namespace oDoct.Tests
         [Theory]
         [InlineData("3C03", "", "[{\"TimeName\":\"上午\",\"SortNo\":\"1\"},{\"TimeName\":\"下午\"")]
         [InlineData("3C03", "xml", "<documentElement><TimeSlice><TimeName>上午</TimeName>")]
-        [InlineData("3C02", "", "\"Station\":\"{st}\"")]
-        [InlineData("3C01", "", "\"RegistID\":\"{rid}\"")]
+        [InlineData("3C02", "", "[{\"Station\":\"{st}\"}]")]
+        [InlineData("3C01", "", "[{\"RegistID\":\"{rid}\"}]")]
         [InlineData("2B01", "", "{\"RegistID\":\"{rid}\",\"RegistDate\":\"{today}\",\"TimeSlice\":\"上午\",\"ClassCode\":\"B\"}")]
-        [InlineData("2B02", "", "{\"TimeSlice\":\"上午\"}")]
+        [InlineData("2B02", "", "[{\"TimeSlice\":\"上午\"}]")]
         [InlineData("4D01", "", "\"RegistID\":\"{rid}\"")]
         public async Task TimeHandlerReturnsNumberSourcesStationsAndTimeSlices(string flag, string type, string expected)
         {
             string st = U("S"), rid = U("R");
-            Site.Sql($"insert into oDisp_Doctor_Station (HospitalID,Doctor,TimeSlice,Station,RegistID) values ('1','1001',N'上午',N'{st}','{rid}')");
-            Site.Sql($"insert into Regist_Sche_Doctor (HospitalID,Doctor,RegistDate,TimeSlice,RegistID,ClassCode) values ('1','{rid}','{Today}',N'上午','{rid}','B')");
+            // 另一医生的诊室与排班不列出
+            Site.Sql($"insert into oDisp_Doctor_Station (HospitalID,Doctor,TimeSlice,Station,RegistID) values ('1','{rid}',N'上午',N'{st}','{rid}'),('1','X{rid}',N'上午',N'X{st}','X{rid}')");
+            Site.Sql($"insert into Regist_Sche_Doctor (HospitalID,Doctor,RegistDate,TimeSlice,RegistID,ClassCode) values ('1','{rid}','{Today}',N'上午','{rid}','B'),('1','X{rid}','{Today}',N'{st}','X{rid}','B')");
             Site.Sql($"insert into Regist_ID_Dict (HospitalID,RegistID,RegistName,Dept,DirectFlag) values ('1','{rid}',N'直接','0102','1')");
             var page = await Post(await Site.Doctor(), "/oDoct/oDoct_Time_New.ashx?type=" + type, new()
             { ["Flag"] = flag, ["DoctorID"] = rid, ["TimeStart"] = Today, ["TimeEnd"] = Today });
@@ -202,16 +205,24 @@ namespace oDoct.Tests
         [InlineData("2")]
         [InlineData("3")]
         [InlineData("4")]
+        [InlineData("5")]
         public async Task PatientQueueListsTheVisitsOfEachMode(string flag)
         {
             string st = U("S"), rid = U("R");
             string v = Visit(registID: rid, queue: flag == "1" ? st : null);
             if (flag == "4")
                 Site.Sql($"delete from oDoct_Consultation where RequiredDoctor='1002';insert into oDoct_Consultation (HospitalID,VisitNo,SerialNo,RequiredDept,RequiredDoctor,RequiredDate,ApplyDoctor) values ('1','{v}',1,'0102','1002',getdate(),'1001')");
-            var page = await (await Site.Doctor(flag == "4" ? "doctor2" : "doctor")).Get($"/oDoct/oDoct_PatientQueue.aspx?EntranceFlag={flag}&Station={st}&VisitDate={Today}&TimeSlice=上午&RegistID={rid}");
+            var site = await Site.Doctor(flag == "4" ? "doctor2" : "doctor");
+            string path = $"/oDoct/oDoct_PatientQueue.aspx?EntranceFlag={flag}&Station={st}&VisitDate={Today}&TimeSlice=上午&RegistID={rid}";
+            var page = await site.Get(path);
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains($"VisitNo=\"{v}\"", page.Html);
             Assert.Contains(flag == "4" ? "张医生" : "患者" + v, page.Html);
+            if (flag != "5") return;
+            // 转诊方式：排序、刷新仍列该号别的就诊
+            page = await site.PostBack(path, page, new() { ["__EVENTARGUMENT"] = "Sort$VisitNo" }, "grv");
+            Assert.Contains($"VisitNo=\"{v}\"", page.Html);
+            Assert.Contains($"VisitNo=\"{v}\"", (await site.PostBack(path, page, new(), "btn_Reflush")).Html);
         }
 
         [Fact]
@@ -225,6 +236,10 @@ namespace oDoct.Tests
             Assert.Contains(waiting, page.Html);
             Assert.Contains(done, page.Html);
             page = await site.PostBack(path, page, new() { ["rad_VisitCondition"] = "3" }, "rad_VisitCondition$2");
+            Assert.DoesNotContain(waiting, page.Html);
+            Assert.Contains($"VisitNo=\"{done}\"", page.Html);
+            // 排序保留所选的过滤条件
+            page = await site.PostBack(path, page, new() { ["rad_VisitCondition"] = "3", ["__EVENTARGUMENT"] = "Sort$VisitNo" }, "grv");
             Assert.DoesNotContain(waiting, page.Html);
             Assert.Contains($"VisitNo=\"{done}\"", page.Html);
         }
@@ -254,7 +269,7 @@ namespace oDoct.Tests
             Assert.Equal("", (await Post(site, "/oDoct/oDoct_OperatorHandler.ashx", f)).Html);
             Assert.Equal("4", Status(v));
             Assert.Equal("2", Site.Sql($"select VisitFlag from oDisp_Pat_Queue where VisitNo='{v}'").Rows[0][0]);
-            f["Flag"] = "31"; f["where"] = $"VisitNo='{v}'";
+            f["Flag"] = "31";
             Assert.Equal("4", (await Post(site, "/oDoct/oDoct_OperatorHandler.ashx", f)).Html);
             f["Flag"] = "6";
             Assert.Equal("1", (await Post(site, "/oDoct/oDoct_OperatorHandler.ashx", f)).Html);
@@ -352,13 +367,14 @@ namespace oDoct.Tests
             Assert.Equal("1", data.SelectSingleNode("//root/feeright").InnerText);
             Assert.Equal("1001", data.SelectSingleNode("//root/workerid").InnerText);
             string v = Visit("4", "1001");
-            var pat = await Soap(site, "GetPatInfo", $"<root><visitno>{v}</visitno><hospitalid>1</hospitalid></root>");
+            // 医院取登录会话的，不取请求中的
+            var pat = await Soap(site, "GetPatInfo", $"<root><visitno>{v}</visitno><hospitalid>2</hospitalid></root>");
             Assert.Equal("患者" + v, pat.SelectSingleNode("//pat/PatientName").InnerText);
             Assert.EndsWith("岁", pat.SelectSingleNode("//pat/AgeFomat").InnerText);
             Site.Sql($"insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,Doctor) values ('1','{v}',1,1,'1001'),('1','{v}',2,1,'1002')");
             Site.Sql($"insert into Lis_Apply (HospitalID,LisNo,VisitNo,ReqDoctor,ResultFlag) values ('1','{v}','{v}','1001',0)");
             Site.Sql($"insert into Exam_Apply (HospitalID,ExamNo,VisitNo,ReqDoctor,ResultFlag) values ('1','{v}','{v}','1001',9)");
-            var count = await Soap(site, "GetVisitInfo", $"<root><visitno>{v}</visitno><hospitalid>1</hospitalid></root>");
+            var count = await Soap(site, "GetVisitInfo", $"<root><visitno>{v}</visitno><hospitalid>2</hospitalid></root>");
             Assert.Equal("2", count.SelectSingleNode("//result").InnerText);
         }
 
@@ -372,9 +388,8 @@ namespace oDoct.Tests
             string rid = U("R"), a = Visit(registID: rid, queue: "Q"), b = Visit(registID: rid, queue: "Q");
             foreach (var v in new[] { a, b })
                 Site.Sql($"insert into oDoct_Consultation (HospitalID,VisitNo,SerialNo,RequiredDept,RequiredDoctor,RequiredDate) values ('1','{v}',1,'0101','1001',getdate())");
-            string where = flag == "1" ? $"oDisp_Pat_Queue.RegistID='{rid}'" : $"Regist_Visit.RegistID='{rid}'";
             var doc = await Soap(await Site.Doctor(), "GetoPatList",
-                $"<root><entrflag>{flag}</entrflag><orderfield>Regist_Visit.VisitNo</orderfield><ordertype>desc</ordertype><pageindex>2</pageindex><pagesize>1</pagesize><where>{WebUtility.HtmlEncode(where)}</where></root>");
+                $"<root><entrflag>{flag}</entrflag><orderfield>Regist_Visit.VisitNo</orderfield><ordertype>desc</ordertype><pageindex>2</pageindex><pagesize>1</pagesize><registid>{rid}</registid></root>");
             Assert.Equal("2", doc.SelectSingleNode("//root/tpage").InnerText);
             var pats = doc.SelectNodes("//root/pat");
             Assert.Equal(1, pats.Count);

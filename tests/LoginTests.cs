@@ -13,6 +13,8 @@ namespace oDoct.Tests
             var page = await site.Login();
             Assert.Equal(HttpStatusCode.Found, page.Status);
             Assert.EndsWith("/oDoct/oDoct_Entrance.aspx", page.Location);
+            // 账号表存的是密码的散列，不是密码
+            Assert.DoesNotContain(Site.Password, Site.Sql("select Password from G_B_Account where AccountID='doctor'").Rows[0][0].ToString());
 
             var shell = await site.Get("/oDoct/oDoct_PrePay_Deduct.aspx");
             Assert.Equal(HttpStatusCode.OK, shell.Status);

@@ -154,9 +154,9 @@ namespace oDoct.Tests
             string h = "H" + s.Id[..8];
             Site.Sql($"insert into G_B_Hospital (HospitalID,HospitalName) values ('{h}',N'分院');"
                 + $"insert into G_B_Worker (HospitalID,WorkerID,Name,DeptID,DeptIDServe,job) values ('{h}','{s.D}',N'分院医生','0101','0101','ys');"
-                + $"insert into G_B_Account (HospitalID,AccountID,Password,WorkerID) values ('{h}','{h}','pw','{s.D}')");
+                + $"insert into G_B_Account (HospitalID,AccountID,Password,WorkerID) select '{h}','{h}',Password,'{s.D}' from G_B_Account where AccountID='doctor'");
             var site = new Site();
-            Assert.Equal(HttpStatusCode.Found, (await site.Login(h, "pw")).Status);
+            Assert.Equal(HttpStatusCode.Found, (await site.Login(h)).Status);
             foreach (var p in new[] { "oDoct_jz_rs", "oDoct_fz_rs" })
             {
                 var r = await site.Get("/oDoct/" + p + ".aspx?" + Range(s) + "&Doctor=" + s.D);

@@ -55,7 +55,7 @@ namespace Web.oDOCT
 
                 if (log.IsErrorEnabled)
                 {
-                    log.Error("错误日志:\n" + "错误信息:" + test[1] + "\n" + "操作人:" + context.Session["WorkerName"].ToString() +
+                    log.Error("错误日志:\n" + "错误信息:" + test[test.Length - 1] + "\n" + "操作人:" + context.Session["WorkerName"].ToString() +
                      "\n" + "操作帐号:" + context.Session["AccountID"].ToString() + "\n" + "操作时间:" + DateTime.Now);
 
                 }

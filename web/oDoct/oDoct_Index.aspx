@@ -72,7 +72,7 @@
             if (!Picked()) return false;
             var visitNo = $v("h_VisitNo").value;
             if (flag != "16") {
-                $v("hidRegistStatus").value = Operate({ Flag: "31", where: "VisitNo='" + visitNo.replace(/'/g, "''") + "'" });
+                $v("hidRegistStatus").value = Operate({ Flag: "31", VisitNo: visitNo });
                 if ($v("hidRegistStatus").value != "4") { alert("该患者不在就诊中，不能结束就诊！"); return false; }
             }
             var r = Operate({ Flag: flag, VisitNo: visitNo, PatientID: $v("h_PatientID").value, EntrFlag: $v("h_EntranceFlag").value,

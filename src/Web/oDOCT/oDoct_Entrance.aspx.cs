@@ -49,8 +49,9 @@ namespace Web.oDOCT
                 DeptName = Session["DeptName"].ToString().Trim(); //科室名称
             }
 
-            //加载时，默认设置当前时间
-            txt_VisitDate.Text = System.DateTime.Now.ToString("yyyy-MM-dd");
+            //加载时，默认设置当前时间（回发时保留所选的就诊日期）
+            if (!Page.IsPostBack)
+                txt_VisitDate.Text = System.DateTime.Now.ToString("yyyy-MM-dd");
             h_CurrentDate.Value = System.DateTime.Now.ToString("yyyy-MM-dd");
 
             if (!Page.IsPostBack)

@@ -262,9 +262,9 @@ namespace Web.oDOCT
                 try
                 {
                     string RegistStatus = "";//挂号状态
-                    string where = context.Request.Form["where"].ToString();
-                    string strSql = "select RegistStatus from regist_visit where " + where + " and HospitalID='" + HospitalID.Replace("'", "''") + "'";
-                    DataTable dt = DAL.CBase.myDataTable(strSql);
+                    string VisitNo = context.Request.Form["VisitNo"].ToString();
+                    string strSql = "select RegistStatus from regist_visit where VisitNo=@VisitNo and HospitalID=@HospitalID";
+                    DataTable dt = DAL.CBase.myDataTable(strSql, new System.Data.SqlClient.SqlParameter("@VisitNo", VisitNo), new System.Data.SqlClient.SqlParameter("@HospitalID", HospitalID));
                     if (dt.Rows.Count == 1)
                     {
                         RegistStatus = dt.Rows[0]["RegistStatus"].ToString();

@@ -249,7 +249,7 @@ namespace Web.oDOCT
             ht.Add("ordertype", NodeVal(doc, "root/ordertype"));
             ht.Add("pageindex", NodeVal(doc, "root/pageindex"));
             ht.Add("pagesize", NodeVal(doc, "root/pagesize"));
-            ht.Add("where", NodeVal(doc, "root/where"));
+            ht.Add("where", PatWhere(ht, doc, "oDisp_Pat_Queue.RegistID"));
             ht.Add("pagestyle", NodeVal(doc, "root/pagestyle"));
 
             return oDoct_Main.GetMyPageBySQL(ht);
@@ -286,7 +286,7 @@ namespace Web.oDOCT
             ht.Add("ordertype", NodeVal(doc, "root/ordertype"));
             ht.Add("pageindex", NodeVal(doc, "root/pageindex"));
             ht.Add("pagesize", NodeVal(doc, "root/pagesize"));
-            ht.Add("where", NodeVal(doc, "root/where"));
+            ht.Add("where", PatWhere(ht, doc, "Regist_Visit.RegistID"));
             ht.Add("pagestyle", NodeVal(doc, "root/pagestyle"));
             return oDoct_Main.GetMyPageBySQL(ht);
         }
@@ -307,7 +307,7 @@ namespace Web.oDOCT
             ht.Add("ordertype", NodeVal(doc, "root/ordertype"));
             ht.Add("pageindex", NodeVal(doc, "root/pageindex"));
             ht.Add("pagesize", NodeVal(doc, "root/pagesize"));
-            ht.Add("where", NodeVal(doc, "root/where"));
+            ht.Add("where", PatWhere(ht, doc, "Regist_Visit.RegistID"));
             ht.Add("pagestyle", NodeVal(doc, "root/pagestyle"));
             return oDoct_Main.GetMyPageBySQL(ht);
         }
@@ -330,7 +330,7 @@ namespace Web.oDOCT
             ht.Add("ordertype", NodeVal(doc, "root/ordertype"));
             ht.Add("pageindex", NodeVal(doc, "root/pageindex"));
             ht.Add("pagesize", NodeVal(doc, "root/pagesize"));
-            ht.Add("where", NodeVal(doc, "root/where"));
+            ht.Add("where", PatWhere(ht, doc, "Regist_Visit.RegistID"));
             ht.Add("pagestyle", NodeVal(doc, "root/pagestyle"));
 
             return oDoct_Main.GetMyPageBySQL(ht);
@@ -375,7 +375,7 @@ namespace Web.oDOCT
 
             XmlDocument doc0 = new XmlDocument();
 
-            sXml = GetPatInfoXML(NodeVal(doc, "root/visitno"), NodeVal(doc, "root/hospitalid"));
+            sXml = GetPatInfoXML(NodeVal(doc, "root/visitno"), Session["HospitalID"].ToString());
 
             doc0.LoadXml(sXml.Replace("\r", "").Replace("\n", ""));
 
@@ -397,7 +397,7 @@ namespace Web.oDOCT
 
             XmlDocument doc0 = new XmlDocument();
 
-            int icount = GetVisitInfoCount(NodeVal(doc, "root/visitno"), NodeVal(doc, "root/hospitalid"));
+            int icount = GetVisitInfoCount(NodeVal(doc, "root/visitno"), Session["HospitalID"].ToString());
 
             doc0.LoadXml("<?xml version=\"1.0\" encoding=\"UTF-8\" ?><result>" + icount.ToString() + "</result>");
 
@@ -447,6 +447,26 @@ namespace Web.oDOCT
             return sb.ToString();
         }
         #endregion
+
+        /// <summary>
+        /// 病人列表的条件：本院（登录会话）的就诊，请求中有号别（registid）时按号别（registField）；
+        /// 转诊方式（entrflag 5）只列未收费的就诊。条件的值作为参数放在 ht["params"]
+        /// </summary>
+        private string PatWhere(Hashtable ht, XmlDocument doc, string registField)
+        {
+            Hashtable prms = new Hashtable();
+            prms["@HospitalID"] = Session["HospitalID"].ToString();
+            string where = "Regist_Visit.HospitalID=@HospitalID";
+            if (NodeVal(doc, "root/registid") != "")
+            {
+                prms["@RegistID"] = NodeVal(doc, "root/registid");
+                where += " and " + registField + "=@RegistID";
+            }
+            if (NodeVal(doc, "root/entrflag") == "5")
+                where += " and Regist_Visit.oBillID is null";
+            ht.Add("params", prms);
+            return where;
+        }
 
         public static string NodeVal(XmlDocument doc, string childNode)
         {

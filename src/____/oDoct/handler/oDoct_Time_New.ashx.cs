@@ -64,6 +64,9 @@ namespace oDOCT
                 string resDoctor = string.Empty;//医生ID
                 if (context.Request["DoctorID"] != null)
                 {
+                    classCode = context.Request.Form["ClassCode"];
+                    resDate = context.Request.Form["ResDate"];
+                    resDoctor = context.Request.Form["DoctorID"];
                     DataTable dt = null;
                     try
                     {
@@ -89,6 +92,7 @@ namespace oDOCT
                 string indexEmp = string.Empty;//操作员ID
                 if (context.Request["DoctorID"] != null)
                 {
+                    indexEmp = context.Request.Form["DoctorID"];
                     DataTable dt = null;
                     try
                     {
@@ -114,6 +118,7 @@ namespace oDOCT
                 string indexEmp = string.Empty;//操作员ID
                 if (context.Request["DoctorID"] != null)
                 {
+                    indexEmp = context.Request.Form["DoctorID"];
                     DataTable dt = null;
                     try
                     {
