@@ -96,7 +96,7 @@ namespace oDoct.Tests
         {
             string t = "维" + Guid.NewGuid().ToString("N").Substring(0, 8);
             using var b = new Browser();
-            b.Open("/ClinicBase/ClinicBase_DiagMaintenance.aspx?all_tabData=" + Uri.EscapeDataString("1,I10,高血压|2,E11,糖尿病|"));
+            b.Open("/ClinicBase/ClinicBase_DiagMaintenance.aspx?all_tabData=" + Uri.EscapeDataString("1,I'10,高血压|2,E11,糖尿病|"));
             WaitText(b, "tabDetail", "糖尿病");
             X(b, "//table[@id='tabDetail']//tr[td[2]='高血压']//img[contains(@onclick,'delRow')]").Click();
             X(b, "//table[@id='tabDetail']//tr[td[2]='糖尿病']//img[@onclick='Edit();']").Click();

@@ -52,15 +52,18 @@ namespace oDoct.Tests
             Assert.Equal("1,J01,上感,0101,1001|2,J02,发热,0102,1002", Col($"select DiagNo,DiagCode,DiagDesc,Dept,Doctor from oDoct_Diag where VisitNo='{v}' order by DiagNo"));
             Assert.Equal("3", await Post(new() { ["Flag"] = "1" }));
             // 同序号覆盖
-            await Post(new() { ["oDoct_DiagInfo"] = "2,J03,咳嗽,," });
-            Assert.Equal("J03,咳嗽", Col($"select DiagCode,DiagDesc from oDoct_Diag where VisitNo='{v}' and DiagNo=2"));
+            Assert.EndsWith("2,J03,&lt;b&gt;咳嗽,,", await Post(new() { ["oDoct_DiagInfo"] = "2,J03,<b>咳嗽,," }));
+            Assert.Equal("J03,<b>咳嗽", Col($"select DiagCode,DiagDesc from oDoct_Diag where VisitNo='{v}' and DiagNo=2"));
             Assert.StartsWith("诊断数据格式错误", await Post(new() { ["oDoct_DiagInfo"] = "x,J01" }));
+            // 插入失败（编码过长）时同序号的原诊断不丢
+            await Post(new() { ["oDoct_DiagInfo"] = "2," + new string('J', 31) + ",咳嗽,," });
+            Assert.Equal("J03,<b>咳嗽", Col($"select DiagCode,DiagDesc from oDoct_Diag where VisitNo='{v}' and DiagNo=2"));
 
             // 选择列表：科室常用诊断（1）与个人诊断模板（2）
             string t = "模板" + v;
             int no = Templet(t, "0101", "1001", "胃炎");
             var list = await Post(new() { ["xml"] = "<root><dept>0101</dept><doctor>1001</doctor><type>1</type><hospitalid>1</hospitalid><nums>500</nums></root>" });
-            Assert.Contains("<item><code>J03</code><desc>咳嗽</desc></item>", list);
+            Assert.Contains("<item><code>J03</code><desc>&lt;b&gt;咳嗽</desc></item>", list);
             list = await Post(new() { ["xml"] = "<root><dept>0101</dept><doctor>1001</doctor><type>2</type><hospitalid>1</hospitalid></root>" });
             Assert.Contains($"<item><templetno>{no}</templetno><templettext>{t}</templettext><code>K1</code><desc>胃炎</desc></item>", list);
             Site.Sql($"delete from oDoct_Diag_Templet where TempletNo={no} delete from oDoct_Diag_Templet_Detail where TempletNo={no}");
@@ -90,10 +93,10 @@ namespace oDoct.Tests
         public async Task DiagPaneShowsTheVisitsDiagnosesAndFeeType()
         {
             var site = await Site.Doctor();
-            string v = Visit(diags: new[] { "1:高血压", "2:糖尿病" });
+            string v = Visit(diags: new[] { "1:高血压", "2:<b>糖尿病" });
             var page = await site.Get("/oDoct/oDoct_Diag_InIclinic.aspx?VisitNo=" + v);
             Assert.Contains("<td>1</td><td>J01</td><td>高血压</td><td>内科门诊</td><td>张医生</td>", page.Html);
-            Assert.Contains("<td>2</td><td>J02</td><td>糖尿病</td>", page.Html);
+            Assert.Contains("<td>2</td><td>J02</td><td>&lt;b&gt;糖尿病</td>", page.Html);
             Assert.Contains("name=\"h_FeeType\" value=\"医保\"", page.Html);
             Assert.Matches("name=\"hidInsuranceFeeType\" value=\"[^\"]*医保", page.Html);
             Assert.DoesNotContain("病人的就诊号错误", page.Html);
@@ -123,6 +126,10 @@ namespace oDoct.Tests
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains(text, page.Html);
         }
+
+        [Fact]
+        public async Task SymptomPageSendsACallerWithoutASessionToLogin() =>
+            Assert.EndsWith("/Login.aspx", (await new Site().Get("/oDoct/oDoct_VisitSymptom.aspx")).Location);
 
         [Fact]
         public async Task DiagSelReturnsTheTickedTempletsDiagnosesAndOpensADetail()
@@ -155,14 +162,14 @@ namespace oDoct.Tests
         {
             var site = await Site.Doctor();
             string t = "维" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            int no = Templet(t, "0101", "", "胆囊炎");
+            int no = Templet(t, "0101", "", "<b>胆囊炎");
             var page = await site.Get("/ClinicBase/ClinicBase_DiagMaintenance.aspx");
             Assert.DoesNotContain(t, page.Html); // 个人模板中没有此科室模板
             page = await site.PostBack("/ClinicBase/ClinicBase_DiagMaintenance.aspx", page, new() { ["Scope"] = "rbtnDept", ["txtTempletText"] = t, ["btnsSearches"] = "查询" });
             Assert.Contains(t, page.Html);
             string target = Regex.Match(page.Html, @"__doPostBack\((?:&#39;|')(gvInfo\$ctl\d+\$lbtnEdit)").Groups[1].Value;
             var edit = await site.PostBack("/ClinicBase/ClinicBase_DiagMaintenance.aspx", page, new() { ["Scope"] = "rbtnDept" }, target);
-            Assert.Contains("<td>1</td><td>胆囊炎</td><td>K1</td>", edit.Html);
+            Assert.Contains("<td>1</td><td>&lt;b&gt;胆囊炎</td><td>K1</td>", edit.Html);
             Assert.Matches("id=\"rbtnDept\"[^>]*checked", edit.Html);
             Assert.Contains($"name=\"hidTempletNo\" value=\"{no}\"", edit.Html);
 
@@ -183,6 +190,8 @@ namespace oDoct.Tests
             Assert.Equal("1,I10,高血压|2,E11,糖尿病", Col($"select DiagNo,DiagCode,DiagText from oDoct_Diag_Templet_Detail where TempletNo={no} order by DiagNo"));
             Assert.Equal(" 操作成功！", await Save(no, "1,J45,哮喘"));
             Assert.Equal("1,J45,哮喘", Col($"select DiagNo,DiagCode,DiagText from oDoct_Diag_Templet_Detail where TempletNo={no}"));
+            Assert.DoesNotContain("操作成功", await Save(no, "1,J46,鼻炎|1,J47,咽炎")); // 序号重复，明细不动
+            Assert.Equal("1,J45,哮喘", Col($"select DiagNo,DiagCode,DiagText from oDoct_Diag_Templet_Detail where TempletNo={no}"));
             Assert.StartsWith("模板明细格式错误", await Save(no, "a,b"));
             Assert.StartsWith("模板号错误", await Save("x", "1,J45,哮喘"));
             Site.Sql($"delete from oDoct_Diag_Templet where TempletNo={no} delete from oDoct_Diag_Templet_Detail where TempletNo={no}");
@@ -196,7 +205,7 @@ namespace oDoct.Tests
             string v = Visit(diags: new[] { "1:肺炎" });
             Site.Sql($"insert into oDoct_VisitSymptom (HospitalID,VisitNo,SerialNo,PatientID,SymptomName,SymptomDesc,Dept,Operator) values ('1','{v}',1,'{v}',N'咳嗽',N'三天','0101','1001')");
             Site.Sql($"insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,PatientID,RecipeNo,OrderClass,OrderCode,OrderText,Dosage,OrderFlag,BillFlag) values ('1','{v}',1,1,'{v}','R1','A','D1',N'阿莫西林',0.5,'1','1')");
-            Site.Sql($"insert into oDoct_Fee_Detail (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderItemNo,PatientID,RecipeNo,RecipeSubNo,PriceClass,PriceName,Price,Amount,Cost,Fee,PerformDept,FeeFlag) values ('1','{v}',1,1,1,'{v}','R1',1,'A',N'阿莫西林',2,3,6,6,'0101','1')");
+            Site.Sql($"insert into oDoct_Fee_Detail (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderItemNo,PatientID,RecipeNo,RecipeSubNo,PriceClass,PriceName,Price,Amount,Cost,Fee,PerformDept,FeeFlag) values ('1','{v}',1,1,1,'{v}','R1',1,'A',N'阿莫西林&胶囊',2,3,6,6,'0101','1')");
             Site.Sql($"insert into Lis_Apply (HospitalID,LisNo,VisitNo,PatientID,ResultFlag,BillFlag) values ('1','L{v}','{v}','{v}',0,1)");
             Site.Sql($"insert into Lis_Bill_Item (HospitalID,LisNo,ItemNo,PriceClass,PriceName,Amount,Cost,Fee,PerformDept) values ('1','L{v}',1,'D',N'血常规',2,30,30,'0101')");
             string w = $"VisitNo='{v}'";
@@ -208,7 +217,7 @@ namespace oDoct.Tests
             Assert.Contains("<OrderText>阿莫西林</OrderText>",
                 await Soap("GetPat_oDoct_Order_returnXmlInfo", $"<root><where>{w}</where><orderfield>OrderNo</orderfield><ordertype>asc</ordertype></root>"));
             var fee = await Soap("GetPat_Fee_Detail_ReturnXmlInfo", $"<root><wherefee>{w}</wherefee><wherelis>Lis_Apply.{w}</wherelis><whereExam>Exam_Apply.{w}</whereExam><orderfield>PriceName</orderfield><ordertype>asc</ordertype></root>");
-            Assert.Contains("<PriceName>阿莫西林</PriceName>", fee);
+            Assert.Contains("<PriceName>阿莫西林&amp;胶囊</PriceName>", fee);
             Assert.Matches("<PriceName>血常规</PriceName>.*<Price>15.0000</Price>.*<FeeFlagName>正常缴费</FeeFlagName>", fee);
         }
 
@@ -238,9 +247,9 @@ namespace oDoct.Tests
             var site = await Site.Doctor();
             string v = Visit();
             var r = await site.PostBack("/oDoct/oDoct_VisitExtenData_Add.ashx", Site.Blank, new()
-            { ["PatientID"] = v, ["VisitNo"] = v, ["HeatStartDate"] = start, ["VisitHeat"] = "38.5", ["LaxDesc"] = "正常", ["ContactDesc"] = "无", ["Memo"] = "", ["OperatorNo"] = "1001", ["HospitalID"] = "1", ["Flag"] = "Add" });
+            { ["PatientID"] = v, ["VisitNo"] = v, ["HeatStartDate"] = start, ["VisitHeat"] = "38.5", ["LaxDesc"] = "正常", ["ContactDesc"] = "无", ["Memo"] = "", ["OperatorNo"] = "1002", ["HospitalID"] = "2", ["Flag"] = "Add" });
             Assert.Equal(answer, r.Html.Split('$')[0]);
-            Assert.Equal(rows == 1 ? "2024-03-01 08:30,38.5" : "", Col($"select convert(varchar(16),HeatStartDate,120),VisitHeat from oDoct_VisitExtenData where VisitNo='{v}'"));
+            Assert.Equal(rows == 1 ? "2024-03-01 08:30,38.5,1001,1" : "", Col($"select convert(varchar(16),HeatStartDate,120),VisitHeat,Operator,HospitalID from oDoct_VisitExtenData where VisitNo='{v}'")); // 登录者的医院与操作员
         }
 
         [Fact]
@@ -252,7 +261,7 @@ namespace oDoct.Tests
             Site.Sql($"insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,OrderText,OrderFlag) values ('1','{v}',1,1,N'奥美拉唑','1')");
             var page = await site.Get("/oDoct/oDoct_VisitSymptom_Print.aspx");
             Assert.Contains("var strPrtMPath = ''", page.Html); // 无打印模板文件，不种路径
-            var fields = new Dictionary<string, string> { ["Txt_StartDate"] = "2031-01-02", ["Txt_StopDate"] = "2031-01-02", ["ddl_Dept"] = "0101", ["ddl_Doctor"] = "1001" };
+            var fields = new Dictionary<string, string> { ["Txt_StartDate"] = "2031-01-02", ["Txt_StopDate"] = "2031-01-02", ["ddl_Dept"] = "0101", ["ddl_Doctor"] = "1001", ["hid_HospitalID"] = "2" };
             var log = await site.PostBack("/oDoct/oDoct_VisitSymptom_Print.aspx", page, fields, "btn_Query");
             Assert.Contains($"<患者姓名>王{v}</患者姓名>", log.Html);
             Assert.Contains("<症状和描述><![CDATA[腹痛：一天]]></症状和描述>", log.Html);
@@ -262,7 +271,7 @@ namespace oDoct.Tests
             fields["cb_HaveAll"] = "on";
             Assert.Contains(bare, (await site.PostBack("/oDoct/oDoct_VisitSymptom_Print.aspx", page, fields, "btn_Query")).Html);
 
-            var doctors = await site.Ajax("Web.oDOCT.oDoct_VisitSymptom_Print,Web", "GetDoctor", new { strDeptID = "0102", strHospitalID = "1" });
+            var doctors = await site.Ajax("Web.oDOCT.oDoct_VisitSymptom_Print,Web", "GetDoctor", new { strDeptID = "0102", strHospitalID = "2" }); // 按登录者的医院
             Assert.Contains("李医生", doctors.GetProperty("value").ToString());
         }
 
@@ -275,6 +284,7 @@ namespace oDoct.Tests
             var page = await site.Get($"/oDoct/oDoct_Templet_PreVisit.aspx?PatientID={p}&VisitNo={cur}");
             Assert.Contains($"VisitNo=\"{done}\"", page.Html);
             Assert.Contains("痛风", page.Html);
+            Assert.Contains("<td>内科门诊</td><td>无</td><td>张医生</td>", page.Html);
             Assert.DoesNotContain($"VisitNo=\"{cur}\"", page.Html);
             Assert.DoesNotContain($"VisitNo=\"{open}\"", page.Html);
         }

@@ -103,12 +103,12 @@ namespace Web.oDOCT
                     string deleteop = "<img src='../Image/Gridbutton/delete.gif' style='cursor:hand' onclick='DelData()'/>";
 
                     string DiagNo = dt.Rows[i]["DiagNo"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["DiagNo"].ToString();
-                    string DiagCode = dt.Rows[i]["DiagCode"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["DiagCode"].ToString();
-                    string DiagDesc = dt.Rows[i]["DiagDesc"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["DiagDesc"].ToString();
-                    string DeptName = dt.Rows[i]["DeptName"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["DeptName"].ToString();
-                    string Doctor = dt.Rows[i]["Name"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["Name"].ToString();
-                    string Dept = dt.Rows[i]["Dept"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["Dept"].ToString();
-                    string DoctorCode = dt.Rows[i]["Doctor"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["Doctor"].ToString();
+                    string DiagCode = dt.Rows[i]["DiagCode"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DiagCode"].ToString());
+                    string DiagDesc = dt.Rows[i]["DiagDesc"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DiagDesc"].ToString());
+                    string DeptName = dt.Rows[i]["DeptName"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DeptName"].ToString());
+                    string Doctor = dt.Rows[i]["Name"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Name"].ToString());
+                    string Dept = dt.Rows[i]["Dept"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Dept"].ToString());
+                    string DoctorCode = dt.Rows[i]["Doctor"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Doctor"].ToString());
                     oDoct_DiagRow += ("<tr align='center'><td>" + DiagNo + "</td><td>" + DiagCode + "</td><td>" + DiagDesc + "</td><td>" + DeptName + "</td><td>" + Doctor
                         + "</td><td style='display:none'>" + Dept + "</td><td style='display:none'>" + DoctorCode + "</td><td><label dir='ltr'>" + ownerop + "</label></td><td><label dir='ltr2'>" + deleteop + "</label></td></tr>");
 
@@ -119,7 +119,7 @@ namespace Web.oDOCT
         #endregion
 
         #region 删除已经添加的诊断
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string oDoctDiag_Delete(string VisitNo,string DiagNo,bool InsurFlag)
         {
             string sqlstr ;//保险病人不能删除诊断,否则用异常诊断判断保险类型

@@ -34,7 +34,7 @@ namespace BLL.oDoct
 
         /// <summary>
         /// 录入诊断：DiagInfo 为 "诊断序号,诊断编码,诊断名称,科室,医生|…"，科室、医生为空时取录入医生及其科室；
-        /// 同序号的诊断先删除再插入（修改即覆盖）
+        /// 同序号的诊断先删除再插入（修改即覆盖），全部在一个事务中
         /// </summary>
         public static bool oDoct_Diag_Insert(string VisitNo, string HospitalID, string DiagInfo, string Doctor)
         {
@@ -55,7 +55,7 @@ namespace BLL.oDoct
                     + diagNo + ",'" + DAL.DataOper.SqlText(f[1].Trim()) + "','" + DAL.DataOper.SqlText(f[2].Trim()) + "'," + dept + ",'" + DAL.DataOper.SqlText(doct) + "')\r\n");
             }
             if (sql.Length == 0) return false;
-            return CBase.myExecuteNonQuery(sql.ToString()) > 0;
+            return CBase.myExecuteNonQuery("set xact_abort on begin tran " + sql + "commit tran") > 0;
         }
 
         /// <summary>

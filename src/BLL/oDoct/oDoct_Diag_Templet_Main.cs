@@ -52,20 +52,21 @@ namespace BLL.oDoct
         }
 
         /// <summary>
-        /// 新增诊断模板：模板号取本院最大号加一；templetDetail 为 "诊断序号,诊断编码,诊断名称|…"
+        /// 新增诊断模板：模板号取本院最大号加一（事务中锁住所读，同时新增者依次取号）；templetDetail 为 "诊断序号,诊断编码,诊断名称|…"
         /// </summary>
         public static bool Diag_Templet_Insert(string TempletText, string Dept, string Doctor, string PhoneticCode, string WangCode, string HospitalID, string templetDetail)
         {
-            StringBuilder sql = new StringBuilder("declare @TempletNo int\r\n");
-            sql.Append("select @TempletNo=isnull(max(TempletNo),0)+1 from oDoct_Diag_Templet where HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'\r\n");
+            StringBuilder sql = new StringBuilder("set xact_abort on begin tran declare @TempletNo int\r\n");
+            sql.Append("select @TempletNo=isnull(max(TempletNo),0)+1 from oDoct_Diag_Templet with (updlock,holdlock) where HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'\r\n");
             sql.Append("insert into oDoct_Diag_Templet (HospitalID,TempletNo,TempletText,Dept,Doctor,PhoneticCode,WangCode) values ('" + DAL.DataOper.SqlText(HospitalID) + "',@TempletNo,'"
                 + DAL.DataOper.SqlText(TempletText) + "','" + DAL.DataOper.SqlText(Dept) + "','" + DAL.DataOper.SqlText(Doctor) + "','" + DAL.DataOper.SqlText(PhoneticCode) + "','" + DAL.DataOper.SqlText(WangCode) + "')\r\n");
             sql.Append(DetailSql(templetDetail, HospitalID, "@TempletNo"));
+            sql.Append("commit tran");
             return CBase.myExecuteNonQuery(sql.ToString()) > 0;
         }
 
         /// <summary>
-        /// 修改诊断模板：更新主表，明细全部替换
+        /// 修改诊断模板：更新主表，明细全部替换（一个事务）
         /// </summary>
         public static bool Diag_Templet_Update(string TempletText, string Dept, string Doctor, string PhoneticCode, string WangCode, string HospitalID, string templetDetail, string TempletNo)
         {
@@ -73,11 +74,12 @@ namespace BLL.oDoct
             if (!int.TryParse(TempletNo, out no))
                 throw new Exception("模板号错误：" + TempletNo + "$Diag_Templet_Update");
             string where = " where TempletNo=" + no + " and HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'";
-            StringBuilder sql = new StringBuilder();
+            StringBuilder sql = new StringBuilder("set xact_abort on begin tran ");
             sql.Append("update oDoct_Diag_Templet set TempletText='" + DAL.DataOper.SqlText(TempletText) + "',Dept='" + DAL.DataOper.SqlText(Dept) + "',Doctor='" + DAL.DataOper.SqlText(Doctor)
                 + "',PhoneticCode='" + DAL.DataOper.SqlText(PhoneticCode) + "',WangCode='" + DAL.DataOper.SqlText(WangCode) + "'" + where + "\r\n");
             sql.Append("delete from oDoct_Diag_Templet_Detail" + where + "\r\n");
             sql.Append(DetailSql(templetDetail, HospitalID, no.ToString()));
+            sql.Append("commit tran");
             return CBase.myExecuteNonQuery(sql.ToString()) > 0;
         }
 

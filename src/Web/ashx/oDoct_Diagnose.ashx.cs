@@ -57,7 +57,7 @@ namespace Web.oDOCT
                     {
                         if (InsertDiagInfo(VisitNo, HospitalID, oDoct_DiagInfo, Doctor))
                         {
-                            context.Response.Write(" 操作成功！数据： " + oDoct_DiagInfo);
+                            context.Response.Write(" 操作成功！数据： " + HttpUtility.HtmlEncode(oDoct_DiagInfo));
                         }
                         else
                         {
@@ -66,7 +66,7 @@ namespace Web.oDOCT
                     }
                     catch (Exception ex)
                     {
-                        context.Response.Write(ex.Message);
+                        context.Response.Write(HttpUtility.HtmlEncode(ex.Message));
                     }
                 }
             }
@@ -132,11 +132,11 @@ namespace Web.oDOCT
                 row=result.Rows[i];
                 if (type == "2" || type == "3" || type=="4")
                 {
-                    returnValue.Append("<item><templetno>" + row["TempletNo"].ToString() + "</templetno><templettext>" + row["TempletText"].ToString() + "</templettext><code>" + row["code"].ToString() + "</code><desc>" + row["desc"].ToString() + "</desc></item>");
+                    returnValue.Append("<item><templetno>" + row["TempletNo"].ToString() + "</templetno><templettext>" + System.Security.SecurityElement.Escape(row["TempletText"].ToString()) + "</templettext><code>" + System.Security.SecurityElement.Escape(row["code"].ToString()) + "</code><desc>" + System.Security.SecurityElement.Escape(row["desc"].ToString()) + "</desc></item>");
                 }
                 else
                 {
-                    returnValue.Append("<item><code>" + row["code"].ToString() + "</code><desc>" + row["desc"].ToString() + "</desc></item>");
+                    returnValue.Append("<item><code>" + System.Security.SecurityElement.Escape(row["code"].ToString()) + "</code><desc>" + System.Security.SecurityElement.Escape(row["desc"].ToString()) + "</desc></item>");
                 }
             }
             returnValue.Append("</root>");            

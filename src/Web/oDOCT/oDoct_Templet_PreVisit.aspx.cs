@@ -128,7 +128,7 @@ namespace Web.oDOCT
         public static string Get_SQL(ArrayList al)
         {
             string[] t_arr = new string[1] { "regist_visit left join oDoct_Diag on regist_visit.VisitNo= oDoct_Diag.VisitNo and DiagNo=1" };
-            string[] f_arr = new string[8] { "RegistType", "case regist_visit.Dept when isnull(regist_visit.Dept,'') then '无' else (select DeptName from  G_B_Dept where DeptID=regist_visit.Dept ) end as 'Dept'", "case DeptSpecial when isnull(DeptSpecial,'') then '无' else DeptSpecial end as DeptSpecial", "case regist_visit.Doctor when isnull(regist_visit.Doctor,'') then '无' else (select Name from G_B_Worker where WorkerID=regist_visit.Doctor or Name=regist_visit.Doctor ) end  as Doctor", "VisitDate", "DiagDesc", "regist_visit.VisitNo", "tempRowNumber" };
+            string[] f_arr = new string[8] { "RegistType", "case isnull(regist_visit.Dept,'') when '' then '无' else (select DeptName from  G_B_Dept where DeptID=regist_visit.Dept ) end as 'Dept'", "case isnull(DeptSpecial,'') when '' then '无' else DeptSpecial end as DeptSpecial", "case isnull(regist_visit.Doctor,'') when '' then '无' else (select Name from G_B_Worker where WorkerID=regist_visit.Doctor or Name=regist_visit.Doctor ) end  as Doctor", "VisitDate", "DiagDesc", "regist_visit.VisitNo", "tempRowNumber" };
 
             return DBSelect.GetSqlByCondition(t_arr, f_arr, al);
         }

@@ -15,6 +15,7 @@ namespace Web.oDOCT
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            HisControl.HisLogin.ChkSession("");//登录验证
             if (!Page.IsPostBack)
             { 
                 hid_Hospitalid.Value = Session["HospitalID"].ToString();

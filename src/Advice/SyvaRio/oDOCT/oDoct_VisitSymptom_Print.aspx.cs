@@ -59,12 +59,12 @@ namespace Web.oDOCT
             }
             ddl_Dept.Items.Insert(0, new ListItem("全院", ""));
         }
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public DataTable GetDoctor(string strDeptID, string strHospitalID)
         {
             ArrayList al = new ArrayList();
             al.Add("DeptIDServe='" + (strDeptID ?? "").Replace("'", "''") + "'");
-            al.Add("HospitalID='" + (strHospitalID ?? "").Replace("'", "''") + "'");
+            al.Add("HospitalID='" + Session["HospitalID"].ToString().Replace("'", "''") + "'");
             al.Add("job='ys'");
             DataSet ds = BLL.Admin.Person.GetPersonInfo(al);
             DataTable dt = ds.Tables[0];
@@ -86,7 +86,7 @@ namespace Web.oDOCT
             {
                 al.Add("Regist_Visit.VisitDate<='" + this.Txt_StopDate.Text.Trim().Replace("'", "''") + " 23:59:59'");
             }
-            al.Add(" Regist_Visit.HospitalID='" + hid_HospitalID.Value.Replace("'", "''") + "'");
+            al.Add(" Regist_Visit.HospitalID='" + Session["HospitalID"].ToString().Replace("'", "''") + "'");
             if (ddl_Dept.SelectedValue != "")
             {
                 al.Add(" Regist_Visit.Dept='" + ddl_Dept.SelectedValue.Replace("'", "''") + "'");
@@ -99,7 +99,7 @@ namespace Web.oDOCT
             {
                 al.Add(" Regist_Visit.VisitNo +Regist_Visit.HospitalID in " +
                         "(select VisitNo+HospitalID from oDoct_VisitSymptom where HospitalID='"
-                        + hid_HospitalID.Value.Replace("'", "''") + "' )");
+                        + Session["HospitalID"].ToString().Replace("'", "''") + "' )");
             }
 
             DataTable dtGetoDoct_LogInfo = BLL.oDoct.oDoct_Main.GetVisitSymptomInfo(al);

@@ -40,8 +40,8 @@ namespace Web.oDOCT
             laxDesc = context.Request.Form["LaxDesc"].ToString();
             contactDesc = context.Request.Form["ContactDesc"].ToString();
             memo = context.Request.Form["Memo"].ToString();
-            operatorNo = context.Request.Form["OperatorNo"].ToString();
-            hospitalID = context.Request.Form["HospitalID"].ToString();
+            operatorNo = context.Session["WorkerID"].ToString();    //登录者
+            hospitalID = context.Session["HospitalID"].ToString();
             strAct = context.Request.Form["Flag"];
 
             if (strAct!=null && strAct == "Add")

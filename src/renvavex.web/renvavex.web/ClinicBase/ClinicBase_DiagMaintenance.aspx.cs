@@ -53,7 +53,7 @@ namespace Web.ClinicBase
                 //查询模板信息
                 GetSelCondition();
                 //加载模板名称
-                this.Page.RegisterStartupScript("js", "<script>FillTab('" + all_tabData + "')</script>");                
+                this.Page.RegisterStartupScript("js", "<script>FillTab('" + HttpUtility.JavaScriptStringEncode(all_tabData) + "')</script>");                
             }
         }
 
@@ -180,7 +180,7 @@ namespace Web.ClinicBase
                     string EditBtn = "<img src='../Image/Gridbutton/dot_6.gif' style='cursor:hand' onclick='Edit();'/>";
                     string DelBtn = "<img src='../Image/Gridbutton/delete.gif' style='cursor:hand' onclick='delRow(event.srcElement.parentElement.parentElement.parentElement.rowIndex); '/>";
 
-                    templetDetailRow += "<tr align='center'>" + "<td>" + "" + DiagNo + "</td>" + "<td>" + DiagText + "</td>" + "<td>" + DiagCode + "</td>" +
+                    templetDetailRow += "<tr align='center'>" + "<td>" + "" + DiagNo + "</td>" + "<td>" + HttpUtility.HtmlEncode(DiagText) + "</td>" + "<td>" + HttpUtility.HtmlEncode(DiagCode) + "</td>" +
                         "<td><label dir='ltr'>" + EditBtn + "</label></td>" + "<td><label dir='ltr2'>" + DelBtn + "</label></td></tr>";
                 }
             }

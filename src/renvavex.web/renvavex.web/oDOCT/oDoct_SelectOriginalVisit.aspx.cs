@@ -127,7 +127,7 @@ namespace Web.oDOCT
 
         public static string Get_SQL(ArrayList al)
         {
-            string[] from = new string[] { "(select RegistType,DeptSpecial,regist_visit.Dept,regist_visit.Doctor,RegistStatus,VisitDate,DiagDesc,PatientID from regist_visit inner join oDoct_Diag on regist_visit.VisitNo=oDoct_Diag.VisitNo where regist_visit.PatientID='' and oDoct_Diag.DiagNo='1' ) temp inner join G_B_Dept on G_B_Dept.DeptID=temp.Dept" };
+            string[] from = new string[] { "(select RegistType,DeptSpecial,regist_visit.Dept,regist_visit.Doctor,RegistStatus,VisitDate,DiagDesc,PatientID from regist_visit inner join oDoct_Diag on regist_visit.VisitNo=oDoct_Diag.VisitNo where oDoct_Diag.DiagNo='1' ) temp inner join G_B_Dept on G_B_Dept.DeptID=temp.Dept" };
             string[] select = new string[] { "temp.RegistType",
 				"G_B_Dept.DeptName",
 				"temp.DeptSpecial",
