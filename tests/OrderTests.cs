@@ -79,6 +79,9 @@ namespace oDoct.Tests
             Assert.Matches("id=\"h_MaxRecipeNo\"[^>]*value=\"5\"", page.Html);
             Assert.Contains("FreqCounter=\"2\"", page.Html);
             Assert.Contains("口服", page.Html);
+            Site.Sql("update G_B_Parameter set ParaName=N'合理用药服务地址-' where ParaName=N'合理用药服务地址'");   // 未配置合理用药服务地址
+            try { Assert.Equal(HttpStatusCode.OK, (await s.Get("/oDoct/oDoct_Order_Add.aspx?VisitNo=" + vn)).Status); }
+            finally { Site.Sql("update G_B_Parameter set ParaName=N'合理用药服务地址' where ParaName=N'合理用药服务地址-'"); }
         }
 
         [Fact]
@@ -107,7 +110,8 @@ namespace oDoct.Tests
             if (charged) Charge(vn, "1");
             string order = $"{vn},{pid},1,1,1,A,D01,阿莫西林胶囊,,3,盒,,,,,,,,,,0101,0101,1001,1,,|";
             Assert.Contains(expected, Value(await s.Ajax(AddPage, "SaveUpdateOrder", new { VisitNo = vn, OrderNo = "1", OrderSubNo = "1", strOrder = order, strFee = "", HospitalID = "1" })));
-            Assert.Contains(expected, Value(await s.Ajax(DetailPage, "DeleteOrder", new { VisitNo = vn, OrderNo = "2", OrderSubNo = "1", HospitalID = "1" })));
+            Assert.Equal(JsonValueKind.Object, (await new Site().Ajax(DetailPage, "DeleteOrder", new { VisitNo = vn, OrderNo = "2", OrderSubNo = "1", HospitalID = "1" })).GetProperty("error").ValueKind);
+            Assert.Contains(expected, Value(await s.Ajax(DetailPage, "DeleteOrder", new { VisitNo = vn, OrderNo = "2", OrderSubNo = "1", HospitalID = "2" })));   // 医院取自会话
             Assert.Equal(expected == "1" ? "阿莫西林胶囊|1" : "阿莫西林|2", One($"select max(OrderText)+'|'+convert(varchar(5),count(*)) from oDoct_Order where VisitNo='{vn}'"));
         }
 
@@ -138,7 +142,8 @@ namespace oDoct.Tests
             Assert.Contains("医嘱改费用", page.Html);
             Assert.Contains("Amount=\"2\"", page.Html);
             Assert.Contains("Price=\"5\"", page.Html);
-            Assert.Equal("1", Value(await s.Ajax(DetailPage, "CancelOrder", new { VisitNo = vn, RecipeNo = "1", HospitalID = "1" })));
+            Assert.Equal(JsonValueKind.Object, (await new Site().Ajax(DetailPage, "CancelOrder", new { VisitNo = vn, RecipeNo = "1", HospitalID = "1" })).GetProperty("error").ValueKind);
+            Assert.Equal("1", Value(await s.Ajax(DetailPage, "CancelOrder", new { VisitNo = vn, RecipeNo = "1", HospitalID = "2" })));
             Assert.Equal("1", One($"select OrderFlag from oDoct_Order where VisitNo='{vn}' and OrderNo=1"));
             Assert.Contains("已收费", Value(await s.Ajax(DetailPage, "CancelOrder", new { VisitNo = vn, RecipeNo = "3", HospitalID = "1" })));
             Assert.Contains("没有作废", Value(await s.Ajax(DetailPage, "CancelOrder", new { VisitNo = vn, RecipeNo = "2", HospitalID = "1" })));
@@ -257,7 +262,7 @@ namespace oDoct.Tests
             Assert.Contains("门诊医嘱", page.Html);
             Assert.Contains("name='txtNewAmount' value='4'", page.Html);
             const string U = "Web.oDOCT.oDoct_Order_Update,Web";
-            object Args(string drugFlag, string fee, string newRecipe) => new { VisitNo = vn, PatientID = pid, RecipeNo = "1", Flag = 0, DrugFlag = drugFlag, strOrder = "1,1,tid,3,1,日,5|", strFee = fee, strNewRecipe = newRecipe, DrugAmountChange = "1" };
+            object Args(string drugFlag, string fee, string newRecipe, string order = "1,1,tid,3,1,日,5|") => new { VisitNo = vn, PatientID = pid, RecipeNo = "1", Flag = 0, DrugFlag = drugFlag, strOrder = order, strFee = fee, strNewRecipe = newRecipe, DrugAmountChange = "1" };
             Assert.Contains("尚未收费", Value(await s.Ajax(U, "SaveUpdate", Args("2", "1,1,1,3|", ""))));
             Charge(vn, "1");
             Assert.Contains("数量不正确", Value(await s.Ajax(U, "SaveUpdate", Args("2", "1,1,1,5|", ""))));
@@ -265,9 +270,9 @@ namespace oDoct.Tests
             Assert.Equal("tid|5|1.0000|5.00", One($"select o.Frequecy+'|'+convert(varchar(5),o.Duration)+'|'+convert(varchar(20),d.Amount)+'|'+convert(varchar(20),d.Cost) from oDoct_Order o, Drug_ReRecipe_Detail d where o.VisitNo='{vn}' and d.VisitNo='{vn}'"));
             page = await s.Get($"/oDoct/oDoct_Order_Update.aspx?VisitNo={vn}&PatientID={pid}&RecipeNo=1&OrderNo=1&OrderSubNo=1");
             Assert.Contains("name='txtNewAmount' value='3'", page.Html);
-            // 并分单退药：原处方全退，余量以新处方重开
-            Assert.Equal("1", Value(await s.Ajax(U, "SaveUpdate", Args("1", "1,1,1,2|", "2"))));
-            Assert.Equal("6,4|1,2.0000,10.00", One($"select (select OrderFlag+','+convert(varchar(5),(select cast(sum(Amount) as int) from Drug_ReRecipe_Detail where VisitNo='{vn}')) from oDoct_Order where VisitNo='{vn}' and RecipeNo='1')+'|'+o.OrderFlag+','+convert(varchar(20),f.Amount)+','+convert(varchar(20),f.Cost) from oDoct_Order o inner join oDoct_Fee_Detail f on f.VisitNo=o.VisitNo and f.OrderNo=o.OrderNo and f.RecipeNo='2' where o.VisitNo='{vn}' and o.RecipeNo='2'"));
+            // 并分单退药：原处方全退，余量以新处方重开（带改后的频次与天数）
+            Assert.Equal("1", Value(await s.Ajax(U, "SaveUpdate", Args("1", "1,1,1,2|", "2", "1,1,qd,1,1,日,7|"))));
+            Assert.Equal("6,4|1,2.0000,10.00,qd,7", One($"select (select OrderFlag+','+convert(varchar(5),(select cast(sum(Amount) as int) from Drug_ReRecipe_Detail where VisitNo='{vn}')) from oDoct_Order where VisitNo='{vn}' and RecipeNo='1')+'|'+o.OrderFlag+','+convert(varchar(20),f.Amount)+','+convert(varchar(20),f.Cost)+','+o.Frequecy+','+convert(varchar(5),o.Duration) from oDoct_Order o inner join oDoct_Fee_Detail f on f.VisitNo=o.VisitNo and f.OrderNo=o.OrderNo and f.RecipeNo='2' where o.VisitNo='{vn}' and o.RecipeNo='2'"));
         }
 
         [Theory]
@@ -282,7 +287,8 @@ namespace oDoct.Tests
             Assert.Contains(mark, page.Html);
             Assert.Contains("OrderItemNo=\"1\"", page.Html);
             const string F = "Web.oDOCT.oDoct_Order_Fee,Web";
-            Assert.Equal("1", Value(await s.Ajax(F, "Delete", new { VisitNo = vn, OrderNo = "1", OrderSubNo = "1", OrderItemNo = "1", HospitalID = "1" })));
+            Assert.Equal(JsonValueKind.Object, (await new Site().Ajax(F, "Delete", new { VisitNo = vn, OrderNo = "1", OrderSubNo = "1", OrderItemNo = "1", HospitalID = "1" })).GetProperty("error").ValueKind);
+            Assert.Equal("1", Value(await s.Ajax(F, "Delete", new { VisitNo = vn, OrderNo = "1", OrderSubNo = "1", OrderItemNo = "1", HospitalID = "2" })));
             Assert.Contains("不存在", Value(await s.Ajax(F, "Delete", new { VisitNo = vn, OrderNo = "1", OrderSubNo = "1", OrderItemNo = "1", HospitalID = "1" })));
         }
 
@@ -320,10 +326,11 @@ namespace oDoct.Tests
         {
             var s = await Site.Doctor();
             int no = Rnd.Next(1000000, 9999999);
-            Site.Sql($"delete from Clinic_Item where ClinicClass='0';insert into Clinic_Item (HospitalID,ClinicNo,ClinicClass,ClinicCode,ClinicName) values ('1',{no},'0','{no}',N'血常规{no}')");
-            var page = await s.Get("/oDoct/oDoct_Clinic_ItemCodeAndClass.aspx?OrderClass=E&EntranceFlag=1");
+            Site.Sql($"delete from Clinic_Item where ClinicClass in ('0','1');insert into Clinic_Item (HospitalID,ClinicNo,ClinicClass,ClinicCode,ClinicName) values ('1',{no},'0','{no}',N'血常规{no}'),('1',{no + 1},'1','{no}',N'换药{no}')");
+            var page = await s.Get("/oDoct/oDoct_Clinic_ItemCodeAndClass.aspx?OrderClass=0&EntranceFlag=1");
             Assert.Contains("血常规" + no, page.Html);
-            page = await s.PostBack("/oDoct/oDoct_Clinic_ItemCodeAndClass.aspx?OrderClass=E&EntranceFlag=1", page, new() { ["__EVENTARGUMENT"] = "DoubleClick$0" }, "GridViewDrug");
+            Assert.DoesNotContain("换药" + no, page.Html);   // 只列所请求类别的项目
+            page = await s.PostBack("/oDoct/oDoct_Clinic_ItemCodeAndClass.aspx?OrderClass=0&EntranceFlag=1", page, new() { ["__EVENTARGUMENT"] = "DoubleClick$0" }, "GridViewDrug");
             Assert.Contains("CloseWin();", page.Html);
             Assert.Contains("value=\"血常规" + no + "\"", page.Html);
         }

@@ -88,6 +88,7 @@ namespace Web.oDOCT
         {
             ArrayList al = new ArrayList();
             al.Add("HospitalID='" + sesHID + "'");
+            al.Add("ClinicClass='" + DAL.DataOper.SqlText(NameJC) + "'");
             ds = BLL.oDoct.oDoct_Templet_Admin.GetData_ItemCodeAndClass(al);
             GridViewDrug.DataSource = ds.Tables[0].DefaultView;
             GridViewDrug.DataBind();

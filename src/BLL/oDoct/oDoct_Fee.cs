@@ -422,8 +422,8 @@ namespace BLL.oDoct
             if (reissue)
             {
                 int offset = OrderOffset(VisitNo, HospitalID);
-                // 重开的医嘱：原医嘱号加偏移，指回原处方与原医嘱号；原医嘱退费
-                sqls.Insert(0, "insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,PatientID,RecipeNo,ReRecipeNo,OrderClass,OrderCode,OrderText,Specification,Amount,Unit,Dosage,DosageUnit,Administration,"
+                // 重开的医嘱：原医嘱号加偏移，指回原处方与原医嘱号，在改频次与天数之后复制；原医嘱退费
+                sqls.Insert(Parse(strOrder, 7).Count, "insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,PatientID,RecipeNo,ReRecipeNo,OrderClass,OrderCode,OrderText,Specification,Amount,Unit,Dosage,DosageUnit,Administration,"
                     + "Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,FreqDesc,PerformDept,Dept,Doctor,OrderDate,Memo,OrderFlag,BillFlag,ReOrderNo,InsurRecipeFlag,ItemSet)"
                     + " select HospitalID,VisitNo,OrderNo+" + offset + ",OrderSubNo,PatientID,'" + DAL.DataOper.SqlText(strNewRecipe) + "',RecipeNo,OrderClass,OrderCode,OrderText,Specification,Amount,Unit,Dosage,DosageUnit,Administration,"
                     + "Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,FreqDesc,PerformDept,'" + DAL.DataOper.SqlText(DeptID) + "','" + DAL.DataOper.SqlText(WorkerID) + "',getdate(),Memo,'1','0',OrderNo,InsurRecipeFlag,ItemSet from oDoct_Order where " + scope);

@@ -95,10 +95,10 @@ namespace Web.oDOCT
             }
         }
 
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string Delete(string VisitNo, string OrderNo, string OrderSubNo, string OrderItemNo,string HospitalID)
         {
-            string RecordLimit = BLL.oDoct.oDoct_Fee.DeleteOrderFee(VisitNo, OrderNo, OrderSubNo, OrderItemNo, HospitalID);
+            string RecordLimit = BLL.oDoct.oDoct_Fee.DeleteOrderFee(VisitNo, OrderNo, OrderSubNo, OrderItemNo, HttpContext.Current.Session["HospitalID"].ToString());
             return RecordLimit;
         }
 

@@ -57,7 +57,7 @@ namespace Web.oDOCT
                 hidChildAge.Value = childAge;
 
                 hid_InsurRecipeJiaBing.Value = ht1["医保处方不允许开立丙类药"] != null ? ht1["医保处方不允许开立丙类药"].ToString() : "0";
-                string DrugPASS_ServerUrl = ht1["合理用药服务地址"].ToString().Trim();
+                string DrugPASS_ServerUrl = ht1["合理用药服务地址"] != null ? ht1["合理用药服务地址"].ToString().Trim() : "";
                 hidServerUrl.Value = DrugPASS_ServerUrl;
 
                 hidInvoiceNum.Value = ht1["门诊发票项目分类最多能显示的个数"] != null  ? ht1["门诊发票项目分类最多能显示的个数"].ToString().Trim() : "0";
@@ -330,11 +330,11 @@ namespace Web.oDOCT
         }
 
         //调用合理用药系统审查方法
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public DataTable Get_DrugPASS(string DrugCode, string DrugSpec,string Administration)
         {
             DrugSpec = DrugSpec.Substring(0, DrugSpec.IndexOf("-"));
-            DataTable dtResult = AdminBLL.DrugPASS.DrugPass_Order.Drug_PASS_CheckedOne(DrugCode, DrugSpec, Session["HospitalID"].ToString(), Administration);
+            DataTable dtResult = AdminBLL.DrugPASS.DrugPass_Order.Drug_PASS_CheckedOne(DrugCode, DrugSpec, HttpContext.Current.Session["HospitalID"].ToString(), Administration);
             return dtResult;
         }       
 
@@ -369,13 +369,13 @@ namespace Web.oDOCT
         }
         
         //取药品供药科室
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string GetPriceDept(string PriceClass, string PriceCode, string PriceSpec, string PriceUnit)
         {
             string Str = "";
             try
             {
-                Str = BLL.oDoct.oDoct_Template.GetPrice_PerformDept(PriceClass, PriceCode, PriceSpec, PriceUnit,Session["HospitalID"].ToString());
+                Str = BLL.oDoct.oDoct_Template.GetPrice_PerformDept(PriceClass, PriceCode, PriceSpec, PriceUnit,HttpContext.Current.Session["HospitalID"].ToString());
 
             }
             catch (Exception Err)

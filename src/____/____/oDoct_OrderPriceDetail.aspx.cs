@@ -91,7 +91,6 @@ namespace Web.oDOCT
         protected void OrderPriceDetailGridView_Sorting(object sender, GridViewSortEventArgs e)
         {
             this.ViewState["SortExpression"] = e.SortExpression;
-            this.ViewState["SortDirection"] = "asc";
 
             if (this.ViewState["SortDirection"] == null)
             {

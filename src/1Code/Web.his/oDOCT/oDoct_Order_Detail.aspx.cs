@@ -178,17 +178,17 @@ namespace Web.oDOCT
             }
         }
 
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string DeleteOrder(string VisitNo, string OrderNo, string OrderSubNo, string HospitalID)
         {
-            string result = BLL.oDoct.oDoct_Fee.DeleteOrder(VisitNo, OrderNo, OrderSubNo, HospitalID);
+            string result = BLL.oDoct.oDoct_Fee.DeleteOrder(VisitNo, OrderNo, OrderSubNo, HttpContext.Current.Session["HospitalID"].ToString());
             return result;
         }
 
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string CancelOrder(string VisitNo, string RecipeNo, string HospitalID)
         {
-            string result = BLL.oDoct.oDoct_Fee.CancelOrder(VisitNo, RecipeNo, HospitalID);
+            string result = BLL.oDoct.oDoct_Fee.CancelOrder(VisitNo, RecipeNo, HttpContext.Current.Session["HospitalID"].ToString());
             return result;
         }
 
