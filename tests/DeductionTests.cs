@@ -80,6 +80,8 @@ namespace oDoct.Tests
             Assert.Matches("<option[^>]*value=\"预交金\"", page.Html);
             Assert.Contains($"value=\"{c.Id}\" InvoicePrintFlag=\"0\" InsuranceType=\"医保{c.Id}\" OutpHandleFlag=\"1\" ServerInt=\"S\"", page.Html);
             Assert.Contains("value=\"自费\" InvoicePrintFlag=\"1\" InsuranceType=\"\"", page.Html);
+            var again = await site.PostBack($"/oDoct/oDoct_Fee_Affirm.aspx?PatientID={c.P}&VisitNo={c.V}&ModuleFlag=0", page, new() { ["drop_FeeType"] = c.Id });
+            Assert.Contains($"selected=\"selected\" value=\"{c.Id}\" InvoicePrintFlag=\"0\"", again.Html);   // 回发保留所选费别
             Assert.Matches("id=\"trSearchInfo\"[^>]*display:none", page.Html);
             if (invoice == "") Assert.Contains("未找到发票，请设置票段", page.Html);
             else Assert.Matches("id=\"lb_CurrentNo\">0002<", page.Html);
@@ -128,6 +130,7 @@ namespace oDoct.Tests
         public async Task FeeAffirmDetailListsTodaysRecipesByModeWithTheirAttributes()
         {
             var c = Make();
+            Site.Sql($"update oBill_Recipe_Master_Temp set ApplyClass='' where RecipeNo='{c.R1}'");   // 空串与 NULL 同为非申请单
             var site = await Site.Doctor();
             var page = await site.Get("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.V);
             Assert.Equal(HttpStatusCode.OK, page.Status);
@@ -140,7 +143,7 @@ namespace oDoct.Tests
 
             // 药房：病人在该执行科室的处方及挂号费
             page = await site.Get($"/oDoct/oDoct_Fee_Affirm_Detail.aspx?Flag=Drug&PatientID={c.P}&PerformDept={c.K}");
-            Assert.NotNull(Row(page.Html, $"RecipeNo=\"{c.R1}\"").Tag);
+            Assert.Equal("药品类", Row(page.Html, $"RecipeNo=\"{c.R1}\"").Cells[7]);
             Assert.NotNull(Row(page.Html, $"RecipeNo=\"{c.R3}\"").Tag);
             Assert.Null(Row(page.Html, $"RecipeNo=\"{c.R2}\"").Tag);
 
@@ -195,6 +198,7 @@ namespace oDoct.Tests
             Assert.Equal(new[] { "", "", "已退费" }, new[] { refunded[0], refunded[1], refunded[9] });
             foreach (var other in new[] { "F", "G", "H" })  // 他人的、个人模块的、昨天的
                 Assert.DoesNotContain($"DeductionNo=\"{other}{c.Id}\"", page.Html);
+            Assert.Contains($"DeductionNo=\"H{c.Id}\"", (await site.Get($"/oDoct/oDoct_PrePay_Deduct_Detail.aspx?CardNo={c.C}&StartDate={DateTime.Now.AddDays(-1):yyyy-MM-dd}&EndDate={DateTime.Now.AddDays(-1):yyyy-MM-dd}")).Html);
 
             var sorted = await site.PostBack(url, page, new() { ["__EVENTARGUMENT"] = "Sort$DeductionCost" }, "grv");
             var order = Regex.Matches(sorted.Html, "DeductionNo=\"([DE]" + c.Id + ")\"").Select(m => m.Groups[1].Value);

@@ -237,11 +237,12 @@ namespace oDOCT
             al.Add("HospitalID='" + Session["HospitalID"].ToString().Trim() + "'");
             //读取医保类型配置
             DataTable dt = AdminBLL.oBill.obill_base.GetFeeTypeInur(Session["HospitalID"].ToString().Trim());
+            string FeeType = drop_FeeType.SelectedValue;//回发时所选的费别
             drop_FeeType.DataSource = dt;
             drop_FeeType.DataTextField = "FeeType";
             drop_FeeType.DataValueField = "FeeType";
             drop_FeeType.DataBind();
-            drop_FeeType.SelectedIndex = 0;
+            drop_FeeType.SelectedIndex = Math.Max(0, drop_FeeType.Items.IndexOf(drop_FeeType.Items.FindByValue(FeeType)));
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 drop_FeeType.Items[i].Attributes.Add("InvoicePrintFlag", dt.Rows[i]["InvoicePrintFlag"].ToString());

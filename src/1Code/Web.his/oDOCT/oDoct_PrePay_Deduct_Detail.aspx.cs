@@ -108,8 +108,11 @@ namespace oDOCT
                     }
                 }
                 #endregion
-                //缺省条件：今天
-                arrCondLst.Add("datediff(dd,getdate(),DeductionDate)=0");
+                //缺省条件：今天（未给扣费日期时）
+                if (this.StartDate == null && this.EndDate == null)
+                {
+                    arrCondLst.Add("datediff(dd,getdate(),DeductionDate)=0");
+                }
                 //非划价子系统只显示操作员自己的扣费
                 if (Session["SubSysID"].ToString().ToUpper() != "OBILL")
                 {

@@ -170,7 +170,7 @@ namespace oDOCT
                         "'PriceClass' = (select top 1 case PriceClass when 'A' then 'A' when 'B' then 'A' when 'C' then 'C' else PriceClass end as 'PriceClass' from obill_recipe_detail_temp d where d.VisitNo=oBill_Recipe_Master_Temp.VisitNo and d.RecipeNo=oBill_Recipe_Master_Temp.RecipeNo and d.HospitalID='" + strHospitalID + "' order by d.PriceClass asc)",
                         "'PerformDept' = (select top 1 PerformDept from obill_recipe_detail_temp d where d.VisitNo=oBill_Recipe_Master_Temp.VisitNo and d.RecipeNo=oBill_Recipe_Master_Temp.RecipeNo and d.HospitalID='" + strHospitalID + "' order by d.PriceClass asc)",
                         "'InvoiceClassName' = (select top 1 f.ClassName from obill_recipe_detail_temp e left join G_B_obill_invoice_class f on e.InvoiceClass=f.ClassCode and e.HospitalID=f.HospitalID where e.VisitNo=oBill_Recipe_Master_Temp.VisitNo and e.RecipeNo=oBill_Recipe_Master_Temp.RecipeNo and e.HospitalID='" + strHospitalID + "' order by e.InvoiceClass asc)",
-                        "'Class' = case when (ApplyClass is not null or ApplyClass<>'') then (case ApplyClass when '1' then '检查' when '3' then '检验' when '5' then '手术' else '其他' end) else (select top 1 case PriceClass when 'A' then '药品类' when 'B' then '药品类' when 'C' then '药品类' else '项目类' end as 'PriceClass' from obill_recipe_detail_temp d where d.VisitNo=oBill_Recipe_Master_Temp.VisitNo and d.RecipeNo=oBill_Recipe_Master_Temp.RecipeNo and d.HospitalID='" + strHospitalID + "' order by d.PriceClass asc)  end " };
+                        "'Class' = case when (ApplyClass is not null and ApplyClass<>'') then (case ApplyClass when '1' then '检查' when '3' then '检验' when '5' then '手术' else '其他' end) else (select top 1 case PriceClass when 'A' then '药品类' when 'B' then '药品类' when 'C' then '药品类' else '项目类' end as 'PriceClass' from obill_recipe_detail_temp d where d.VisitNo=oBill_Recipe_Master_Temp.VisitNo and d.RecipeNo=oBill_Recipe_Master_Temp.RecipeNo and d.HospitalID='" + strHospitalID + "' order by d.PriceClass asc)  end " };
             return BLL.DBSelect.GetSqlByCondition(strFm, Fd, al);
         }
         public string Get_SQL1(string PatientID, string PerformDept)
@@ -205,7 +205,7 @@ namespace oDOCT
                         "'PriceClass' = (select top 1 case PriceClass when 'A' then 'A' when 'B' then 'A' when 'C' then 'C' else PriceClass end as 'PriceClass' from obill_recipe_detail_temp d where d.VisitNo=oBill_Recipe_Master_Temp.VisitNo and d.RecipeNo=oBill_Recipe_Master_Temp.RecipeNo and d.HospitalID='" + strHospitalID + "' order by d.PriceClass asc)",
                         "'PerformDept' = (select top 1 PerformDept from obill_recipe_detail_temp d where d.VisitNo=oBill_Recipe_Master_Temp.VisitNo and d.RecipeNo=oBill_Recipe_Master_Temp.RecipeNo and d.HospitalID='" + strHospitalID + "' order by d.PriceClass asc)",
                         "'InvoiceClassName' = (select top 1 f.ClassName from obill_recipe_detail_temp e left join G_B_obill_invoice_class f on e.InvoiceClass=f.ClassCode and e.HospitalID=f.HospitalID where e.VisitNo=oBill_Recipe_Master_Temp.VisitNo and e.RecipeNo=oBill_Recipe_Master_Temp.RecipeNo and e.HospitalID='" + strHospitalID + "' order by e.InvoiceClass asc)",
-                        "'Class' = case when (ApplyClass is not null or ApplyClass<>'') then (case ApplyClass when '1' then '检查' when '3' then '检验' when '5' then '手术' else '其他' end) else (select top 1 case PriceClass when 'A' then '药品类' when 'B' then '药品类' when 'C' then '药品类' else '项目类' end as 'PriceClass' from obill_recipe_detail_temp d where d.VisitNo=oBill_Recipe_Master_Temp.VisitNo and d.RecipeNo=oBill_Recipe_Master_Temp.RecipeNo and d.HospitalID='" + strHospitalID + "' order by d.PriceClass asc)  end " };
+                        "'Class' = case when (ApplyClass is not null and ApplyClass<>'') then (case ApplyClass when '1' then '检查' when '3' then '检验' when '5' then '手术' else '其他' end) else (select top 1 case PriceClass when 'A' then '药品类' when 'B' then '药品类' when 'C' then '药品类' else '项目类' end as 'PriceClass' from obill_recipe_detail_temp d where d.VisitNo=oBill_Recipe_Master_Temp.VisitNo and d.RecipeNo=oBill_Recipe_Master_Temp.RecipeNo and d.HospitalID='" + strHospitalID + "' order by d.PriceClass asc)  end " };
             return BLL.DBSelect.GetSqlByCondition(strFm, Fd, al);
         }
         public string Get_SQL2(string PatientID)
@@ -405,7 +405,6 @@ namespace oDOCT
         protected void grv_Sorting(object sender, GridViewSortEventArgs e)
         {
             this.ViewState["SortExpression"] = e.SortExpression;
-            this.ViewState["SortDirection"] = "asc";
 
             //排序
             if (this.ViewState["SortDirection"] == null)
