@@ -108,8 +108,9 @@ namespace oDoct.Tests
             int no = Key();
             if (tabFlag == "1") DrugTemplet(no, "明细" + no); else ClinicTemplet(no, "明细" + no);
             var s = await Site.Doctor();
-            var page = await s.Get($"/oDoct/oDoct_Drug_TemplateDetail.aspx?TempletNo={no}&TempletName=T{no}&TabFlag={tabFlag}");
+            var page = await s.Get($"/oDoct/oDoct_Drug_TemplateDetail.aspx?TempletNo={no}&TempletName=T%3Cb%3E{no}&TabFlag={tabFlag}");
             Assert.Contains(title, page.Html);
+            Assert.Contains($"T&lt;b&gt;{no}", page.Html);
             Assert.Contains(itemName + no, page.Html);
         }
 
@@ -172,6 +173,7 @@ namespace oDoct.Tests
             var found = await s.PostBack("/oDoct/oDoct_OrderTemplateSel.aspx?Flag=1", page, form);
             Assert.Contains("选" + no, found.Html);
             Assert.Contains("ondblclick=\"SetOrder()\"", found.Html);
+            Assert.Contains(">I10</td>", found.Html);
             // 按计算列（别名）排序
             foreach (var col in new[] { "Class", "DeptName" })
                 Assert.Contains("选" + no, (await s.PostBack("/oDoct/oDoct_OrderTemplateSel.aspx?Flag=1", found, new() { ["__EVENTARGUMENT"] = "Sort$" + col }, "TempGridView")).Html);
@@ -186,16 +188,21 @@ namespace oDoct.Tests
         [InlineData("oDoct_OrderDrugTempsSel.aspx?Flag=1", "ondblclick=\"GetDrug()\"")]
         public async Task DailyDrugPickersFindTheDoctorsTemplateByCode(string url, string rowMark)
         {
-            int no = Key(); DailyTemplet(no);
+            int no = Key(), other = Key(); DailyTemplet(no); DailyTemplet(other);
+            Site.Sql($"update Doct_Drug_Templet_Daily set HospitalID='2',PhoneticCode='CY{no}' where ItemNo={other}");  // 外院的
             var s = await Site.Doctor();
             var page = await s.Get("/oDoct/" + url);
-            var form = new Dictionary<string, string> { ["txt_DrugName"] = "CY" + no, ["h_Flag"] = "1", ["rad_Out"] = "门诊", ["ck_Condition$0"] = "个人模板", ["btn_Search"] = "查询" };
+            var form = new Dictionary<string, string> { ["txt_DrugName"] = "CY" + no, ["h_Flag"] = "1", ["rad_Out"] = "门诊", ["ck_Condition$0"] = "个人模板", ["ck_Condition$1"] = "科室模板", ["btn_Search"] = "查询" };
             var found = await s.PostBack("/oDoct/" + url, page, form);
             Assert.Contains("常用药" + no, found.Html);
+            Assert.DoesNotContain("常用药" + other, found.Html);
             Assert.Contains(string.Format(rowMark, no), found.Html);
 
             form["rad_Out"] = "住院";
-            Assert.DoesNotContain("常用药" + no, (await s.PostBack("/oDoct/" + url, page, form)).Html);
+            var inpatient = await s.PostBack("/oDoct/" + url, found, form);
+            Assert.DoesNotContain("常用药" + no, inpatient.Html);
+            // 再排序：按后一次查询的条件
+            Assert.DoesNotContain("常用药" + no, (await s.PostBack("/oDoct/" + url, inpatient, new() { ["__EVENTARGUMENT"] = "Sort$ItemNo" }, "DrugTempGridView")).Html);
         }
 
         [Theory]
@@ -209,24 +216,30 @@ namespace oDoct.Tests
             var page = await s.Get($"/oDoct/oDoct_RegBook.aspx?Type={type}&TempletNo={no}");
             Assert.Contains(itemName + no, page.Html);
             Assert.Contains(type == "0" ? "一次剂量" : "医嘱名称", page.Html);
+            // 排序后各列仍只一份
+            var sorted = await s.PostBack($"/oDoct/oDoct_RegBook.aspx?Type={type}&TempletNo={no}", page, new() { ["__EVENTARGUMENT"] = "Sort$ItemNo" }, "TempDetailGridView");
+            Assert.Contains(itemName + no, sorted.Html);
+            Assert.Equal(2, sorted.Html.Split(type == "0" ? "一次剂量" : "医嘱名称").Length);
         }
 
         [Fact]
         public async Task DrugTemplateAdminQueriesAndOpensATemplateForEditing()
         {
             int no = Key(); DrugTemplet(no, "维护" + no, "''", "'1001'");
+            Site.Sql($"update Doct_Drug_Templet_Detail set OrderText=N'<b>药品{no}' where TempletNo={no}");
             var s = await Site.Doctor();
             var page = await s.Get("/oDoct/oDoct_Drug_Templet_Admin.aspx?entr=0");
             Assert.Contains("门诊药品模板维护", page.Html);
             Assert.Contains(">tid</option>", page.Html);
-            var list = await s.PostBack("/oDoct/oDoct_Drug_Templet_Admin.aspx?entr=0", page, new() { ["TempletName"] = "维护" + no, ["btnQuery"] = "查询" });
+            var list = await s.PostBack("/oDoct/oDoct_Drug_Templet_Admin.aspx?entr=0", page, new() { ["TempletName"] = "维护" + no, ["txtClinicCode"] = "高血压", ["hid_DiagnosisCode"] = "I10", ["btnQuery"] = "查询" });
             Assert.Contains("维护" + no, list.Html);
 
             var edit = await s.PostBack("/oDoct/oDoct_Drug_Templet_Admin.aspx?entr=0", list, new() { ["GriDViewDrugTemplet$ctl02$ImgBEdit.x"] = "1", ["GriDViewDrugTemplet$ctl02$ImgBEdit.y"] = "1" });
             Assert.Contains("<tr submitData='3,1,日,D" + no + ",A,0.25g,盒'>", edit.Html);
             Assert.Contains("AddtextToHidAct('Person')", edit.Html);
+            Assert.Contains($"<td>&lt;b&gt;药品{no}</td>", edit.Html);
 
-            var r = await s.Ajax("Web.oDOCT.oDoct_Drug_Templet_Admin,Web", "GetData_Master", new { TempletNo = no.ToString(), HospitalID = "1" });
+            var r = await s.Ajax("Web.oDOCT.oDoct_Drug_Templet_Admin,Web", "GetData_Master", new { TempletNo = no.ToString(), HospitalID = "2" });  // 医院取自会话
             Assert.Equal("维护" + no, r.GetProperty("value").GetProperty("Rows")[0].GetProperty("TempletName").GetString());
             r = await s.Ajax("Web.oDOCT.oDoct_Drug_Templet_Admin,Web", "Get_Data_HZ", new { Fid = "bid" });
             Assert.Equal(2, r.GetProperty("value").GetProperty("Rows")[0].GetProperty("FreqCounter").GetInt32());
@@ -284,11 +297,11 @@ namespace oDoct.Tests
             var page = await s.Get("/oDoct/oDoct_Clinic_Templet_Admin.aspx?entr=1&Admin_Flag=1");
             Assert.Contains("住院诊疗项目模板维护", page.Html);
             Assert.Matches("name=\"hidTempletNo\" value=\"\\d+\"", page.Html);
-            var r = await s.Ajax("Web.oDOCT.oDoct_Clinic_Templet_Admin,Web", "GetData_Detail", new { str_TempletNo = no.ToString(), Hid = "1" });
+            var r = await s.Ajax("Web.oDOCT.oDoct_Clinic_Templet_Admin,Web", "GetData_Detail", new { str_TempletNo = no.ToString(), Hid = "2" });  // 医院取自会话，不取所传
             var row = r.GetProperty("value").GetProperty("Rows")[0];
             Assert.Equal("检查" + no, row.GetProperty("ItemCodeName").GetString());
             Assert.Equal("检查", row.GetProperty("ItemclassName").GetString());
-            r = await s.Ajax("Web.oDOCT.oDoct_Clinic_Templet_Admin,Web", "GetData_Master", new { TempletNo = no.ToString(), HospitalID = "1" });
+            r = await s.Ajax("Web.oDOCT.oDoct_Clinic_Templet_Admin,Web", "GetData_Master", new { TempletNo = no.ToString(), HospitalID = "2" });
             Assert.Equal("诊维" + no, r.GetProperty("value").GetProperty("Rows")[0].GetProperty("TempletName").GetString());
         }
 
@@ -360,11 +373,13 @@ namespace oDoct.Tests
         [Fact]
         public async Task DailyDrugChooserListsTemplatesAndBringsTheirFee()
         {
-            int no = Key(); DailyTemplet(no);
+            int no = Key(), other = Key(); DailyTemplet(no); DailyTemplet(other, "'1002'");
             var s = await Site.Doctor();
             string url = "/oDoct/oDoct_Drug_DailyTemplete.aspx?FeeType=" + Uri.EscapeDataString("自费");
             var page = await s.PostBack(url, await s.Get(url), new() { ["h_TempNo"] = no.ToString(), ["ck_Condition$0"] = "个人模板" }, "lb_Search");
             Assert.Contains("OrderCode=\"Y" + no + "\"", page.Html);
+            // 只勾个人模板：别的医生的不列出
+            Assert.DoesNotContain("OrderCode=\"Y" + other + "\"", (await s.PostBack(url, page, new() { ["h_TempNo"] = other.ToString(), ["ck_Condition$0"] = "个人模板" }, "lb_Search")).Html);
             var r = await s.Ajax("Web.oDOCT.oDoct_Drug_DailyTemplete,Web", "GetTemplateDetail", new { TempNo = no.ToString(), FeeType = "自费" });
             Assert.Contains($",A,Y{no},", Value(r));
         }

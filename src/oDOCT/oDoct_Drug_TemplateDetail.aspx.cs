@@ -32,7 +32,7 @@ namespace Web.oDOCT
                 TempletName = Request.QueryString["TempletName"].ToString();
                 TabFlag = Request.QueryString["TabFlag"].ToString();
 
-                Label1.Text = TempletName;
+                Label1.Text = HttpUtility.HtmlEncode(TempletName);
                 if (TabFlag == "1")
                 {
                     Title = "药品模板明细";

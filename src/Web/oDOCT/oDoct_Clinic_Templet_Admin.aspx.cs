@@ -165,8 +165,8 @@ namespace Web.oDOCT
                 string btn_Delete = "<img id='btn_Delete' onclick='DeleteTable()' alt='点击删除此行信息' src='../Image/Gridbutton/delete.gif'  style='cursor:hand'/>";
                 string btn_Change = "<img id='btn_Change' onclick='Edit()'alt='点击修改此行信息' src='../Image/Gridbutton/dot_6.gif'  style='cursor:hand'></img>";
                 strTemplet = strTemplet +
-                        "<tr submitData='" + ItemClass + "," + Specification + "," + Unit + "," + ItemNo + "'>" +
-                        "<td >" + ItemNo + "</td><td>" + ItemclassName + "</td><td>" + ItemType + "</td><td><span>" + ItemName + "</span><td>" + Specification + "</td><td>" + Unit + "</td></td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
+                        "<tr submitData='" + HttpUtility.HtmlEncode(ItemClass + "," + Specification + "," + Unit + "," + ItemNo) + "'>" +
+                        "<td >" + HttpUtility.HtmlEncode(ItemNo) + "</td><td>" + HttpUtility.HtmlEncode(ItemclassName) + "</td><td>" + HttpUtility.HtmlEncode(ItemType) + "</td><td><span>" + HttpUtility.HtmlEncode(ItemName) + "</span><td>" + HttpUtility.HtmlEncode(Specification) + "</td><td>" + HttpUtility.HtmlEncode(Unit) + "</td></td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
 
             }
             return strTemplet;
@@ -241,21 +241,21 @@ namespace Web.oDOCT
             return value == null ? "" : value.Replace("'", "''");
         }
 
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public DataTable GetData_Master(string TempletNo, string HospitalID)
         {
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(TempletNo) + "'");
-            AL.Add("HospitalID='" + SqlEscape(HospitalID) + "'");
+            AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
             DataTable dt = oDoct_Templet_Admin.Get_Clinic_MasterData(AL).Tables[0];
             return dt;
         }
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public DataTable GetData_Detail(string str_TempletNo, string Hid)
         {
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(str_TempletNo) + "'");
-            AL.Add("HospitalID='" + SqlEscape(Hid) + "'");
+            AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
             DataTable dt = oDoct_Templet_Admin.Get_Clinic_DetailData(AL).Tables[0];
             return dt;
         }

@@ -183,8 +183,8 @@ namespace Web.oDOCT
 
                 string btn_Change = "<img id='btn_Change' onclick='Edit()'alt='点击修改此行信息' src='../Image/Gridbutton/dot_6.gif'  style='cursor:hand'></img>";
                 strTemplet = strTemplet +
-                        "<tr submitData='" + FreqCounter + "," + FreqInterval + "," + FreqIntervalUnit + "," + OrderCode + "," + OrderClass + "," + Specification + "," + Unit + "'>" +
-                        "<td >" + TempletSubNo + "</td><td>" + SubType + "</td><td>" + SubType_C + "</td><td>" + Drug_Name + "</td><td>" + Dosage + "</td><td>" + JL_Unit + "</td><td>" + YY_Function + "</td><td>" + Time + "</td><td>" + TimeUnit + "</td><td>" + HZ + "</td><td>" + isSingleVessel + "</td><td>" + Shenqing + "</td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
+                        "<tr submitData='" + HttpUtility.HtmlEncode(FreqCounter + "," + FreqInterval + "," + FreqIntervalUnit + "," + OrderCode + "," + OrderClass + "," + Specification + "," + Unit) + "'>" +
+                        "<td >" + HttpUtility.HtmlEncode(TempletSubNo) + "</td><td>" + HttpUtility.HtmlEncode(SubType) + "</td><td>" + HttpUtility.HtmlEncode(SubType_C) + "</td><td>" + HttpUtility.HtmlEncode(Drug_Name) + "</td><td>" + HttpUtility.HtmlEncode(Dosage) + "</td><td>" + HttpUtility.HtmlEncode(JL_Unit) + "</td><td>" + HttpUtility.HtmlEncode(YY_Function) + "</td><td>" + HttpUtility.HtmlEncode(Time) + "</td><td>" + HttpUtility.HtmlEncode(TimeUnit) + "</td><td>" + HttpUtility.HtmlEncode(HZ) + "</td><td>" + HttpUtility.HtmlEncode(isSingleVessel) + "</td><td>" + Shenqing + "</td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
 
             }
             return strTemplet;
@@ -307,9 +307,9 @@ namespace Web.oDOCT
             {
                 Aquery.Add("OrderClass = '" + SqlEscape(DrpClass.SelectedValue.Trim()) + "'");
             }
-            if (txtClinicCode.Text != "")//诊断
+            if (txtClinicCode.Text != "")//诊断：选中的诊断编码，否则所输
             {
-                Aquery.Add("DiagCode = '" + SqlEscape(txtClinicCode.Text.Trim()) + "'");
+                Aquery.Add("DiagCode = '" + SqlEscape(hid_DiagnosisCode.Value != "" ? hid_DiagnosisCode.Value : txtClinicCode.Text.Trim()) + "'");
             }
             if (CheckAct.Value == "Person")//个人
             {
@@ -375,22 +375,22 @@ namespace Web.oDOCT
             return value == null ? "" : value.Replace("'", "''");
         }
 
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public DataTable GetData_Detail(string str_TempletNo, string Hid)
         {
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(str_TempletNo) + "'");
-            AL.Add("HospitalID='" + SqlEscape(Hid) + "'");
+            AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
             DataTable dt = oDoct_Templet_Admin.Get_Drug_TempletDetailData(AL).Tables[0];
             return dt;
         }
 
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public DataTable GetData_Master(string TempletNo, string HospitalID)
         {
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(TempletNo) + "'");
-            AL.Add("HospitalID='" + SqlEscape(HospitalID) + "'");
+            AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
             DataTable dt = oDoct_Templet_Admin.Get_Drug_TempletMasterData(AL).Tables[0];
             return dt;
         }

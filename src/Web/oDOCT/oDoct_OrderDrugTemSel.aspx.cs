@@ -65,7 +65,6 @@ namespace Web.oDOCT
         protected void DrugTempGridView_Sorting(object sender, GridViewSortEventArgs e)
         {
             this.ViewState["SortExpression"] = e.SortExpression;
-            ViewState["SortDirection"] = "asc";
 
             if (this.ViewState["SortDirection"] == null)
             {
@@ -144,7 +143,7 @@ namespace Web.oDOCT
             {
                 if (ck_Condition.Items[1].Selected)
                 {
-                    CondString = "DeptCode='" + Session["DeptID"].ToString() + "' or Doctor='" + Session["WorkerID"].ToString() + "'";
+                    CondString = "(DeptCode='" + Session["DeptID"].ToString() + "' or Doctor='" + Session["WorkerID"].ToString() + "')";
 
                 }
                 else
@@ -158,10 +157,8 @@ namespace Web.oDOCT
                 al.Remove(CondString);
                 CondString = "";
             }
-            if (this.ViewState["Condition"] == null)
-            {
-                this.ViewState["Condition"] = al;
-            }
+            al.Add("Doct_Drug_Templet_Daily.HospitalID='" + Session["HospitalID"].ToString() + "'");
+            this.ViewState["Condition"] = al;
             string strSQL = "";
             strSQL = Get_SQL(al);
             DrugTempGridView.DataSourceID = "objSrcGridView";

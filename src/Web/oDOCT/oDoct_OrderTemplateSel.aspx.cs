@@ -79,7 +79,6 @@ namespace Web.oDOCT
         protected void TempGridView_Sorting(object sender, GridViewSortEventArgs e)
         {
             this.ViewState["SortExpression"] = e.SortExpression;
-            this.ViewState["SortDirection"] = "asc";
             if (this.ViewState["SortDirection"] == null)
             {
                 this.ViewState["SortDirection"] = "asc";
@@ -114,7 +113,7 @@ namespace Web.oDOCT
                                     , "TempletName"
                                     ,"case DeptCode when null then '无' when '' then '无' else (  select DeptName from  G_B_Dept where DeptID=DeptCode) end as DeptName"
                                     , "case Doctor when null then '无' when '' then '无' else (select top 1 Name from G_B_Worker where WorkerID=Doctor) end as Doctor"
-                                    , "case DiagCode when null then '无' when '' then '无' end as 'DiagCode'"
+                                    , "case DiagCode when null then '无' when '' then '无' else DiagCode end as 'DiagCode'"
                                     , "tempRowNumber" };
                     return BLL.DBSelect.GetSqlByCondition(tables, fileds, al);
                 }

@@ -156,7 +156,7 @@ namespace Web.oDOCT
             {
                 al.Add("OutInFlag>1");
             }
-            string FilterStr = "( 1=1 ";
+            string FilterStr = "( 1=" + (ck_Condition.SelectedIndex < 0 ? "1" : "0") + " ";//勾了个人/科室/全院时只取所勾的
             if (ck_Condition.Items[0].Selected)
             {
                 FilterStr += " or (Doctor='" + Session["WorkerID"].ToString().Trim() + "') ";

@@ -11,7 +11,7 @@ namespace Web.oDOCT
     /// </summary>
     [WebService(Namespace = "http://tempuri.org/")]
     [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    public class oDoct_ClinicTemplet_Admin : IHttpHandler
+    public class oDoct_ClinicTemplet_Admin : IHttpHandler, System.Web.SessionState.IReadOnlySessionState
     {
         private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         public bool IsReusable

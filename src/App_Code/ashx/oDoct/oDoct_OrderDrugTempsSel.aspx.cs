@@ -136,7 +136,6 @@ namespace Web.oDOCT
             //保存排序后的表达式
             ViewState["SortExpression"] = e.SortExpression;
             //设置方向字段
-            ViewState["SortDirection"] = "asc";
             if (ViewState["SortDirection"] == null)
             {
                 ViewState["SortDirection"] = "asc";
@@ -273,10 +272,7 @@ namespace Web.oDOCT
                 al.Add(Syy);
             }
             al.Add("Doct_Drug_Templet_Daily.HospitalID='" + HospitalID + "'");
-            if (ViewState["Condition"] == null)
-            {
-                ViewState["Condition"] = al;
-            }
+            ViewState["Condition"] = al;
             try
             {
                 string strSQL = "";

@@ -108,7 +108,7 @@ namespace Web.oDOCT
             strSQL = Get_SQL(ViewState["Condition"] as System.Collections.ArrayList);
             string order = ViewState["SortExpression"].ToString();
             string orderType = ViewState["SortDirection"].ToString();
-            Bind(strSQL, order, orderType);
+            CreateObjSrcPara(objSrcGridView, strSQL, order, orderType);//列已在视图状态中，不再添加
         }
 
         public string Get_SQL(System.Collections.ArrayList al)

@@ -14,7 +14,7 @@ namespace Web.oDOCT
 {
     [WebService(Namespace = "http://tempuri.org/")]
     [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    public class oDcot_DrugDaily_Templet_Admin : IHttpHandler
+    public class oDcot_DrugDaily_Templet_Admin : IHttpHandler, System.Web.SessionState.IReadOnlySessionState
     {
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         

@@ -20,7 +20,7 @@ namespace Web.oDOCT
     /// </summary>
     [WebService(Namespace = "http://tempuri.org/")]
     [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    public class oDoct_DrugTemplet_Admin : IHttpHandler
+    public class oDoct_DrugTemplet_Admin : IHttpHandler, IReadOnlySessionState
     {
 
         public void ProcessRequest(HttpContext context)
