@@ -80,6 +80,19 @@ namespace oDoct.Tests
             Assert.Equal(0, Count($"Operation_Apply where VisitNo='{v}'"));
         }
 
+        /// <summary>未登录的调用删不了申请：医院取登录者的，不取所传的</summary>
+        [Fact]
+        public async Task DeletingWithoutALoginDeletesNothing()
+        {
+            var s = new Site();
+            string v = Key();
+            Seed(v);
+            await s.Ajax(Type, "DelLisInfo", new { strLisNo = "L" + v, strHospitalID = "1", sParameter = "0" });
+            await s.Ajax(Type, "DelExamInfo", new { strExamNo = "E" + v, strHospitalID = "1", sParameter = "0" });
+            await s.Ajax(Type, "DeleteOperation", new { strPatientID = "P" + v, strAdmissionID = "0", strVisitNo = v, strApplyID = "O" + v, strHospitalID = "1" });
+            Assert.Equal(3, Count($"Exam_Apply where VisitNo='{v}'") + Count($"Lis_Apply where VisitNo='{v}'") + Count($"Operation_Apply where VisitNo='{v}'"));
+        }
+
         /// <summary>已执行、已缴费或医嘱已执行的申请不能删除；已安排的手术不能删除</summary>
         [Theory]
         [InlineData(1, "0", "1", 1)]

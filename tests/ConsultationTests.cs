@@ -47,10 +47,10 @@ namespace oDoct.Tests
             Assert.Contains("<option value=\"3\">主治医师</option>", page);
             Assert.Contains("name=\"h_Doctor\" value=\"1001\"", page);
 
-            Assert.Equal(" 操作成功！", await Request(s, v, Row("C" + k, "W" + k, "请会诊" + k)));
+            Assert.Equal(" 操作成功！", await Request(s, v, Row("C" + k, "W" + k, "<b>请会诊" + k)));
             page = (await s.Get($"{Apply}?VisitNo={v}&PatientID=P{k}")).Html;
             Assert.Contains($"<td>会诊科{k}</td><td>主治医师</td><td>会诊医{k}</td><td>2026-12-20</td><td>2026-12-10</td><td>&nbsp;</td><td>&nbsp;</td><td>未会诊</td>", page);
-            Assert.Contains("请会诊" + k, page);
+            Assert.Contains("&lt;b&gt;请会诊" + k, page);
             Assert.Contains("onclick='DelData() '/>", page);
         }
 
@@ -75,6 +75,11 @@ namespace oDoct.Tests
             const string type = "Web.oDOCT.oDoct_ConsulApplication,Web";
             Assert.Equal(new[] { "W" + k }, (await s.Ajax(type, "GetWorker_DeptID", new { DeptID = "C" + k, title = "3", HospitalID = "1" })).GetProperty("value").GetProperty("Rows").EnumerateArray().Select(r => r.GetProperty("WorkerID").GetString()));
             Assert.Empty((await s.Ajax(type, "GetWorker_DeptID", new { DeptID = "C" + k, title = "1", HospitalID = "1" })).GetProperty("value").GetProperty("Rows").EnumerateArray());
+            // 别的医生、已会诊的申请都删不了
+            Assert.False((await (await Site.Doctor("doctor2")).Ajax(type, "oDoctConsultation_Delete", new { VisitNo = v, RequiredDept = "C" + k })).GetProperty("value").GetBoolean());
+            Site.Sql($"update oDoct_Consultation set ConsultFlag='1' where VisitNo='{v}'");
+            Assert.False((await s.Ajax(type, "oDoctConsultation_Delete", new { VisitNo = v, RequiredDept = "C" + k })).GetProperty("value").GetBoolean());
+            Site.Sql($"update oDoct_Consultation set ConsultFlag='0' where VisitNo='{v}'");
             Assert.True((await s.Ajax(type, "oDoctConsultation_Delete", new { VisitNo = v, RequiredDept = "C" + k })).GetProperty("value").GetBoolean());
             Assert.Equal("0", Sql1($"select count(*) from oDoct_Consultation where VisitNo='{v}'"));
             Assert.False((await s.Ajax(type, "oDoctConsultation_Delete", new { VisitNo = v, RequiredDept = "C" + k })).GetProperty("value").GetBoolean());
@@ -93,10 +98,10 @@ namespace oDoct.Tests
             Assert.Contains("<option selected=\"selected\" value=\"1002\">李医生</option>", page);
             Assert.DoesNotContain("<td>外科门诊</td>", (await s.Get($"{Operate}?VisitNo={v}")).Html);
 
-            Assert.Equal(" 操作成功！", await Reply(d2, v, "0102", "1002", "1", "同意会诊" + k));
+            Assert.Equal(" 操作成功！", await Reply(d2, v, "0102", "1002", "1", "<b>同意会诊" + k));
             page = (await d2.Get($"{Operate}?VisitNo={v}")).Html;
             Assert.Contains("<td>同意</td><td>李医生</td><td>已会诊</td>", page);
-            Assert.Contains("同意会诊" + k, page);
+            Assert.Contains("<td>&lt;b&gt;同意会诊" + k, page);
             Assert.Contains("onclick='Revert();' disabled='true'/>", page);
             page = (await s.Get($"{Apply}?VisitNo={v}&PatientID=P{k}")).Html;
             Assert.Contains("<td>同意</td><td>李医生</td><td>已会诊</td>", page);
@@ -132,7 +137,7 @@ namespace oDoct.Tests
             const string type = "Web.oDOCT.oDoct_ConsulOperate,WebZENDAVO_Admin";
             var keys = (await s.Ajax(type, "GetUsedMrFile", new { HospitalID = "1", WorkerID = "1002", VisitNo = v })).GetProperty("value").GetString();
             Assert.Equal(new[] { "K1" + k, "K2" + k }, keys.Split('、').OrderBy(x => x));
-            Assert.Equal("", (await s.Ajax(type, "GetUsedMrFile", new { HospitalID = "1", WorkerID = "1001", VisitNo = v })).GetProperty("value").GetString());
+            Assert.Equal("", (await (await Site.Doctor()).Ajax(type, "GetUsedMrFile", new { HospitalID = "1", WorkerID = "1002", VisitNo = v })).GetProperty("value").GetString());
         }
 
         [Fact]

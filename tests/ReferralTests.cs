@@ -94,8 +94,8 @@ namespace oDoct.Tests
             var done = await s.PostBack(url, page, Form(k, "2026-12-11"));
             Assert.Contains("修改成功", done.Html);
             Assert.Contains("转诊转出查询", done.Html);
-            var row = Site.Sql($"select v.PatientName,v.FeeType,t.TransferHospital,t.DiagDesc from Regist_Visit v inner join oDoct_Transfer t on t.HospitalID=v.HospitalID and t.VisitNo=v.VisitNo where v.VisitNo='{v}'").Rows[0];
-            Assert.Equal(new object[] { "转诊" + k, "医保", "转出院" + k, "肺炎" }, row.ItemArray);
+            var row = Site.Sql($"select v.PatientName,v.FeeType,t.TransferHospital,t.DiagDesc,v.SerialNo from Regist_Visit v inner join oDoct_Transfer t on t.HospitalID=v.HospitalID and t.VisitNo=v.VisitNo where v.VisitNo='{v}'").Rows[0];
+            Assert.Equal(new object[] { "转诊" + k, "医保", "转出院" + k, "肺炎", DBNull.Value }, row.ItemArray);
         }
 
         [Fact]
@@ -113,9 +113,11 @@ namespace oDoct.Tests
         {
             string k = Key();
             Site.Sql("delete from oDoct_Transfer where TransferHospital like N'列表院%' and VisitNo like '0%'");
-            Seed($"0{k}1", k, registStatus: 3); Seed($"0{k}2", k); Seed($"0{k}3", k, receiveFlag: 0);
+            Seed($"0{k}1", k, registStatus: 3); Seed($"0{k}2", k); Seed($"0{k}3", k, receiveFlag: 0); Seed($"0{k}4", k);
+            Site.Sql($"delete from Regist_Visit where VisitNo='0{k}4'");
             var s = await Site.Doctor();
             var list = await s.Get(List);
+            Assert.Contains("btnDel", Tr(list.Html, $"0{k}4"));
             string Tr(string html, string v) => Regex.Match(html, $"<tr>(?:(?!</tr>).)*<td>{v}</td>(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
             Assert.DoesNotContain("btnDel", Tr(list.Html, $"0{k}1"));
             Assert.Contains("<td>列表院" + k + "</td>", Tr(list.Html, $"0{k}1"));
@@ -132,6 +134,11 @@ namespace oDoct.Tests
             string only = Tr(await Searched(s, new() { ["txt_VisitNo"] = $"0{k}1", ["drop_ReceiveFlag"] = "" }), $"0{k}1");
             Assert.Contains("<td>列表院" + k + "</td>", only);
             Assert.DoesNotContain("btnDel", only);
+
+            // 点列头“就诊号”按就诊号倒序重列
+            await Searched(s, new() { ["txt_TransferHospital"] = "列表院" + k, ["drop_ReceiveFlag"] = "" });
+            var sorted = await s.PostBack(List, await s.Get(List), new() { ["__EVENTARGUMENT"] = "Sort$VisitNo" }, "sgv1");
+            Assert.Matches($"<td>0{k}4</td>[\\s\\S]*<td>0{k}3</td>[\\s\\S]*<td>0{k}1</td>", sorted.Html);
         }
 
         /// <summary>转诊查询的条件：医院、目的、接收状态与日期范围</summary>

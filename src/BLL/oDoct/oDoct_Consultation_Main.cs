@@ -51,7 +51,7 @@ namespace BLL.oDoct
         {
             string h = DataOper.SqlValue(hospitalID), v = DataOper.SqlValue(visitNo);
             int serialNo = Convert.ToInt32(CBase.myDataTable("select isnull(max(SerialNo),0) as SerialNo from oDoct_Consultation where HospitalID=" + h + " and VisitNo=" + v).Rows[0][0]);
-            StringBuilder sql = new StringBuilder("begin tran ");
+            StringBuilder sql = new StringBuilder("set xact_abort on begin tran ");
             foreach (string row in (consultationData ?? "").Split(new char[] { '^' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] f = row.Split('|');
@@ -65,7 +65,7 @@ namespace BLL.oDoct
                     + h + "," + v + "," + (++serialNo) + "," + dept + "," + Value(f[1]) + "," + Value(f[2]) + "," + Value(f[3]) + "," + Value(f[4]) + "," + Value(f[5])
                     + ",'0'," + Value(string.Join("|", f, 6, f.Length - 6)) + "," + DataOper.SqlValue(remote) + ") ");
             }
-            if (serialNo == 0)
+            if (sql.ToString().EndsWith("begin tran "))     //没有一条申请
                 return false;
             CBase.myExecuteNonQuery(sql.Append("commit tran").ToString());
             return true;

@@ -67,20 +67,20 @@ namespace Web.oDOCT
             {
                 for (int i = 0; i < Do.Rows.Count; i++)
                 {
-                    string DeptName = (Do.Rows[i]["DeptName"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["DeptName"].ToString();
-                    string TitleName = (Do.Rows[i]["TitleName"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["TitleName"].ToString();
-                    string Name = (Do.Rows[i]["Name"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["Name"].ToString();
-                    string RequiredDate = (Do.Rows[i]["RequiredDate"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["RequiredDate"].ToString();
-                    string ApplyDate = (Do.Rows[i]["ApplyDate"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["ApplyDate"].ToString();
-                    string ConsultRspFlag = (Do.Rows[i]["ConsultRspFlag"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["ConsultRspFlag"].ToString();
-                    string ConsultDoctor = (Do.Rows[i]["ConsultDoctor"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["ConsultDoctor"].ToString();
-                    string ConsultFlag = (Do.Rows[i]["ConsultFlag"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["ConsultFlag"].ToString();
-                    string ConsultDate = (Do.Rows[i]["ConsultDate"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["ConsultDate"].ToString();
-                    string Memo = (Do.Rows[i]["Memo"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["Memo"].ToString();
-                    string VisitNo = (Do.Rows[i]["VisitNo"].ToString() == "") ? "" : Do.Rows[i]["VisitNo"].ToString();
-                    string RequiredDept = (Do.Rows[i]["RequiredDept"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["RequiredDept"].ToString();
-                    string RequiredTitle = (Do.Rows[i]["RequiredTitle"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["RequiredTitle"].ToString();
-                    string RequiredDoctor = (Do.Rows[i]["RequiredDoctor"].ToString() == "") ? "&nbsp;" : Do.Rows[i]["RequiredDoctor"].ToString();
+                    string DeptName = (Do.Rows[i]["DeptName"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["DeptName"].ToString());
+                    string TitleName = (Do.Rows[i]["TitleName"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["TitleName"].ToString());
+                    string Name = (Do.Rows[i]["Name"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["Name"].ToString());
+                    string RequiredDate = (Do.Rows[i]["RequiredDate"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["RequiredDate"].ToString());
+                    string ApplyDate = (Do.Rows[i]["ApplyDate"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["ApplyDate"].ToString());
+                    string ConsultRspFlag = (Do.Rows[i]["ConsultRspFlag"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["ConsultRspFlag"].ToString());
+                    string ConsultDoctor = (Do.Rows[i]["ConsultDoctor"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["ConsultDoctor"].ToString());
+                    string ConsultFlag = (Do.Rows[i]["ConsultFlag"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["ConsultFlag"].ToString());
+                    string ConsultDate = (Do.Rows[i]["ConsultDate"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["ConsultDate"].ToString());
+                    string Memo = (Do.Rows[i]["Memo"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["Memo"].ToString());
+                    string VisitNo = (Do.Rows[i]["VisitNo"].ToString() == "") ? "" : HttpUtility.HtmlEncode(Do.Rows[i]["VisitNo"].ToString());
+                    string RequiredDept = (Do.Rows[i]["RequiredDept"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["RequiredDept"].ToString());
+                    string RequiredTitle = (Do.Rows[i]["RequiredTitle"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["RequiredTitle"].ToString());
+                    string RequiredDoctor = (Do.Rows[i]["RequiredDoctor"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["RequiredDoctor"].ToString());
                     string strMdy = "";     //修改
                     string strDel = "";     //删除
                     if (ConsultFlag == "已会诊")     //当会诊状态为已会诊时，不能进行修改，删除操作
@@ -130,14 +130,15 @@ namespace Web.oDOCT
         }
 
         /// <summary>
-        /// 删除操作
+        /// 删除操作（只删本医生本科室就诊的、未会诊的申请，同列表所示）
         /// </summary>
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public bool oDoctConsultation_Delete(string VisitNo, string RequiredDept)
         {
             bool bol = false;
             string tb = "oDoct_Consultation";
-            string[] strArr = new string[1] { "VisitNo='" + EscapeSql(VisitNo) + "' and RequiredDept='" + EscapeSql(RequiredDept) + "' and HospitalID='" + Session["HospitalID"].ToString() + "'" };
+            string[] strArr = new string[1] { "VisitNo='" + EscapeSql(VisitNo) + "' and RequiredDept='" + EscapeSql(RequiredDept) + "' and HospitalID='" + Session["HospitalID"].ToString() + "' and isnull(ConsultFlag,'0')<>'1'"
+                + " and VisitNo in (select VisitNo from Regist_Visit where HospitalID='" + Session["HospitalID"] + "' and Doctor='" + Session["WorkerID"] + "' and Dept='" + Session["DeptID"] + "')" };
             if (oDisp_station_Delete(tb, strArr))
             {
                 bol = true;
@@ -150,7 +151,7 @@ namespace Web.oDOCT
         /// 通过选择会诊科室获取会诊医生(通过会诊科室和领导小组职称查询改为直接查询医务人员信息表)
         /// </summary>
         /// <param name="DeptID">会诊科室</param>
-        [AjaxMethod()]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public DataTable GetWorker_DeptID(string DeptID, string title, string HospitalID)
         {
             ArrayList arrTemp = new ArrayList();
@@ -160,7 +161,7 @@ namespace Web.oDOCT
                 arrTemp.Add("title='" + EscapeSql(title) + "'");
             }
 
-            arrTemp.Add("HospitalID='" + EscapeSql(HospitalID) + "'");
+            arrTemp.Add("HospitalID='" + Session["HospitalID"].ToString() + "'");    //医院取登录者的
 
             DataTable Do = BLL.Admin.Person.GetPersonInfo(arrTemp).Tables[0];
             return Do;

@@ -87,9 +87,10 @@ namespace Web.oDOCT
             BindgvLisInfo(strHospitalID, strVisitNo, strPatientID);
         }
 
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public bool DelLisInfo(string strLisNo, string strHospitalID, string sParameter)
         {
+            strHospitalID = Session["HospitalID"].ToString();   //医院取登录者的，不取客户端所传
             return BLL.oDOCTBLL.ExamLis_Apply.Delete_LAB(strLisNo, strHospitalID, "oDOCT");
         }
 
@@ -120,9 +121,10 @@ namespace Web.oDOCT
         }
 
 
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public bool DelExamInfo(string strExamNo, string strHospitalID, string sParameter)
         {
+            strHospitalID = Session["HospitalID"].ToString();   //医院取登录者的，不取客户端所传
             //步骤：1.先查询出医嘱号、医嘱子号，根据医嘱号查询出医嘱状态
             //      2.依次往检查申请表和医嘱表（若已经不在医嘱表则需转入到转储表）
             ArrayList strSqlParaList = new ArrayList();
@@ -162,9 +164,10 @@ namespace Web.oDOCT
             }
             return BLL.oDOCTBLL.ExamLis_Apply.Delete_Exam(strExamNo, strHospitalID, PatientID, AdmissionID, "oDOCT", strOrderStatus, strRecipeID, strVisitNo, strOrderNo, strOrderSubNo);
         }
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public bool CancelExam(string strExamNo, string strHospitalID, string sParameter)
         {
+            strHospitalID = Session["HospitalID"].ToString();   //医院取登录者的，不取客户端所传
             //步骤：1.先查询出病人ID与住院ID
             //      2.撤销检查申请
             ArrayList strSqlParaList = new ArrayList();
@@ -181,9 +184,10 @@ namespace Web.oDOCT
             return BLL.oDOCTBLL.ExamLis_Apply.CancelExam(strExamNo, PatientID, AdmissionID, sParameter, strHospitalID, Session["WorkerID"].ToString(), "oDOCT");
         }
 
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public bool CancelLAB(string strLisNo, string strHospitalID, string sParameter)
         {
+            strHospitalID = Session["HospitalID"].ToString();   //医院取登录者的，不取客户端所传
             //步骤：1.先查询出病人ID与住院ID
             //      2.撤销检验申请
 
@@ -231,12 +235,13 @@ namespace Web.oDOCT
         /// <param name="strAdmissionID">住院编号</param>
         /// <param name="strVisitNo">就诊号</param>
         /// <param name="strApplyID">手术申请编号</param>
-        /// <param name="strHospitalID">医院编号</param>
+        /// <param name="strHospitalID">医院编号（取登录者的）</param>
         /// <returns></returns>
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public bool DeleteOperation(string strPatientID, string strAdmissionID, string strVisitNo,
             string strApplyID, string strHospitalID)
         {
+            strHospitalID = Session["HospitalID"].ToString();   //医院取登录者的，不取客户端所传
             return BLL.oDOCTBLL.ExamLis_Apply.boolDeleteOperation(strPatientID, strAdmissionID,
             strVisitNo, strApplyID, strHospitalID);
         }

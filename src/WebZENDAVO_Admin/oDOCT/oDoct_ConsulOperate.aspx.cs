@@ -53,16 +53,16 @@ namespace Web.oDOCT
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    string VisitNo = dt.Rows[i]["VisitNo"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["VisitNo"].ToString();
-                    string RequiredDept = dt.Rows[i]["RequiredDept"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["RequiredDept"].ToString();
-                    string DeptName = dt.Rows[i]["DeptName"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["DeptName"].ToString();
-                    string RequiredDept1 = dt.Rows[i]["TitleName"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["TitleName"].ToString();
-                    string ApplyDate = dt.Rows[i]["ApplyDate"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["ApplyDate"].ToString();
-                    string ConsultRspFlag = dt.Rows[i]["ConsultRspFlag"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["ConsultRspFlag"].ToString();
-                    string DoctorName = dt.Rows[i]["Name"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["Name"].ToString();
-                    string ConsultFlag = dt.Rows[i]["ConsultFlag"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["ConsultFlag"].ToString();
-                    string ConsultDate = dt.Rows[i]["ConsultDate"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["ConsultDate"].ToString();
-                    string Memo = dt.Rows[i]["Memo"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["Memo"].ToString();
+                    string VisitNo = dt.Rows[i]["VisitNo"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["VisitNo"].ToString());
+                    string RequiredDept = dt.Rows[i]["RequiredDept"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["RequiredDept"].ToString());
+                    string DeptName = dt.Rows[i]["DeptName"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DeptName"].ToString());
+                    string RequiredDept1 = dt.Rows[i]["TitleName"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["TitleName"].ToString());
+                    string ApplyDate = dt.Rows[i]["ApplyDate"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["ApplyDate"].ToString());
+                    string ConsultRspFlag = dt.Rows[i]["ConsultRspFlag"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["ConsultRspFlag"].ToString());
+                    string DoctorName = dt.Rows[i]["Name"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Name"].ToString());
+                    string ConsultFlag = dt.Rows[i]["ConsultFlag"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["ConsultFlag"].ToString());
+                    string ConsultDate = dt.Rows[i]["ConsultDate"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["ConsultDate"].ToString());
+                    string Memo = dt.Rows[i]["Memo"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Memo"].ToString());
                     string Revert = "";
                     if (ConsultFlag == "已会诊")
                     {
@@ -72,7 +72,7 @@ namespace Web.oDOCT
                     {
                         Revert = "<input type='button' id='btn_Change' value='回复' onclick='Revert();'/>";
                     }
-                    string RequiredDoctor = dt.Rows[i]["RequiredDoctor"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["RequiredDoctor"].ToString();
+                    string RequiredDoctor = dt.Rows[i]["RequiredDoctor"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["RequiredDoctor"].ToString());
                     strConsultation += "<tr align='center'><td>" + DeptName + "</td><td>" + RequiredDept1 + "</td><td>" + ApplyDate + "</td><td>" + ConsultRspFlag + "</td><td>"
                         + DoctorName + "</td><td>" + ConsultFlag + "</td><td>" + ConsultDate + "</td><td>" + Memo + "</td><td style='display: none'>"
                         + VisitNo + "</td><td style='display: none'>" + RequiredDept + "</td><td><label dir='ltr'>" + Revert + "</label></td><td style='display:none'><label dir='ltr'>" + RequiredDoctor + "</label></td></tr>";
@@ -98,13 +98,15 @@ namespace Web.oDOCT
         /// <summary>
         /// 根据医院编号、医生编号、就诊号，返回该医生在用的病历编号
         /// </summary>
-        /// <param name="HospitalID">医院编号</param>
-        /// <param name="WorkerID">医生编号</param>
+        /// <param name="HospitalID">医院编号（取登录者的）</param>
+        /// <param name="WorkerID">医生编号（取登录者的）</param>
         /// <param name="VisitNo">就诊号</param>
         /// <returns>以“、”分隔的病历编号</returns>
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string GetUsedMrFile(string HospitalID,string WorkerID,string VisitNo)
         {
+            HospitalID = Session["HospitalID"].ToString();
+            WorkerID = Session["WorkerID"].ToString();
             string strSql = @"select MRKey1 from MR_File_Index where MrClass=2 and VisitNo='" + SqlText(VisitNo) + "' and isnull(UsedState,0)=1 and CheckoutID='" + SqlText(WorkerID) + "'  and AdmissionID =0 and HospitalID='" + SqlText(HospitalID) + "'";
 
             DataTable dt = DAL.CBase.myDataTable(strSql);

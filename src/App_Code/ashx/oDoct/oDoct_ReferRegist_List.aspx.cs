@@ -62,7 +62,7 @@ namespace Web.oDOCT
             al.Add("a.HospitalID='" + strHospitalID + "'");
             al.Add("a.ReceiveFlag=1");
             string strSQL = Get_SQL(al);
-            strSQL += "order by VisitNo";
+            strSQL += "order by " + (ViewState["SortExpression"] ?? "VisitNo") + " " + ViewState["SortDirection"];
             DataTable dt = DAL.CBase.myDataTable(strSQL);
             sgv1.DataSource = dt;
             sgv1.DataBind();
@@ -75,7 +75,7 @@ namespace Web.oDOCT
             if (Session["sql"] != null)
             {
                 string strSQL = Session["sql"].ToString();
-                strSQL += "order by VisitNo";
+                strSQL += "order by " + (ViewState["SortExpression"] ?? "VisitNo") + " " + ViewState["SortDirection"];
                 DataTable dt = DAL.CBase.myDataTable(strSQL);
                 sgv1.DataSource = dt;
                 sgv1.DataBind();
@@ -115,7 +115,7 @@ namespace Web.oDOCT
         /// </summary>
         protected void sgv1_Sorting(object sender, GridViewSortEventArgs e)
         {
-            ViewState["SortExpression"] = e.SortExpression;
+            ViewState["SortExpression"] = Array.IndexOf(new string[] { "PatientName", "VisitNo", "TransferDate" }, e.SortExpression) < 0 ? "VisitNo" : e.SortExpression;   //只认列表可排序的列
             if (ViewState["SortDirection"] == null)
             {
                 ViewState["SortDirection"] = "desc";
@@ -188,7 +188,7 @@ namespace Web.oDOCT
             strHospitalID = Session["HospitalID"].ToString();
             string worker_sql = "select RegistStatus from regist_visit  where HospitalID='" + strHospitalID + "' and VisitNo='" + (VisitNO ?? "").Replace("'", "''") + "' ";
             DataTable RegistStatus_DataTable = DAL.CBase.myDataTable(worker_sql);
-            return RegistStatus_DataTable.Rows[0]["RegistStatus"].ToString();
+            return RegistStatus_DataTable.Rows.Count == 0 ? "0" : RegistStatus_DataTable.Rows[0]["RegistStatus"].ToString();   //没有挂号记录的转诊可删除
         }
 
         public string Get_RegistDeptName(string RegistDept)

@@ -185,9 +185,12 @@ namespace Web.oDOCT
                 ht.Add("RegistDate", this.txt_TransferDate.Text.Trim());
                 ht.Add("VisitDate", this.txt_ReceiveDate.Text.Trim());
                 ht.Add("oBillID", null);
-                int SerialNo;
-                SerialNo = GeterialNo(this.txt_PatientRegistID.Text.Trim(), this.txt_ReceiveDate.Text.Trim(), HospitalID);
-                ht.Add("SerialNo", SerialNo);
+                if (hid_VisitNo.Value == "")    //修改时保留原序号
+                {
+                    int SerialNo;
+                    SerialNo = GeterialNo(this.txt_PatientRegistID.Text.Trim(), this.txt_ReceiveDate.Text.Trim(), HospitalID);
+                    ht.Add("SerialNo", SerialNo);
+                }
                 ht.Add("RegistStatus", "1");
                 ht.Add("RegistFee", "0");
                 ht.Add("ClinicFee", "0");
