@@ -53,9 +53,10 @@ namespace oDoct.Tests
             var s = await Site.Doctor();
             string pid = Key(), visit = Key("V");
             Site.Sql($"insert into oDoct_Diag (HospitalID,VisitNo,DiagNo,DiagCode,DiagDesc) values ('1','{visit}',1,'J18',N'肺炎')");
-            string url = Url(pid, visit);
+            string url = Url(pid, visit, "&Nation=03");
             var page = await s.Get(url);
             Assert.Equal("J18", Val(page.Html, "hidDiagCode"));
+            Assert.Contains("<option selected=\"selected\" value=\"03\">回族</option>", page.Html);
 
             var saved = await Save(s, url, page);
             Assert.Equal("添加成功！", Span(saved.Html, "lblMsg"));
@@ -83,10 +84,11 @@ namespace oDoct.Tests
             Assert.Equal("310101199005060022", Val(page.Html, "txtCertificateNo"));
             Assert.Equal("上海市", Val(page.Html, "txtNative"));
             Assert.Equal("110000", Val(page.Html, "hidHospitalAreaCode"));
+            Assert.Equal("1990-05-06", Val(page.Html, "txtBirthday"));
 
             Assert.Equal("添加成功！", Span((await Save(s, Url(pid), page)).Html, "lblMsg"));
             Assert.Equal("1", One($"select count(*) from Pat_Master_Info where PatientID='{pid}'"));
-            Assert.Equal("Z77|110101198002030011|310000", Row(Site.Sql($"select InpNo,CertificateNo,Native from Pat_Apply_Bed where PatientID='{pid}'").Rows[0]));
+            Assert.Equal("Z77|110101198002030011|310000|1990-05-06", Row(Site.Sql($"select InpNo,CertificateNo,Native,convert(varchar(10),Birthday,120) from Pat_Apply_Bed where PatientID='{pid}'").Rows[0]));
         }
 
         [Fact]
@@ -121,6 +123,8 @@ namespace oDoct.Tests
             var s = await Site.Doctor();
             string pid = Key();
             Parameter("1");
+            // 打印预缴金收据标志未设时（ApplyNo 一例）照样住院
+            Site.Sql("update G_B_Parameter set HospitalID='" + (applyNo == "" ? "1" : "0") + "' where SubSysID='PrePay'");
             var page = await s.Get(Url(pid, "", applyNo));
             var done = await Save(s, Url(pid, "", applyNo), page, "rbtnInHos");
             if (applyNo == "") Assert.Equal("住院成功！", Span(done.Html, "lblMsg"));
@@ -133,6 +137,7 @@ namespace oDoct.Tests
             var again = await s.Get(Url(pid));
             Assert.Equal("该患者已经在院", Span(again.Html, "lb_Mess"));
             Assert.Matches("<input[^>]*disabled=\"disabled\" id=\"btnSave\"", again.Html);
+            Site.Sql("update G_B_Parameter set HospitalID='1' where SubSysID='PrePay'");
         }
 
         [Fact]
@@ -186,8 +191,10 @@ namespace oDoct.Tests
             string pid = Key();
             Assert.Equal(" 操作成功！", (await Post(s, pid, "0")).Html);
             Assert.Equal("孙八|危|0902|2024-03-04", string.Join("|", Site.Sql($"select Name,IllnessState,ApplyDept,convert(varchar(10),OperateDate,120) from Pat_Apply_Bed where PatientID='{pid}'").Rows[0].ItemArray));
+            string other = Key();
+            SeedApply(other);
             Assert.Equal("删除成功！", (await Post(s, pid, "0", "1")).Html);
-            Assert.Equal("0", One($"select count(*) from Pat_Apply_Bed where PatientID='{pid}'"));
+            Assert.Equal("0|1", One($"select convert(varchar,(select count(*) from Pat_Apply_Bed where PatientID='{pid}'))+'|'+convert(varchar,(select count(*) from Pat_Apply_Bed where PatientID='{other}'))"));
         }
 
         [Fact]

@@ -150,7 +150,7 @@ namespace Web.oDOCT
             }
             else
             {
-                string strDel = "delete from Pat_Apply_Bed where applyno in(select max(applyno) from Pat_Apply_Bed)";
+                string strDel = "delete from Pat_Apply_Bed where HospitalID='" + HospitalID + "' and applyno in(select max(applyno) from Pat_Apply_Bed where PatientID='" + PatientID + "' and HospitalID='" + HospitalID + "')";
                 if (DeletePat_Apply_Bed(strDel))
                 {
                     context.Response.Write("删除成功！");

@@ -85,7 +85,7 @@ namespace Web.oDOCT
  
                 if (Request.QueryString["Nation"] != null && Request.QueryString["Nation"].ToString() != "")
                 {
-                    ddlNation.SelectedItem.Text = Request.QueryString["Nation"].ToString();
+                    ddlNation.SelectedValue = Request.QueryString["Nation"].ToString();
                 }
 
                 Hashtable ht1 = BLL.Admin.Parameter.getParameterInfo("oDoct", "", sesHID);
@@ -96,7 +96,8 @@ namespace Web.oDOCT
                 }
             }
             txtName.Text = hidName.Value;
-            txtBirthday.Text = Hid_BirthDay.Value;
+            if (!IsPostBack && txtBirthday.Text == "")     //无档案出生日期时取所传的，不盖过档案与所改的
+                txtBirthday.Text = Hid_BirthDay.Value;
             txtOperateDate.Text = DateTime.Now.ToString("yyyy-MM-dd");
             txtApplyDoctor.Text = Doctor;
         }
@@ -474,7 +475,7 @@ namespace Web.oDOCT
                     if (strResult.Length > 1)
                     {
                         Hashtable ht = BLL.Admin.Parameter.getParameterInfo("PrePay", "", sesHID);
-                        string bPrintFlag = ht["打印预缴金收据标志"].ToString();
+                        string bPrintFlag = ht["打印预缴金收据标志"] == null ? "0" : ht["打印预缴金收据标志"].ToString();
 
                         string[] strRetuns = strResult.Split('|');
                         string strScript = "";
@@ -661,7 +662,7 @@ namespace Web.oDOCT
             try
             {
                 string sqlStr = "delete from Pat_Apply_Bed "
-                            + "where applyno =(select max(applyno) from Pat_Apply_Bed"
+                            + "where HospitalID='" + SqlEscape(sesHID) + "' and applyno =(select max(applyno) from Pat_Apply_Bed"
                             + " where PatientID='" + SqlEscape(hidPatientID.Value.Trim()) + "'"
                             + " and HospitalID='" + SqlEscape(sesHID) + "')";
                 if (oDoct_Pat_Apply_Bed_Main.Pat_Apply_Bed_Delete(sqlStr))
