@@ -88,7 +88,8 @@ namespace Web.oDOCT
         {
             ArrayList al = new ArrayList();
             al.Add("HospitalID='" + sesHID + "'");
-            al.Add("ClinicClass='" + DAL.DataOper.SqlText(NameJC) + "'");
+            if (NameJC != "项目类")//医嘱页类别中的“项目类”不限类别
+                al.Add("ClinicClass='" + DAL.DataOper.SqlText(NameJC) + "'");
             ds = BLL.oDoct.oDoct_Templet_Admin.GetData_ItemCodeAndClass(al);
             GridViewDrug.DataSource = ds.Tables[0].DefaultView;
             GridViewDrug.DataBind();
