@@ -74,6 +74,11 @@ namespace oDoct.Tests
             Assert.Equal(s.DName + "," + d, string.Join(",", rows.Single(x => x[0] == s.DName)));
             Assert.Equal(s.RName + "," + r, string.Join(",", rows.Single(x => x[0] == s.RName)));
             Assert.DoesNotContain("接诊病人工作量表", page.Html);
+            // 点两次表头（升序→降序）：按医生编号降序重新绑定
+            for (int i = 0; i < 2; i++)
+                page = await site.PostBack("/oDoct/oDoct_Statistic_Index.aspx", page, new() { ["__EVENTARGUMENT"] = "Sort$WorkerID" }, "sgv1");
+            rows = Grid(page.Html);
+            Assert.True(rows.FindIndex(x => x[0] == s.RName) < rows.FindIndex(x => x[0] == s.DName));
         }
 
         [Fact]
@@ -100,11 +105,14 @@ namespace oDoct.Tests
         [InlineData("oDoct_jz_fzsq", "&isused=6&Doctor={D}", null)]
         [InlineData("oDoct_fz_rs", "&Doctor={D}", "内科门诊,{DName},1,1")]
         [InlineData("oDoct_fz_fy", "&Doctor={D}", "内科门诊,{DName},1,3.00,3.00")]
-        [InlineData("oDoct_fz_yz", "&Doctor={D}", "{DName},1,1,1")]
+        [InlineData("oDoct_fz_yz", "&Doctor={D}", "{DName},1,2,1")]
         [InlineData("oDoct_fz_yz", "&Doctor={R}", "{RName},1,1,0")]
         public async Task DrillDownGridsShowOneDoctorsFigures(string page, string query, string expected)
         {
             var s = Make();
+            // 同一就诊再请 D 会诊一次：人数、医嘱与费用不重计
+            if (page == "oDoct_fz_fy" || page == "oDoct_fz_yz")
+                Site.Sql($"insert into oDoct_Consultation (HospitalID,VisitNo,SerialNo,RequiredDept,RequiredDoctor,ApplyDate,ApplyDoctor,ConsultDoctor,ConsultDate) values ('1','{s.Id}3',2,'0101','{s.D}','{s.Year}-03-12 10:30','{s.R}','{s.D}','{s.Year}-03-12 11:30')");
             string Fill(string t) => t.Replace("{DName}", s.DName).Replace("{RName}", s.RName).Replace("{D}", s.D).Replace("{R}", s.R).Replace("{Id}", s.Id);
             var site = await Site.Doctor();
             var r = await site.Get("/oDoct/" + page + ".aspx?" + Range(s) + Fill(query));

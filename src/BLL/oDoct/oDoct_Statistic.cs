@@ -107,28 +107,35 @@ namespace BLL.oDoct
         }
 
         /// <summary>
-        /// 会诊费用：各科室、被邀医生在会诊的就诊中所开医嘱的费用与应收费用
+        /// 会诊费用：各科室、被邀医生在会诊的就诊中所开医嘱的费用与应收费用（同一就诊多次会诊只计一次）
         /// </summary>
         public static DataTable oDoct_hz_fy(ArrayList where)
         {
-            string[] tables = { "oDoct_Consultation left join (select o.HospitalID,o.VisitNo,o.Doctor,sum(fd.Cost) as fy,sum(fd.Fee) as ysfy from oDoct_Fee_Detail fd"
+            string[] tables = { Consultations(where, "RequiredDept,RequiredDoctor") + " left join (select o.HospitalID,o.VisitNo,o.Doctor,sum(fd.Cost) as fy,sum(fd.Fee) as ysfy from oDoct_Fee_Detail fd"
                 + " inner join oDoct_Order o on o.HospitalID=fd.HospitalID and o.VisitNo=fd.VisitNo and o.OrderNo=fd.OrderNo and o.OrderSubNo=fd.OrderSubNo"
                 + " group by o.HospitalID,o.VisitNo,o.Doctor) x on x.HospitalID=oDoct_Consultation.HospitalID and x.VisitNo=oDoct_Consultation.VisitNo"
                 + " and x.Doctor=oDoct_Consultation.RequiredDoctor" + DeptWorker("oDoct_Consultation.RequiredDept", "oDoct_Consultation.RequiredDoctor") };
             string[] fields = { "d.DeptName as 科室", "w.Name as 医生", "count(distinct oDoct_Consultation.VisitNo) as 会诊人数", "isnull(sum(x.fy),0) as 费用", "isnull(sum(x.ysfy),0) as 应收费用" };
-            return Grouped(tables, fields, Hospital(where, "oDoct_Consultation"), "oDoct_Consultation.RequiredDept,d.DeptName,oDoct_Consultation.RequiredDoctor,w.Name");
+            return Grouped(tables, fields, new ArrayList(), "oDoct_Consultation.RequiredDept,d.DeptName,oDoct_Consultation.RequiredDoctor,w.Name");
         }
 
         /// <summary>
-        /// 会诊医嘱：各会诊医生（ConsultDoctor）的会诊人数、次数及在会诊的就诊中所开医嘱条数
+        /// 会诊医嘱：各会诊医生（ConsultDoctor）的会诊人数、次数及在会诊的就诊中所开医嘱条数（同一就诊多次会诊只计一次）
         /// </summary>
         public static DataTable oDoct_hz_yz(ArrayList where)
         {
-            string[] tables = { "oDoct_Consultation left join (select HospitalID,VisitNo,Doctor,count(*) as yz from oDoct_Order group by HospitalID,VisitNo,Doctor) x"
+            string[] tables = { Consultations(where, "ConsultDoctor") + " left join (select HospitalID,VisitNo,Doctor,count(*) as yz from oDoct_Order group by HospitalID,VisitNo,Doctor) x"
                 + " on x.HospitalID=oDoct_Consultation.HospitalID and x.VisitNo=oDoct_Consultation.VisitNo and x.Doctor=oDoct_Consultation.ConsultDoctor"
                 + " left join G_B_Worker w on w.HospitalID=oDoct_Consultation.HospitalID and w.WorkerID=oDoct_Consultation.ConsultDoctor" };
-            string[] fields = { "w.Name as 医生", "count(distinct oDoct_Consultation.VisitNo) as 会诊人数", "count(*) as 会诊次数", "isnull(sum(x.yz),0) as 医嘱数" };
-            return Grouped(tables, fields, Hospital(where, "oDoct_Consultation"), "oDoct_Consultation.ConsultDoctor,w.Name");
+            string[] fields = { "w.Name as 医生", "count(distinct oDoct_Consultation.VisitNo) as 会诊人数", "sum(oDoct_Consultation.cs) as 会诊次数", "isnull(sum(x.yz),0) as 医嘱数" };
+            return Grouped(tables, fields, new ArrayList(), "oDoct_Consultation.ConsultDoctor,w.Name");
+        }
+
+        // 条件内（本院）的会诊，每个就诊与 keys 一行，cs 为会诊次数：同一就诊的多次会诊只接一次医嘱与费用
+        private static string Consultations(ArrayList where, string keys)
+        {
+            return "(select HospitalID,VisitNo," + keys + ",count(*) as cs from oDoct_Consultation" + DAL.DataOper.Where(Hospital(where, "oDoct_Consultation"))
+                + "group by HospitalID,VisitNo," + keys + ") oDoct_Consultation";
         }
 
         // 就诊与接诊医生所开的医嘱

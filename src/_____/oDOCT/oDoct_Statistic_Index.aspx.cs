@@ -245,6 +245,7 @@ namespace Web.oDOCT
                     this.ViewState["SortDirection"] = "asc";
                 }
             }
+            getdata();
         }
 
         protected void sgv1_PageIndexChanging(object sender, GridViewPageEventArgs e)
