@@ -45,11 +45,12 @@ namespace oDoct.Tests
         {
             var site = await Site.Doctor();
             string v = Visit();
-            async Task<string> Post(Dictionary<string, string> f) { f["VisitNo"] = v; f["HospitalID"] = "1"; return (await site.PostBack("/oDoct/oDoct_Diagnose.ashx", Site.Blank, f)).Html; }
+            async Task<string> Post(Dictionary<string, string> f) { f["VisitNo"] = v; f["HospitalID"] = "2"; return (await site.PostBack("/oDoct/oDoct_Diagnose.ashx", Site.Blank, f)).Html; }
 
+            // 医院取登录者的（1），不取所传的（2）
             Assert.Equal("1", await Post(new() { ["Flag"] = "1" }));
             Assert.StartsWith(" 操作成功！", await Post(new() { ["oDoct_DiagInfo"] = "1,J01,上感,,|2,J02,发热,0102,1002|" }));
-            Assert.Equal("1,J01,上感,0101,1001|2,J02,发热,0102,1002", Col($"select DiagNo,DiagCode,DiagDesc,Dept,Doctor from oDoct_Diag where VisitNo='{v}' order by DiagNo"));
+            Assert.Equal("1,J01,上感,0101,1001|2,J02,发热,0102,1002", Col($"select DiagNo,DiagCode,DiagDesc,Dept,Doctor from oDoct_Diag where VisitNo='{v}' and HospitalID='1' order by DiagNo"));
             Assert.Equal("3", await Post(new() { ["Flag"] = "1" }));
             // 同序号覆盖
             Assert.EndsWith("2,J03,&lt;b&gt;咳嗽,,", await Post(new() { ["oDoct_DiagInfo"] = "2,J03,<b>咳嗽,," }));
@@ -62,9 +63,9 @@ namespace oDoct.Tests
             // 选择列表：科室常用诊断（1）与个人诊断模板（2）
             string t = "模板" + v;
             int no = Templet(t, "0101", "1001", "胃炎");
-            var list = await Post(new() { ["xml"] = "<root><dept>0101</dept><doctor>1001</doctor><type>1</type><hospitalid>1</hospitalid><nums>500</nums></root>" });
+            var list = await Post(new() { ["xml"] = "<root><dept>0101</dept><doctor>1001</doctor><type>1</type><hospitalid>2</hospitalid><nums>500</nums></root>" });
             Assert.Contains("<item><code>J03</code><desc>&lt;b&gt;咳嗽</desc></item>", list);
-            list = await Post(new() { ["xml"] = "<root><dept>0101</dept><doctor>1001</doctor><type>2</type><hospitalid>1</hospitalid></root>" });
+            list = await Post(new() { ["xml"] = "<root><dept>0101</dept><doctor>1001</doctor><type>2</type><hospitalid>2</hospitalid></root>" });
             Assert.Contains($"<item><templetno>{no}</templetno><templettext>{t}</templettext><code>K1</code><desc>胃炎</desc></item>", list);
             Site.Sql($"delete from oDoct_Diag_Templet where TempletNo={no} delete from oDoct_Diag_Templet_Detail where TempletNo={no}");
         }

@@ -180,7 +180,7 @@ namespace oDoct.Tests
         static Task<Site.Page> Post(Site s, string pid, string type, string flag = "0", string birthday = "1975-01-01") =>
             s.PostBack(Handler, Site.Blank, new()
             {
-                ["PatientID"] = pid, ["Name"] = "孙八", ["Sex"] = "男", ["Birthday"] = birthday, ["Country"] = "156", ["Nation"] = "01", ["VisitNo"] = "", ["HospitalID"] = "1",
+                ["PatientID"] = pid, ["Name"] = "孙八", ["Sex"] = "男", ["Birthday"] = birthday, ["Country"] = "156", ["Nation"] = "01", ["VisitNo"] = "", ["HospitalID"] = "2",
                 ["PatientCondition"] = "危", ["ApplyDept"] = "0902", ["ApplyDoctor"] = "1001", ["OperateDate"] = "2024-03-04", ["Guarantor"] = "孙九", ["Type"] = type, ["Flag"] = flag, ["FeeType"] = "自费"
             });
 
@@ -190,7 +190,8 @@ namespace oDoct.Tests
             var s = await Site.Doctor();
             string pid = Key();
             Assert.Equal(" 操作成功！", (await Post(s, pid, "0")).Html);
-            Assert.Equal("孙八|危|0902|2024-03-04", string.Join("|", Site.Sql($"select Name,IllnessState,ApplyDept,convert(varchar(10),OperateDate,120) from Pat_Apply_Bed where PatientID='{pid}'").Rows[0].ItemArray));
+            // 医院取登录者的（1），不取所传的（2）
+            Assert.Equal("孙八|危|0902|2024-03-04|1", string.Join("|", Site.Sql($"select Name,IllnessState,ApplyDept,convert(varchar(10),OperateDate,120),HospitalID from Pat_Apply_Bed where PatientID='{pid}'").Rows[0].ItemArray));
             string other = Key();
             SeedApply(other);
             Assert.Equal("删除成功！", (await Post(s, pid, "0", "1")).Html);

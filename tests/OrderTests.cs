@@ -91,7 +91,9 @@ namespace oDoct.Tests
             string pid = Uid("P"), vn = Visit(pid);
             string order = $"{vn},{pid},1,1,1,A,D01,阿莫西林,0.25g,2,盒,0.5,g,口服,3,日,bid,2,1,日,0101,0101,1001,1,1,|";
             string fee = $"{vn},{pid},1,1,1,1,1,A,D01,阿莫西林,0.25g,盒,12.5,2,25,25,0101,|";
-            Assert.Equal("1", Value(await s.Ajax(AddPage, "SaveOrder", new { strOrder = order, strFee = fee, HospitalID = "1", DrugPASS_Regist = "无警示" })));
+            // 医院取登录者的，不取所传的
+            Assert.Equal("1", Value(await s.Ajax(AddPage, "SaveOrder", new { strOrder = order, strFee = fee, HospitalID = "2", DrugPASS_Regist = "无警示" })));
+            Assert.Equal("1", One($"select HospitalID from oDoct_Order where VisitNo='{vn}'"));
             Assert.Equal("阿莫西林|1|25.00", One($"select o.OrderText+'|'+o.OrderFlag+'|'+convert(varchar(20),f.Fee) from oDoct_Order o inner join oDoct_Fee_Detail f on o.VisitNo=f.VisitNo and o.OrderNo=f.OrderNo where o.VisitNo='{vn}'"));
             Assert.Equal("1", One($"select count(*) from DrugPASS_Regist where VisitNo='{vn}'"));
             Assert.Contains("已存在", Value(await s.Ajax(AddPage, "SaveOrder", new { strOrder = order, strFee = fee, HospitalID = "1", DrugPASS_Regist = "" })));

@@ -39,7 +39,7 @@ namespace Web.oDOCT
             ArrayList al = new ArrayList();
             al.Add("VisitNo='" + VisitNo + "'");
             al.Add("DiagNo='1'");
-            al.Add("HospitalID='" + SqlText(context.Request.Form["HospitalID"]) + "'");
+            al.Add("HospitalID='" + SqlText(context.Session["HospitalID"].ToString()) + "'");//医院取登录者的，不取客户端所传
             string ClinicDiag = "";
             string ClinicDiagDesc = "";
             DataTable dt = oDoct_Diag_Main.oDoct_Diag_GetAllInfo(al);
@@ -62,7 +62,7 @@ namespace Web.oDOCT
             string Type = context.Request.Form["Type"];
             string Flag = context.Request.Form["Flag"];
 
-            string HospitalID = SqlText(context.Request.Form["HospitalID"]);
+            string HospitalID = SqlText(context.Session["HospitalID"].ToString());//医院取登录者的，不取客户端所传
             string FeeType = SqlText(context.Request.Form["FeeType"]);
             if (Flag != "1")
             {

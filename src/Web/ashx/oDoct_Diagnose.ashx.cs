@@ -34,7 +34,7 @@ namespace Web.oDOCT
             string Doctor = context.Session["WorkerID"].ToString();// 登录医生
             oDoct_DiagInfo = context.Request.Form["oDoct_DiagInfo"];//诊断参数
             VisitNo = context.Request.Form["VisitNo"]; //就诊号
-            HospitalID = context.Request.Form["HospitalID"]; //院区
+            HospitalID = context.Session["HospitalID"].ToString(); //院区：取登录者的，不取客户端所传
             if (context.Request.Form["Flag"] != null) //获取诊断编号
             {
                 Flag = context.Request.Form["Flag"];
@@ -89,7 +89,7 @@ namespace Web.oDOCT
             string dept = NodeVal(doc, "root/dept").Replace("'", "''");
             string doctor = NodeVal(doc, "root/doctor").Replace("'", "''");
             string type = NodeVal(doc, "root/type");
-            string HospitalID = NodeVal(doc, "root/hospitalid").Replace("'", "''");
+            string HospitalID = HttpContext.Current.Session["HospitalID"].ToString().Replace("'", "''");//院区：取登录者的，不取客户端所传
             string nums = NodeVal(doc, "root/nums");
             int topnums=20;
             if (nums=="")

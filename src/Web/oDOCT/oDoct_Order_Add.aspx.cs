@@ -264,39 +264,44 @@ namespace Web.oDOCT
         [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.ReadWrite)]
         public string GetPriceDetail(string FeeType, string ClinicClass, string ClinicCode, string ClinicSpec, string ClinicUnit, string HospitalID)
         {
+            HospitalID = HttpContext.Current.Session["HospitalID"].ToString();//医院取登录者的，不取客户端所传
             
             string strPriceDetail = AdminBLL.oBill.oBill_PriceList.GetClinicPrice(FeeType, ClinicClass, ClinicCode, ClinicSpec, ClinicUnit, HttpContext.Current.Session["WorkerID"].ToString(), HttpContext.Current.Session["TitleGrade"].ToString(), HospitalID,"1");
             return strPriceDetail;
         }
 
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string GetDefaultPrice(string FeeType, string IDBill, string IDClass, string HospitalID)
         {
+            HospitalID = HttpContext.Current.Session["HospitalID"].ToString();//医院取登录者的，不取客户端所传
             string strPriceDetail = BLL.oDoct.oDoct_Fee.GetDefaultFee(IDBill, IDClass, FeeType, HospitalID);
             return strPriceDetail;
         }
 
         //保存医嘱
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string SaveOrder(string strOrder, string strFee, string HospitalID,string DrugPASS_Regist)
         {
+            HospitalID = HttpContext.Current.Session["HospitalID"].ToString();//医院取登录者的，不取客户端所传
             string Str = BLL.oDoct.oDoct_Fee.SaveOrder(strOrder, strFee, HospitalID,DrugPASS_Regist);
             return Str;
 
         }
         //保存修改医嘱
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string SaveUpdateOrder(string VisitNo,string OrderNo,string OrderSubNo,string strOrder, string strFee, string HospitalID)
         {
+            HospitalID = HttpContext.Current.Session["HospitalID"].ToString();//医院取登录者的，不取客户端所传
             string Str = BLL.oDoct.oDoct_Fee.SaveUpdateOrder(VisitNo, OrderNo, OrderSubNo,strOrder, strFee, HospitalID);
             return Str;
 
         }
 
         //保存修改处方医嘱
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string SaveUpdateOrderRecipe(string VisitNo, string OrderNo, string OrderSubNo, string strOrder, string strFee, string HospitalID,string RecipeNo)
         {
+            HospitalID = HttpContext.Current.Session["HospitalID"].ToString();//医院取登录者的，不取客户端所传
             string Str = BLL.oDoct.oDoct_Fee.SaveUpdateOrderRecipe(VisitNo, OrderNo, OrderSubNo, strOrder, strFee, HospitalID,RecipeNo);
             return Str;
 
@@ -339,9 +344,10 @@ namespace Web.oDOCT
         }       
 
         //检测费用
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string GetCheckMaxRecipeFee(string RecipeFee,string MaxFee, string VisitNo,string HospitalID)
         {
+            HospitalID = HttpContext.Current.Session["HospitalID"].ToString();//医院取登录者的，不取客户端所传
             string ErrRecipeNo = "";
             //需要先把界面处方数据累计组成一个表 RecipeNo,Fee，不能和数据库中已收费的进行逻辑运算，必须累计加上页面的费用
             string strSql = "declare @tabletemp table(recipeno tinyint,fee Decimal(8,3))\r\n                              insert into @tabletemp select 0,0 ";
@@ -391,9 +397,10 @@ namespace Web.oDOCT
             hidInsuranceFeeType.Value = Str;
         }
         // 使用最后确定的日期 加 天天数赋值给dateLast
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string GetLastDurgDate(string MaxMedicationAdvance, string PatientID, string DrugClass, string DrugCode, string HospitalID,string BillFlag,string VisitNo,string OrderNo,string OrderSubNo)
         {
+            HospitalID = HttpContext.Current.Session["HospitalID"].ToString();//医院取登录者的，不取客户端所传
             string dateLast = "";
             DataTable dtExpire = oDoct_Main.GetDrug_Date_Duration(PatientID, DrugClass, DrugCode, HospitalID,BillFlag,VisitNo,OrderNo,OrderSubNo);
             if (dtExpire.Rows.Count == 0)
@@ -415,9 +422,10 @@ namespace Web.oDOCT
             return dateLast;
         }
 
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string GetPatDiag(string VisitNo, string HospitalID)
         {
+            HospitalID = HttpContext.Current.Session["HospitalID"].ToString();//医院取登录者的，不取客户端所传
             string strDiag = "";
             ArrayList arrForWhere = new ArrayList();
             arrForWhere.Add("diag.VisitNo='" + SqlText(VisitNo) + "'");

@@ -117,13 +117,13 @@ namespace Web.oDOCT
             }
 
         }
-        [AjaxMethod]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public System.Data.DataTable GetWard_DeptID(string DeptID, string HospitalID)
         {
             ArrayList strWhere = new ArrayList();
             strWhere.Add("a.DeptCode='" + SqlEscape(DeptID) + "'");
             strWhere.Add("b.ClinicFlag='3'");
-            strWhere.Add("a.HospitalID='" + SqlEscape(HospitalID) + "'");
+            strWhere.Add("a.HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//医院取登录者的，不取客户端所传
             DataTable dt = oDoct_Apply.GetWard_DeptID(strWhere);
             return dt;
         }
@@ -706,13 +706,13 @@ namespace Web.oDOCT
             return MaxNum;
         }
 
-        [AjaxMethod]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public int PatInHospital_Exist(string PatientID, string HospitalID)
         {
             int isExist = 0;
             ArrayList alProperty = new ArrayList();
             alProperty.Add("PatientID='" + SqlEscape(PatientID) + "'");
-            alProperty.Add("HospitalID='" + SqlEscape(HospitalID) + "'");
+            alProperty.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//医院取登录者的，不取客户端所传
             DataTable dt = oDoct_Pat_Apply_Bed_Main.Pat_In_Hospital_GetAdmissionID(alProperty);
             if (dt != null && dt.Rows.Count > 0)
             {

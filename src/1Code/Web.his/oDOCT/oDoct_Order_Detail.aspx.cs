@@ -192,12 +192,12 @@ namespace Web.oDOCT
             return result;
         }
 
-        [AjaxPro.AjaxMethod]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string ValidReFee(string VisitNo, string RecipeNo, string HospitalID)
         {
             VisitNo = SqlEscape(VisitNo);
             RecipeNo = SqlEscape(RecipeNo);
-            HospitalID = SqlEscape(HospitalID);
+            HospitalID = SqlEscape(HttpContext.Current.Session["HospitalID"].ToString());//医院取登录者的，不取客户端所传
             string strSql1 = "select count(*) from (select visitNo from obill_recipe_master where visitNo='"
                             + VisitNo + "' and recipeNo='" + RecipeNo + "' and HospitalID='" + HospitalID
                             + "' union all select visitNo from Prepay_Deduction where VisitNo='"
