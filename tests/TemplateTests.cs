@@ -253,7 +253,7 @@ namespace oDoct.Tests
             const string url = "/oDoct/oDoct_DrugTemplet_Admin.ashx";
             var form = new Dictionary<string, string>
             {
-                ["ActMothed"] = "Add", ["oDoct_TempletNo"] = no.ToString(), ["hospitalID"] = "1", ["Dept"] = "0101", ["Doctor"] = "",
+                ["ActMothed"] = "Add", ["oDoct_TempletNo"] = no.ToString(), ["hospitalID"] = "2", ["Dept"] = "0101", ["Doctor"] = "",  // 医院取自会话（1）
                 ["oDoc_templet_Master"] = $"科室药{no},A,I10,2,3,KS,WB", ["data"] = $"1,1,A,D{no},药{no},,,1,g,口服,,,qd,1,1,日,1"
             };
             Assert.Equal(" 数据：添加操作成功！ ", await Post(s, url, form));

@@ -24,9 +24,9 @@ namespace oDoct.Tests
             return WebUtility.HtmlDecode(Regex.Match(tag, "value=\"([^\"]*)\"").Groups[1].Value);
         }
 
-        /// <summary>如维护页脚本那样向处理程序提交</summary>
+        /// <summary>如维护页脚本那样向处理程序提交（所传医院 2 不用，取会话的 1）</summary>
         static async Task<string> Post(Site s, string act, string no, string master, string data, string scope = "Person") =>
-            (await s.PostBack(Handler, Site.Blank, new() { ["ActMothed"] = act, ["oDoct_TempletNo"] = no, ["hospitalID"] = "1", ["Dept"] = "0101",
+            (await s.PostBack(Handler, Site.Blank, new() { ["ActMothed"] = act, ["oDoct_TempletNo"] = no, ["hospitalID"] = "2", ["Dept"] = "0101",
                 ["Doctor"] = "1001", ["AddAct"] = scope, ["oDoc_templet_Master"] = master, ["data"] = data })).Html.Trim();
 
         /// <summary>造一个就诊模板及 n 行组套明细</summary>

@@ -44,8 +44,8 @@ namespace Web.oDOCT
                 string Oper_Macro = context.Request.Form["oDoc_templet_Master"];
                 //医生模板宏的编码
                 string TmpNo = context.Request.Form["oDoct_TempletNo"];
-                //医院编码
-                string hID = context.Request.Form["hospitalID"];
+                //医院编码：取登录者的，不取客户端所传
+                string hID = context.Session["HospitalID"].ToString();
                 //医嘱模板宏细表的编码
                 string SubNo = context.Request.Form["oDoct_SubNo"];
                 //该模板所对应的科室

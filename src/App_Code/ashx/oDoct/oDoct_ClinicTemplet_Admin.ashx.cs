@@ -32,7 +32,7 @@ namespace Web.oDOCT
             
             string master_Data = context.Request.Form["oDoc_templet_Master"];
             string tmpNo = context.Request.Form["oDoct_TempletNo"];
-            string hID = context.Request.Form["hospitalID"];
+            string hID = context.Session["HospitalID"].ToString();//医院取登录者的，不取客户端所传
             string Dep = context.Request.Form["Dept"];
             string Doc = context.Request.Form["Doctor"];
             string act = context.Request.Form["ActMothed"];  //操作方法

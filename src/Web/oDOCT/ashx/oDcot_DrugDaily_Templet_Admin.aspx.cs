@@ -46,7 +46,7 @@ namespace Web.oDOCT
             string str_Unit = context.Request.Form["Unit"];
             string str_PhoneticCode = context.Request.Form["PhoneticCode"];
             string str_WangCode = context.Request.Form["WangCode"];
-            string str_HospitalID = context.Request.Form["HospitalID"]; 
+            string str_HospitalID = context.Session["HospitalID"].ToString();//医院取登录者的，不取客户端所传
             string ActMothed = context.Request.Form["ActMothed"];
             try
             {
