@@ -386,7 +386,7 @@ namespace oDOCT
         /// <param name="RecipeNo">处方号</param>
         /// <param name="FeeType">大类</param>
         /// <returns>1：已挂号完成，不允许重复挂号 0：可继续进行挂号</returns>
-        [AjaxMethod]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public string GetVisitFlag(string VisitNo, string RecipeNo, string FeeType, string HospitalID)
         {
             return AdminBLL.oBill.oBill_Index.GetVisitFlag(VisitNo, RecipeNo, FeeType, Session["HospitalID"].ToString()); ;

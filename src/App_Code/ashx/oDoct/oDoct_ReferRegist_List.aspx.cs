@@ -173,7 +173,7 @@ namespace Web.oDOCT
         }
 
 
-        [AjaxMethod]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public DataTable Get_DataTable()
         {
             string worker_sql = "Select od.VisitNo,TransferHospital,TransferDoctor,TransferAim,TransferDate,DiagDesc,RegistDept,ReceiveHospital,RegistDoctor,ReceiveDate,ReceiveFlag ,PatientName  from oDoct_Transfer od left join regist_visit re on od.HospitalID=re.HospitalID and od.VisitNo=re.VisitNo where od.HospitalID='" + Session["HospitalID"] + "' and ReceiveFlag='1' order by VisitNo";
@@ -182,7 +182,7 @@ namespace Web.oDOCT
             return dt_worker;
         }
 
-        [AjaxMethod]
+        [AjaxMethod(HttpSessionStateRequirement.Read)]
         public string Get_RegistStatus(string VisitNO)
         {
             strHospitalID = Session["HospitalID"].ToString();

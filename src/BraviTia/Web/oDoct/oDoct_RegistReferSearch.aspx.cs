@@ -263,7 +263,7 @@ namespace Web.oDOCT
         {
             this.Reset();
         }
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string Get_oDoct_Transfer(string VisitNO)//根据VisitNO，HospitalID得到 oDoct_Transfer中信息
         {
             HospitalID = Session["HospitalID"].ToString();
@@ -283,7 +283,7 @@ namespace Web.oDOCT
             return s;           
         }
 
-         [AjaxPro.AjaxMethod()]
+         [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string Get_regist_visit(string VisitNO)//根据VisitNO，HospitalID得到 regist_visit中信息
         {
             HospitalID = Session["HospitalID"].ToString();
@@ -303,7 +303,7 @@ namespace Web.oDOCT
         }
 
 
-         [AjaxPro.AjaxMethod()]
+         [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
          public string Get_RegistStatus(string VisitNO)
          {
              HospitalID = Session["HospitalID"].ToString();
@@ -313,7 +313,7 @@ namespace Web.oDOCT
          }
 
 
-        [AjaxPro.AjaxMethod()]
+        [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string Get_Pat_Info(string PatientID)//根据PatientID，HospitalID得到 Pat_Info中的民族和家庭住址
         {
 
