@@ -38,7 +38,7 @@ namespace Web.oDOCT
                     //写日志
                     if (log.IsErrorEnabled)
                     {
-                        log.Error("错误日志:\n错误信息:" + strError[1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
+                        log.Error("错误日志:\n错误信息:" + strError[strError.Length - 1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
                     }
                 }
             }
@@ -61,7 +61,7 @@ namespace Web.oDOCT
                     //写日志
                     if (log.IsErrorEnabled)
                     {
-                        log.Error("错误日志:\n错误信息:" + strError[1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
+                        log.Error("错误日志:\n错误信息:" + strError[strError.Length - 1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
                     }
                 }
             }
@@ -85,7 +85,7 @@ namespace Web.oDOCT
                     //写日志
                     if (log.IsErrorEnabled)
                     {
-                        log.Error("错误日志:\n错误信息:" + strError[1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
+                        log.Error("错误日志:\n错误信息:" + strError[strError.Length - 1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
                     }
                 }
             }
@@ -110,7 +110,7 @@ namespace Web.oDOCT
                     //写日志
                     if (log.IsErrorEnabled)
                     {
-                        log.Error("错误日志:\n错误信息:" + strError[1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
+                        log.Error("错误日志:\n错误信息:" + strError[strError.Length - 1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
                     }
                 }
             }
@@ -136,7 +136,7 @@ namespace Web.oDOCT
                     //写日志
                     if (log.IsErrorEnabled)
                     {
-                        log.Error("错误日志:\n错误信息:" + strError[1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
+                        log.Error("错误日志:\n错误信息:" + strError[strError.Length - 1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
                     }
                 }
             }
@@ -161,7 +161,7 @@ namespace Web.oDOCT
                     //写日志
                     if (log.IsErrorEnabled)
                     {
-                        log.Error("错误日志:\n错误信息:" + strError[1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
+                        log.Error("错误日志:\n错误信息:" + strError[strError.Length - 1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
                     }
                 }            
             }
@@ -182,7 +182,7 @@ namespace Web.oDOCT
                     //写日志
                     if (log.IsErrorEnabled)
                     {
-                        log.Error("错误日志:\n错误信息:" + strError[1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
+                        log.Error("错误日志:\n错误信息:" + strError[strError.Length - 1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
                     }
                 }
             }
@@ -207,7 +207,7 @@ namespace Web.oDOCT
                     //写日志
                     if (log.IsErrorEnabled)
                     {
-                        log.Error("错误日志:\n错误信息:" + strError[1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
+                        log.Error("错误日志:\n错误信息:" + strError[strError.Length - 1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
                     }
                 }
             }
@@ -232,7 +232,7 @@ namespace Web.oDOCT
                     //写日志
                     if (log.IsErrorEnabled)
                     {
-                        log.Error("错误日志:\n错误信息:" + strError[1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
+                        log.Error("错误日志:\n错误信息:" + strError[strError.Length - 1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
                     }
                 }
             }
@@ -252,7 +252,7 @@ namespace Web.oDOCT
                     //写日志
                     if (log.IsErrorEnabled)
                     {
-                        log.Error("错误日志:\n错误信息:" + strError[1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
+                        log.Error("错误日志:\n错误信息:" + strError[strError.Length - 1] + "\n操作人:" + context.Session["WorkerName"].ToString() + "\n操作帐号:" + context.Session["AccountID"].ToString() + "\n操作时间:" + DateTime.Now);
                     }
                 }
             }
