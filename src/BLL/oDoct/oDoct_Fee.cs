@@ -377,6 +377,7 @@ namespace BLL.oDoct
                 sqls.Add("update oDoct_Order set Frequecy=N'" + DAL.DataOper.SqlText(o[2].Trim()) + "',FreqCounter=" + Int(o[3]) + ",FreqInterval=" + Int(o[4]) + ",FreqIntervalUnit=N'" + DAL.DataOper.SqlText(o[5].Trim())
                     + "',Duration=" + Int(o[6]) + " where " + scope + " and OrderNo=" + int.Parse(o[0]) + " and OrderSubNo=" + int.Parse(o[1]));
             }
+            int orderUpdates = sqls.Count;   // 改频次与天数的语句数：重开的医嘱插在其后
             bool reissue = DrugFlag == "1" && !string.IsNullOrEmpty(strNewRecipe);
             // 新数量：医嘱号-子号-费用项号 → 数量
             Hashtable newAmount = new Hashtable();
@@ -423,7 +424,7 @@ namespace BLL.oDoct
             {
                 int offset = OrderOffset(VisitNo, HospitalID);
                 // 重开的医嘱：原医嘱号加偏移，指回原处方与原医嘱号，在改频次与天数之后复制；原医嘱退费
-                sqls.Insert(Parse(strOrder, 7).Count, "insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,PatientID,RecipeNo,ReRecipeNo,OrderClass,OrderCode,OrderText,Specification,Amount,Unit,Dosage,DosageUnit,Administration,"
+                sqls.Insert(orderUpdates, "insert into oDoct_Order (HospitalID,VisitNo,OrderNo,OrderSubNo,PatientID,RecipeNo,ReRecipeNo,OrderClass,OrderCode,OrderText,Specification,Amount,Unit,Dosage,DosageUnit,Administration,"
                     + "Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,FreqDesc,PerformDept,Dept,Doctor,OrderDate,Memo,OrderFlag,BillFlag,ReOrderNo,InsurRecipeFlag,ItemSet)"
                     + " select HospitalID,VisitNo,OrderNo+" + offset + ",OrderSubNo,PatientID,'" + DAL.DataOper.SqlText(strNewRecipe) + "',RecipeNo,OrderClass,OrderCode,OrderText,Specification,Amount,Unit,Dosage,DosageUnit,Administration,"
                     + "Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,FreqDesc,PerformDept,'" + DAL.DataOper.SqlText(DeptID) + "','" + DAL.DataOper.SqlText(WorkerID) + "',getdate(),Memo,'1','0',OrderNo,InsurRecipeFlag,ItemSet from oDoct_Order where " + scope);
