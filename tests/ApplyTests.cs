@@ -9,7 +9,7 @@ namespace oDoct.Tests
     /// </summary>
     public class ApplyTests
     {
-        const string Type = "Web.oDOCT.oDoct_Apply,WebZENDAVO_Admin";
+        const string Type = "Web.oDOCT.oDoct_Apply,WebAdmin";
 
         static string Key() => "A" + Guid.NewGuid().ToString("N")[..9];
 

@@ -134,7 +134,7 @@ namespace oDoct.Tests
             Site.Sql($"insert into MR_File_Index (HospitalID,SerialNo,MRKey1,MrClass,VisitNo,AdmissionID,UsedState,CheckoutID) values ('1',{n},'K1{k}',2,'{v}',0,1,'1002') "
                 + $"insert into MR_File_Index (HospitalID,SerialNo,MRKey1,MrClass,VisitNo,AdmissionID,UsedState,CheckoutID) values ('1',{n + 1},'K2{k}',2,'{v}',0,1,'1002') "
                 + $"insert into MR_File_Index (HospitalID,SerialNo,MRKey1,MrClass,VisitNo,AdmissionID,UsedState,CheckoutID) values ('1',{n + 2},'K3{k}',2,'{v}',0,0,'1002')");
-            const string type = "Web.oDOCT.oDoct_ConsulOperate,WebZENDAVO_Admin";
+            const string type = "Web.oDOCT.oDoct_ConsulOperate,WebAdmin";
             var keys = (await s.Ajax(type, "GetUsedMrFile", new { HospitalID = "1", WorkerID = "1002", VisitNo = v })).GetProperty("value").GetString();
             Assert.Equal(new[] { "K1" + k, "K2" + k }, keys.Split('、').OrderBy(x => x));
             Assert.Equal("", (await (await Site.Doctor()).Ajax(type, "GetUsedMrFile", new { HospitalID = "1", WorkerID = "1002", VisitNo = v })).GetProperty("value").GetString());
