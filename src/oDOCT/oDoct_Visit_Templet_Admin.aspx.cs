@@ -120,8 +120,7 @@ namespace Web.oDOCT
 
         private DataSet Get_VisitTemplet_Master(ArrayList AL)
         {
-            DataSet ds = oDoct_Templet_Admin.GetData_VisitTemplet_Master(AL);
-            return ds;
+            return oDoct_Templet_Admin.GetData_VisitTemplet_Master(AL);
         }
 
         private string Get_VisitTemplet_Detail(ArrayList AL)
@@ -136,7 +135,7 @@ namespace Web.oDOCT
                 string STSClass = dt.Rows[i]["STSClass"].ToString();
                 string TSTempletNo = dt.Rows[i]["TSTempletNo"].ToString();
                 string TempletName = dt.Rows[i]["TempletName"].ToString();
-                string Payimgbtn = "<img id='btn_Change' onclick='Edit()'" +
+                string Editimgbtn = "<img id='btn_Change' onclick='Edit()'" +
                                         "alt='点击修改此行信息' src='../Image/Gridbutton/dot_6.gif'  style='cursor:hand'></img>";
 
                 string Delimgbtn = "<img id='btn_Delete' onclick='DeleteTable()' " +
@@ -147,7 +146,7 @@ namespace Web.oDOCT
                     + "<td>" + HttpUtility.HtmlEncode(TSTempletNo) + "</td>"
                     + "<td><span>" + HttpUtility.HtmlEncode(TempletName) + "</span></td>"
                     + "<td><label dir='Updatelal'>" + Delimgbtn + "</label></td>"
-                    + "<td><label dir='Deletelab'>" + Payimgbtn + "</label></td></tr>";
+                    + "<td><label dir='Deletelab'>" + Editimgbtn + "</label></td></tr>";
 
             }
             return strTempRow;
@@ -251,9 +250,7 @@ namespace Web.oDOCT
             ArrayList Arr = new ArrayList();
             Arr.Add("TempletNo='" + (str_TempletNo ?? "").Replace("'", "''") + "'");
             Arr.Add("HospitalID='" + HttpContext.Current.Session["HospitalID"].ToString().Replace("'", "''") + "'");//只取本院（登录会话）的模板
-            DataSet ds_Temp = BLL.oDoct.oDoct_Templet_Admin.GetData_FromDetail_ForTemplet(Arr);
-            DataTable dt_Temp = ds_Temp.Tables[0];
-            return dt_Temp;
+            return BLL.oDoct.oDoct_Templet_Admin.GetData_FromDetail_ForTemplet(Arr).Tables[0];
         }
     }
 }
