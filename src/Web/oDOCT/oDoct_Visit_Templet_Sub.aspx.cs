@@ -104,8 +104,7 @@ namespace Web.oDOCT
 
         protected void ReturnRegistOperator_ShowModel(object sender, CommandEventArgs e)
         {
-            string ReturnRegistNoFee = Server.UrlEncode(e.CommandArgument.ToString());
-            hidTempletNO.Value = ReturnRegistNoFee;
+            hidTempletNO.Value = Server.UrlEncode(e.CommandArgument.ToString());
             Page.RegisterStartupScript("跳转", "<script> OpenZCMXSel();</script>");
         }
     }

@@ -106,8 +106,7 @@ namespace Web.oDOCT
             catch (Exception ex)
             {
                 #region "错误日志处理"
-                string error = ex.Message;
-                string[] errorSplit = error.Split('$');
+                string[] errorSplit = ex.Message.Split('$');
                 context.Response.Write(ex.Message);
                 if (log.IsErrorEnabled)
                 {
