@@ -34,8 +34,7 @@ namespace Web.oDOCT
             DataView dv = dt.DefaultView;
             if (ViewState["SortExpression"] != null)
             {
-                string SortExpress = ViewState["SortExpression"].ToString() + " " + ViewState["SortDirection"].ToString();
-                dv.Sort = SortExpress;
+                dv.Sort = ViewState["SortExpression"].ToString() + " " + ViewState["SortDirection"].ToString();
             }
             sgv1.DataSource = dv;
             sgv1.DataBind();

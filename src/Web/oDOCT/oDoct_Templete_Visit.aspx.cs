@@ -25,8 +25,7 @@ namespace Web.oDOCT
             {
                 TitleTool1.Add("就诊模板", "");
 
-                string FeeType = Request.QueryString["FeeType"].ToString().Trim();//费别
-                h_FeeType.Value = FeeType;
+                h_FeeType.Value = Request.QueryString["FeeType"].ToString().Trim();//费别
 
                 lb_Search_Click(sender, e);
             }
@@ -128,8 +127,7 @@ namespace Web.oDOCT
         [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.ReadWrite)]
         public string GetTemplateDetail(string TempNo)
         {
-            string tb = BLL.oDoct.oDoct_Template.VisitTemplet(TempNo, HttpContext.Current.Session["HospitalID"].ToString());
-            return tb;
+            return BLL.oDoct.oDoct_Template.VisitTemplet(TempNo, HttpContext.Current.Session["HospitalID"].ToString());
         }
     }
 }
