@@ -38,9 +38,8 @@ namespace Web.oDOCT
                 this.strFeeType = BLL.oDoct.oDoct_Operator.GetInsuranceFeeType(Session["HospitalID"].ToString());
                 this.Bind(VisitNo, Session["HospitalID"].ToString());
                 //合理用药服务地址
-                Hashtable Parameter = BLL.Admin.Parameter.getParameterInfo("", "", Session["HospitalID"].ToString());
-                string strUrl = Parameter["合理用药服务地址"].ToString().Trim();
-                this.hidServerUrl.Value = strUrl;               
+                Hashtable ht = BLL.Admin.Parameter.getParameterInfo("", "", Session["HospitalID"].ToString());
+                this.hidServerUrl.Value = ht["合理用药服务地址"].ToString().Trim();
             }
         }
 
@@ -66,55 +65,55 @@ namespace Web.oDOCT
         {
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
-                DataRowView contractView = (DataRowView)e.Row.DataItem;
+                DataRowView drv = (DataRowView)e.Row.DataItem;
                 e.Row.Attributes.Add("NewRow", "No");
-                e.Row.Attributes.Add("PatientID", contractView["PatientID"].ToString().Trim());
-                e.Row.Attributes.Add("VisitNo", contractView["VisitNo"].ToString().Trim());
-                e.Row.Attributes.Add("OrderNo", contractView["OrderNo"].ToString().Trim());
-                e.Row.Attributes.Add("OrderSubNo", contractView["OrderSubNo"].ToString().Trim());
-                e.Row.Attributes.Add("RecipeNo", contractView["RecipeNo"].ToString().Trim());
-                e.Row.Attributes.Add("ClinicClass", contractView["OrderClass"].ToString().Trim());
-                e.Row.Attributes.Add("OrderCode", contractView["OrderCode"].ToString().Trim());
-                e.Row.Attributes.Add("OrderSpec", contractView["AmountPrice"].ToString().Split(',')[2]);
-                e.Row.Attributes.Add("OrderUnit", contractView["AmountPrice"].ToString().Split(',')[3]);
-                e.Row.Attributes.Add("FreqCounter", contractView["FreqCounter"].ToString().Trim());
-                e.Row.Attributes.Add("FreqInterval", contractView["FreqInterval"].ToString().Trim());
-                e.Row.Attributes.Add("FreqIntervalUnit", contractView["FreqIntervalUnit"].ToString().Trim());
-                e.Row.Attributes.Add("OrderDept", contractView["Dept"].ToString().Trim());
-                e.Row.Attributes.Add("OrderDoctor", contractView["Doctor"].ToString().Trim());
-                e.Row.Attributes.Add("BillFlag", contractView["BillFlag"].ToString().Trim());
-                e.Row.Attributes.Add("Dosage", contractView["Dosage"].ToString().Trim());
-                e.Row.Attributes.Add("Duration", contractView["Duration"].ToString().Trim());
-                e.Row.Attributes.Add("OrderStatus", contractView["OrderFlag"].ToString().Trim());
-                e.Row.Attributes.Add("InsurRecipe", contractView["InsurRecipeFlag"].ToString().Trim());
+                e.Row.Attributes.Add("PatientID", drv["PatientID"].ToString().Trim());
+                e.Row.Attributes.Add("VisitNo", drv["VisitNo"].ToString().Trim());
+                e.Row.Attributes.Add("OrderNo", drv["OrderNo"].ToString().Trim());
+                e.Row.Attributes.Add("OrderSubNo", drv["OrderSubNo"].ToString().Trim());
+                e.Row.Attributes.Add("RecipeNo", drv["RecipeNo"].ToString().Trim());
+                e.Row.Attributes.Add("ClinicClass", drv["OrderClass"].ToString().Trim());
+                e.Row.Attributes.Add("OrderCode", drv["OrderCode"].ToString().Trim());
+                e.Row.Attributes.Add("OrderSpec", drv["AmountPrice"].ToString().Split(',')[2]);
+                e.Row.Attributes.Add("OrderUnit", drv["AmountPrice"].ToString().Split(',')[3]);
+                e.Row.Attributes.Add("FreqCounter", drv["FreqCounter"].ToString().Trim());
+                e.Row.Attributes.Add("FreqInterval", drv["FreqInterval"].ToString().Trim());
+                e.Row.Attributes.Add("FreqIntervalUnit", drv["FreqIntervalUnit"].ToString().Trim());
+                e.Row.Attributes.Add("OrderDept", drv["Dept"].ToString().Trim());
+                e.Row.Attributes.Add("OrderDoctor", drv["Doctor"].ToString().Trim());
+                e.Row.Attributes.Add("BillFlag", drv["BillFlag"].ToString().Trim());
+                e.Row.Attributes.Add("Dosage", drv["Dosage"].ToString().Trim());
+                e.Row.Attributes.Add("Duration", drv["Duration"].ToString().Trim());
+                e.Row.Attributes.Add("OrderStatus", drv["OrderFlag"].ToString().Trim());
+                e.Row.Attributes.Add("InsurRecipe", drv["InsurRecipeFlag"].ToString().Trim());
                 e.Row.Attributes.Add("DrugInsurClass", "");
-                e.Row.Attributes.Add("Amount", contractView["AmountPrice"].ToString().Split(',')[0]);
-                e.Row.Attributes.Add("Price", contractView["AmountPrice"].ToString().Split(',')[1]);
-                e.Row.Attributes.Add("DrugForm", contractView["DrugForm"].ToString().Trim());     
+                e.Row.Attributes.Add("Amount", drv["AmountPrice"].ToString().Split(',')[0]);
+                e.Row.Attributes.Add("Price", drv["AmountPrice"].ToString().Split(',')[1]);
+                e.Row.Attributes.Add("DrugForm", drv["DrugForm"].ToString().Trim());     
 
-                if (contractView["OrderFlag"].ToString().Trim() == "5")
+                if (drv["OrderFlag"].ToString().Trim() == "5")
                 {
                     e.Row.Cells[0].Text = "<img name='btn_Up' onclick='Update()' src='../Image/Gridbutton/DisImg/dot_6.gif' disabled='1'></img>";
                     e.Row.Cells[1].Text = "<img name='btn_Del' onclick='Delete()' src='../Image/Gridbutton/DisImg/delete.gif' disabled='1'></img>";
                 }
-                if (contractView["OrderFlag"].ToString().Trim() == "6")
+                if (drv["OrderFlag"].ToString().Trim() == "6")
                 {
                     e.Row.Cells[0].Text = "<img name='btn_Up' onclick='Update()' src='../Image/Gridbutton/DisImg/dot_6.gif' disabled='1'></img>";
                     e.Row.Cells[1].Text = "<img name='btn_Del' onclick='Delete()' src='../Image/Gridbutton/DisImg/delete.gif' disabled='1'></img>";
                     //医生作废的药品可以取消作废
-                    if (contractView["OrderNewFlag"].ToString() == "1")
+                    if (drv["OrderNewFlag"].ToString() == "1")
                     {
-                        e.Row.Cells[16].Text = "<span style='cursor:hand' title='取消作废' onclick='Cancel()'><u>" + contractView["OrderFlagName"].ToString().Trim() + "</u></span>";
+                        e.Row.Cells[16].Text = "<span style='cursor:hand' title='取消作废' onclick='Cancel()'><u>" + drv["OrderFlagName"].ToString().Trim() + "</u></span>";
                     }
                 }
-                if (contractView["OrderFlag"].ToString().Trim() == "3")
+                if (drv["OrderFlag"].ToString().Trim() == "3")
                 {
                     e.Row.Cells[0].Text = "<img name='btn_Up' onclick='Update()' src='../Image/Gridbutton/chongxiao.gif' style='cursor:hand' title='医嘱改费用'></img>";
                     e.Row.Cells[1].Text = "<img name='btn_Del' onclick='Delete()' src='../Image/Gridbutton/DisImg/delete.gif' disabled='1'></img>";
                 }
-                if (contractView["ReOrderNo"].ToString().Trim() != "")
+                if (drv["ReOrderNo"].ToString().Trim() != "")
                 {
-                    if (contractView["OrderFlag"].ToString().Trim() == "3")
+                    if (drv["OrderFlag"].ToString().Trim() == "3")
                     {
                         e.Row.Cells[0].Text = "<img name='btn_Up' onclick='Update()'  src='../Image/Gridbutton/chongxiao.gif' style='cursor:hand' title='医嘱改费用'></img>";
                         e.Row.Cells[1].Text = "<img name='btn_Del' src='../Image/Gridbutton/DisImg/delete.gif' disabled='1'></img>";
@@ -125,9 +124,9 @@ namespace Web.oDOCT
                         e.Row.Cells[1].Text = "<img name='btn_Del' src='../Image/Gridbutton/DisImg/delete.gif' disabled='1'></img>";
                     }
                 }
-                if (contractView["OrderClass"].ToString().Trim() == "A" || contractView["OrderClass"].ToString().Trim() == "B" || contractView["OrderClass"].ToString().Trim() == "C")
+                if (drv["OrderClass"].ToString().Trim() == "A" || drv["OrderClass"].ToString().Trim() == "B" || drv["OrderClass"].ToString().Trim() == "C")
                 {
-                    if (contractView["BillFlag"].ToString().Trim() != "6")
+                    if (drv["BillFlag"].ToString().Trim() != "6")
                     {
                         e.Row.Cells[2].Attributes.Add("style", "font-weight:bold;text-decoration:underline;cursor:hand");
                         e.Row.Cells[2].Attributes.Add("onclick", "PrintRecipe('Drug')");
@@ -138,7 +137,7 @@ namespace Web.oDOCT
                         e.Row.Cells[3].ToolTip = "点击打印输液单！";
                     }
                 }
-                if (contractView["OrderClass"].ToString().Trim() != "A" && contractView["OrderClass"].ToString().Trim() != "B" && contractView["OrderClass"].ToString().Trim() != "C" && contractView["OrderClass"].ToString().Trim() != "D" && contractView["OrderClass"].ToString().Trim() != "E" && contractView["BillFlag"].ToString().Trim() != "6")
+                if (drv["OrderClass"].ToString().Trim() != "A" && drv["OrderClass"].ToString().Trim() != "B" && drv["OrderClass"].ToString().Trim() != "C" && drv["OrderClass"].ToString().Trim() != "D" && drv["OrderClass"].ToString().Trim() != "E" && drv["BillFlag"].ToString().Trim() != "6")
                 {
                     e.Row.Cells[2].Attributes.Add("style", "font-weight:bold;text-decoration:underline;cursor:hand");
                     e.Row.Cells[2].Attributes.Add("onclick", "PrintRecipe('Item')");
@@ -149,16 +148,16 @@ namespace Web.oDOCT
                     e.Row.Cells[3].ToolTip = "点击打印输液单！";
                 }
                 //医保处方
-                if (contractView["OrderClass"].ToString().Trim() == "A" || contractView["OrderClass"].ToString().Trim() == "B" || contractView["OrderClass"].ToString().Trim() == "C")
+                if (drv["OrderClass"].ToString().Trim() == "A" || drv["OrderClass"].ToString().Trim() == "B" || drv["OrderClass"].ToString().Trim() == "C")
                 {
-                    if (strFeeType.Contains(contractView["FeeType"].ToString().Trim()))
+                    if (strFeeType.Contains(drv["FeeType"].ToString().Trim()))
                     {
-                        if (contractView["InsurRecipeFlag"].ToString().Trim() == "0")
+                        if (drv["InsurRecipeFlag"].ToString().Trim() == "0")
                         {
                             e.Row.Cells[2].ToolTip += "该处方为医保外处方。";
                             e.Row.Cells[2].ForeColor = System.Drawing.Color.Red;
                         }
-                        else if (contractView["InsurRecipeFlag"].ToString().Trim() == "1")
+                        else if (drv["InsurRecipeFlag"].ToString().Trim() == "1")
                         {
                             e.Row.Cells[2].ToolTip += "该处方为医保内处方。";
                         }
@@ -198,12 +197,12 @@ namespace Web.oDOCT
             VisitNo = SqlEscape(VisitNo);
             RecipeNo = SqlEscape(RecipeNo);
             HospitalID = SqlEscape(HttpContext.Current.Session["HospitalID"].ToString());//医院取登录者的，不取客户端所传
-            string strSql1 = "select count(*) from (select visitNo from obill_recipe_master where visitNo='"
+            string strSql = "select count(*) from (select visitNo from obill_recipe_master where visitNo='"
                             + VisitNo + "' and recipeNo='" + RecipeNo + "' and HospitalID='" + HospitalID
                             + "' union all select visitNo from Prepay_Deduction where VisitNo='"
                             + VisitNo + "' and recipeNo='" + RecipeNo + "' and HospitalID='" + HospitalID + "' and HandleType<9 ) t ;";
-            DataTable dt1 = DAL.CBase.myDataTable(strSql1);
-            if (System.Convert.ToInt16(dt1.Rows[0][0].ToString()) > 0)
+            DataTable dt = DAL.CBase.myDataTable(strSql);
+            if (System.Convert.ToInt16(dt.Rows[0][0].ToString()) > 0)
             {
                 return "1";
             }
