@@ -44,9 +44,9 @@ namespace Web.oDOCT
                     }
                     this.grv_Order.DataSource = dt;
                     this.grv_Order.DataBind();
-                    string RecipeDate = GetReipeDate(VisitNo, RecipeNo, HospitalID);
-                    DataTable dt1 = GetVisitFee(VisitNo, RecipeNo, HospitalID, RecipeDate);
-                    this.grv_Fee.DataSource = dt1;
+                    string RecipeDate = GetRecipeDate(VisitNo, RecipeNo, HospitalID);
+                    DataTable dtFee = GetVisitFee(VisitNo, RecipeNo, HospitalID, RecipeDate);
+                    this.grv_Fee.DataSource = dtFee;
                     this.grv_Fee.DataBind();
                    
                 }
@@ -266,9 +266,9 @@ namespace Web.oDOCT
                 e.Row.Attributes.Add("LeftCost", (Convert.ToDouble(drv["Cost"].ToString().Trim()) - Convert.ToDouble(drv["CutCost"].ToString().Trim())).ToString());
                 e.Row.Attributes.Add("LeftFee", (Convert.ToDouble(drv["Fee"].ToString().Trim()) - Convert.ToDouble(drv["CutFee"].ToString().Trim())).ToString());
                 //修改数量列赋值
-                string TempCount = (Convert.ToDouble(drv["Amount"].ToString()) - Convert.ToDouble(drv["CutAmount"].ToString())).ToString();
-                e.Row.Cells[5].Text = "<input type='text' name='txtNewAmount' value='" + TempCount + "' onblur='SetCost(this)' style='width:50px' />";
-                e.Row.Attributes.Add("Count", TempCount);
+                string leftAmount = (Convert.ToDouble(drv["Amount"].ToString()) - Convert.ToDouble(drv["CutAmount"].ToString())).ToString();
+                e.Row.Cells[5].Text = "<input type='text' name='txtNewAmount' value='" + leftAmount + "' onblur='SetCost(this)' style='width:50px' />";
+                e.Row.Attributes.Add("Count", leftAmount);
             }
         }
 
@@ -295,7 +295,7 @@ namespace Web.oDOCT
         /// <summary>
         /// 得到收费日期
         /// </summary>
-        private string GetReipeDate(string VisitNo, string RecipeNo, string HospitalID)
+        private string GetRecipeDate(string VisitNo, string RecipeNo, string HospitalID)
         {
             string strDate = "";
             string strSql = @"select bm.FeeDate from obill_master bm (nolock) inner join 
