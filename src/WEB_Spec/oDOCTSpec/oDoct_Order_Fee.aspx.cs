@@ -51,9 +51,9 @@ namespace Web.oDOCT
             grv.DataBind();
         }
 
-        private void Bind(string PatientID, string OrderNo, string OrderSubNo, string HospitalID)
+        private void Bind(string VisitNo, string OrderNo, string OrderSubNo, string HospitalID)
         {
-            DataTable dt = BLL.oDoct.oDoct_Fee.GetOrderFee(PatientID, OrderNo, OrderSubNo, HospitalID);
+            DataTable dt = BLL.oDoct.oDoct_Fee.GetOrderFee(VisitNo, OrderNo, OrderSubNo, HospitalID);
             grv.DataSource = dt;
             grv.DataBind();
         }
@@ -98,8 +98,8 @@ namespace Web.oDOCT
         [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public string Delete(string VisitNo, string OrderNo, string OrderSubNo, string OrderItemNo,string HospitalID)
         {
-            string RecordLimit = BLL.oDoct.oDoct_Fee.DeleteOrderFee(VisitNo, OrderNo, OrderSubNo, OrderItemNo, HttpContext.Current.Session["HospitalID"].ToString());
-            return RecordLimit;
+            string result = BLL.oDoct.oDoct_Fee.DeleteOrderFee(VisitNo, OrderNo, OrderSubNo, OrderItemNo, HttpContext.Current.Session["HospitalID"].ToString());
+            return result;
         }
 
 
