@@ -100,13 +100,13 @@ namespace Web.oDOCT
                 ViewState["SortDirection"] = "asc";
             }
 
-            string cs = "";
+            string SQL = "";
 
-            cs = Get_SQL(ViewState["VisitNo"].ToString(), ViewState["HospitalID"].ToString());
+            SQL = Get_SQL(ViewState["VisitNo"].ToString(), ViewState["HospitalID"].ToString());
 
             string order = ViewState["SortExpression"].ToString();
             string orderType = ViewState["SortDirection"].ToString();
-            Bind(cs, order, orderType);
+            Bind(SQL, order, orderType);
         }
         protected void grv_Sorted(object sender, EventArgs e)
         {
