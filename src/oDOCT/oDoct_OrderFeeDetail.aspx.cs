@@ -54,9 +54,8 @@ namespace Web.oDOCT
             try
             {
                 //得到门诊系统管理中存储的门诊收费舍入原则
-                System.Collections.Hashtable ht_a = BLL.Admin.Parameter.getParameterInfo("oBill", "", HospitalID);
-                string strPrecisionClass_ExpenseRound = ht_a["门诊收费舍入原则"].ToString();
-                h_System_Money.Value = strPrecisionClass_ExpenseRound;
+                System.Collections.Hashtable ht = BLL.Admin.Parameter.getParameterInfo("oBill", "", HospitalID);
+                h_System_Money.Value = ht["门诊收费舍入原则"].ToString();
             }
             catch (Exception ex)
             {

@@ -69,9 +69,8 @@ namespace Web.oDOCT
            //门诊收费_舍入原则
            try
            {
-               System.Collections.Hashtable has = BLL.Admin.Parameter.getParameterInfo("oBill", "", HospitalID);
-               string sstr = has["门诊收费舍入原则"].ToString();
-               h_System_Money.Value = sstr;
+               System.Collections.Hashtable ht = BLL.Admin.Parameter.getParameterInfo("oBill", "", HospitalID);
+               h_System_Money.Value = ht["门诊收费舍入原则"].ToString();
            }
            catch (Exception ex)
            {
