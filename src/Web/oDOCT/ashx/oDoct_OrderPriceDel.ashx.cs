@@ -17,7 +17,7 @@ namespace Web.oDOCT
         {
             context.Response.ContentType = "text/plain";
             context.Response.Cache.SetCacheability(HttpCacheability.NoCache);//不缓存，下次访问时返回新数据
-            string Strs = context.Request.Form["SubmitData"].ToString().Trim();
+            string submitData = context.Request.Form["SubmitData"].ToString().Trim();
             context.Response.Write("Hello World");
         }
         
