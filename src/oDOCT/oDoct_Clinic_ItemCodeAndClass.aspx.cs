@@ -14,7 +14,7 @@ namespace Web.oDOCT
     public partial class oDoct_Clinic_ItemCodeAndClass : System.Web.UI.Page
     {
         int rowIndex;
-        string sesHID = "";
+        string hospitalID = "";
         DataSet ds;
         DataTable dt;
 
@@ -29,14 +29,14 @@ namespace Web.oDOCT
             }
             else
             {
-                sesHID = Session["HospitalID"].ToString();
+                hospitalID = Session["HospitalID"].ToString();
             }
 
 
             if (Request.QueryString["OrderClass"] != null)
             {
                 hidQueryString.Value = Request.QueryString["OrderClass"];
-                GridViewBindInfo(Request.QueryString["OrderClass"], sesHID);
+                GridViewBindInfo(Request.QueryString["OrderClass"], hospitalID);
             }
 
             if (Request.QueryString["EntranceFlag"] != null)
@@ -48,7 +48,7 @@ namespace Web.oDOCT
         protected void GridViewDrug_PageIndexChanging(object sender, GridViewPageEventArgs e)
         {
             GridViewDrug.PageIndex = e.NewPageIndex;
-            GridViewBindInfo(hidQueryString.Value, sesHID);
+            GridViewBindInfo(hidQueryString.Value, hospitalID);
         }
 
         protected void GridViewDrug_RowCommand(object sender, GridViewCommandEventArgs e)
@@ -59,7 +59,7 @@ namespace Web.oDOCT
                 string sYZ = hidYZ.Value;
                 System.Collections.ArrayList al = new System.Collections.ArrayList();
                 al.Add("ClinicNo='" + ClinicNo + "'");
-                al.Add("HospitalID='" + sesHID + "'");
+                al.Add("HospitalID='" + hospitalID + "'");
                 ds = BLL.oDoct.oDoct_Templet_Admin.GetData_ItemCodeAndClass(al);
                 dt = ds.Tables[0];
                 if (dt != null && dt.Rows.Count > 0)
@@ -84,12 +84,12 @@ namespace Web.oDOCT
         }
 
 
-        private void GridViewBindInfo(string NameJC, string sesHid)
+        private void GridViewBindInfo(string orderClass, string hospitalID)
         {
             ArrayList al = new ArrayList();
-            al.Add("HospitalID='" + sesHID + "'");
-            if (NameJC != "项目类")//医嘱页类别中的“项目类”不限类别
-                al.Add("ClinicClass='" + DAL.DataOper.SqlText(NameJC) + "'");
+            al.Add("HospitalID='" + hospitalID + "'");
+            if (orderClass != "项目类")//医嘱页类别中的“项目类”不限类别
+                al.Add("ClinicClass='" + DAL.DataOper.SqlText(orderClass) + "'");
             ds = BLL.oDoct.oDoct_Templet_Admin.GetData_ItemCodeAndClass(al);
             GridViewDrug.DataSource = ds.Tables[0].DefaultView;
             GridViewDrug.DataBind();
