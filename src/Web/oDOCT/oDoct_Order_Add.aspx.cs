@@ -47,18 +47,14 @@ namespace Web.oDOCT
                 }
                 DrugFeeOneSelf = ht1["门诊允许自带药标志"] != null ? ht1["门诊允许自带药标志"].ToString() : "0";
                 //门诊医生医嘱开立时自动审查所开药品
-                string drugPassFlag = ht1["合理用药提示审查"] != null ? ht1["合理用药提示审查"].ToString().Trim() : "0";
-                hidDrugPassFlag.Value = drugPassFlag;
+                hidDrugPassFlag.Value = ht1["合理用药提示审查"] != null ? ht1["合理用药提示审查"].ToString().Trim() : "0";
 
-                string agedAge = ht1["老年人年龄下限"] != null ? ht1["老年人年龄下限"].ToString() : "0";
-                hidAgedAge.Value = agedAge;
+                hidAgedAge.Value = ht1["老年人年龄下限"] != null ? ht1["老年人年龄下限"].ToString() : "0";
 
-                string childAge = ht1["儿童年龄上限"] != null ? ht1["儿童年龄上限"].ToString() : "0";
-                hidChildAge.Value = childAge;
+                hidChildAge.Value = ht1["儿童年龄上限"] != null ? ht1["儿童年龄上限"].ToString() : "0";
 
                 hid_InsurRecipeJiaBing.Value = ht1["医保处方不允许开立丙类药"] != null ? ht1["医保处方不允许开立丙类药"].ToString() : "0";
-                string DrugPASS_ServerUrl = ht1["合理用药服务地址"] != null ? ht1["合理用药服务地址"].ToString().Trim() : "";
-                hidServerUrl.Value = DrugPASS_ServerUrl;
+                hidServerUrl.Value = ht1["合理用药服务地址"] != null ? ht1["合理用药服务地址"].ToString().Trim() : "";
 
                 hidInvoiceNum.Value = ht1["门诊发票项目分类最多能显示的个数"] != null  ? ht1["门诊发票项目分类最多能显示的个数"].ToString().Trim() : "0";
                 drop_Order_Frequency.Attributes.Add("NoValidate", "1");
