@@ -90,11 +90,11 @@
             var spec = $v('txtOrderSpec1').value, unit = $v('txtOrderUnit1').value;
             var prices = rows(call('GetPriceDetail', feeType(), item.cls, item.code, spec, unit, hid()));
             if (!prices.length) { alert('该项目没有价表，不能开立！'); return; }
-            var a = $v('drop_Administration'), adm = a.options[a.selectedIndex], fq = $v('drop_Order_Frequency'), f = fq.options[fq.selectedIndex], du = $v('drop_Dosage_Unit'), extra = UsageFees(adm);
+            var admDrop = $v('drop_Administration'), adm = admDrop.options[admDrop.selectedIndex], freqDrop = $v('drop_Order_Frequency'), freq = freqDrop.options[freqDrop.selectedIndex], unitDrop = $v('drop_Dosage_Unit'), extra = UsageFees(adm);
             var no = $v('txt_OrderNo').value;
             addLine({ no: no, sub: 1, cls: item.cls, code: item.code, text: $v('txt_OrderDetails').value, spec: spec || prices[0][7], unit: unit || prices[0][8], amount: amount,
-                dosage: $v('txt_Dosage').value, dosageUnit: $v('txt_Dosage').value && du.selectedIndex >= 0 ? du.value : '', admin: adm ? adm.text : '', duration: $v('txt_Duration').value,
-                freq: f ? f.value : '', freqCounter: f ? f.getAttribute('FreqCounter') : '', freqInterval: f ? f.getAttribute('FreqInterval') : '', freqIntervalUnit: f ? f.getAttribute('FreqIntervalUnit') : '',
+                dosage: $v('txt_Dosage').value, dosageUnit: $v('txt_Dosage').value && unitDrop.selectedIndex >= 0 ? unitDrop.value : '', admin: adm ? adm.text : '', duration: $v('txt_Duration').value,
+                freq: freq ? freq.value : '', freqCounter: freq ? freq.getAttribute('FreqCounter') : '', freqInterval: freq ? freq.getAttribute('FreqInterval') : '', freqIntervalUnit: freq ? freq.getAttribute('FreqIntervalUnit') : '',
                 dept: $v('drop_PerformDept').value, memo: $v('txt_Memo').value }, prices, extra);
             $v('txt_OrderNo').value = +no + 1;
             item = null;
@@ -249,11 +249,11 @@
                 if (warn.length && !confirm('合理用药审查：\n' + warn.join('\n') + '\n是否继续保存？')) return;
                 regist = warn.join('；');
             }
-            var so = $v('h_TempOrderList').value, sf = $v('h_TempPriceList').value, e = editing, r;
-            if (!e) r = call('SaveOrder', so, sf, hid(), regist);
-            else if (e.recipe) r = call('SaveUpdateOrderRecipe', vn, e.OrderNo, e.OrderSubNo, so, sf, hid(), e.RecipeNo);
-            else r = call('SaveUpdateOrder', vn, e.OrderNo, e.OrderSubNo, so, sf, hid());
-            if (r != '1') { alert(r); return; }
+            var orderList = $v('h_TempOrderList').value, feeList = $v('h_TempPriceList').value, result;
+            if (!editing) result = call('SaveOrder', orderList, feeList, hid(), regist);
+            else if (editing.recipe) result = call('SaveUpdateOrderRecipe', vn, editing.OrderNo, editing.OrderSubNo, orderList, feeList, hid(), editing.RecipeNo);
+            else result = call('SaveUpdateOrder', vn, editing.OrderNo, editing.OrderSubNo, orderList, feeList, hid());
+            if (result != '1') { alert(result); return; }
             // 重新打开：取新的医嘱号、处方号，医嘱列表显示新医嘱
             location.href = location.pathname + '?VisitNo=' + encodeURIComponent(vn);
         }
