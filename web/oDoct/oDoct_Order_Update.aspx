@@ -18,20 +18,20 @@
         }
         // 保存：各医嘱的新频次、天数与各费用的新数量（SaveUpdate），数量有改动时退药
         function SaveUpdate() {
-            var o = [], f = [], changed = false;
+            var orders = [], fees = [], changed = false;
             document.querySelectorAll('#grv_Order tr[OrderNo]').forEach(function (tr) {
-                var fq = tr.querySelector('select'), op = fq && fq.options[fq.selectedIndex], d = tr.querySelector('input[name=txtDuration]');
-                var a = function (n) { return op ? op.getAttribute(n) : tr.getAttribute(n); };
-                o.push([tr.getAttribute('OrderNo'), tr.getAttribute('OrderSubNo'), op ? op.value : tr.getAttribute('Frequecy'), a('FreqCounter'), a('FreqInterval'), a('FreqIntervalUnit'), d ? d.value : tr.getAttribute('Duration')].join(','));
+                var freqDrop = tr.querySelector('select'), freq = freqDrop && freqDrop.options[freqDrop.selectedIndex], duration = tr.querySelector('input[name=txtDuration]');
+                var freqAttr = function (n) { return freq ? freq.getAttribute(n) : tr.getAttribute(n); };
+                orders.push([tr.getAttribute('OrderNo'), tr.getAttribute('OrderSubNo'), freq ? freq.value : tr.getAttribute('Frequecy'), freqAttr('FreqCounter'), freqAttr('FreqInterval'), freqAttr('FreqIntervalUnit'), duration ? duration.value : tr.getAttribute('Duration')].join(','));
             });
             document.querySelectorAll('#grv_Fee tr[OrderNo]').forEach(function (tr) {
-                var n = tr.querySelector('input[name=txtNewAmount]').value;
-                if (parseFloat(n) != parseFloat(tr.getAttribute('Count'))) changed = true;
-                f.push([tr.getAttribute('OrderNo'), tr.getAttribute('OrderSubNo'), tr.getAttribute('OrderItemNo'), n].join(','));
+                var amount = tr.querySelector('input[name=txtNewAmount]').value;
+                if (parseFloat(amount) != parseFloat(tr.getAttribute('Count'))) changed = true;
+                fees.push([tr.getAttribute('OrderNo'), tr.getAttribute('OrderSubNo'), tr.getAttribute('OrderItemNo'), amount].join(','));
             });
             var q = new URLSearchParams(location.search);
             var r = Web.oDOCT.oDoct_Order_Update.SaveUpdate($v('h_VisitNo').value, $v('h_PatientID').value, $v('h_RecipeNo').value, q.get('Flag') == '1' ? 1 : 0, '0',
-                o.join('|') + '|', f.join('|') + '|', '', changed ? '1' : '0');
+                orders.join('|') + '|', fees.join('|') + '|', '', changed ? '1' : '0');
             if (r.error) { alert(r.error.Message); return; }
             if (r.value != '1') { alert(r.value); return; }
             alert('保存成功！');
