@@ -44,8 +44,8 @@ INSERT INTO Order_Administration (Administration) VALUES (N'静脉滴注')
 INSERT INTO Order_Time_Unit (TimeUnit) VALUES (N'日')
 INSERT INTO Order_Time_Unit (TimeUnit) VALUES (N'周')
 GO
--- ===== 各功能区的基础数据（按 issue 分节） =====
--- issue 4
+-- ===== 各功能区的基础数据 =====
+-- 接诊入口、工作站与候诊队列
 INSERT INTO G_B_Time_Slice (HospitalID, TimeName, SortNo) VALUES ('1', N'上午', 1)
 INSERT INTO G_B_Time_Slice (HospitalID, TimeName, SortNo) VALUES ('1', N'下午', 2)
 INSERT INTO G_B_Time_Slice (HospitalID, TimeName, SortNo) VALUES ('1', N'晚上', 3)
@@ -53,7 +53,7 @@ INSERT INTO G_S_InsuranceType (HospitalID, InsuranceType, FeeType, BIZInsuranceF
 UPDATE G_B_Fee_Type SET PriorityFlag = '0' WHERE HospitalID = '1'
 GO
 
--- issue 6
+-- 医嘱与费用
 INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'合理用药服务地址', '', N'合理用药（PASS）服务的地址，空为不用')
 INSERT INTO Order_Default_Time (DefaultTime, FreqID, Administration) VALUES ('08:00', 'qd', N'口服')
 INSERT INTO G_B_Price_Class (HospitalID, ClassCode, ClassName) VALUES ('1', 'A', N'西药')
@@ -62,11 +62,7 @@ INSERT INTO G_B_Price_Class (HospitalID, ClassCode, ClassName) VALUES ('1', 'E',
 INSERT INTO G_B_Price_Class (HospitalID, ClassCode, ClassName) VALUES ('1', 'F', N'材料费')
 GO
 
--- issue 7
-
--- issue 8
-
--- issue 9
+-- 入院申请
 INSERT INTO G_S_Country (CountryCode, CountryName) VALUES ('156', N'中国')
 INSERT INTO G_S_Country (CountryCode, CountryName) VALUES ('344', N'中国香港')
 INSERT INTO G_S_Occupation (OccupationCode, OccupationName) VALUES ('11', N'国家公务员')
@@ -98,19 +94,19 @@ INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALU
 INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'PrePay', N'打印预缴金收据标志', '0', N'1 入院后打印预缴金收据')
 GO
 
--- issue 10
+-- 检查检验手术申请、会诊与转诊
 INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('1', N'主任医师')
 INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('2', N'副主任医师')
 INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('3', N'主治医师')
 INSERT INTO G_S_Title (TitleCode, TitleName) VALUES ('4', N'医师')
 GO
 
--- issue 11
+-- 预交金扣款、费用确认与退费
 INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oBILL', N'门诊收费发票生成原则', '1', N'1 按处方生成发票')
 INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'门诊医生可扣款的类型', '2', N'0 医技科室；1 药剂科室；2 医技药剂科室；3 所有科室')
 GO
 
--- issue 12
+-- 工作统计
 INSERT INTO G_B_Parameter (HospitalID, SubSysID, ParaName, ParaValue, Memo) VALUES ('1', 'oDOCT', N'报表模板路径', '~/Report', N'报表模板（.rdlc）所在的虚拟目录')
 GO
 

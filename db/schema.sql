@@ -329,7 +329,7 @@ CREATE TABLE oDoct_Transfer (
     CONSTRAINT PK_oDoct_Transfer PRIMARY KEY (HospitalID, VisitNo)
 )
 GO
--- ===== 接诊入口、工作站与候诊队列（issue 4） =====
+-- ===== 接诊入口、工作站与候诊队列 =====
 -- 出诊时段字典
 CREATE TABLE G_B_Time_Slice (
     HospitalID varchar(20) NOT NULL,
@@ -414,7 +414,7 @@ CREATE TABLE Pat_PrePay (
 )
 GO
 
--- ===== 诊断（issue 5） =====
+-- ===== 诊断 =====
 -- 诊断模板主表（Doctor 非空：个人；仅 Dept 非空：科室；皆空：全院）
 CREATE TABLE oDoct_Diag_Templet (
     HospitalID varchar(20) NOT NULL,
@@ -539,7 +539,7 @@ CREATE TABLE G_B_PrintModel (
 )
 GO
 
--- ===== 医嘱与费用（issue 6） =====
+-- ===== 医嘱与费用 =====
 -- 价表类别
 CREATE TABLE G_B_Price_Class (
     HospitalID varchar(20) NOT NULL,
@@ -684,7 +684,7 @@ CREATE TABLE DrugPASS_Regist (
 )
 GO
 
--- ===== 医嘱模板（issue 7） =====
+-- ===== 医嘱模板 =====
 -- 药品（处方）医嘱模板主表（DeptCode、Doctor 皆空为全院模板，仅 DeptCode 为科室模板，有 Doctor 为个人模板；OutInFlag 1 门诊 2 通用 3 住院）
 CREATE TABLE Doct_Drug_Templet (
     HospitalID varchar(20) NOT NULL,
@@ -783,7 +783,7 @@ CREATE TABLE Doct_Drug_Templet_Daily (
 )
 GO
 
--- ===== 就诊模板（issue 8） =====
+-- ===== 就诊模板 =====
 -- 就诊模板主表（Doctor、DeptCode 皆空为全院模板；仅 DeptCode 为科室模板；仅 Doctor 为个人模板）
 CREATE TABLE oDoct_Visit_Templet (
     HospitalID varchar(20) NOT NULL,
@@ -809,7 +809,7 @@ CREATE TABLE oDoct_Visit_Templet_Detail (
     CONSTRAINT PK_oDoct_Visit_Templet_Detail PRIMARY KEY (HospitalID, TempletNo, TSNo)
 )
 GO
--- 以下为组套选择（oDoct_Visit_TempletZCMX）所列的病历文件表（药品、诊疗项目模板见 issue 7 一节，诊断模板见 issue 5 一节）
+-- 以下为组套选择（oDoct_Visit_TempletZCMX）所列的病历文件表（药品、诊疗项目模板见医嘱模板一节，诊断模板见诊断一节）
 -- 病历文件索引（SerialNo 流水号，FileName 病历文件名）
 CREATE TABLE MR_File_Index (
     HospitalID varchar(20) NOT NULL,
@@ -825,7 +825,7 @@ CREATE TABLE MR_File_Index (
 )
 GO
 
--- ===== 入院申请（issue 9） =====
+-- ===== 入院申请 =====
 -- 国籍
 CREATE TABLE G_S_Country (
     CountryCode varchar(10) NOT NULL PRIMARY KEY,
@@ -980,7 +980,7 @@ CREATE TABLE Pat_In_Hospital (
 )
 GO
 
--- ===== 检查检验手术申请、会诊与转诊（issue 10） =====
+-- ===== 检查检验手术申请、会诊与转诊 =====
 -- 检验申请（AdmissionID 门诊为 0；ResultFlag 0 申请、1 已采样、2 已出报告、9 作废；BillFlag 0 未缴费、1 已缴费）
 CREATE TABLE Lis_Apply (
     HospitalID varchar(20) NOT NULL,
@@ -1074,7 +1074,7 @@ SELECT HospitalID, PatientID AS 病人ID, Name AS 姓名, Sex AS 性别, Birthda
 FROM Pat_Master_Info
 GO
 
--- ===== 预交金扣款、费用确认与退费（issue 11） =====
+-- ===== 预交金扣款、费用确认与退费 =====
 -- 门诊待收费处方主表（SourceFlag 12 病区取药、22 病区退药、32 婴儿费；ApplyNo/ApplyClass 申请单：1 检查、3 检验、5 手术）
 CREATE TABLE oBill_Recipe_Master_Temp (
     HospitalID varchar(20) NOT NULL,
@@ -1206,5 +1206,5 @@ CREATE TABLE Drug_Presc_Record (
 )
 GO
 
--- ===== 工作统计（issue 12） =====
+-- ===== 工作统计 =====
 
