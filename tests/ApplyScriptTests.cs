@@ -5,7 +5,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 申请、会诊与转诊页面的脚本（issue 20）：在浏览器中点击，经数据库或页面读回结果
+    /// 申请、会诊与转诊页面的脚本：在浏览器中点击，经数据库或页面读回结果
     /// </summary>
     public class ApplyScriptTests
     {

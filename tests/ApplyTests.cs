@@ -5,7 +5,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 检查检验手术申请（issue 10）：一次就诊的三张申请列表，AjaxPro 删除与撤销
+    /// 检查检验手术申请：一次就诊的三张申请列表，AjaxPro 删除与撤销
     /// </summary>
     public class ApplyTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 输入提示（issue 22）：oDoct_AutoComplete.asmx 按输入的前缀答各字典的提示项；申请入院页选中籍贯后存为地区编码
+    /// 输入提示：oDoct_AutoComplete.asmx 按输入的前缀答各字典的提示项；申请入院页选中籍贯后存为地区编码
     /// </summary>
     public class CompletionTests
     {

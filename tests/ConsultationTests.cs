@@ -8,7 +8,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 会诊申请、会诊回复与转诊记录（issue 10）：申请页、回复页，它们的处理程序与 AjaxPro 方法
+    /// 会诊申请、会诊回复与转诊记录：申请页、回复页，它们的处理程序与 AjaxPro 方法
     /// </summary>
     public class ConsultationTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 预交金扣款、费用确认与退费页面的脚本（issue 21），在浏览器中
+    /// 预交金扣款、费用确认与退费页面的脚本，在浏览器中
     /// </summary>
     public class DeductionScriptTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 预交金扣款、费用确认与退费（issue 11）
+    /// 预交金扣款、费用确认与退费
     /// </summary>
     public class DeductionTests
     {

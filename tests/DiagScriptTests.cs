@@ -8,7 +8,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 诊断、主诉与就诊记录页的脚本（issue 17），在浏览器中
+    /// 诊断、主诉与就诊记录页的脚本，在浏览器中
     /// </summary>
     public class DiagScriptTests
     {

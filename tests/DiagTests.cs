@@ -12,7 +12,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 诊断、诊断模板、主诉与就诊记录（issue 5）
+    /// 诊断、诊断模板、主诉与就诊记录
     /// </summary>
     public class DiagTests
     {

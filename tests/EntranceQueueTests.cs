@@ -11,7 +11,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 接诊入口、工作站与候诊队列（issue 4）
+    /// 接诊入口、工作站与候诊队列
     /// </summary>
     public class EntranceQueueTests
     {

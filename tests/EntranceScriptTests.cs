@@ -7,7 +7,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 接诊入口、工作站、候诊队列与医生工作区的页面脚本（issue 16），在浏览器中点击
+    /// 接诊入口、工作站、候诊队列与医生工作区的页面脚本，在浏览器中点击
     /// </summary>
     public class EntranceScriptTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 入院申请与床位（issue 9）：申请入院页、入院申请处理程序、申请记录、床位申请与空床选择
+    /// 入院申请与床位：申请入院页、入院申请处理程序、申请记录、床位申请与空床选择
     /// </summary>
     public class HosApplicationTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 开医嘱、改医嘱与计价页面的脚本（issue 18），在浏览器中点击；开医嘱页接模板选择、存为模板（issue 23）。
+    /// 开医嘱、改医嘱与计价页面的脚本，在浏览器中点击；开医嘱页接模板选择、存为模板。
     /// 与模板测试同一集合，不并行：存模板取现有最大模板号加一
     /// </summary>
     [Collection("Templates")]

@@ -9,7 +9,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 医嘱与费用（issue 6）：开立、修改、删除、取消作废、退药退费、计价与各对话框
+    /// 医嘱与费用：开立、修改、删除、取消作废、退药退费、计价与各对话框
     /// </summary>
     public class OrderTests
     {

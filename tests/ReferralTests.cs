@@ -9,7 +9,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 转诊登记（issue 10）：登记与修改、填表的 AjaxPro 方法、转诊查询与转诊列表（删除）
+    /// 转诊登记：登记与修改、填表的 AjaxPro 方法、转诊查询与转诊列表（删除）
     /// </summary>
     public class ReferralTests
     {

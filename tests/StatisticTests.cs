@@ -10,7 +10,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 工作统计（issue 12）：工作量总表与接诊/会诊的人数、医嘱、费用、会诊申请明细
+    /// 工作统计：工作量总表与接诊/会诊的人数、医嘱、费用、会诊申请明细
     /// </summary>
     public class StatisticTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 医嘱模板、就诊模板的维护页与选择页在浏览器中的脚本（issue 19）；与 TemplateTests 同一集合，不并行（常用药的序号取现有最大号加一）
+    /// 医嘱模板、就诊模板的维护页与选择页在浏览器中的脚本；与 TemplateTests 同一集合，不并行（常用药的序号取现有最大号加一）
     /// </summary>
     [Collection("Templates")]
     public class TemplateScriptTests

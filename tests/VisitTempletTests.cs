@@ -9,7 +9,7 @@ using Xunit;
 namespace oDoct.Tests
 {
     /// <summary>
-    /// 就诊模板（issue 8）：维护页与其处理程序、组套选择、模板选择与明细
+    /// 就诊模板：维护页与其处理程序、组套选择、模板选择与明细
     /// </summary>
     public class VisitTempletTests
     {
