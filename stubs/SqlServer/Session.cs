@@ -114,7 +114,7 @@ public sealed class Session : IDisposable
         try
         {
             var toks = Lexer.Tokenize(text);
-            Xl.CollectSpellings(toks, spell);
+            Translator.CollectSpellings(toks, spell);
             foreach (var s in new Parser(toks).ParseAll()) { Run(s); if (returned) break; }
             if (!w.InProc) w.Done(0xFD, 0, 0, 0);
         }
@@ -166,13 +166,13 @@ public sealed class Session : IDisposable
                 {
                     string name = s.Var;
                     Run("DROP TABLE IF EXISTS " + Lexer.QuoteLower(name), c => c.ExecuteNonQuery());
-                    var def = new List<Tok> { Xl.W("CREATE"), Xl.W("TABLE"), new Tok(TK.QIdent, name) }; def.AddRange(s.TableDef);
-                    Run(Lexer.Emit(Xl.CreateTable(def, 3, new Dictionary<string, (string, string)>(), true)), c => c.ExecuteNonQuery());
+                    var def = new List<Tok> { Translator.W("CREATE"), Translator.W("TABLE"), new Tok(TokenKind.QIdent, name) }; def.AddRange(s.TableDef);
+                    Run(Lexer.Emit(Translator.CreateTable(def, 3, new Dictionary<string, (string, string)>(), true)), c => c.ExecuteNonQuery());
                     vars[name] = new Var { Table = name };
                 }
                 else
                 {
-                    var v = new Var { PgType = Xl.MapType(s.Type) }; vars[s.Var] = v;
+                    var v = new Var { PgType = Translator.MapType(s.Type) }; vars[s.Var] = v;
                     if (s.Toks != null) Assign(v, s.Toks);
                 }
                 break;
@@ -191,7 +191,7 @@ public sealed class Session : IDisposable
 
     Var GetVar(string name) => vars.TryGetValue(name, out var v) ? v : throw new TSqlException("Must declare the scalar variable \"" + name + "\".");
 
-    string Sql(List<Tok> toks) => Lexer.Emit(Xl.Translate(Subst(toks), this));
+    string Sql(List<Tok> toks) => Lexer.Emit(Translator.Translate(Subst(toks), this));
 
     bool Cond(List<Tok> toks) => Convert.ToInt32(Scalar("SELECT CASE WHEN (" + Sql(toks) + ") THEN 1 ELSE 0 END")) == 1;
 
@@ -204,14 +204,14 @@ public sealed class Session : IDisposable
         {
             var t = toks[i];
             // [db].[dbo].name, db..name, dbo.name → name
-            if (t.K is TK.Word or TK.QIdent && t.S.Equals("dbo", StringComparison.OrdinalIgnoreCase) && i + 1 < toks.Count && toks[i + 1].Is("."))
-            { if (o.Count >= 2 && o[^1].Is(".") && o[^2].K is TK.Word or TK.QIdent) o.RemoveRange(o.Count - 2, 2); i++; continue; }
-            if (t.Is(".") && i + 1 < toks.Count && toks[i + 1].Is(".") && o.Count > 0 && o[^1].K is TK.Word or TK.QIdent) { o.RemoveAt(o.Count - 1); i++; continue; }
-            if (t.K != TK.Var) { o.Add(t); continue; }
+            if (t.K is TokenKind.Word or TokenKind.QIdent && t.S.Equals("dbo", StringComparison.OrdinalIgnoreCase) && i + 1 < toks.Count && toks[i + 1].Is("."))
+            { if (o.Count >= 2 && o[^1].Is(".") && o[^2].K is TokenKind.Word or TokenKind.QIdent) o.RemoveRange(o.Count - 2, 2); i++; continue; }
+            if (t.Is(".") && i + 1 < toks.Count && toks[i + 1].Is(".") && o.Count > 0 && o[^1].K is TokenKind.Word or TokenKind.QIdent) { o.RemoveAt(o.Count - 1); i++; continue; }
+            if (t.K != TokenKind.Var) { o.Add(t); continue; }
             if (t.S.StartsWith("@@"))
             {
                 string g = t.S[2..].ToUpperInvariant();
-                o.Add(Xl.R(g switch
+                o.Add(Translator.R(g switch
                 {
                     "ROWCOUNT" => rowCount.ToString(CultureInfo.InvariantCulture),
                     "IDENTITY" => "tsql_identity()",
@@ -225,7 +225,7 @@ public sealed class Session : IDisposable
                 continue;
             }
             var v = GetVar(t.S);
-            o.Add(v.Table != null ? new Tok(TK.QIdent, v.Table) : Xl.R(Literal(v.Value, v.PgType)));
+            o.Add(v.Table != null ? new Tok(TokenKind.QIdent, v.Table) : Translator.R(Literal(v.Value, v.PgType)));
         }
         return o;
     }
@@ -295,13 +295,13 @@ public sealed class Session : IDisposable
     List<Tok> UnionInsert(List<Tok> st)
     {
         int i = st.Count > 1 && st[1].Is("INTO") ? 2 : 1, d = 0;
-        if (st.Count <= i || st[i].K is not (TK.Word or TK.QIdent)) return null;
+        if (st.Count <= i || st[i].K is not (TokenKind.Word or TokenKind.QIdent)) return null;
         string table = st[i].S; i++;
         List<string> cols = null;
         if (i < st.Count && st[i].Is("("))
         {
             int close = st.FindIndex(i, x => x.Is(")"));
-            cols = Xl.Split(st.GetRange(i + 1, close - i - 1)).Select(c => c[^1].S.ToLowerInvariant()).ToList();
+            cols = Translator.Split(st.GetRange(i + 1, close - i - 1)).Select(c => c[^1].S.ToLowerInvariant()).ToList();
             i = close + 1;
         }
         if (i >= st.Count || !st[i].Is("SELECT")) return null;
@@ -333,17 +333,17 @@ public sealed class Session : IDisposable
             for (; end < br.Count; end++)
             {
                 if (br[end].Is("(")) d++; else if (br[end].Is(")")) d--;
-                if (d == 0 && br[end].K == TK.Word && (br[end].Is("FROM") || br[end].Is("WHERE") || br[end].Is("GROUP") || br[end].Is("ORDER") || br[end].Is("HAVING"))) break;
+                if (d == 0 && br[end].K == TokenKind.Word && (br[end].Is("FROM") || br[end].Is("WHERE") || br[end].Is("GROUP") || br[end].Is("ORDER") || br[end].Is("HAVING"))) break;
             }
-            var items = Xl.Split(br.GetRange(1, end - 1));
+            var items = Translator.Split(br.GetRange(1, end - 1));
             o.Add(br[0]);
             for (int k = 0; k < items.Count; k++)
             {
                 var it = items[k]; int a = it.FindLastIndex(x => x.Is("AS"));
                 var expr = a > 0 ? it.GetRange(0, a) : it;
-                if (k > 0) o.Add(Xl.O(","));
+                if (k > 0) o.Add(Translator.O(","));
                 if (k < cols.Count && types.TryGetValue(cols[k], out var ty))
-                { o.Add(Xl.W("CAST")); o.Add(Xl.O("(")); o.Add(Xl.O("(")); o.AddRange(expr); o.Add(Xl.O(")")); o.Add(Xl.W("AS")); o.Add(Xl.R(ty)); o.Add(Xl.O(")")); }
+                { o.Add(Translator.W("CAST")); o.Add(Translator.O("(")); o.Add(Translator.O("(")); o.AddRange(expr); o.Add(Translator.O(")")); o.Add(Translator.W("AS")); o.Add(Translator.R(ty)); o.Add(Translator.O(")")); }
                 else o.AddRange(expr);
             }
             o.AddRange(br.Skip(end));
@@ -360,7 +360,7 @@ public sealed class Session : IDisposable
         if (k0 is "EXEC" or "EXECUTE" && k1 == "(")
         {
             var inner = Scalar("SELECT CAST((" + Sql(toks.GetRange(2, toks.Count - 3)) + ") AS text)")?.ToString() ?? "";
-            var itoks = Lexer.Tokenize(inner); Xl.CollectSpellings(itoks, spell);
+            var itoks = Lexer.Tokenize(inner); Translator.CollectSpellings(itoks, spell);
             foreach (var s in new Parser(itoks).ParseAll()) { Run(s); if (returned) break; }
             returned = false; return;
         }
@@ -368,7 +368,7 @@ public sealed class Session : IDisposable
             throw new TSqlException("Could not find stored procedure '" + (toks.Count > 1 ? toks[1].S : "") + "'.");
         if (k0 == "RAISERROR")
         {
-            var a = Xl.Split(toks.Skip(2).Take(toks.Count - 3).ToList());
+            var a = Translator.Split(toks.Skip(2).Take(toks.Count - 3).ToList());
             throw new TSqlException(Scalar("SELECT CAST((" + Sql(a[0]) + ") AS text)")?.ToString());
         }
         if (k0 == "SELECT" && IsAssignSelect(toks)) { AssignSelect(toks); return; }
@@ -380,7 +380,7 @@ public sealed class Session : IDisposable
         {
             created = new();
             bool temp = toks[2].S.StartsWith('#');
-            sql = Lexer.Emit(Xl.CreateTable(st, 3, created, temp));
+            sql = Lexer.Emit(Translator.CreateTable(st, 3, created, temp));
             if (temp) created = null;
         }
         else if (k0 == "CREATE" && toks.Take(4).Any(x => x.Is("INDEX")))
@@ -388,7 +388,7 @@ public sealed class Session : IDisposable
             int ix = st.FindIndex(x => x.Is("INDEX")), on = st.FindIndex(x => x.Is("ON"));
             var o = st.Where(x => !x.Is("CLUSTERED") && !x.Is("NONCLUSTERED")).ToList();
             ix = o.FindIndex(x => x.Is("INDEX")); on = o.FindIndex(x => x.Is("ON"));
-            o[ix + 1] = new Tok(TK.QIdent, o[on + 1].S + "_" + o[ix + 1].S);
+            o[ix + 1] = new Tok(TokenKind.QIdent, o[on + 1].S + "_" + o[ix + 1].S);
             int close = o.FindIndex(on, x => x.Is(")"));
             int inc = o.FindIndex(close, x => x.Is("INCLUDE"));
             int end = inc >= 0 ? o.FindIndex(inc + 2, x => x.Is(")")) + 1 : close + 1;
@@ -397,21 +397,21 @@ public sealed class Session : IDisposable
         else if (k0 == "CREATE" && k1 == "VIEW")
         {
             int a = st.FindIndex(x => x.Is("AS"));
-            sql = Lexer.Emit(st.Take(a + 1).ToList()) + " " + Lexer.Emit(Xl.Translate(st.Skip(a + 1).ToList(), this));
+            sql = Lexer.Emit(st.Take(a + 1).ToList()) + " " + Lexer.Emit(Translator.Translate(st.Skip(a + 1).ToList(), this));
             created = new();
             foreach (var kv in spell) created[kv.Key] = (kv.Value, null);
         }
         else if (k0 == "ALTER" && k1 == "TABLE" && toks.Count > 4 && toks[3].Is("ADD") && !toks[4].Is("CONSTRAINT") && !toks[4].Is("PRIMARY"))
         {
             // ALTER TABLE t ADD col type ..., col2 type ... → the column definitions as CREATE TABLE maps them
-            var def = new List<Tok> { Xl.W("CREATE"), Xl.W("TABLE"), st[2], Xl.O("(") }; def.AddRange(st.Skip(toks[4].Is("COLUMN") ? 5 : 4)); def.Add(Xl.O(")"));
+            var def = new List<Tok> { Translator.W("CREATE"), Translator.W("TABLE"), st[2], Translator.O("(") }; def.AddRange(st.Skip(toks[4].Is("COLUMN") ? 5 : 4)); def.Add(Translator.O(")"));
             created = new();
-            var ct = Xl.CreateTable(def, 3, created, false);
-            sql = "ALTER TABLE " + Lexer.Emit(new List<Tok> { st[2] }) + " " + string.Join(", ", Xl.Split(ct.GetRange(4, ct.Count - 5)).Select(c => "ADD COLUMN " + Lexer.Emit(c)));
+            var ct = Translator.CreateTable(def, 3, created, false);
+            sql = "ALTER TABLE " + Lexer.Emit(new List<Tok> { st[2] }) + " " + string.Join(", ", Translator.Split(ct.GetRange(4, ct.Count - 5)).Select(c => "ADD COLUMN " + Lexer.Emit(c)));
         }
         else if (k0 == "TRUNCATE") sql = Lexer.Emit(st) + " RESTART IDENTITY";
-        else if (k0 == "INSERT" && UnionInsert(st) is { } ui) sql = Lexer.Emit(Xl.Translate(ui, this));
-        else sql = Lexer.Emit(Xl.Translate(st, this));
+        else if (k0 == "INSERT" && UnionInsert(st) is { } ui) sql = Lexer.Emit(Translator.Translate(ui, this));
+        else sql = Lexer.Emit(Translator.Translate(st, this));
 
         long count = 0; bool hasResult = false;
         Run(sql, c =>
@@ -464,7 +464,7 @@ public sealed class Session : IDisposable
     {
         int i = 1; if (i < t.Count && t[i].Is("DISTINCT")) i++;
         if (i < t.Count && t[i].Is("TOP")) i += t[i + 1].Is("(") ? 4 : 2;
-        return i + 1 < t.Count && t[i].K == TK.Var && !t[i].S.StartsWith("@@") && t[i + 1].Is("=");
+        return i + 1 < t.Count && t[i].K == TokenKind.Var && !t[i].S.StartsWith("@@") && t[i + 1].Is("=");
     }
 
     void AssignSelect(List<Tok> t)
@@ -479,12 +479,12 @@ public sealed class Session : IDisposable
             else if (d == 0 && (t[end].Is("FROM") || t[end].Is("WHERE") || t[end].Is("GROUP") || t[end].Is("ORDER") || t[end].Is("HAVING") || t[end].Is("UNION"))) break;
         }
         var targets = new List<Var>(); var q = new List<Tok>(head);
-        foreach (var it in Xl.Split(t.GetRange(i, end - i)))
+        foreach (var it in Translator.Split(t.GetRange(i, end - i)))
         {
-            if (it.Count < 3 || it[0].K != TK.Var || !it[1].Is("=")) throw new TSqlException("A SELECT statement that assigns a value to a variable must not be combined with data-retrieval operations.");
+            if (it.Count < 3 || it[0].K != TokenKind.Var || !it[1].Is("=")) throw new TSqlException("A SELECT statement that assigns a value to a variable must not be combined with data-retrieval operations.");
             var v = GetVar(it[0].S); targets.Add(v);
-            if (q.Count > head.Count) q.Add(Xl.O(","));
-            q.Add(Xl.R("CAST((")); q.AddRange(it.Skip(2)); q.Add(Xl.R(") AS " + v.PgType + ")"));
+            if (q.Count > head.Count) q.Add(Translator.O(","));
+            q.Add(Translator.R("CAST((")); q.AddRange(it.Skip(2)); q.Add(Translator.R(") AS " + v.PgType + ")"));
         }
         q.AddRange(t.Skip(end));
         string sql = Sql(q); long rows = 0;

@@ -6,14 +6,14 @@ using System.Text;
 
 namespace OdoctSqlServer;
 
-public enum TK { Word, QIdent, Str, Num, Var, Op, Raw }
+public enum TokenKind { Word, QIdent, Str, Num, Var, Op, Raw }
 
 public sealed class Tok
 {
-    public TK K; public string S; public bool AsText;   // AsText: emit a string literal as '...'::text
-    public Tok(TK k, string s) { K = k; S = s; }
-    public string U => K == TK.Word ? S.ToUpperInvariant() : null;
-    public bool Is(string op) => (K == TK.Op && S == op) || (K == TK.Word && string.Equals(S, op, StringComparison.OrdinalIgnoreCase));
+    public TokenKind K; public string S; public bool AsText;   // AsText: emit a string literal as '...'::text
+    public Tok(TokenKind k, string s) { K = k; S = s; }
+    public string U => K == TokenKind.Word ? S.ToUpperInvariant() : null;
+    public bool Is(string op) => (K == TokenKind.Op && S == op) || (K == TokenKind.Word && string.Equals(S, op, StringComparison.OrdinalIgnoreCase));
     public override string ToString() => S;
 }
 
@@ -50,20 +50,20 @@ public static class Lexer
                     if (s[i] == '\'') { if (i + 1 < n && s[i + 1] == '\'') { sb.Append('\''); i += 2; continue; } i++; break; }
                     sb.Append(s[i++]);
                 }
-                r.Add(new Tok(TK.Str, sb.ToString())); continue;
+                r.Add(new Tok(TokenKind.Str, sb.ToString())); continue;
             }
             if (c == '[' || c == '"')
             {
                 char close = c == '[' ? ']' : '"'; var sb = new StringBuilder(); i++;
                 while (i < n) { if (s[i] == close) { if (i + 1 < n && s[i + 1] == close) { sb.Append(close); i += 2; continue; } break; } sb.Append(s[i++]); }
-                i++; r.Add(new Tok(TK.QIdent, sb.ToString())); continue;
+                i++; r.Add(new Tok(TokenKind.QIdent, sb.ToString())); continue;
             }
             if (c == '@' || c == '#' || char.IsLetter(c) || c == '_')
             {
                 int st = i; i++;
                 while (i < n && (char.IsLetterOrDigit(s[i]) || s[i] == '_' || s[i] == '@' || s[i] == '#' || s[i] == '$')) i++;
                 string w = s.Substring(st, i - st);
-                r.Add(new Tok(c == '@' ? TK.Var : TK.Word, w)); continue;
+                r.Add(new Tok(c == '@' ? TokenKind.Var : TokenKind.Word, w)); continue;
             }
             if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(s[i + 1])))
             {
@@ -75,12 +75,12 @@ public static class Lexer
                     if (i < n && (s[i] == 'e' || s[i] == 'E') && i + 1 < n && (char.IsDigit(s[i + 1]) || ((s[i + 1] == '-' || s[i + 1] == '+') && i + 2 < n && char.IsDigit(s[i + 2]))))
                     { i += 2; while (i < n && char.IsDigit(s[i])) i++; }
                 }
-                r.Add(new Tok(TK.Num, s.Substring(st, i - st))); continue;
+                r.Add(new Tok(TokenKind.Num, s.Substring(st, i - st))); continue;
             }
             string two = i + 1 < n ? s.Substring(i, 2) : null;
             if (two is "<>" or "!=" or ">=" or "<=" or "!<" or "!>" or "::" or "||" or "+=" or "-=" or "*=" or "/=")
-            { r.Add(new Tok(TK.Op, two == "!<" ? ">=" : two == "!>" ? "<=" : two)); i += 2; continue; }
-            r.Add(new Tok(TK.Op, c.ToString())); i++;
+            { r.Add(new Tok(TokenKind.Op, two == "!<" ? ">=" : two == "!>" ? "<=" : two)); i += 2; continue; }
+            r.Add(new Tok(TokenKind.Op, c.ToString())); i++;
         }
         return r;
     }
@@ -91,13 +91,13 @@ public static class Lexer
         for (int i = 0; i < t.Count; i++)
         {
             var k = t[i];
-            if (i > 0 && !(k.Is(".") || t[i - 1].Is(".") || (k.Is("(") && t[i - 1].K == TK.Word) || k.Is(",") || k.Is(")") || t[i - 1].Is("(") || k.Is("::") || t[i - 1].Is("::"))) sb.Append(' ');
+            if (i > 0 && !(k.Is(".") || t[i - 1].Is(".") || (k.Is("(") && t[i - 1].K == TokenKind.Word) || k.Is(",") || k.Is(")") || t[i - 1].Is("(") || k.Is("::") || t[i - 1].Is("::"))) sb.Append(' ');
             switch (k.K)
             {
-                case TK.Str: sb.Append('\'').Append(k.S.Replace("'", "''")).Append('\''); if (k.AsText) sb.Append("::text"); break;
-                case TK.QIdent: sb.Append(QuoteLower(k.S)); break;
-                case TK.Word: sb.Append(k.S.StartsWith('#') ? QuoteLower(k.S) : k.S); break;
-                case TK.Var: throw new TSqlException("Must declare the scalar variable \"" + k.S + "\".");
+                case TokenKind.Str: sb.Append('\'').Append(k.S.Replace("'", "''")).Append('\''); if (k.AsText) sb.Append("::text"); break;
+                case TokenKind.QIdent: sb.Append(QuoteLower(k.S)); break;
+                case TokenKind.Word: sb.Append(k.S.StartsWith('#') ? QuoteLower(k.S) : k.S); break;
+                case TokenKind.Var: throw new TSqlException("Must declare the scalar variable \"" + k.S + "\".");
                 default: sb.Append(k.S); break;
             }
         }
@@ -133,7 +133,7 @@ public sealed class Parser
     readonly List<Tok> t; int p;
     public Parser(List<Tok> toks) { t = toks; }
     Tok At(int i) => i < t.Count ? t[i] : null;
-    bool AtWord(int i, params string[] w) { var k = At(i); return k != null && k.K == TK.Word && w.Any(x => string.Equals(x, k.S, StringComparison.OrdinalIgnoreCase)); }
+    bool AtWord(int i, params string[] w) { var k = At(i); return k != null && k.K == TokenKind.Word && w.Any(x => string.Equals(x, k.S, StringComparison.OrdinalIgnoreCase)); }
 
     public List<Stmt> ParseAll()
     {
@@ -144,8 +144,8 @@ public sealed class Parser
 
     bool IsStart(int i)
     {
-        var k = At(i); if (k == null || k.K != TK.Word || !Starts.Contains(k.S)) return false;
-        if (k.Is("WITH")) return At(i + 1)?.K is TK.Word or TK.QIdent && (At(i + 2) != null && (At(i + 2).Is("AS") || At(i + 2).Is("(")));
+        var k = At(i); if (k == null || k.K != TokenKind.Word || !Starts.Contains(k.S)) return false;
+        if (k.Is("WITH")) return At(i + 1)?.K is TokenKind.Word or TokenKind.QIdent && (At(i + 2) != null && (At(i + 2).Is("AS") || At(i + 2).Is("(")));
         return true;
     }
 
@@ -193,7 +193,7 @@ public sealed class Parser
                     p++; var b = new Stmt { Kind = "BLOCK" };
                     while (true)
                     {
-                        var v = At(p); if (v == null || v.K != TK.Var) throw new TSqlException("Incorrect syntax near 'DECLARE'.");
+                        var v = At(p); if (v == null || v.K != TokenKind.Var) throw new TSqlException("Incorrect syntax near 'DECLARE'.");
                         p++; if (AtWord(p, "AS")) p++;
                         var d = new Stmt { Kind = "DECLARE", Var = v.S };
                         if (AtWord(p, "TABLE")) { p++; d.TableDef = ReadGroup(); }
@@ -210,11 +210,11 @@ public sealed class Parser
                     return b.Body.Count == 1 ? b.Body[0] : b;
                 }
             case "SET":
-                if (At(p + 1)?.K == TK.Var && At(p + 2) != null && At(p + 2).K == TK.Op)
+                if (At(p + 1)?.K == TokenKind.Var && At(p + 2) != null && At(p + 2).K == TokenKind.Op)
                 {
                     var v = t[p + 1].S; string op = t[p + 2].S; p += 3;
                     var e = ReadExpr(false);
-                    if (op.Length == 2) { e.Insert(0, new Tok(TK.Op, "(")); e.Insert(0, new Tok(TK.Op, op.Substring(0, 1))); e.Insert(0, new Tok(TK.Var, v)); e.Add(new Tok(TK.Op, ")")); }
+                    if (op.Length == 2) { e.Insert(0, new Tok(TokenKind.Op, "(")); e.Insert(0, new Tok(TokenKind.Op, op.Substring(0, 1))); e.Insert(0, new Tok(TokenKind.Var, v)); e.Add(new Tok(TokenKind.Op, ")")); }
                     return new Stmt { Kind = "SETVAR", Var = v, Toks = e };
                 }
                 p++; return new Stmt { Kind = "SETOPT", Toks = ReadExpr(false) };
@@ -234,7 +234,7 @@ public sealed class Parser
     string SkipName()
     {
         var k = At(p);
-        if (k != null && (k.K == TK.Var || k.K == TK.QIdent || (k.K == TK.Word && !Starts.Contains(k.S)))) { p++; return k.S; }
+        if (k != null && (k.K == TokenKind.Var || k.K == TokenKind.QIdent || (k.K == TokenKind.Word && !Starts.Contains(k.S)))) { p++; return k.S; }
         return null;
     }
 
@@ -278,7 +278,7 @@ public sealed class Parser
             if (k.Is("END") && cs > 0) { cs--; p++; continue; }
             if (d > 0 || cs > 0) { p++; continue; }
             if (k.Is(";")) break;
-            if (k.K == TK.Word && Starts.Contains(k.S))
+            if (k.K == TokenKind.Word && Starts.Contains(k.S))
             {
                 string u = k.U, prev = t[p - 1].U;
                 bool cont = false;
@@ -310,7 +310,7 @@ public sealed class Parser
 }
 
 // ---------------------------------------------------------------- translation of one statement
-public static class Xl
+public static class Translator
 {
     static readonly HashSet<string> NotFunc = new(StringComparer.OrdinalIgnoreCase) {
         "IN","EXISTS","VALUES","AS","ON","FROM","WHERE","AND","OR","NOT","SELECT","JOIN","INTO","TABLE","OVER","HAVING","WHEN","THEN","ELSE","BY","IS","LIKE","SET","ANY","ALL","SOME","USING","RETURNS","KEY","REFERENCES","UNIQUE","CHECK","DEFAULT","INSERT","UPDATE","DELETE","UNION","TOP","OUTPUT","WITH" };
@@ -322,10 +322,10 @@ public static class Xl
     static readonly HashSet<string> PgReserved = new(StringComparer.OrdinalIgnoreCase) {
         "LIMIT","OFFSET","ONLY","WINDOW","ARRAY","BOTH","LEADING","TRAILING","RETURNING","ANALYSE","ANALYZE","SYMMETRIC","ASYMMETRIC",
         "VERBOSE","LATERAL","VARIADIC","PLACING","DO","SIMILAR","NOTNULL","FREEZE","CONCURRENTLY","OVERLAPS","TABLESAMPLE","LOCALTIME","LOCALTIMESTAMP" };
-    static bool IsCmp(Tok t) => t.K == TK.Op && t.S is "=" or "<>" or "!=" or "<" or ">" or "<=" or ">=";
-    public static Tok W(string s) => new(TK.Word, s);
-    public static Tok O(string s) => new(TK.Op, s);
-    public static Tok R(string s) => new(TK.Raw, s);
+    static bool IsCmp(Tok t) => t.K == TokenKind.Op && t.S is "=" or "<>" or "!=" or "<" or ">" or "<=" or ">=";
+    public static Tok W(string s) => new(TokenKind.Word, s);
+    public static Tok O(string s) => new(TokenKind.Op, s);
+    public static Tok R(string s) => new(TokenKind.Raw, s);
     static int Match(List<Tok> s, int i) { int d = 0; for (int j = i; j < s.Count; j++) { if (s[j].Is("(")) d++; else if (s[j].Is(")") && --d == 0) return j; } throw new TSqlException("Incorrect syntax: unbalanced parentheses."); }
 
     /// <summary>Aliases / identifiers as written in the statement (lower name → spelling), for result column names.</summary>
@@ -334,12 +334,12 @@ public static class Xl
         for (int i = 0; i < t.Count; i++)
         {
             var k = t[i];
-            if (k.K is not (TK.Word or TK.QIdent or TK.Str) || (k.K == TK.Word && i + 1 < t.Count && t[i + 1].Is("("))) continue;
+            if (k.K is not (TokenKind.Word or TokenKind.QIdent or TokenKind.Str) || (k.K == TokenKind.Word && i + 1 < t.Count && t[i + 1].Is("("))) continue;
             var prev = i > 0 ? t[i - 1] : null; var next = i + 1 < t.Count ? t[i + 1] : null;
             bool alias = prev != null && prev.Is("AS")
                 || (next != null && next.Is("=") && prev != null && (prev.Is("SELECT") || prev.Is(",") || prev.Is("DISTINCT")))
-                || (k.K == TK.Str && prev != null && ExprEnd(prev) && (next == null || next.Is(",") || next.K == TK.Word));
-            if (k.K == TK.Str && !alias) continue;
+                || (k.K == TokenKind.Str && prev != null && ExprEnd(prev) && (next == null || next.Is(",") || next.K == TokenKind.Word));
+            if (k.K == TokenKind.Str && !alias) continue;
             string l = k.S.ToLowerInvariant();
             if (alias) map[l] = k.S; else map.TryAdd(l, k.S);
         }
@@ -352,10 +352,10 @@ public static class Xl
         for (int i = 0; i < toks.Count; i++)
         {
             int j = i; if (toks[j].Is("WITH") && j + 1 < toks.Count && toks[j + 1].Is("(")) j++;
-            if (toks[j].Is("(") && j + 1 < toks.Count && toks[j + 1].K == TK.Word && Hints.Contains(toks[j + 1].S))
+            if (toks[j].Is("(") && j + 1 < toks.Count && toks[j + 1].K == TokenKind.Word && Hints.Contains(toks[j + 1].S))
             {
                 int e = Match(toks, j);
-                if (toks.GetRange(j + 1, e - j - 1).All(x => x.Is(",") || (x.K == TK.Word && Hints.Contains(x.S)))) { i = e; continue; }
+                if (toks.GetRange(j + 1, e - j - 1).All(x => x.Is(",") || (x.K == TokenKind.Word && Hints.Contains(x.S)))) { i = e; continue; }
             }
             s.Add(toks[i]);
         }
@@ -373,16 +373,16 @@ public static class Xl
                 int j = Match(s, i);
                 var inner = Walk(s, i + 1, j, ses, false);
                 var f = o.Count > 0 ? o[^1] : null;
-                if (f != null && f.K == TK.Word && !NotFunc.Contains(f.S) && !(o.Count > 1 && o[^2].Is(".")))
+                if (f != null && f.K == TokenKind.Word && !NotFunc.Contains(f.S) && !(o.Count > 1 && o[^2].Is(".")))
                 {
                     var rep = Func(f.S.ToUpperInvariant(), Split(inner), s, j);
                     if (rep != null) { o.RemoveAt(o.Count - 1); o.AddRange(rep); i = j; continue; }
                 }
                 o.Add(t); o.AddRange(inner); o.Add(s[j]); i = j; continue;
             }
-            if (t.K == TK.Word)
+            if (t.K == TokenKind.Word)
             {
-                if (PgReserved.Contains(t.S) && !(i + 1 < b && s[i + 1].Is("("))) { o.Add(new Tok(TK.QIdent, t.S)); continue; }
+                if (PgReserved.Contains(t.S) && !(i + 1 < b && s[i + 1].Is("("))) { o.Add(new Tok(TokenKind.QIdent, t.S)); continue; }
                 switch (t.U)
                 {
                     case "LIKE": o.Add(W("ILIKE")); continue;
@@ -391,7 +391,7 @@ public static class Xl
                 }
             }
             // '' compared with a column: typed as text, so that an int column compares with 0 as SQL Server does
-            if (t.K == TK.Str && t.S.Length == 0 && ((i > a && IsCmp(s[i - 1])) || (i + 1 < b && IsCmp(s[i + 1])))) t.AsText = true;
+            if (t.K == TokenKind.Str && t.S.Length == 0 && ((i > a && IsCmp(s[i - 1])) || (i + 1 < b && IsCmp(s[i + 1])))) t.AsText = true;
             o.Add(t);
         }
         return LevelFix(o, ses, top);
@@ -429,7 +429,7 @@ public static class Xl
             case "ISNULL":
                 if (a.Count != 2) return null;
                 if (a[0].Count == 1 && a[0][0].Is("NULL")) return Paren(a[1]);
-                if (a[1].Count == 1 && a[1][0].K is TK.Str or TK.Num || a[1].Count == 2 && a[1][0].Is("-") && a[1][1].K == TK.Num)
+                if (a[1].Count == 1 && a[1][0].K is TokenKind.Str or TokenKind.Num || a[1].Count == 2 && a[1][0].Is("-") && a[1][1].K == TokenKind.Num)
                     return Join("tsql_isnull(", a[0], ",", Lexer.Lit(string.Concat(a[1].Select(x => x.S))) + "::text)");
                 return Join("COALESCE(", a[0], ",", a[1], ")");
             case "CHARINDEX": return Join("tsql_charindex(", a[0], ",", a[1], a.Count > 2 ? Join(",", a[2]) : null, ")");
@@ -469,7 +469,7 @@ public static class Xl
     static List<Tok> Conv(List<Tok> type, List<Tok> x, List<Tok> style)
     {
         string name = type[0].S.ToUpperInvariant();
-        var args = type.Skip(1).Where(k => k.K is TK.Num or TK.Word).Select(k => k.S).ToList();
+        var args = type.Skip(1).Where(k => k.K is TokenKind.Num or TokenKind.Word).Select(k => k.S).ToList();
         if (name is "VARCHAR" or "NVARCHAR" or "CHAR" or "NCHAR" or "SYSNAME" or "TEXT" or "NTEXT")
         {
             var v = Join("tsql_str(", x, ",", style ?? new List<Tok> { R("0") }, ")");
@@ -483,7 +483,7 @@ public static class Xl
     public static string MapType(List<Tok> type)
     {
         string n = type[0].S.ToUpperInvariant();
-        var args = type.Skip(1).Where(k => k.K is TK.Num or TK.Word).Select(k => k.S).ToList();
+        var args = type.Skip(1).Where(k => k.K is TokenKind.Num or TokenKind.Word).Select(k => k.S).ToList();
         bool max = args.Count > 0 && args[0].Equals("MAX", StringComparison.OrdinalIgnoreCase);
         switch (n)
         {
@@ -542,7 +542,7 @@ public static class Xl
         if (k0.Is("DELETE") && o.Count > 1 && !o[1].Is("FROM") && !o[1].Is("TOP")) o.Insert(1, W("FROM"));
         // SELECT ... INTO #t → INTO TEMP
         for (int i = 0; i + 1 < o.Count; i++)
-            if (o[i].Is("INTO") && o[i + 1].K == TK.Word && o[i + 1].S.StartsWith('#') && o.Take(i).Any(x => x.Is("SELECT"))) o.Insert(i + 1, W("TEMP"));
+            if (o[i].Is("INTO") && o[i + 1].K == TokenKind.Word && o[i + 1].S.StartsWith('#') && o.Take(i).Any(x => x.Is("SELECT"))) o.Insert(i + 1, W("TEMP"));
         // select lists: aliases
         for (int i = 0, d = 0; i < o.Count; i++)
         {
@@ -554,7 +554,7 @@ public static class Xl
         return o;
     }
 
-    static bool ExprEnd(Tok t) => t.K is TK.Num or TK.Str or TK.QIdent or TK.Raw || t.Is(")") || t.Is("*") || t.Is("END") || (t.K == TK.Word && !Kw.Contains(t.S));
+    static bool ExprEnd(Tok t) => t.K is TokenKind.Num or TokenKind.Str or TokenKind.QIdent or TokenKind.Raw || t.Is(")") || t.Is("*") || t.Is("END") || (t.K == TokenKind.Word && !Kw.Contains(t.S));
 
     static int FixSelectList(List<Tok> o, int st, bool insertSel)
     {
@@ -563,20 +563,20 @@ public static class Xl
         for (; end < o.Count; end++)
         {
             if (o[end].Is("(")) d++; else if (o[end].Is(")")) { if (d == 0) break; d--; }
-            else if (d == 0 && o[end].K == TK.Word && ListEnd.Contains(o[end].S)) break;
+            else if (d == 0 && o[end].K == TokenKind.Word && ListEnd.Contains(o[end].S)) break;
         }
         var items = Split(o.GetRange(i, end - i)); var nl = new List<Tok>();
         foreach (var it in items)
         {
             if (nl.Count > 0) nl.Add(O(","));
-            if (it.Count >= 3 && it[1].Is("=") && (it[0].K is TK.Str or TK.QIdent || (it[0].K == TK.Word && !Kw.Contains(it[0].S))))
-            { nl.AddRange(it.Skip(2)); nl.Add(W("AS")); nl.Add(new Tok(TK.QIdent, it[0].S)); continue; }
+            if (it.Count >= 3 && it[1].Is("=") && (it[0].K is TokenKind.Str or TokenKind.QIdent || (it[0].K == TokenKind.Word && !Kw.Contains(it[0].S))))
+            { nl.AddRange(it.Skip(2)); nl.Add(W("AS")); nl.Add(new Tok(TokenKind.QIdent, it[0].S)); continue; }
             int n = it.Count;
-            if (n >= 2 && it[n - 1].K == TK.Str && (it[n - 2].Is("AS") || ExprEnd(it[n - 2])))
+            if (n >= 2 && it[n - 1].K == TokenKind.Str && (it[n - 2].Is("AS") || ExprEnd(it[n - 2])))
             {
-                nl.AddRange(it.Take(it[n - 2].Is("AS") ? n - 2 : n - 1)); nl.Add(W("AS")); nl.Add(new Tok(TK.QIdent, it[n - 1].S)); continue;
+                nl.AddRange(it.Take(it[n - 2].Is("AS") ? n - 2 : n - 1)); nl.Add(W("AS")); nl.Add(new Tok(TokenKind.QIdent, it[n - 1].S)); continue;
             }
-            if (insertSel && n == 1 && it[0].K == TK.Str) it[0].AsText = true;
+            if (insertSel && n == 1 && it[0].K == TokenKind.Str) it[0].AsText = true;
             nl.AddRange(it);
         }
         o.RemoveRange(i, end - i); o.InsertRange(i, nl);
@@ -594,7 +594,7 @@ public static class Xl
         if (after < o.Count && !o[after].Is("(") && ses != null)
         {
             var cols = ses.NonIdentityColumns(table);
-            if (cols != null) { var l = new List<Tok> { O("(") }; foreach (var c in cols) { if (l.Count > 1) l.Add(O(",")); l.Add(new Tok(TK.QIdent, c)); } l.Add(O(")")); o.InsertRange(after, l); }
+            if (cols != null) { var l = new List<Tok> { O("(") }; foreach (var c in cols) { if (l.Count > 1) l.Add(O(",")); l.Add(new Tok(TokenKind.QIdent, c)); } l.Add(O(")")); o.InsertRange(after, l); }
         }
         for (int v = after; v < o.Count; v++)
         {
@@ -603,7 +603,7 @@ public static class Xl
             for (int g = v + 1; g < o.Count && o[g].Is("("); )
             {
                 int m = Match(o, g);
-                foreach (var it in Split(o.GetRange(g + 1, m - g - 1))) if (it.Count == 1 && it[0].K == TK.Str) it[0].AsText = true;
+                foreach (var it in Split(o.GetRange(g + 1, m - g - 1))) if (it.Count == 1 && it[0].K == TokenKind.Str) it[0].AsText = true;
                 g = m + 1; if (g < o.Count && o[g].Is(",")) g++;
             }
             break;
@@ -625,8 +625,8 @@ public static class Xl
             {
                 // SET t.col = ... → SET col = ...
                 if (e + 3 < o.Count && o[e + 1].Is(".") && o[e + 3].Is("=")) { o.RemoveRange(e, 2); }
-                if (e + 3 < o.Count && o[e + 1].Is("=") && o[e + 2].K == TK.Str && (o[e + 3].Is(",") || o[e + 3].Is("FROM") || o[e + 3].Is("WHERE"))) o[e + 2].AsText = true;
-                if (e + 2 == o.Count - 1 && o[e + 1].Is("=") && o[e + 2].K == TK.Str) o[e + 2].AsText = true;
+                if (e + 3 < o.Count && o[e + 1].Is("=") && o[e + 2].K == TokenKind.Str && (o[e + 3].Is(",") || o[e + 3].Is("FROM") || o[e + 3].Is("WHERE"))) o[e + 2].AsText = true;
+                if (e + 2 == o.Count - 1 && o[e + 1].Is("=") && o[e + 2].K == TokenKind.Str) o[e + 2].AsText = true;
                 itemStart = false;
             }
             if (d == 0 && k.Is(",")) itemStart = true;
@@ -652,7 +652,7 @@ public static class Xl
         {
             int e = 0; while (e < fl.Count && !(fl[e].Is(",") || fl[e].Is("JOIN") || fl[e].Is("INNER") || fl[e].Is("LEFT") || fl[e].Is("RIGHT") || fl[e].Is("CROSS") || fl[e].Is("FULL"))) e++;
             var item = fl.GetRange(start, e).Where(x => !x.Is("AS")).ToList();
-            if (item.Count is 1 or 2 && item.All(x => x.K is TK.Word or TK.QIdent) && (item[^1].S.Equals(target, StringComparison.OrdinalIgnoreCase)))
+            if (item.Count is 1 or 2 && item.All(x => x.K is TokenKind.Word or TokenKind.QIdent) && (item[^1].S.Equals(target, StringComparison.OrdinalIgnoreCase)))
             { table = item[0].S; alias = item.Count == 2 ? item[1].S : null; itemEnd = e; }
         }
         if (table == null) return;
@@ -673,8 +673,8 @@ public static class Xl
             cond = rest.GetRange(on + 1, ce - on - 1); rest.RemoveRange(on, ce - on);
         }
         var tail = o.Skip(where).ToList();
-        var nw = new List<Tok> { o[0], new Tok(TK.Word, table) };
-        if (alias != null) { nw.Add(W("AS")); nw.Add(new Tok(TK.Word, alias)); }
+        var nw = new List<Tok> { o[0], new Tok(TokenKind.Word, table) };
+        if (alias != null) { nw.Add(W("AS")); nw.Add(new Tok(TokenKind.Word, alias)); }
         nw.AddRange(o.GetRange(set, from - set));
         if (rest.Count > 0) { nw.Add(W("FROM")); nw.AddRange(rest); }
         if (cond != null)
@@ -699,7 +699,7 @@ public static class Xl
         {
             var it = new List<Tok>(it0);
             if (o.Count > head.Count + 1) o.Add(O(","));
-            bool constraint = it[0].K == TK.Word && (it[0].Is("CONSTRAINT") || it[0].Is("PRIMARY") || it[0].Is("UNIQUE") || it[0].Is("FOREIGN") || it[0].Is("CHECK") || it[0].Is("INDEX"));
+            bool constraint = it[0].K == TokenKind.Word && (it[0].Is("CONSTRAINT") || it[0].Is("PRIMARY") || it[0].Is("UNIQUE") || it[0].Is("FOREIGN") || it[0].Is("CHECK") || it[0].Is("INDEX"));
             var r = new List<Tok>();
             int j = 0;
             if (!constraint)
@@ -708,7 +708,7 @@ public static class Xl
                 if (j < it.Count && it[j].Is("(")) { int m = Match(it, j); tl.AddRange(it.GetRange(j, m - j + 1)); j = m + 1; }
                 string tsqlType = it[1].S.ToLowerInvariant();
                 cols[it[0].S.ToLowerInvariant()] = (it[0].S, tsqlType);
-                r.Add(PgReserved.Contains(it[0].S) ? new Tok(TK.QIdent, it[0].S) : it[0]); r.Add(R(MapType(tl)));
+                r.Add(PgReserved.Contains(it[0].S) ? new Tok(TokenKind.QIdent, it[0].S) : it[0]); r.Add(R(MapType(tl)));
             }
             for (; j < it.Count; j++)
             {
@@ -718,14 +718,14 @@ public static class Xl
                 if (k.Is("COLLATE")) { j++; continue; }
                 if ((k.Is("ASC") || k.Is("DESC")) && constraint) continue;
                 if (k.Is("WITH") && j + 1 < it.Count && it[j + 1].Is("(")) { j = Match(it, j + 1); continue; }
-                if (k.Is("ON") && j + 1 < it.Count && (it[j + 1].K == TK.QIdent || it[j + 1].Is("PRIMARY"))) { j++; continue; }
+                if (k.Is("ON") && j + 1 < it.Count && (it[j + 1].K == TokenKind.QIdent || it[j + 1].Is("PRIMARY"))) { j++; continue; }
                 if (k.Is("DEFAULT"))
                 {
                     r.Add(k); int q = j + 1, st = q;
                     if (q < it.Count && it[q].Is("(")) q = Match(it, q) + 1; else q++;
                     var ex = it.GetRange(st, q - st);
                     var core = ex; while (core.Count >= 3 && core[0].Is("(") && Match(core, 0) == core.Count - 1) core = core.GetRange(1, core.Count - 2);
-                    if (core.Count == 1 && core[0].K == TK.Str) { core[0].AsText = true; r.Add(O("(")); r.Add(core[0]); r.Add(O(")")); }
+                    if (core.Count == 1 && core[0].K == TokenKind.Str) { core[0].AsText = true; r.Add(O("(")); r.Add(core[0]); r.Add(O(")")); }
                     else r.AddRange(Translate(ex, null));
                     j = q - 1; continue;
                 }

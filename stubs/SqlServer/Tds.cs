@@ -53,36 +53,36 @@ public sealed class TdsWriter
     public void ReturnStatus(int v) { b.Write((byte)0x79); b.Write(v); }
 
     // ------------------------------------------------ result sets
-    enum CK { Int, Bit, Flt, Dt, Dec, Str, StrMax }
+    enum ColumnKind { Int, Bit, Flt, Dt, Dec, Str, StrMax }
     static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
     static readonly DateTime Base = new(1900, 1, 1);
 
     public void Result(string[] names, Type[] types, string[] ddlTypes, List<object[]> rows)
     {
-        int n = names.Length; var kind = new CK[n]; var size = new byte[n];
+        int n = names.Length; var kind = new ColumnKind[n]; var size = new byte[n];
         for (int c = 0; c < n; c++)
         {
             var t = types[c];
-            if (t == typeof(short)) { if (ddlTypes[c] == "bit") kind[c] = CK.Bit; else { kind[c] = CK.Int; size[c] = (byte)(ddlTypes[c] == "tinyint" && rows.All(r => r[c] is not short s || (s >= 0 && s <= 255)) ? 1 : 2); } }
-            else if (t == typeof(int)) { kind[c] = CK.Int; size[c] = 4; }
-            else if (t == typeof(long)) { kind[c] = CK.Int; size[c] = (byte)(ddlTypes[c] != "bigint" && rows.All(r => r[c] is not long v || (v >= int.MinValue && v <= int.MaxValue)) ? 4 : 8); }
-            else if (t == typeof(byte)) { kind[c] = CK.Int; size[c] = 1; }
+            if (t == typeof(short)) { if (ddlTypes[c] == "bit") kind[c] = ColumnKind.Bit; else { kind[c] = ColumnKind.Int; size[c] = (byte)(ddlTypes[c] == "tinyint" && rows.All(r => r[c] is not short s || (s >= 0 && s <= 255)) ? 1 : 2); } }
+            else if (t == typeof(int)) { kind[c] = ColumnKind.Int; size[c] = 4; }
+            else if (t == typeof(long)) { kind[c] = ColumnKind.Int; size[c] = (byte)(ddlTypes[c] != "bigint" && rows.All(r => r[c] is not long v || (v >= int.MinValue && v <= int.MaxValue)) ? 4 : 8); }
+            else if (t == typeof(byte)) { kind[c] = ColumnKind.Int; size[c] = 1; }
             else if (t == typeof(decimal))
             {
                 // DECIMAL(38, s): s = the largest scale among the values, as far as 38 digits allow
-                kind[c] = CK.Dec;
+                kind[c] = ColumnKind.Dec;
                 int sc = rows.Select(r => r[c] is decimal d ? (int)d.Scale : 0).DefaultIfEmpty(0).Max();
                 int ig = rows.Select(r => r[c] is decimal d ? decimal.Truncate(Math.Abs(d)).ToString(System.Globalization.CultureInfo.InvariantCulture).Length : 1).DefaultIfEmpty(1).Max();
                 size[c] = (byte)Math.Max(0, Math.Min(sc, 38 - ig));
             }
-            else if (t == typeof(double)) { kind[c] = CK.Flt; size[c] = 8; }
-            else if (t == typeof(float)) { kind[c] = CK.Flt; size[c] = 4; }
-            else if (t == typeof(bool)) kind[c] = CK.Bit;
-            else if (t == typeof(DateTime) || t == typeof(DateOnly) || t == typeof(DateTimeOffset)) kind[c] = CK.Dt;
+            else if (t == typeof(double)) { kind[c] = ColumnKind.Flt; size[c] = 8; }
+            else if (t == typeof(float)) { kind[c] = ColumnKind.Flt; size[c] = 4; }
+            else if (t == typeof(bool)) kind[c] = ColumnKind.Bit;
+            else if (t == typeof(DateTime) || t == typeof(DateOnly) || t == typeof(DateTimeOffset)) kind[c] = ColumnKind.Dt;
             else
             {
                 foreach (var r in rows) if (r[c] != null && r[c] is not string) r[c] = AsString(r[c]);
-                kind[c] = rows.Any(r => r[c] is string s && s.Length > 4000) ? CK.StrMax : CK.Str;
+                kind[c] = rows.Any(r => r[c] is string s && s.Length > 4000) ? ColumnKind.StrMax : ColumnKind.Str;
             }
         }
         b.Write((byte)0x81); b.Write((ushort)n);
@@ -91,13 +91,13 @@ public sealed class TdsWriter
             b.Write(0); b.Write((ushort)0x0009);
             switch (kind[c])
             {
-                case CK.Int: b.Write((byte)0x26); b.Write(size[c]); break;
-                case CK.Bit: b.Write((byte)0x68); b.Write((byte)1); break;
-                case CK.Flt: b.Write((byte)0x6D); b.Write(size[c]); break;
-                case CK.Dt: b.Write((byte)0x6F); b.Write((byte)8); break;
-                case CK.Dec: b.Write((byte)0x6A); b.Write((byte)17); b.Write((byte)38); b.Write(size[c]); break;
-                case CK.Str: b.Write((byte)0xE7); b.Write((ushort)8000); b.Write(Collation); break;
-                case CK.StrMax: b.Write((byte)0xE7); b.Write((ushort)0xFFFF); b.Write(Collation); break;
+                case ColumnKind.Int: b.Write((byte)0x26); b.Write(size[c]); break;
+                case ColumnKind.Bit: b.Write((byte)0x68); b.Write((byte)1); break;
+                case ColumnKind.Flt: b.Write((byte)0x6D); b.Write(size[c]); break;
+                case ColumnKind.Dt: b.Write((byte)0x6F); b.Write((byte)8); break;
+                case ColumnKind.Dec: b.Write((byte)0x6A); b.Write((byte)17); b.Write((byte)38); b.Write(size[c]); break;
+                case ColumnKind.Str: b.Write((byte)0xE7); b.Write((ushort)8000); b.Write(Collation); break;
+                case ColumnKind.StrMax: b.Write((byte)0xE7); b.Write((ushort)0xFFFF); b.Write(Collation); break;
             }
             BVarchar(names[c]);
         }
@@ -109,20 +109,20 @@ public sealed class TdsWriter
                 object v = r[c];
                 if (v == null)
                 {
-                    if (kind[c] == CK.Str) b.Write((ushort)0xFFFF);
-                    else if (kind[c] == CK.StrMax) b.Write(ulong.MaxValue);
+                    if (kind[c] == ColumnKind.Str) b.Write((ushort)0xFFFF);
+                    else if (kind[c] == ColumnKind.StrMax) b.Write(ulong.MaxValue);
                     else b.Write((byte)0);
                     continue;
                 }
                 switch (kind[c])
                 {
-                    case CK.Int:
+                    case ColumnKind.Int:
                         long l = Convert.ToInt64(v); b.Write(size[c]);
                         if (size[c] == 1) b.Write((byte)l); else if (size[c] == 2) b.Write((short)l); else if (size[c] == 4) b.Write((int)l); else b.Write(l);
                         break;
-                    case CK.Bit: b.Write((byte)1); b.Write((byte)(Convert.ToBoolean(v) ? 1 : 0)); break;
-                    case CK.Flt: b.Write(size[c]); if (size[c] == 4) b.Write(Convert.ToSingle(v)); else b.Write(Convert.ToDouble(v)); break;
-                    case CK.Dt:
+                    case ColumnKind.Bit: b.Write((byte)1); b.Write((byte)(Convert.ToBoolean(v) ? 1 : 0)); break;
+                    case ColumnKind.Flt: b.Write(size[c]); if (size[c] == 4) b.Write(Convert.ToSingle(v)); else b.Write(Convert.ToDouble(v)); break;
+                    case ColumnKind.Dt:
                         {
                             DateTime dt = v is DateOnly d ? d.ToDateTime(TimeOnly.MinValue) : v is DateTimeOffset o ? o.LocalDateTime : (DateTime)v;
                             int days = (int)Math.Floor((dt.Date - Base).TotalDays);
@@ -131,7 +131,7 @@ public sealed class TdsWriter
                             b.Write((byte)8); b.Write(days); b.Write((uint)ticks);
                             break;
                         }
-                    case CK.Dec:
+                    case ColumnKind.Dec:
                         {
                             decimal d = (decimal)v; if (d.Scale > size[c]) d = Math.Round(d, size[c]);
                             int[] bits = decimal.GetBits(d);
@@ -142,9 +142,9 @@ public sealed class TdsWriter
                             b.Write((byte)17); b.Write((byte)(d < 0 ? 0 : 1)); b.Write(buf);
                             break;
                         }
-                    case CK.Str:
+                    case ColumnKind.Str:
                         { var bytes = Encoding.Unicode.GetBytes((string)v); b.Write((ushort)bytes.Length); b.Write(bytes); break; }
-                    case CK.StrMax:
+                    case ColumnKind.StrMax:
                         {
                             var bytes = Encoding.Unicode.GetBytes((string)v); b.Write((ulong)bytes.Length);
                             if (bytes.Length > 0) { b.Write(bytes.Length); b.Write(bytes); }
@@ -310,16 +310,16 @@ public sealed class TdsConnection
             var vars = new Dictionary<string, Var>(StringComparer.OrdinalIgnoreCase);
             if (prms.Count > 1)
             {
-                var decl = Xl.Split(Lexer.Tokenize(prms[1].val as string ?? ""));
+                var decl = Translator.Split(Lexer.Tokenize(prms[1].val as string ?? ""));
                 int i = 2;
                 foreach (var dcl in decl)
                 {
-                    if (dcl.Count < 2 || dcl[0].K != TK.Var) continue;
+                    if (dcl.Count < 2 || dcl[0].K != TokenKind.Var) continue;
                     var typeToks = dcl.Skip(1).Where(x => !x.Is("OUTPUT") && !x.Is("OUT")).ToList();
                     string nm = dcl[0].S; object v = null;
                     var hit = prms.Skip(2).FirstOrDefault(x => x.name.Equals(nm, StringComparison.OrdinalIgnoreCase));
                     if (hit.name != null) v = hit.val; else if (i < prms.Count && prms[i].name == "") v = prms[i].val;
-                    vars[nm] = new Var { PgType = Xl.MapType(typeToks), Value = v };
+                    vars[nm] = new Var { PgType = Translator.MapType(typeToks), Value = v };
                     i++;
                 }
             }
