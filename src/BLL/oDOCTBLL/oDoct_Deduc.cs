@@ -18,15 +18,15 @@ namespace BLL.oDOCTBLL
         /// </summary>
         public static string GetPraPayDeducDetail(ArrayList al)
         {
-            string[] fm = { "Prepay_Deduction left join oBill_Recipe_Master_Temp m on m.VisitNo=Prepay_Deduction.VisitNo and m.RecipeNo=Prepay_Deduction.RecipeNo and m.HospitalID=Prepay_Deduction.HospitalID"
+            string[] tables = { "Prepay_Deduction left join oBill_Recipe_Master_Temp m on m.VisitNo=Prepay_Deduction.VisitNo and m.RecipeNo=Prepay_Deduction.RecipeNo and m.HospitalID=Prepay_Deduction.HospitalID"
                 + " left join Pat_Master_Info f on f.PatientID=Prepay_Deduction.PatientID and f.HospitalID=Prepay_Deduction.HospitalID" };
-            string[] fd = { "Prepay_Deduction.VisitNo", "Prepay_Deduction.RecipeNo", "Prepay_Deduction.PatientID", "Prepay_Deduction.DeductionNo",
+            string[] fields = { "Prepay_Deduction.VisitNo", "Prepay_Deduction.RecipeNo", "Prepay_Deduction.PatientID", "Prepay_Deduction.DeductionNo",
                 "Prepay_Deduction.HandleFlag0", "Prepay_Deduction.HandleFlag1", "Prepay_Deduction.HandleFlag2", "Prepay_Deduction.HandleType",
                 "Prepay_Deduction.InvoiceNo", "m.Name", "m.Sex", "f.CardNo", "Prepay_Deduction.DeductionCost", "Prepay_Deduction.DeductionDate",
                 "case Prepay_Deduction.HandleType when '1' then '已扣费' when '2' then '退费' when '3' then '已退费' else '' end as HandleTypeName",
                 "(select top 1 Name from G_B_Worker w where w.WorkerID=Prepay_Deduction.OperatorNo and w.HospitalID=Prepay_Deduction.HospitalID) as OperatorName",
                 "tempRowNumber" };
-            return DBSelect.GetSqlByCondition(fm, fd, al);
+            return DBSelect.GetSqlByCondition(tables, fields, al);
         }
 
         /// <summary>
@@ -34,9 +34,9 @@ namespace BLL.oDOCTBLL
         /// </summary>
         public static DataTable GetRefeeRecipeDetail(string DeductionNo, string PatientID, string VisitNo, string RecipeNo, string HospitalID)
         {
-            string[] fm = { "Prepay_Deduction p inner join oBill_Recipe_Detail_Temp d on d.VisitNo=p.VisitNo and d.RecipeNo=p.RecipeNo and d.HospitalID=p.HospitalID"
+            string[] tables = { "Prepay_Deduction p inner join oBill_Recipe_Detail_Temp d on d.VisitNo=p.VisitNo and d.RecipeNo=p.RecipeNo and d.HospitalID=p.HospitalID"
                 + " left join G_B_oBill_Invoice_Class c on c.ClassCode=d.InvoiceClass and c.HospitalID=d.HospitalID" };
-            string[] fd = { "d.VisitNo", "d.RecipeNo", "d.RecipeSubNo", "d.PriceClass", "d.PriceCode", "d.PriceName", "d.PriceSpec", "d.Unit",
+            string[] fields = { "d.VisitNo", "d.RecipeNo", "d.RecipeSubNo", "d.PriceClass", "d.PriceCode", "d.PriceName", "d.PriceSpec", "d.Unit",
                 "d.Amount", "d.ItemSet", "d.Price", "d.Cost", "d.Fee", "c.ClassName" };
             ArrayList al = new ArrayList();
             al.Add("p.DeductionNo='" + DAL.DataOper.SqlText(DeductionNo) + "'");
@@ -44,7 +44,7 @@ namespace BLL.oDOCTBLL
             al.Add("p.VisitNo='" + DAL.DataOper.SqlText(VisitNo) + "'");
             al.Add("p.RecipeNo='" + DAL.DataOper.SqlText(RecipeNo) + "'");
             al.Add("p.HospitalID='" + DAL.DataOper.SqlText(HospitalID) + "'");
-            return DBSelect.SeletDataTable(fm, fd, al, "d.RecipeSubNo", true);
+            return DBSelect.SeletDataTable(tables, fields, al, "d.RecipeSubNo", true);
         }
 
         /// <summary>

@@ -16,12 +16,12 @@ namespace BLL.oDoct
         /// </summary>
         /// <param name="start">开始日期（含）</param>
         /// <param name="stop">结束日期（含当天）</param>
-        /// <param name="isused">就诊状态 RegistStatus</param>
-        public static DataTable get_statistic_dt(string start, string stop, string isused, string hospitalID)
+        /// <param name="registStatus">就诊状态 RegistStatus</param>
+        public static DataTable get_statistic_dt(string start, string stop, string registStatus, string hospitalID)
         {
             string h = DAL.DataOper.SqlText(hospitalID), t0 = DAL.DataOper.SqlText(start), t1 = DAL.DataOper.SqlText(stop);
             // 接诊：本院、状态、就诊日期在范围内的就诊
-            string visit = "v.HospitalID='" + h + "' and v.RegistStatus='" + DAL.DataOper.SqlText(isused) + "' and v.VisitDate>='" + t0 + "' and v.VisitDate<dateadd(day,1,'" + t1 + "')";
+            string visit = "v.HospitalID='" + h + "' and v.RegistStatus='" + DAL.DataOper.SqlText(registStatus) + "' and v.VisitDate>='" + t0 + "' and v.VisitDate<dateadd(day,1,'" + t1 + "')";
             // 会诊：本院、会诊日期在范围内
             string consult = "hz.HospitalID='" + h + "' and hz.ConsultDate>='" + t0 + "' and hz.ConsultDate<dateadd(day,1,'" + t1 + "')";
             string visitOrder = " from oDoct_Order o inner join Regist_Visit v on v.HospitalID=o.HospitalID and v.VisitNo=o.VisitNo and v.Doctor=o.Doctor where " + visit;

@@ -341,17 +341,17 @@ namespace BLL.oDoct
         /// detail 为以 ^ 分隔的组套行 “组套序号|类别名称|类别代码|组套模板号|组套名称”，
         /// Act 为使用范围（Person 个人、Dept 科室、ALL 全院）
         /// </summary>
-        public static bool InsertInto_Visit_Templet(string tmpNo, string hID, string master, string Dept, string Doctor, string detail, string Act)
+        public static bool InsertInto_Visit_Templet(string templetNo, string hospitalID, string master, string Dept, string Doctor, string detail, string Act)
         {
-            string[] m = ParseMaster(tmpNo, master);
+            string[] m = ParseMaster(templetNo, master);
             string[] scope = Scope(Act, Dept, Doctor);
-            if (BLL.ExitOrNot(new string[] { "oDoct_Visit_Templet" }, VisitKey(tmpNo, hID)))
-                throw new Exception("模板编号已存在，请刷新后重新添加！$oDoct_Visit_Templet TempletNo=" + tmpNo + " HospitalID=" + hID);
+            if (BLL.ExitOrNot(new string[] { "oDoct_Visit_Templet" }, VisitKey(templetNo, hospitalID)))
+                throw new Exception("模板编号已存在，请刷新后重新添加！$oDoct_Visit_Templet TempletNo=" + templetNo + " HospitalID=" + hospitalID);
             StringBuilder sql = new StringBuilder("set xact_abort on begin tran ");
             sql.Append("insert into oDoct_Visit_Templet (HospitalID,TempletNo,TempletName,DiagCode,DeptCode,Doctor,PhoneticCode,WangCode) values (")
-                .Append(S(hID)).Append(",").Append(S(tmpNo)).Append(",").Append(S(m[0])).Append(",").Append(S(m[1])).Append(",")
+                .Append(S(hospitalID)).Append(",").Append(S(templetNo)).Append(",").Append(S(m[0])).Append(",").Append(S(m[1])).Append(",")
                 .Append(S(scope[0])).Append(",").Append(S(scope[1])).Append(",").Append(S(m[2])).Append(",").Append(S(m[3])).Append(") ");
-            AppendDetail(sql, tmpNo, hID, detail);
+            AppendDetail(sql, templetNo, hospitalID, detail);
             sql.Append("commit tran");
             return CBase.myExecuteNonQuery(sql.ToString()) > 0;
         }
@@ -359,11 +359,11 @@ namespace BLL.oDoct
         /// <summary>
         /// 更新就诊模板主表并以 detail 替换其组套明细（detail 为 null 时明细不变）；模板不存在时返回 false
         /// </summary>
-        public static bool Update_Visit_MasterAndDetail(string tmpNo, string hID, string master, string Dept, string Doctor, string Act, string detail)
+        public static bool Update_Visit_MasterAndDetail(string templetNo, string hospitalID, string master, string Dept, string Doctor, string Act, string detail)
         {
-            string[] m = ParseMaster(tmpNo, master);
+            string[] m = ParseMaster(templetNo, master);
             string[] scope = Scope(Act, Dept, Doctor);
-            ArrayList key = VisitKey(tmpNo, hID);
+            ArrayList key = VisitKey(templetNo, hospitalID);
             if (!BLL.ExitOrNot(new string[] { "oDoct_Visit_Templet" }, key))
                 return false;
             StringBuilder sql = new StringBuilder("set xact_abort on begin tran ");
@@ -373,7 +373,7 @@ namespace BLL.oDoct
             if (detail != null)
             {
                 sql.Append("delete from oDoct_Visit_Templet_Detail").Append(DataOper.Where(key));
-                AppendDetail(sql, tmpNo, hID, detail);
+                AppendDetail(sql, templetNo, hospitalID, detail);
             }
             sql.Append("commit tran");
             return CBase.myExecuteNonQuery(sql.ToString()) > 0;
@@ -382,9 +382,9 @@ namespace BLL.oDoct
         /// <summary>
         /// 删除就诊模板主表及其组套明细；模板不存在时返回 false
         /// </summary>
-        public static bool Delete_Visit_MasterAndDetail(string tmpNo, string hID)
+        public static bool Delete_Visit_MasterAndDetail(string templetNo, string hospitalID)
         {
-            ArrayList key = VisitKey(tmpNo, hID);
+            ArrayList key = VisitKey(templetNo, hospitalID);
             if (!BLL.ExitOrNot(new string[] { "oDoct_Visit_Templet" }, key))
                 return false;
             string sql = "set xact_abort on begin tran delete from oDoct_Visit_Templet_Detail" + DataOper.Where(key)
@@ -532,8 +532,7 @@ namespace BLL.oDoct
 
         private static string NextNo(string column, string table, string HospitalID)
         {
-            DataTable dt = CBase.myDataTable("select isnull(max(" + column + "),0)+1 as NewNo from " + table + " where HospitalID=" + S(HospitalID));
-            return dt.Rows[0][0].ToString();
+            return CBase.myDataTable("select isnull(max(" + column + "),0)+1 as NewNo from " + table + " where HospitalID=" + S(HospitalID)).Rows[0][0].ToString();
         }
 
         private static string KeyWhere(string TempletNo, string HospitalID)
@@ -581,20 +580,20 @@ namespace BLL.oDoct
             return d.ToString(CultureInfo.InvariantCulture);
         }
 
-        private static ArrayList VisitKey(string tmpNo, string hID)
+        private static ArrayList VisitKey(string templetNo, string hospitalID)
         {
             ArrayList al = new ArrayList();
-            al.Add("TempletNo=" + S(tmpNo));
-            al.Add("HospitalID=" + S(hID));
+            al.Add("TempletNo=" + S(templetNo));
+            al.Add("HospitalID=" + S(hospitalID));
             return al;
         }
 
         /// <summary>
         /// 主表串 “模板名称|诊断编码|拼音码|五笔码”，模板名称不能为空
         /// </summary>
-        private static string[] ParseMaster(string tmpNo, string master)
+        private static string[] ParseMaster(string templetNo, string master)
         {
-            if (string.IsNullOrEmpty(tmpNo))
+            if (string.IsNullOrEmpty(templetNo))
                 throw new Exception("模板编号不能为空！$TempletNo 为空");
             string[] m = (master ?? "").Split('|');
             Array.Resize(ref m, Math.Max(m.Length, 4));
@@ -627,7 +626,7 @@ namespace BLL.oDoct
         /// <summary>
         /// 组套明细行（以 ^ 分隔，每行 “组套序号|类别名称|类别代码|组套模板号|组套名称”）的插入语句
         /// </summary>
-        private static void AppendDetail(StringBuilder sql, string tmpNo, string hID, string detail)
+        private static void AppendDetail(StringBuilder sql, string templetNo, string hospitalID, string detail)
         {
             foreach (string row in (detail ?? "").Split(new char[] { '^' }, StringSplitOptions.RemoveEmptyEntries))
             {
@@ -636,7 +635,7 @@ namespace BLL.oDoct
                 if (f.Length != 5 || !int.TryParse(f[0].Trim(), out tsNo) || f[2].Trim() == "" || f[3].Trim() == "")
                     throw new Exception("组套明细数据不正确！$data 行：" + row);
                 sql.Append("insert into oDoct_Visit_Templet_Detail (HospitalID,TempletNo,TSNo,TSClass,STSClass,TSTempletNo,TempletName) values (")
-                    .Append(S(hID)).Append(",").Append(S(tmpNo)).Append(",").Append(tsNo).Append(",").Append(S(f[1].Trim())).Append(",")
+                    .Append(S(hospitalID)).Append(",").Append(S(templetNo)).Append(",").Append(tsNo).Append(",").Append(S(f[1].Trim())).Append(",")
                     .Append(S(f[2].Trim())).Append(",").Append(S(f[3].Trim())).Append(",").Append(S(f[4].Trim())).Append(") ");
             }
         }
