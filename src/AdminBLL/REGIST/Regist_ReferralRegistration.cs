@@ -18,8 +18,7 @@ namespace AdminBLL.REGIST
             string sql = "begin tran update Regist_TempID set IDValue=IDValue+1" + where
                 + " if @@ROWCOUNT=0 insert into Regist_TempID (HospitalID,IDName,IDValue) values (" + DataOper.SqlValue(HospitalID) + "," + DataOper.SqlValue(idName) + ",1)"
                 + " select IDValue from Regist_TempID" + where + " commit tran";
-            DataTable dt = CBase.myDataTable(sql);
-            return dt.Rows[0]["IDValue"].ToString();
+            return CBase.myDataTable(sql).Rows[0]["IDValue"].ToString();
         }
     }
 }

@@ -228,8 +228,7 @@ namespace BLL.oDoct
                 + " from oDoct_Visit_Templet t left join oDoct_Visit_Templet_Detail d on d.TempletNo=t.TempletNo and d.HospitalID=t.HospitalID"
                 + " where t.TempletNo=" + DAL.DataOper.SqlValue(TempNo) + " and t.HospitalID=" + DAL.DataOper.SqlValue(HospitalID)
                 + " order by d.TSNo";
-            DataTable dt = DAL.CBase.myDataTable(sql);
-            return Json(dt, "VisitTemplet");
+            return Json(DAL.CBase.myDataTable(sql), "VisitTemplet");
         }
         #endregion
 
