@@ -143,19 +143,19 @@ namespace BLL.oDoct
             if (Convert.ToInt32(Scalar("select count(*) as Num from Pat_In_Hospital" + pat)) > 0)
                 throw new Exception("该患者已经在院$PatientID=" + m[0]);
             string applySN = Scalar("select isnull(max(ApplyNo),0) as Num from Pat_Apply_Bed" + pat);
-            string H = oDoct_Diag_Main.V(HospitalID);
+            string hospital = oDoct_Diag_Main.V(HospitalID);
 
             StringBuilder sql = new StringBuilder("set xact_abort on begin tran ");
             // 患者主索引：新患者插入，已有患者补住院号
             sql.Append("if not exists(select 1 from Pat_Master_Info" + pat + ") insert into Pat_Master_Info (HospitalID,PatientID,OutpNo,InpNo,Name,enName,Sex,Birthday,"
                 + "Country,Native,Nation,BloodType,CertificateNo,Marriage,Occupation,FeeType,Address,ZipCode,EMail,MobilePhone,Linkman,LMPhone) values (")
-                .Append(H).Append(",").Append(V(m, 0, 3)).Append(",N").Append(DAL.DataOper.SqlValue(m[3].Trim())).Append(",").Append(V(m, 4, 7)).Append(",").Append(V(m, 12, 4))
+                .Append(hospital).Append(",").Append(V(m, 0, 3)).Append(",N").Append(DAL.DataOper.SqlValue(m[3].Trim())).Append(",").Append(V(m, 4, 7)).Append(",").Append(V(m, 12, 4))
                 .Append(",").Append(V(c, 2, 4)).Append(",").Append(oDoct_Diag_Main.V(c[9])).Append(",").Append(oDoct_Diag_Main.V(c[13])).Append(") ")
                 .Append("else update Pat_Master_Info set InpNo=").Append(oDoct_Diag_Main.V(m[2])).Append(pat).Append(" and isnull(InpNo,'')='' ");
             // 住院登记
             sql.Append("insert into Pat_Admission_Info (HospitalID,PatientID,AdmissionID,AdmitDept,AdmitDate,Occupation,Marriage,FeeType,PatSource,IllnessState,Doctor,Operator,"
                 + "OperateDate,BloodType,WardCode,Address,ZipCode,EMail,MobilePhone,Linkman,LMPhone,Guarantor,GuarantorOrg,GuarantorPhone) values (")
-                .Append(H).Append(",").Append(V(a, 0, 8)).Append(",").Append(V(a, 10, 3)).Append(",").Append(oDoct_Diag_Main.V(a[9])).Append(",").Append(oDoct_Diag_Main.V(a[13]))
+                .Append(hospital).Append(",").Append(V(a, 0, 8)).Append(",").Append(V(a, 10, 3)).Append(",").Append(oDoct_Diag_Main.V(a[9])).Append(",").Append(oDoct_Diag_Main.V(a[13]))
                 .Append(",").Append(oDoct_Diag_Main.V(a[16])).Append(",").Append(V(ac, 6, 4)).Append(",").Append(oDoct_Diag_Main.V(ac[12])).Append(",").Append(oDoct_Diag_Main.V(ac[16]))
                 .Append(",").Append(V(ac, 18, 3)).Append(") ");
             // 在院病人
@@ -163,7 +163,7 @@ namespace BLL.oDoct
                 + "Guarantor,GuarantorOrg,GuarantorPhone,ApplySN,HospitalID) values (")
                 .Append(V(h, 0, 2)).Append(",").Append(oDoct_Diag_Main.V(h[2])).Append(",").Append(oDoct_Diag_Main.V(h[10])).Append(",").Append(oDoct_Diag_Main.V(h[3]))
                 .Append(",").Append(oDoct_Diag_Main.V(h[4])).Append(",").Append(oDoct_Diag_Main.V(h[4])).Append(",").Append(oDoct_Diag_Main.V(h[6])).Append(",").Append(oDoct_Diag_Main.V(a[10]))
-                .Append(",").Append(oDoct_Diag_Main.V(h[5])).Append(",0,0,0,").Append(V(ac, 18, 3)).Append(",").Append(applySN).Append(",").Append(H).Append(") ");
+                .Append(",").Append(oDoct_Diag_Main.V(h[5])).Append(",0,0,0,").Append(V(ac, 18, 3)).Append(",").Append(applySN).Append(",").Append(hospital).Append(") ");
             sql.Append("commit tran");
             DAL.CBase.myExecuteNonQuery(sql.ToString());
             return "1|" + admissionID;
