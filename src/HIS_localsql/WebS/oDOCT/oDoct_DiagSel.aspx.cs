@@ -130,35 +130,35 @@ namespace Web.oDOCT
                 string _DiagNo = "";
                 string _DiagCode = "";
                 string _DiagText = "";
-                string Wsj = "";
-                string Normal_Del = "";
-                string Miss_Department ="";
-                string Doctor ="";
+                string phoneticCode = "";
+                string wangCode = "";
+                string templetDept ="";
+                string templetDoctor ="";
                 CheckBox cb = gvInfo.Rows[i].FindControl("chk") as CheckBox;
                 if (cb.Checked)
                 {
-                    int _Templet = Convert.ToInt32(gvInfo.DataKeys[i].Value);
+                    int templetNo = Convert.ToInt32(gvInfo.DataKeys[i].Value);
                     ArrayList AL = new ArrayList();
-                    AL.Add("tem_detail.TempletNo = '" + _Templet + @"'");
+                    AL.Add("tem_detail.TempletNo = '" + templetNo + @"'");
                     AL.Add("tem_detail.HospitalID='" + SqlText(sesHID) + @"'");
                     DataTable _dt = BLL.oDoct.oDoct_Diag_Templet_Main.oDoct_Diag_Templet_Detail_GetInfo(AL);
                     if (_dt != null && _dt.Rows.Count > 0)
                     {
-                        Wsj = gvInfo.Rows[i].Cells[3].Text.Trim();
-                        Normal_Del = gvInfo.Rows[i].Cells[4].Text.Trim();
+                        phoneticCode = gvInfo.Rows[i].Cells[3].Text.Trim();
+                        wangCode = gvInfo.Rows[i].Cells[4].Text.Trim();
 
                         Label lblDept = gvInfo.Rows[i].Cells[5].FindControl("lblDept") as Label;
-                        Miss_Department = lblDept.Text;
+                        templetDept = lblDept.Text;
                         Label lblDoctor = gvInfo.Rows[i].Cells[6].FindControl("lblDoctor") as Label;
-                        Doctor = lblDoctor.Text;
+                        templetDoctor = lblDoctor.Text;
                         for (int j = 0; j < _dt.Rows.Count; j++)
                         {
                             _DiagNo = _dt.Rows[j]["DiagNo"].ToString().Trim();
                             _DiagCode = _dt.Rows[j]["DiagCode"].ToString().Trim();
                             _DiagText = _dt.Rows[j]["DiagText"].ToString().Trim();
 
-                            _trueRtnStr = _DiagNo + "," + _DiagCode + "," + _DiagText + "," + Wsj + "," + Normal_Del + ","
-                                + Miss_Department + "," + Doctor;
+                            _trueRtnStr = _DiagNo + "," + _DiagCode + "," + _DiagText + "," + phoneticCode + "," + wangCode + ","
+                                + templetDept + "," + templetDoctor;
 
                             _rtnStr = _rtnStr + _trueRtnStr + "|";
                         }
@@ -195,8 +195,8 @@ namespace Web.oDOCT
        /// <param name="e"></param>
         protected void TempletText_Command(object sender, CommandEventArgs e)
         {
-            string _Templet = e.CommandArgument.ToString();
-            this.Page.RegisterStartupScript("js", "<script>openwin_TempletDetail('" + JsText(_Templet) + @"')</script>");
+            string templetNo = e.CommandArgument.ToString();
+            this.Page.RegisterStartupScript("js", "<script>openwin_TempletDetail('" + JsText(templetNo) + @"')</script>");
         }
 
         /// <summary>
