@@ -115,23 +115,23 @@ namespace Web.ClinicBase
         #region gvInfo事件
         protected void gvInfo_RowCommand(object sender, GridViewCommandEventArgs e)
         {
-            string Key0 = e.CommandArgument.ToString();
+            string templetNo = e.CommandArgument.ToString();
             //模板病历点编辑
             if (e.CommandName == "EditData")
             {
                 hidTempletNo.Value = e.CommandArgument.ToString();
                 //模板病历点编辑
-                Bind_oDoct_Diag_Templet_Detail(Key0);
+                Bind_oDoct_Diag_Templet_Detail(templetNo);
             }
             if (e.CommandName == "DelData")
             {
                 #region 删除模板
-                string fldName = "oDoct_Diag_Templet";
-                string[] values = new string[1] { " TempletNo ='" + Key0 + "'" };
-                BLL.oDoct.oDoct_Diag_Templet_Main.oDoct_Diag_Templet_Delete(fldName, values);
-                string fldName1 = "oDoct_Diag_Templet_Detail";
-                string[] values1 = new string[1] { " TempletNo ='" + Key0 + "'" };
-                BLL.oDoct.oDoct_Diag_Templet_Main.oDoct_Diag_Templet_Delete(fldName1, values1);
+                string tableName = "oDoct_Diag_Templet";
+                string[] values = new string[1] { " TempletNo ='" + templetNo + "'" };
+                BLL.oDoct.oDoct_Diag_Templet_Main.oDoct_Diag_Templet_Delete(tableName, values);
+                string detailTableName = "oDoct_Diag_Templet_Detail";
+                string[] detailValues = new string[1] { " TempletNo ='" + templetNo + "'" };
+                BLL.oDoct.oDoct_Diag_Templet_Main.oDoct_Diag_Templet_Delete(detailTableName, detailValues);
                 #endregion
 
                 //重新加载
