@@ -35,12 +35,11 @@ namespace Web.oDOCT
                 Condition.Add("regist_visit.HospitalID='" + Session["HospitalID"].ToString().Trim() + "'");
 
                 this.ViewState["Condition"] = Condition;
-                string order;
-                order = Get_SQL(this.ViewState["Condition"] as ArrayList);
+                string strSQL = Get_SQL(this.ViewState["Condition"] as ArrayList);
                 grv.DataSourceID = "objSrcGridView";
-                String order1 = "VisitDate";
-                string order2 = "desc";
-                Bind(order, order1, order2);
+                string order = "VisitDate";
+                string orderType = "desc";
+                Bind(strSQL, order, orderType);
             }
 
         }
@@ -127,10 +126,10 @@ namespace Web.oDOCT
 
         public static string Get_SQL(ArrayList al)
         {
-            string[] t_arr = new string[1] { "regist_visit left join oDoct_Diag on regist_visit.VisitNo= oDoct_Diag.VisitNo and DiagNo=1" };
-            string[] f_arr = new string[8] { "RegistType", "case isnull(regist_visit.Dept,'') when '' then '无' else (select DeptName from  G_B_Dept where DeptID=regist_visit.Dept ) end as 'Dept'", "case isnull(DeptSpecial,'') when '' then '无' else DeptSpecial end as DeptSpecial", "case isnull(regist_visit.Doctor,'') when '' then '无' else (select Name from G_B_Worker where WorkerID=regist_visit.Doctor or Name=regist_visit.Doctor ) end  as Doctor", "VisitDate", "DiagDesc", "regist_visit.VisitNo", "tempRowNumber" };
+            string[] from = new string[1] { "regist_visit left join oDoct_Diag on regist_visit.VisitNo= oDoct_Diag.VisitNo and DiagNo=1" };
+            string[] fields = new string[8] { "RegistType", "case isnull(regist_visit.Dept,'') when '' then '无' else (select DeptName from  G_B_Dept where DeptID=regist_visit.Dept ) end as 'Dept'", "case isnull(DeptSpecial,'') when '' then '无' else DeptSpecial end as DeptSpecial", "case isnull(regist_visit.Doctor,'') when '' then '无' else (select Name from G_B_Worker where WorkerID=regist_visit.Doctor or Name=regist_visit.Doctor ) end  as Doctor", "VisitDate", "DiagDesc", "regist_visit.VisitNo", "tempRowNumber" };
 
-            return DBSelect.GetSqlByCondition(t_arr, f_arr, al);
+            return DBSelect.GetSqlByCondition(from, fields, al);
         }
     }
 }
