@@ -26,9 +26,9 @@ namespace Web.oDOCT
             
             if (!this.Page.IsPostBack)
             {
-                string patientnew = h_PatientID.Value.ToString().Trim();
+                string patientID = h_PatientID.Value.ToString().Trim();
                 ArrayList Condition = new ArrayList();
-                Condition.Add("temp.PatientID='" + patientnew + "'");
+                Condition.Add("temp.PatientID='" + patientID + "'");
                 Condition.Add("G_B_Dept.HospitalID='" + sesHID + "'");
 
                 ViewState["Condition"] = Condition;
