@@ -43,7 +43,6 @@ namespace Web.oDOCT
         {
             StringBuilder strSQL = new StringBuilder();
             List<SqlParameter> pars = new List<SqlParameter>();
-            DataTable dt = null;
             strSQL.Append(" Select VisitNo,PatientID,RecipeNo,RecipeSubNo,");
             strSQL.Append("case PriceClass when PriceClass then (select top 1 ClassName from G_B_Price_Class where ClassCode=PriceClass and G_B_Price_Class.HospitalID=oDoct_Fee_Detail.HospitalID) end as 'ClassName', ");
             strSQL.Append("PriceName,PriceSpec,Unit,Price,PerformDept,case PerformDept when PerformDept then (select top 1 DeptName from G_B_Dept where DeptID=PerformDept and G_B_Dept.HospitalID=HospitalID) end as 'PerformDeptName', ");
@@ -62,13 +61,11 @@ namespace Web.oDOCT
             strSQL = new StringBuilder();
             strSQL.Append(string.Format("{0}{1}{2}{3}", " select *  from ( ", strUnion, " ) a  order by ", OrderVal(doc)));
             
-            dt = DAL.CBase.myDataTable(strSQL.ToString(), pars.ToArray());
-            return dt;
+            return DAL.CBase.myDataTable(strSQL.ToString(), pars.ToArray());
         }
 
         public String GetFeeXml(DataTable dt)
         {
-            String xmldata;
             DataRow row;
             StringBuilder sbInnerXml = new StringBuilder();
             sbInnerXml.Append("<?xml version=\"1.0\" encoding=\"UTF-8\" ?><root>");
@@ -99,8 +96,7 @@ namespace Web.oDOCT
                     );
             }
             sbInnerXml.Append("</root>");
-            xmldata = sbInnerXml.ToString();
-            return xmldata;
+            return sbInnerXml.ToString();
         }
 
         #region 查询患者诊断信息（oDoct_Diag）
@@ -120,20 +116,17 @@ namespace Web.oDOCT
         {
             StringBuilder strSQL = new StringBuilder();
             List<SqlParameter> pars = new List<SqlParameter>();
-            DataTable dt = null;
             strSQL.Append(" select VisitNo,DiagNo,DiagCode,DiagDesc,Doctor,Dept,dept.DeptName,work.Name ");
             strSQL.Append(" from oDoct_Diag diag left join G_B_Dept dept  ");
             strSQL.Append(" on diag.Dept=dept.DeptID and diag.HospitalID=dept.HospitalID ");
             strSQL.Append(" left join G_B_Worker work on diag.Doctor=work.WorkerID and diag.HospitalID=work.HospitalID ");
             strSQL.Append(string.Format(" where {0}", WhereVal(doc, "root/where", pars)));
             strSQL.Append(string.Format(" order by {0} ", OrderVal(doc)));
-            dt = DAL.CBase.myDataTable(strSQL.ToString(), pars.ToArray());
-            return dt;
+            return DAL.CBase.myDataTable(strSQL.ToString(), pars.ToArray());
         }
 
         public string GetDiagXml(DataTable dt)
         {
-            String xmldata;
             DataRow row;
             StringBuilder sbInnerXml = new StringBuilder();
             sbInnerXml.Append("<?xml version=\"1.0\" encoding=\"UTF-8\" ?><root>");
@@ -152,8 +145,7 @@ namespace Web.oDOCT
                     );
             }
             sbInnerXml.Append("</root>");
-            xmldata = sbInnerXml.ToString();
-            return xmldata;
+            return sbInnerXml.ToString();
         }
         #endregion
 
@@ -175,7 +167,6 @@ namespace Web.oDOCT
         {
             StringBuilder strSQL = new StringBuilder();
             List<SqlParameter> pars = new List<SqlParameter>();
-            DataTable dt = null;
             strSQL.Append(" select VisitNo,PatientID,SerialNo,SymptomID,SymptomName,SymptomDesc,Dept,deptname,");
             strSQL.Append(" Operator,name,OperDate ");
             strSQL.Append(" from oDoct_VisitSymptom ");
@@ -185,13 +176,11 @@ namespace Web.oDOCT
             strSQL.Append(" and  oDoct_VisitSymptom.Hospitalid=G_B_Worker.Hospitalid ");
             strSQL.Append(string.Format(" where {0}", WhereVal(doc, "root/where", pars)));
             strSQL.Append(string.Format(" order by {0} ", OrderVal(doc)));
-            dt = DAL.CBase.myDataTable(strSQL.ToString(), pars.ToArray());
-            return dt;
+            return DAL.CBase.myDataTable(strSQL.ToString(), pars.ToArray());
         }
 
         public string GetVisitSymptomXml(DataTable dt)
         {
-            String xmldata;
             DataRow row;
             StringBuilder sbInnerXml = new StringBuilder();
             sbInnerXml.Append("<?xml version=\"1.0\" encoding=\"UTF-8\" ?><root>");
@@ -213,8 +202,7 @@ namespace Web.oDOCT
                     );
             }
             sbInnerXml.Append("</root>");
-            xmldata = sbInnerXml.ToString();
-            return xmldata;
+            return sbInnerXml.ToString();
         }
         #endregion
 
@@ -293,15 +281,13 @@ namespace Web.oDOCT
         {
             StringBuilder strSQL = new StringBuilder();
             List<SqlParameter> pars = new List<SqlParameter>();
-            DataTable dt = null;
 
             strSQL.Append(" select VisitNo,PatientID,RecipeNo,OrderNo,OrderSubNo,OrderClass,case OrderClass when OrderClass then (select top 1 ClassName from G_B_Clinic_Class where ClassCode= OrderClass) end as 'ClassName',OrderCode,OrderText,cast(Dosage as real) as 'Dosage',DosageUnit,Administration,Duration,DurationUnit,Frequecy,FreqCounter,FreqInterval,FreqIntervalUnit,FreqDesc,Dept,Doctor,OrderResult,Memo,OrderFlag,case OrderFlag when '1' then '新开' when '3' then '执行' when '5' then '作废' when '6' then '作废' end as 'OrderFlagName',BillFlag,case BillFlag when '1' then '正常计费' when '5' then '自带药' when '6' then '不计费' when '9' then '手工计费' end as 'BillName',ReOrderNo,(select top 1 OrderFlag from oDoct_Order o where o.VisitNo=oDoct_Order.VisitNo and o.ReRecipeNo=oDoct_Order.RecipeNo and o.HospitalID=oDoct_Order.HospitalID ) as 'OrderNewFlag',oDoct_Order.InsurRecipeFlag,'FeeType'=(select top 1 FeeType from regist_visit where oDoct_Order.VisitNo=VisitNo and oDoct_Order.HospitalID=HospitalID),'AmountPrice' = isnull((select top 1 convert(varchar,oDoct_Fee_Detail.Amount)+','+convert(varchar,oDoct_Fee_Detail.Price)+','+oDoct_Fee_Detail.PriceSpec+','+oDoct_Fee_Detail.Unit   from oDoct_Fee_Detail where oDoct_Fee_Detail.VisitNo= oDoct_Order.VisitNo and oDoct_Fee_Detail.OrderNo= oDoct_Order.OrderNo and oDoct_Fee_Detail.OrderSubNo= oDoct_Order.OrderSubNo and oDoct_Fee_Detail.HospitalID= oDoct_Order.HospitalID and oDoct_Fee_Detail.PriceClass in ('A','B','C') order by oDoct_Fee_Detail.OrderItemNo asc ),',,,'),case when OrderClass<'D' then isnull((select (select case when len(ISNULL(DispenseClass,''))=0 then FormName else DispenseClass end from Drug_Form where FormCode =Drug_Master_Info.DrugForm and HospitalID =Drug_Master_Info.HospitalID) from Drug_Master_Info  where DrugCode=oDoct_Order.OrderCode and HospitalID = oDoct_Order.HospitalID),'') else '' end as 'DrugForm'  from oDoct_Order ");
         
             
             strSQL.Append(string.Format(" where {0}", WhereVal(doc, "root/where", pars)));
             strSQL.Append(string.Format(" order by {0} ", OrderVal(doc)));
-            dt = DAL.CBase.myDataTable(strSQL.ToString(), pars.ToArray());
-            return dt;
+            return DAL.CBase.myDataTable(strSQL.ToString(), pars.ToArray());
         }
 
         /// <summary>
@@ -309,7 +295,6 @@ namespace Web.oDOCT
         /// </summary>
         public string GetoDoct_OrderXml(DataTable dt)
         {
-            string xmldata;
             DataRow row;
             StringBuilder sbInnerXml = new StringBuilder();
             sbInnerXml.Append("<?xml version=\"1.0\" encoding=\"UTF-8\" ?><root>");
@@ -350,8 +335,7 @@ namespace Web.oDOCT
                    "<DrugForm>" + SecurityElement.Escape(row["DrugForm"].ToString()) + "</DrugForm></PatOrderDetail>");
             }
             sbInnerXml.Append("</root>");
-            xmldata = sbInnerXml.ToString();
-            return xmldata;
+            return sbInnerXml.ToString();
         }
 
         [WebMethod]
