@@ -159,8 +159,7 @@ namespace Web.oDOCT
         /// </summary>
         public void InsuranceFeeType()
         {
-            string strInsuranceFeeType = oDoct_Operator.GetInsuranceFeeType(Session["HospitalID"].ToString());
-            this.hidInsuranceFeeType.Value = strInsuranceFeeType;    
+            this.hidInsuranceFeeType.Value = oDoct_Operator.GetInsuranceFeeType(Session["HospitalID"].ToString());
         }
 
         //SQL 字符串转义
