@@ -67,9 +67,7 @@ namespace Web.oDOCT
             al.Add("HospitalID='" + Session["HospitalID"].ToString().Replace("'", "''") + "'");
             al.Add("job='ys'");
             DataSet ds = BLL.Admin.Person.GetPersonInfo(al);
-            DataTable dt = ds.Tables[0];
-
-            return dt;
+            return ds.Tables[0];
         }
         protected void btn_Query_Click(object sender, EventArgs e)
         {
