@@ -99,7 +99,7 @@ namespace Web.oDOCT
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    string ownerop = "<img src='../Image/Gridbutton/dot_6.gif' style='cursor:hand' onclick='Edit();'/>";
+                    string editop = "<img src='../Image/Gridbutton/dot_6.gif' style='cursor:hand' onclick='Edit();'/>";
                     string deleteop = "<img src='../Image/Gridbutton/delete.gif' style='cursor:hand' onclick='DelData()'/>";
 
                     string DiagNo = dt.Rows[i]["DiagNo"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["DiagNo"].ToString();
@@ -110,7 +110,7 @@ namespace Web.oDOCT
                     string Dept = dt.Rows[i]["Dept"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Dept"].ToString());
                     string DoctorCode = dt.Rows[i]["Doctor"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Doctor"].ToString());
                     oDoct_DiagRow += ("<tr align='center'><td>" + DiagNo + "</td><td>" + DiagCode + "</td><td>" + DiagDesc + "</td><td>" + DeptName + "</td><td>" + Doctor
-                        + "</td><td style='display:none'>" + Dept + "</td><td style='display:none'>" + DoctorCode + "</td><td><label dir='ltr'>" + ownerop + "</label></td><td><label dir='ltr2'>" + deleteop + "</label></td></tr>");
+                        + "</td><td style='display:none'>" + Dept + "</td><td style='display:none'>" + DoctorCode + "</td><td><label dir='ltr'>" + editop + "</label></td><td><label dir='ltr2'>" + deleteop + "</label></td></tr>");
 
                 }
             }
