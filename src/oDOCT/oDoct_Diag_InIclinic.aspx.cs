@@ -106,10 +106,10 @@ namespace Web.oDOCT
                     string DiagCode = dt.Rows[i]["DiagCode"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DiagCode"].ToString());
                     string DiagDesc = dt.Rows[i]["DiagDesc"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DiagDesc"].ToString());
                     string DeptName = dt.Rows[i]["DeptName"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DeptName"].ToString());
-                    string Doctor = dt.Rows[i]["Name"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Name"].ToString());
+                    string DoctorName = dt.Rows[i]["Name"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Name"].ToString());
                     string Dept = dt.Rows[i]["Dept"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Dept"].ToString());
                     string DoctorCode = dt.Rows[i]["Doctor"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Doctor"].ToString());
-                    oDoct_DiagRow += ("<tr align='center'><td>" + DiagNo + "</td><td>" + DiagCode + "</td><td>" + DiagDesc + "</td><td>" + DeptName + "</td><td>" + Doctor
+                    oDoct_DiagRow += ("<tr align='center'><td>" + DiagNo + "</td><td>" + DiagCode + "</td><td>" + DiagDesc + "</td><td>" + DeptName + "</td><td>" + DoctorName
                         + "</td><td style='display:none'>" + Dept + "</td><td style='display:none'>" + DoctorCode + "</td><td><label dir='ltr'>" + editop + "</label></td><td><label dir='ltr2'>" + deleteop + "</label></td></tr>");
 
                 }
