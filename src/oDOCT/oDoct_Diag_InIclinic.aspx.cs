@@ -99,18 +99,18 @@ namespace Web.oDOCT
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    string ownerop = "<img src='../Image/Gridbutton/dot_6.gif' style='cursor:hand' onclick='Edit();'/>";
+                    string editop = "<img src='../Image/Gridbutton/dot_6.gif' style='cursor:hand' onclick='Edit();'/>";
                     string deleteop = "<img src='../Image/Gridbutton/delete.gif' style='cursor:hand' onclick='DelData()'/>";
 
                     string DiagNo = dt.Rows[i]["DiagNo"].ToString() == "" ? "&nbsp;" : dt.Rows[i]["DiagNo"].ToString();
                     string DiagCode = dt.Rows[i]["DiagCode"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DiagCode"].ToString());
                     string DiagDesc = dt.Rows[i]["DiagDesc"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DiagDesc"].ToString());
                     string DeptName = dt.Rows[i]["DeptName"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DeptName"].ToString());
-                    string Doctor = dt.Rows[i]["Name"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Name"].ToString());
+                    string DoctorName = dt.Rows[i]["Name"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Name"].ToString());
                     string Dept = dt.Rows[i]["Dept"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Dept"].ToString());
                     string DoctorCode = dt.Rows[i]["Doctor"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Doctor"].ToString());
-                    oDoct_DiagRow += ("<tr align='center'><td>" + DiagNo + "</td><td>" + DiagCode + "</td><td>" + DiagDesc + "</td><td>" + DeptName + "</td><td>" + Doctor
-                        + "</td><td style='display:none'>" + Dept + "</td><td style='display:none'>" + DoctorCode + "</td><td><label dir='ltr'>" + ownerop + "</label></td><td><label dir='ltr2'>" + deleteop + "</label></td></tr>");
+                    oDoct_DiagRow += ("<tr align='center'><td>" + DiagNo + "</td><td>" + DiagCode + "</td><td>" + DiagDesc + "</td><td>" + DeptName + "</td><td>" + DoctorName
+                        + "</td><td style='display:none'>" + Dept + "</td><td style='display:none'>" + DoctorCode + "</td><td><label dir='ltr'>" + editop + "</label></td><td><label dir='ltr2'>" + deleteop + "</label></td></tr>");
 
                 }
             }
@@ -159,8 +159,7 @@ namespace Web.oDOCT
         /// </summary>
         public void InsuranceFeeType()
         {
-            string strInsuranceFeeType = oDoct_Operator.GetInsuranceFeeType(Session["HospitalID"].ToString());
-            this.hidInsuranceFeeType.Value = strInsuranceFeeType;    
+            this.hidInsuranceFeeType.Value = oDoct_Operator.GetInsuranceFeeType(Session["HospitalID"].ToString());
         }
 
         //SQL 字符串转义
