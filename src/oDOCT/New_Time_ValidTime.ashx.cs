@@ -23,12 +23,10 @@ namespace oDOCT
             if (Flag == "1A")
             {
                 //传入该患者的初诊时间范围
-                string RegistDate = context.Request.Form["RegistDate"];
+                string RegistDays = context.Request.Form["RegistDate"];
                 DateTime CurrentDT = System.DateTime.Now;
-                DateTime CurrentMonthBegin = new DateTime(CurrentDT.Year, CurrentDT.Month, 1);
-                string Str = System.Convert.ToDateTime(CurrentDT.AddDays(-System.Convert.ToInt64(RegistDate))).ToString("yyyy-MM-dd") + "|" + Convert.ToDateTime(CurrentDT).ToString("yyyy-MM-dd");
 
-                context.Response.Write(Str);
+                context.Response.Write(CurrentDT.AddDays(-System.Convert.ToInt64(RegistDays)).ToString("yyyy-MM-dd") + "|" + CurrentDT.ToString("yyyy-MM-dd"));
             }
         }
 

@@ -25,7 +25,7 @@ namespace oDOCT
         {
             context.Response.ContentType = "text/plain";
             string strFlag = context.Request["Flag"];
-            string userCode = context.Session["HospitalID"].ToString().Trim();
+            string hospitalID = context.Session["HospitalID"].ToString().Trim();
             if (strFlag == "2B01")
             {                
                 //医生号源表
@@ -40,7 +40,7 @@ namespace oDOCT
                     DataTable dt = null;
                     try
                     {
-                        dt = BLL.oDoct.oDoct_Operator.GetRegistIDByRegistScheDoc_New(timeStart, timeEnd, resDoctor, userCode);
+                        dt = BLL.oDoct.oDoct_Operator.GetRegistIDByRegistScheDoc_New(timeStart, timeEnd, resDoctor, hospitalID);
                     }
                     catch (Exception ex)
                     {
@@ -70,7 +70,7 @@ namespace oDOCT
                     DataTable dt = null;
                     try
                     {
-                        dt = BLL.oDoct.oDoct_Operator.GetTimeSliceByRegistScheDoc_New(classCode, resDate, resDoctor, userCode);
+                        dt = BLL.oDoct.oDoct_Operator.GetTimeSliceByRegistScheDoc_New(classCode, resDate, resDoctor, hospitalID);
                     }
                     catch (Exception ex)
                     {
@@ -96,7 +96,7 @@ namespace oDOCT
                     DataTable dt = null;
                     try
                     {
-                        dt = BLL.oDoct.oDoct_Operator.GetRegistIDByDisp(indexEmp, userCode);
+                        dt = BLL.oDoct.oDoct_Operator.GetRegistIDByDisp(indexEmp, hospitalID);
                     }
                     catch (Exception ex)
                     {
@@ -122,7 +122,7 @@ namespace oDOCT
                     DataTable dt = null;
                     try
                     {
-                        dt = BLL.oDoct.oDoct_Operator.GetRegistStationByDisp(indexEmp, userCode);
+                        dt = BLL.oDoct.oDoct_Operator.GetRegistStationByDisp(indexEmp, hospitalID);
                     }
                     catch (Exception ex)
                     {
@@ -147,7 +147,7 @@ namespace oDOCT
                     DataTable dt = null;
                     try
                     {
-                        dt = BLL.oDoct.oDoct_Operator.GetTimeSclice(userCode);
+                        dt = BLL.oDoct.oDoct_Operator.GetTimeSclice(hospitalID);
                     }
                     catch (Exception ex)
                     {
@@ -172,7 +172,7 @@ namespace oDOCT
                     DataTable dt = null;
                     try
                     {
-                        dt = BLL.oDoct.oDoct_Operator.GetRegistByDirect(resDoctor, userCode);
+                        dt = BLL.oDoct.oDoct_Operator.GetRegistByDirect(resDoctor, hospitalID);
                     }
                     catch (Exception ex)
                     {
