@@ -139,43 +139,43 @@ namespace Web.oDOCT
                 this.ViewState["Conditions"] = conditions;//保存会话状态
             }
 
-            ArrayList vistcond = new ArrayList();
-            vistcond = SetCondition();
+            ArrayList visitcond = new ArrayList();
+            visitcond = SetCondition();
             string sql = "";
             string order = "";
-            string oderType = "";
+            string orderType = "";
 
             switch (strEntrance)
             {
 
                 case "1":
-                    sql = oDoct_Operator.GetDispPatientSQL(vistcond);
+                    sql = oDoct_Operator.GetDispPatientSQL(visitcond);
                     order = "QueueNo";
-                    oderType = "desc";
+                    orderType = "desc";
                     break;
                 case "2":
-                    sql = oDoct_Operator.GetRegistPatientSQL(vistcond);
+                    sql = oDoct_Operator.GetRegistPatientSQL(visitcond);
                     order = "RegistDate";
-                    oderType = "Asc";
+                    orderType = "Asc";
                     break;
                 case "3":
-                    sql = oDoct_Operator.GetRegistPatientSQL(vistcond);
+                    sql = oDoct_Operator.GetRegistPatientSQL(visitcond);
                     order = "VisitNo";
-                    oderType = "desc";
+                    orderType = "desc";
                     break;
                 case "4":
-                    sql = oDoct_Operator.GetConsultationPatientSQL(vistcond);
+                    sql = oDoct_Operator.GetConsultationPatientSQL(visitcond);
                     order = "RequiredDate";
-                    oderType = "asc";
+                    orderType = "asc";
                     break;
                 case "5":
-                    sql = oDoct_Operator.GetRegistPatientSQL(vistcond);
+                    sql = oDoct_Operator.GetRegistPatientSQL(visitcond);
                     order = "VisitNo";
-                    oderType = "desc";
+                    orderType = "desc";
                     break;
             }
 
-            Bind(sql, order, oderType);
+            Bind(sql, order, orderType);
             this.ViewState["Page_Index"] = 0;
             grv.PageIndex = (int)this.ViewState["Page_Index"];
 
@@ -200,7 +200,7 @@ namespace Web.oDOCT
             visitcond = SetCondition();
             string sql = "";
             string order = "";
-            string oderType = "desc";
+            string orderType = "desc";
 
             switch (h_EntranceFlag.Value.ToString().Trim())
             {
@@ -211,7 +211,7 @@ namespace Web.oDOCT
                 case "2":
                     sql = oDoct_Operator.GetRegistPatientSQL(visitcond);
                     order = "RegistDate";
-                    oderType = "Asc";
+                    orderType = "Asc";
                     break;
                 case "3":
                     sql = oDoct_Operator.GetRegistPatientSQL(visitcond);
@@ -221,7 +221,7 @@ namespace Web.oDOCT
                 case "4":
                     sql = oDoct_Operator.GetConsultationPatientSQL(visitcond);
                     order = "RequiredDate";
-                    oderType = "asc";
+                    orderType = "asc";
                     break;
                 case "5":
                     sql = oDoct_Operator.GetRegistPatientSQL(visitcond);
@@ -229,7 +229,7 @@ namespace Web.oDOCT
                     Page.RegisterStartupScript("hide", "<script>Hide();</script>");
                     break;
             }
-            Bind(sql, order, oderType);
+            Bind(sql, order, orderType);
         }
         #region 挂号队列显示
         /// <summary>
@@ -260,8 +260,7 @@ namespace Web.oDOCT
                     order = "RequiredDate";
                     break;
             }
-            string oderType = "asc";
-            Bind(sql, order, oderType);
+            Bind(sql, order, "asc");
         }
         #endregion
 
@@ -303,8 +302,7 @@ namespace Web.oDOCT
                     order = "RequiredDate";
                     break;
             }
-            string oderType = "asc";
-            Bind(sql, order, oderType);
+            Bind(sql, order, "asc");
         }
         #endregion
         #endregion
@@ -466,8 +464,7 @@ namespace Web.oDOCT
         // 获取挂号参数
         private Hashtable GetRegistParam()
         {
-            Hashtable hasReg = BLL.Admin.Parameter.getParameterInfo("REGIST", "", Session["HospitalID"].ToString());
-            return hasReg;
+            return BLL.Admin.Parameter.getParameterInfo("REGIST", "", Session["HospitalID"].ToString());
         }
         #endregion
 
@@ -668,8 +665,7 @@ namespace Web.oDOCT
                     order = "VisitNo";
                     break;
             }
-            string oderType = "asc";
-            Bind(sql, order, oderType);
+            Bind(sql, order, "asc");
         }
         #endregion
         #region 获取服务器时间
@@ -695,8 +691,7 @@ namespace Web.oDOCT
         #region 取得医保挂号费种代码
         public void InsuranceFeeType()
         {
-            string feeType = oDoct_Operator.GetInsuranceFeeType(Session["HospitalID"].ToString());
-            hidInsuranceFeeType.Value = feeType;
+            hidInsuranceFeeType.Value = oDoct_Operator.GetInsuranceFeeType(Session["HospitalID"].ToString());
         }
         #endregion
     }
