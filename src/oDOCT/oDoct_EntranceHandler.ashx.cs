@@ -50,12 +50,12 @@ namespace Web.oDOCT
             }
             catch (Exception e)
             {
-                string[] test = e.Message.Split('$');
-                context.Response.Write(test[0]);
+                string[] strError = e.Message.Split('$');
+                context.Response.Write(strError[0]);
 
                 if (log.IsErrorEnabled)
                 {
-                    log.Error("错误日志:\n" + "错误信息:" + test[test.Length - 1] + "\n" + "操作人:" + context.Session["WorkerName"].ToString() +
+                    log.Error("错误日志:\n" + "错误信息:" + strError[strError.Length - 1] + "\n" + "操作人:" + context.Session["WorkerName"].ToString() +
                      "\n" + "操作帐号:" + context.Session["AccountID"].ToString() + "\n" + "操作时间:" + DateTime.Now);
 
                 }

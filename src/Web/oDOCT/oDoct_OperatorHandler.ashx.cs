@@ -94,13 +94,13 @@ namespace Web.oDOCT
             {
                 string VisitNo = context.Request.Form["VisitNo"].ToString().Trim();
                 string PatientID = context.Request.Form["PatientID"].ToString().Trim();
-                string Flag1 = context.Request.Form["EntrFlag"].ToString().Trim();
-                string Flag2 = context.Request.Form["PrePayFlag"].ToString().Trim();
+                string EntranceFlag = context.Request.Form["EntrFlag"].ToString().Trim();
+                string PrePayFlag = context.Request.Form["PrePayFlag"].ToString().Trim();
                 string RegistID = context.Request.Form["RegistID"].ToString().Trim();
                 string BeginTime = context.Request.Form["BeginVisitDate"].ToString().Trim();
                 try
                 {
-                    string str = BLL.oDoct.oDoct_Fee.FinishVisit(VisitNo, PatientID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), WorkerID, DeptID, Flag1, HospitalID, Flag2, BeginTime);                    
+                    string str = BLL.oDoct.oDoct_Fee.FinishVisit(VisitNo, PatientID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), WorkerID, DeptID, EntranceFlag, HospitalID, PrePayFlag, BeginTime);                    
                     context.Response.Write(str);
                 }
                 catch (Exception ex)
@@ -191,13 +191,13 @@ namespace Web.oDOCT
             {
                 string VisitNo = context.Request.Form["VisitNo"].ToString().Trim();
                 string PatientID = context.Request.Form["PatientID"].ToString().Trim();
-                string Flag1 = context.Request.Form["EntrFlag"].ToString().Trim();
-                string Flag2 = context.Request.Form["PrePayFlag"].ToString().Trim();
+                string EntranceFlag = context.Request.Form["EntrFlag"].ToString().Trim();
+                string PrePayFlag = context.Request.Form["PrePayFlag"].ToString().Trim();
                 string RegistID = context.Request.Form["RegistID"].ToString().Trim();
                 string BeginTime = context.Request.Form["BeginVisitDate"].ToString().Trim();
                 try
                 {
-                    string str = BLL.oDoct.oDoct_Fee.SaveFee_Card(VisitNo, PatientID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), WorkerID, DeptID, Flag1, HospitalID, Flag2, BeginTime);
+                    string str = BLL.oDoct.oDoct_Fee.SaveFee_Card(VisitNo, PatientID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), WorkerID, DeptID, EntranceFlag, HospitalID, PrePayFlag, BeginTime);
                     context.Response.Write(str);
                 }
                 catch (Exception ex)
@@ -216,13 +216,13 @@ namespace Web.oDOCT
             {
                 string VisitNo = context.Request.Form["VisitNo"].ToString().Trim();
                 string PatientID = context.Request.Form["PatientID"].ToString().Trim();
-                string Flag1 = context.Request.Form["EntrFlag"].ToString().Trim();
-                string Flag2 = context.Request.Form["PrePayFlag"].ToString().Trim();
+                string EntranceFlag = context.Request.Form["EntrFlag"].ToString().Trim();
+                string PrePayFlag = context.Request.Form["PrePayFlag"].ToString().Trim();
                 string RegistID = context.Request.Form["RegistID"].ToString().Trim();
                 string BeginTime = context.Request.Form["BeginVisitDate"].ToString().Trim();
                 try
                 {
-                    string str = BLL.oDoct.oDoct_Fee.FinishVisit_Card(VisitNo, PatientID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), WorkerID, DeptID, Flag1, HospitalID, Flag2, BeginTime);
+                    string str = BLL.oDoct.oDoct_Fee.FinishVisit_Card(VisitNo, PatientID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), WorkerID, DeptID, EntranceFlag, HospitalID, PrePayFlag, BeginTime);
                     context.Response.Write(str);
                 }
                 catch (Exception ex)
