@@ -65,19 +65,19 @@ namespace Web.oDOCT
         [WebMethod(EnableSession = true)]
         public XmlDocument GetPageData(string xml)
         {
-            Hashtable htgk = Parameter.getParameterInfo("+", "", Session["HospitalID"].ToString());
+            Hashtable ht = Parameter.getParameterInfo("+", "", Session["HospitalID"].ToString());
 
-            string gatherurl = htgk["数据采集系统URL"] == null ? "" : htgk["数据采集系统URL"].ToString();
+            string gatherurl = ht["数据采集系统URL"] == null ? "" : ht["数据采集系统URL"].ToString();
 
-            string chronicurl = htgk["慢病系统接口URL"] == null ? "" : htgk["慢病系统接口URL"].ToString();
+            string chronicurl = ht["慢病系统接口URL"] == null ? "" : ht["慢病系统接口URL"].ToString();
 
-            string emrflag = htgk["采用XML结构化电子病历"] == null ? "0" : htgk["采用XML结构化电子病历"].ToString();
+            string emrflag = ht["采用XML结构化电子病历"] == null ? "0" : ht["采用XML结构化电子病历"].ToString();
 
-            string emrword = htgk["采用Word电子病历"] == null ? "1" : htgk["采用Word电子病历"].ToString();
+            string emrword = ht["采用Word电子病历"] == null ? "1" : ht["采用Word电子病历"].ToString();
 
-            string cardflag = htgk["门诊使用预交金扣款"] == null ? "1" : htgk["门诊使用预交金扣款"].ToString();
+            string cardflag = ht["门诊使用预交金扣款"] == null ? "1" : ht["门诊使用预交金扣款"].ToString();
 
-            string diagflag = htgk["门诊医生开医嘱前必须输入诊断"] == null ? "1" : htgk["门诊医生开医嘱前必须输入诊断"].ToString();
+            string diagflag = ht["门诊医生开医嘱前必须输入诊断"] == null ? "1" : ht["门诊医生开医嘱前必须输入诊断"].ToString();
 
 
             string feetypeinfo = "";
@@ -85,16 +85,16 @@ namespace Web.oDOCT
 
             string feeright = "0";
             string[] tabname = { "G_B_Dept" };
-            ArrayList contidion = new ArrayList();
-            contidion.Add("HospitalID = '" + Session["HospitalID"].ToString() + "'");
-            contidion.Add("DeptID = '" + Session["DeptID"].ToString() + "'");
-            contidion.Add("ClinicFlag = '7'");
-            bool br = BLL.BLL.ExitOrNot(tabname, contidion);
+            ArrayList conditions = new ArrayList();
+            conditions.Add("HospitalID = '" + Session["HospitalID"].ToString() + "'");
+            conditions.Add("DeptID = '" + Session["DeptID"].ToString() + "'");
+            conditions.Add("ClinicFlag = '7'");
+            bool isClinicDept = BLL.BLL.ExitOrNot(tabname, conditions);
             BLL.Admin.UserPower userpower = new BLL.Admin.UserPower();
             string rights = userpower.getSysRights(Session["AccountID"].ToString().Trim(), "oBill", Session["HospitalID"].ToString());
             if (Session["DeptID"].ToString() == Session["BelongToDeptID"].ToString())
             {
-                if (br && rights.IndexOf(",收费,") >= 0)
+                if (isClinicDept && rights.IndexOf(",收费,") >= 0)
                 {
                     feeright = "1";
                 }
@@ -148,11 +148,11 @@ namespace Web.oDOCT
         public DataTable GetFeeTypeAndInur(string HospitalID)
         {
             string[] tabname = { "G_B_Fee_Type gbft left join (select * from G_S_InsuranceType where isnull(BIZInsuranceFlag,0)<>'1') gsit on gbft.HospitalID=gsit.HospitalID and charindex(','+gbft.FeeType+',' , ','+gsit.FeeType+',')>0 " };
-            string[] filed = { "gbft.FeeType,PriceNumerator,PriceDenominator,PriceFlag,InvoicePrintFlag,ItemLimit,OutpDayLimit,ChronicDayLimit,EmergencyDayLimit,RecipeCostLimit,MaxMedicationAdvance,InsuranceType,ServerInt" };
+            string[] fields = { "gbft.FeeType,PriceNumerator,PriceDenominator,PriceFlag,InvoicePrintFlag,ItemLimit,OutpDayLimit,ChronicDayLimit,EmergencyDayLimit,RecipeCostLimit,MaxMedicationAdvance,InsuranceType,ServerInt" };
             ArrayList list = new ArrayList();
             list.Add("gbft.HospitalID='" + HospitalID + "'");
 
-            DataTable dt = BLL.DBSelect.SeletDataTable(tabname, filed, list, "gbft.No", true);
+            DataTable dt = BLL.DBSelect.SeletDataTable(tabname, fields, list, "gbft.No", true);
 
             return dt;
         }
