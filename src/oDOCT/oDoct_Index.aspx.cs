@@ -203,8 +203,7 @@ namespace Web.oDOCT
         public void GetSystemMoney()
         {
             System.Collections.Hashtable HT = BLL.Admin.Parameter.getParameterInfo("oBill", "", HospitalID);
-            string systei_money = HT["门诊收费舍入原则"].ToString();
-            h_System_Money.Value = systei_money;
+            h_System_Money.Value = HT["门诊收费舍入原则"].ToString();
         }
 
         /// <summary>
@@ -236,17 +235,17 @@ namespace Web.oDOCT
         }
        
         #region 获取民族信息
-        public static DataTable GetNation(string orderFiled,string orderAsc)
+        public static DataTable GetNation(string orderField,string orderAsc)
         {
-            if (orderFiled == null || !System.Text.RegularExpressions.Regex.IsMatch(orderFiled, "^[A-Za-z_][A-Za-z0-9_]*$"))
+            if (orderField == null || !System.Text.RegularExpressions.Regex.IsMatch(orderField, "^[A-Za-z_][A-Za-z0-9_]*$"))
             {
-                orderFiled = "PhoneticCode";
+                orderField = "PhoneticCode";
             }
             if (orderAsc == null || (orderAsc.Trim().ToLower() != "asc" && orderAsc.Trim().ToLower() != "desc"))
             {
                 orderAsc = "";
             }
-            string strSQL = "select NationNo,'NationCode'=ltrim(rtrim(NationCode)),'NationName'=ltrim(rtrim(NationName)),PhoneticCode,WangCode from G_S_Nation order by " + orderFiled + "  " +orderAsc;
+            string strSQL = "select NationNo,'NationCode'=ltrim(rtrim(NationCode)),'NationName'=ltrim(rtrim(NationName)),PhoneticCode,WangCode from G_S_Nation order by " + orderField + "  " +orderAsc;
             DataTable dt = DAL.CBase.myDataTable(strSQL);
 
             return dt;

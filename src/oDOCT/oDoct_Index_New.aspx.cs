@@ -51,8 +51,8 @@ namespace Web.oDOCT
                 string RegistValidDate = ht["挂号有效天数"] == null ? "99" : ht["挂号有效天数"].ToString();
                 h_RegistValidDate.Value = RegistValidDate;
                 //界面权限控制，获得界面权限
-                BLL.Admin.UserPower p1 = new BLL.Admin.UserPower();
-                h_Rights.Value = p1.getSysRights(Session["AccountID"].ToString(), "oDOCT", HospitalID);
+                BLL.Admin.UserPower userPower = new BLL.Admin.UserPower();
+                h_Rights.Value = userPower.getSysRights(Session["AccountID"].ToString(), "oDOCT", HospitalID);
             }
         }
 

@@ -57,21 +57,21 @@ namespace Web.oDOCT
             }
             drop_FeeType.SelectedIndex = 0;//默认自费
             //医保类型.
-            DataTable dtt = AdminBLL.oBill.obill_base.GetFeeTypeInur(HospitalID);
+            DataTable dtInsuranceType = AdminBLL.oBill.obill_base.GetFeeTypeInur(HospitalID);
             //医保类型.
-            drop_InsurType.DataSource = dtt;
+            drop_InsurType.DataSource = dtInsuranceType;
             drop_InsurType.DataTextField = "InsuranceType";
             drop_InsurType.DataValueField = "FeeType";
             drop_InsurType.DataBind();
         }
         #region 获取 绑定民族
-        public static DataTable GetNation(string orderFiled, string orderAsc)
+        public static DataTable GetNation(string orderField, string orderAsc)
         {
             string strsql = "select NationNo,"
                         + "'NationCode'=ltrim(rtrim(NationCode)),"
                         + "'NationName'=ltrim(rtrim(NationName)),"
                         + "PhoneticCode,WangCode from G_S_Nation order by "
-                        + orderFiled + "  " + orderAsc;
+                        + orderField + "  " + orderAsc;
 
             DataTable dt = DAL.CBase.myDataTable(strsql);
             return dt;
