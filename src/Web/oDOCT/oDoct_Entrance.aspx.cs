@@ -157,9 +157,9 @@ namespace Web.oDOCT
 
         public void BindRegistTime()
         {
-            DateTime dt = System.Convert.ToDateTime(txt_VisitDate.Text.ToString());
-            string Day = dt.DayOfWeek.ToString();
-            string RegistDate = dt.ToString("yyyyMMdd");
+            DateTime visitDate = System.Convert.ToDateTime(txt_VisitDate.Text.ToString());
+            string Day = visitDate.DayOfWeek.ToString();
+            string RegistDate = visitDate.ToString("yyyyMMdd");
 
             try
             {
@@ -257,8 +257,7 @@ namespace Web.oDOCT
             try
             {
                 Hashtable ht = BLL.Admin.Parameter.getParameterInfo("REGIST", "", HospitalID);
-                string RegistValidDay = (ht["挂号有效天数"]).ToString();
-                h_RegistValidDay.Value = RegistValidDay;
+                h_RegistValidDay.Value = (ht["挂号有效天数"]).ToString();
             }
             catch (Exception ex)
             {
