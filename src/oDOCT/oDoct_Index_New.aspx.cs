@@ -48,8 +48,7 @@ namespace Web.oDOCT
                 this.txt_VisitDateStart.Text = DateTime.Now.ToString("yyyy-MM-dd");
                 this.txt_VisitDateEnd.Text = DateTime.Now.ToString("yyyy-MM-dd");
                 Hashtable ht = BLL.Admin.Parameter.getParameterInfo("REGIST", "", HospitalID);
-                string RegistValidDate = ht["挂号有效天数"] == null ? "99" : ht["挂号有效天数"].ToString();
-                h_RegistValidDate.Value = RegistValidDate;
+                h_RegistValidDate.Value = ht["挂号有效天数"] == null ? "99" : ht["挂号有效天数"].ToString();
                 //界面权限控制，获得界面权限
                 BLL.Admin.UserPower userPower = new BLL.Admin.UserPower();
                 h_Rights.Value = userPower.getSysRights(Session["AccountID"].ToString(), "oDOCT", HospitalID);
