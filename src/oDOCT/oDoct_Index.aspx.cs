@@ -166,7 +166,6 @@ namespace Web.oDOCT
        
         public void Bind()
         {
-            ListItem item = new ListItem("选择项", "");
             ArrayList alColName = new ArrayList();
             alColName.Add("HospitalID='" + HospitalID + "'");
             DataSet feedataset = BLL.oDoct.oDoct_Main.getFeeType(alColName);

@@ -240,7 +240,6 @@ namespace Web.oDOCT
         public Hashtable GetStationPatList(XmlDocument doc)
         {
             Hashtable ht = new Hashtable();
-            StringBuilder str = new StringBuilder();
 
             ht.Add("tfield", "   PatientName,Regist_Visit.Sex,Age,FeeType,case FirstVisitFlag when '1' then '初诊' when '0' then '复诊' end as 'FirstVisitFlag',\r\n                            case oDisp_Pat_Queue.Doctor when oDisp_Pat_Queue.Doctor then (select distinct Name from G_B_Worker where WorkerID=oDisp_Pat_Queue.Doctor  and HospitalID=oDisp_Pat_Queue.HospitalID ) end as 'Doctor',\r\n                            oDisp_Pat_Queue.RegistID,RegistDate,QueueNo,QueueNo as 'SerialNo',\r\n                            case PriorityFlag  when '0' then '普通' when '3' then '其它优先' when '4' then '会诊优先' when '5' then '过号优先' when '7' then '复诊优先' when '9' then '费别优先' end as 'PriorityFlag',\r\n                            Regist_Visit.PatientID,oDisp_Pat_Queue.VisitNo,convert(varchar(10),Regist_Visit.Birthday,120) as 'Birthday',G_B_Worker.name as DoctorName, \r\n                            NationName,Regist_Visit.Address as 'Address' ,case Regist_Visit.EmergencyFlag when '1' then '急诊' else '否' end as 'EmergencyFlag',Regist_Visit.RegistStatus  ");
 
@@ -262,8 +261,6 @@ namespace Web.oDOCT
         /// <returns></returns>
         public DataTable GetRegistPatList(XmlDocument doc)
         {
-            StringBuilder str = new StringBuilder();
-
             string sql = "select top 60 PatientName,Regist_Visit.Sex,Age,Regist_Visit.FeeType,case FirstVisitFlag when '1' then '初诊' when '0' then '复诊' end as 'FirstVisitFlag',\r\n                            case Doctor when Doctor then (select Name from G_B_Worker where WorkerID=Regist_Visit.Doctor and HospitalID=Regist_Visit.HospitalID) end as 'Doctor',\r\n                            RegistID,RegistDate,'-' as 'QueueNo',ROW_NUMBER() OVER (ORDER BY VisitNo asc) AS 'SerialNo',case PriorityFlag  when '0' then '普通' else '优先' end as 'PriorityFlag',G_B_Worker.name as DoctorName,\r\n                            PatientID,VisitNo,convert(varchar(10),Regist_Visit.Birthday,120) as 'Birthday',NationName,Regist_Visit.Address as 'Address',case Regist_Visit.EmergencyFlag when '1' then '急诊' else '否' end as 'EmergencyFlag',Regist_Visit.RegistStatus \r\n                            from Regist_Visit inner join G_B_Fee_Type on Regist_Visit.FeeType=G_B_Fee_Type.FeeType and Regist_Visit.HospitalID=G_B_Fee_Type.HospitalID left join G_S_Area on Regist_Visit.Address =G_S_Area.AreaCode  left join G_B_Worker on Regist_Visit.Doctor=G_B_Worker.WorkerID and Regist_Visit.HospitalID=G_B_Worker.HospitalID  \r\n                            where " + NodeVal(doc, "root/where") + " order by " + NodeVal(doc, "root/orderfield") + " " + NodeVal(doc, "root/ordertype");
 
             DataTable dt = CBase.myDataTable(sql);
