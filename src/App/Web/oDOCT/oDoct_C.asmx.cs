@@ -65,19 +65,19 @@ namespace Web.oDOCT
         [WebMethod(EnableSession = true)]
         public XmlDocument GetPageData(string xml)
         {
-            Hashtable htgk = Parameter.getParameterInfo("+", "", Session["HospitalID"].ToString());
+            Hashtable ht = Parameter.getParameterInfo("+", "", Session["HospitalID"].ToString());
 
-            string gatherurl = htgk["数据采集系统URL"] == null ? "" : htgk["数据采集系统URL"].ToString();
+            string gatherurl = ht["数据采集系统URL"] == null ? "" : ht["数据采集系统URL"].ToString();
 
-            string chronicurl = htgk["慢病系统接口URL"] == null ? "" : htgk["慢病系统接口URL"].ToString();
+            string chronicurl = ht["慢病系统接口URL"] == null ? "" : ht["慢病系统接口URL"].ToString();
 
-            string emrflag = htgk["采用XML结构化电子病历"] == null ? "0" : htgk["采用XML结构化电子病历"].ToString();
+            string emrflag = ht["采用XML结构化电子病历"] == null ? "0" : ht["采用XML结构化电子病历"].ToString();
 
-            string emrword = htgk["采用Word电子病历"] == null ? "1" : htgk["采用Word电子病历"].ToString();
+            string emrword = ht["采用Word电子病历"] == null ? "1" : ht["采用Word电子病历"].ToString();
 
-            string cardflag = htgk["门诊使用预交金扣款"] == null ? "1" : htgk["门诊使用预交金扣款"].ToString();
+            string cardflag = ht["门诊使用预交金扣款"] == null ? "1" : ht["门诊使用预交金扣款"].ToString();
 
-            string diagflag = htgk["门诊医生开医嘱前必须输入诊断"] == null ? "1" : htgk["门诊医生开医嘱前必须输入诊断"].ToString();
+            string diagflag = ht["门诊医生开医嘱前必须输入诊断"] == null ? "1" : ht["门诊医生开医嘱前必须输入诊断"].ToString();
 
 
             string feetypeinfo = "";
@@ -85,16 +85,16 @@ namespace Web.oDOCT
 
             string feeright = "0";
             string[] tabname = { "G_B_Dept" };
-            ArrayList contidion = new ArrayList();
-            contidion.Add("HospitalID = '" + Session["HospitalID"].ToString() + "'");
-            contidion.Add("DeptID = '" + Session["DeptID"].ToString() + "'");
-            contidion.Add("ClinicFlag = '7'");
-            bool br = BLL.BLL.ExitOrNot(tabname, contidion);
+            ArrayList conditions = new ArrayList();
+            conditions.Add("HospitalID = '" + Session["HospitalID"].ToString() + "'");
+            conditions.Add("DeptID = '" + Session["DeptID"].ToString() + "'");
+            conditions.Add("ClinicFlag = '7'");
+            bool isClinicDept = BLL.BLL.ExitOrNot(tabname, conditions);
             BLL.Admin.UserPower userpower = new BLL.Admin.UserPower();
             string rights = userpower.getSysRights(Session["AccountID"].ToString().Trim(), "oBill", Session["HospitalID"].ToString());
             if (Session["DeptID"].ToString() == Session["BelongToDeptID"].ToString())
             {
-                if (br && rights.IndexOf(",收费,") >= 0)
+                if (isClinicDept && rights.IndexOf(",收费,") >= 0)
                 {
                     feeright = "1";
                 }
@@ -148,11 +148,11 @@ namespace Web.oDOCT
         public DataTable GetFeeTypeAndInur(string HospitalID)
         {
             string[] tabname = { "G_B_Fee_Type gbft left join (select * from G_S_InsuranceType where isnull(BIZInsuranceFlag,0)<>'1') gsit on gbft.HospitalID=gsit.HospitalID and charindex(','+gbft.FeeType+',' , ','+gsit.FeeType+',')>0 " };
-            string[] filed = { "gbft.FeeType,PriceNumerator,PriceDenominator,PriceFlag,InvoicePrintFlag,ItemLimit,OutpDayLimit,ChronicDayLimit,EmergencyDayLimit,RecipeCostLimit,MaxMedicationAdvance,InsuranceType,ServerInt" };
+            string[] fields = { "gbft.FeeType,PriceNumerator,PriceDenominator,PriceFlag,InvoicePrintFlag,ItemLimit,OutpDayLimit,ChronicDayLimit,EmergencyDayLimit,RecipeCostLimit,MaxMedicationAdvance,InsuranceType,ServerInt" };
             ArrayList list = new ArrayList();
             list.Add("gbft.HospitalID='" + HospitalID + "'");
 
-            DataTable dt = BLL.DBSelect.SeletDataTable(tabname, filed, list, "gbft.No", true);
+            DataTable dt = BLL.DBSelect.SeletDataTable(tabname, fields, list, "gbft.No", true);
 
             return dt;
         }
@@ -240,7 +240,6 @@ namespace Web.oDOCT
         public Hashtable GetStationPatList(XmlDocument doc)
         {
             Hashtable ht = new Hashtable();
-            StringBuilder str = new StringBuilder();
 
             ht.Add("tfield", "   PatientName,Regist_Visit.Sex,Age,FeeType,case FirstVisitFlag when '1' then '初诊' when '0' then '复诊' end as 'FirstVisitFlag',\r\n                            case oDisp_Pat_Queue.Doctor when oDisp_Pat_Queue.Doctor then (select distinct Name from G_B_Worker where WorkerID=oDisp_Pat_Queue.Doctor  and HospitalID=oDisp_Pat_Queue.HospitalID ) end as 'Doctor',\r\n                            oDisp_Pat_Queue.RegistID,RegistDate,QueueNo,QueueNo as 'SerialNo',\r\n                            case PriorityFlag  when '0' then '普通' when '3' then '其它优先' when '4' then '会诊优先' when '5' then '过号优先' when '7' then '复诊优先' when '9' then '费别优先' end as 'PriorityFlag',\r\n                            Regist_Visit.PatientID,oDisp_Pat_Queue.VisitNo,convert(varchar(10),Regist_Visit.Birthday,120) as 'Birthday',G_B_Worker.name as DoctorName, \r\n                            NationName,Regist_Visit.Address as 'Address' ,case Regist_Visit.EmergencyFlag when '1' then '急诊' else '否' end as 'EmergencyFlag',Regist_Visit.RegistStatus  ");
 
@@ -262,8 +261,6 @@ namespace Web.oDOCT
         /// <returns></returns>
         public DataTable GetRegistPatList(XmlDocument doc)
         {
-            StringBuilder str = new StringBuilder();
-
             string sql = "select top 60 PatientName,Regist_Visit.Sex,Age,Regist_Visit.FeeType,case FirstVisitFlag when '1' then '初诊' when '0' then '复诊' end as 'FirstVisitFlag',\r\n                            case Doctor when Doctor then (select Name from G_B_Worker where WorkerID=Regist_Visit.Doctor and HospitalID=Regist_Visit.HospitalID) end as 'Doctor',\r\n                            RegistID,RegistDate,'-' as 'QueueNo',ROW_NUMBER() OVER (ORDER BY VisitNo asc) AS 'SerialNo',case PriorityFlag  when '0' then '普通' else '优先' end as 'PriorityFlag',G_B_Worker.name as DoctorName,\r\n                            PatientID,VisitNo,convert(varchar(10),Regist_Visit.Birthday,120) as 'Birthday',NationName,Regist_Visit.Address as 'Address',case Regist_Visit.EmergencyFlag when '1' then '急诊' else '否' end as 'EmergencyFlag',Regist_Visit.RegistStatus \r\n                            from Regist_Visit inner join G_B_Fee_Type on Regist_Visit.FeeType=G_B_Fee_Type.FeeType and Regist_Visit.HospitalID=G_B_Fee_Type.HospitalID left join G_S_Area on Regist_Visit.Address =G_S_Area.AreaCode  left join G_B_Worker on Regist_Visit.Doctor=G_B_Worker.WorkerID and Regist_Visit.HospitalID=G_B_Worker.HospitalID  \r\n                            where " + NodeVal(doc, "root/where") + " order by " + NodeVal(doc, "root/orderfield") + " " + NodeVal(doc, "root/ordertype");
 
             DataTable dt = CBase.myDataTable(sql);
