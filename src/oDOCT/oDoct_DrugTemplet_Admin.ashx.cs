@@ -27,8 +27,8 @@ namespace Web.oDOCT
         {
             context.Response.Cache.SetCacheability(HttpCacheability.NoCache);
             context.Response.ContentType = "text/plain";
-            string master_Data = context.Request.Form["data"];
-            string tmpName = context.Request.Form["oDoc_templet_Master"];
+            string detail_Data = context.Request.Form["data"];
+            string master_Data = context.Request.Form["oDoc_templet_Master"];
             string tmpNo = context.Request.Form["oDoct_TempletNo"];
             string hID = context.Session["HospitalID"].ToString();//医院取登录者的，不取客户端所传
             string Dep = context.Request.Form["Dept"];
@@ -38,9 +38,9 @@ namespace Web.oDOCT
             try
             {
                 //插入action
-                if (ActMothed == "Add" && (master_Data != null))
+                if (ActMothed == "Add" && (detail_Data != null))
                 {
-                    if (InsertTempletInfo(tmpNo, hID, tmpName, Doc, Dep, master_Data))
+                    if (InsertTempletInfo(tmpNo, hID, master_Data, Doc, Dep, detail_Data))
                     {
                         context.Response.Write(" 数据：添加操作成功！ ");
                     }
@@ -54,7 +54,7 @@ namespace Web.oDOCT
                 //修改action
                 if (ActMothed == "Update" && (tmpNo != null) && (hID != null))
                 {
-                    if (UpdateTempletInfo(tmpNo, hID, tmpName, Doc, Dep, master_Data))
+                    if (UpdateTempletInfo(tmpNo, hID, master_Data, Doc, Dep, detail_Data))
                     {
                         context.Response.Write(" 更新操作成功！ ");
                     }
