@@ -34,7 +34,7 @@ namespace Web.oDOCT
         /// <summary>
         /// 登陆用户人员代码
         /// </summary>
-        string AccountID = "";
+        string WorkerID = "";
         /// <summary>
         /// 模板出入院标志
         /// 0：门诊模板
@@ -56,7 +56,7 @@ namespace Web.oDOCT
             AjaxPro.Utility.RegisterTypeForAjax(typeof(oDoct_Clinic_Templet_Admin));
             sesHID = Session["HospitalID"].ToString();
             DeptID = Session["DeptID"].ToString();
-            AccountID = Session["WorkerID"].ToString();
+            WorkerID = Session["WorkerID"].ToString();
              string strFlag = "";
             if (Request.QueryString["entr"] != null)
             {
@@ -96,7 +96,7 @@ namespace Web.oDOCT
             }
 
             hidTempletNo.Value = oDoct_Templet_Admin.GetTempletNoFromClinicTemplet(sesHID);
-            hidAccountID.Value = AccountID;
+            hidAccountID.Value = WorkerID;
             hidDeptCode.Value = DeptID;
             hidHospitalID.Value = sesHID;
            
@@ -127,9 +127,9 @@ namespace Web.oDOCT
             Aquery.Add("HospitalID='" + sesHID + "'");
             if (hid_AdminFlag.Value.Trim() == "")
             {
-                Aquery.Add(" ( doctor='" + AccountID + "' OR (doctor='' And DeptCode='') Or( DeptCode='" + DeptID + "' ) )");
+                Aquery.Add(" ( doctor='" + WorkerID + "' OR (doctor='' And DeptCode='') Or( DeptCode='" + DeptID + "' ) )");
                 if (CheckAct.Value == "Person")//个人
-                    Aquery.Add("DeptCode = '' And Doctor = '" + AccountID + "'");
+                    Aquery.Add("DeptCode = '' And Doctor = '" + WorkerID + "'");
                 if (CheckAct.Value == "Dept")//科室
                     Aquery.Add("DeptCode = '" + DeptID + "' And Doctor = ''");
             }

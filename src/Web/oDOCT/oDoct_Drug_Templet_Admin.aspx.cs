@@ -34,7 +34,7 @@ namespace Web.oDOCT
         /// <summary>
         /// 登陆用户人员代码
         /// </summary>
-        string AccountID = "";
+        string WorkerID = "";
         /// <summary>
         /// 模板出入院标志
         /// 0：门诊模板
@@ -56,7 +56,7 @@ namespace Web.oDOCT
             AjaxPro.Utility.RegisterTypeForAjax(typeof(oDoct_Drug_Templet_Admin));
             sesHID = Session["HospitalID"].ToString();
             DeptID = Session["DeptID"].ToString();
-            AccountID = Session["WorkerID"].ToString();
+            WorkerID = Session["WorkerID"].ToString();
             string strFlag = "";
             if (Request.QueryString["entr"] != null)
             {
@@ -76,7 +76,7 @@ namespace Web.oDOCT
             }
             hidHospitalID.Value = sesHID;
             hidTempletNo.Value = oDoct_Templet_Admin.GetDrugTempletNOFromMaster(sesHID);
-            hidAccountID.Value = AccountID;
+            hidAccountID.Value = WorkerID;
             hidDeptCode.Value = DeptID;
 
             if (!IsPostBack)
@@ -296,7 +296,7 @@ namespace Web.oDOCT
             string strFlag = hid_AdminFlag.Value.Trim();
             if (strFlag == null || strFlag == "")
             {
-                Aquery.Add(" ( doctor='" + AccountID + "' OR (doctor='' And DeptCode='') Or( DeptCode='" + DeptID + "' ) )");
+                Aquery.Add(" ( doctor='" + WorkerID + "' OR (doctor='' And DeptCode='') Or( DeptCode='" + DeptID + "' ) )");
             }
 
             if (TempletName.Text != "")//模板名称
@@ -316,7 +316,7 @@ namespace Web.oDOCT
                 if (strFlag == null || strFlag == "")
                 {
                     Aquery.Add("DeptCode = ''");
-                     Aquery.Add("Doctor = '" + AccountID + "'"); 
+                     Aquery.Add("Doctor = '" + WorkerID + "'"); 
                 }
               
             }

@@ -16,7 +16,7 @@ namespace Web.oDOCT
     {
         private string sesHID = "";
         private string DeptID = "";
-        private string AccountID = "";
+        private string WorkerID = "";
         private string Str_Admi = "";
         private DataSet ds;
         private DataTable dt;
@@ -41,12 +41,12 @@ namespace Web.oDOCT
             AjaxPro.Utility.RegisterTypeForAjax(typeof(oDoct_DrugDaily_Templet_Admin));
             sesHID = Session["HospitalID"].ToString();
             DeptID = Session["DeptID"].ToString();
-            AccountID = Session["WorkerID"].ToString();
+            WorkerID = Session["WorkerID"].ToString();
             hidHospitalID.Value = Session["HospitalID"].ToString();
 
             hid_AddOrUpdate.Value = "Add";
             hid_templetNo.Value = BLL.oDoct.oDoct_Templet_Admin.GetItemNoFromDrugDaily(sesHID);
-            hidAccountID.Value = AccountID;
+            hidAccountID.Value = WorkerID;
             hidDeptCode.Value = DeptID;
 
             string tmpflag = string.Empty;
@@ -112,7 +112,7 @@ namespace Web.oDOCT
             string tmpflag = hid_AdminFlag.Value.Trim();
             if (tmpflag != null && tmpflag != "")
             {
-                Arr.Add( " ( doctor='" + AccountID + "' OR (doctor='' And DeptCode='')"
+                Arr.Add( " ( doctor='" + WorkerID + "' OR (doctor='' And DeptCode='')"
                     + " Or( DeptCode='" + DeptID + "' ) )");//高值药 个人和科室
                 
             }
@@ -122,7 +122,7 @@ namespace Web.oDOCT
             #region 用户类别
             if (UseFlag == "0")
             {
-                Arr.Add( " Doctor= '" + AccountID + "'");
+                Arr.Add( " Doctor= '" + WorkerID + "'");
             }
             else if (UseFlag == "1")
             {
@@ -320,7 +320,7 @@ namespace Web.oDOCT
             #region 用户类别
             if (UseFlag == "0")
             {
-                Aquery.Add( " Doctor= '" + AccountID + "'");
+                Aquery.Add( " Doctor= '" + WorkerID + "'");
             }
             else if (UseFlag == "1")
             {
@@ -381,7 +381,7 @@ namespace Web.oDOCT
 
             if (tmpflag != null && tmpflag != "")
             {
-                Aquery.Add("( doctor='" + AccountID + "' OR (doctor='' And DeptCode='')"
+                Aquery.Add("( doctor='" + WorkerID + "' OR (doctor='' And DeptCode='')"
                     + " Or( DeptCode='" + DeptID + "' ) )");//个人和科室
             }
             #endregion
