@@ -83,17 +83,17 @@ namespace Web.oDOCT
             objSrc.SelectParameters.Clear();
             objSrc.SelectMethod = "GetOnePageData";//实现了分页的查询方法
 
-            Parameter p1 = new Parameter("strSQL", TypeCode.String);
-            Parameter p2 = new Parameter("order", TypeCode.String);
-            Parameter p21 = new Parameter("orderType", TypeCode.String);
+            Parameter paraSQL = new Parameter("strSQL", TypeCode.String);
+            Parameter paraOrder = new Parameter("order", TypeCode.String);
+            Parameter paraOrderType = new Parameter("orderType", TypeCode.String);
 
-            objSrc.SelectParameters.Add(p1);
-            objSrc.SelectParameters.Add(p2);
-            objSrc.SelectParameters.Add(p21);
+            objSrc.SelectParameters.Add(paraSQL);
+            objSrc.SelectParameters.Add(paraOrder);
+            objSrc.SelectParameters.Add(paraOrderType);
 
-            p1.DefaultValue = strSQL;//设置所有查询时的默认查询条件，对于关系数据库来说，在WebService类中编写方法和文档为ObjectDataSource的配置提供了极大的便利
-            p2.DefaultValue = order;
-            p21.DefaultValue = orderType;
+            paraSQL.DefaultValue = strSQL;//设置所有查询时的默认查询条件，对于关系数据库来说，在WebService类中编写方法和文档为ObjectDataSource的配置提供了极大的便利
+            paraOrder.DefaultValue = order;
+            paraOrderType.DefaultValue = orderType;
         }
 
         #endregion//数据绑定
@@ -208,9 +208,7 @@ namespace Web.oDOCT
         [AjaxMethod(HttpSessionStateRequirement.ReadWrite)]
         public string GetTemplateDetail(string TempNo, string FeeType)
         {
-            string JsonString = "";
-            JsonString = BLL.oDoct.oDoct_Template.GetDrugDailyFee(TempNo, FeeType, System.Web.HttpContext.Current.Session["WorkerID"].ToString(), System.Web.HttpContext.Current.Session["HospitalID"].ToString(), System.Web.HttpContext.Current.Session["HospitalID"].ToString());
-            return JsonString;
+            return BLL.oDoct.oDoct_Template.GetDrugDailyFee(TempNo, FeeType, System.Web.HttpContext.Current.Session["WorkerID"].ToString(), System.Web.HttpContext.Current.Session["HospitalID"].ToString(), System.Web.HttpContext.Current.Session["HospitalID"].ToString());
         }
         #endregion
     }
