@@ -173,10 +173,10 @@ namespace Web.oDOCT
 
             try
             {
-                string[] fn = { "Doct_Drug_Templet_Daily inner join G_B_Clinic_Class on Doct_Drug_Templet_Daily.OrderClass = G_B_Clinic_Class.ClassCode" };
-                string[] fs = { "ItemNo", "OrderClass", "OrderCode", "G_B_Clinic_Class.ClassName", "OrderText", "Dosage", "DosageUnit","Duration","DurationUnit", "Administration", "Frequecy", "FreqCounter", "FreqInterval", "FreqIntervalUnit","ItemSet", "'-' as Memo" };
+                string[] tables = { "Doct_Drug_Templet_Daily inner join G_B_Clinic_Class on Doct_Drug_Templet_Daily.OrderClass = G_B_Clinic_Class.ClassCode" };
+                string[] fields = { "ItemNo", "OrderClass", "OrderCode", "G_B_Clinic_Class.ClassName", "OrderText", "Dosage", "DosageUnit","Duration","DurationUnit", "Administration", "Frequecy", "FreqCounter", "FreqInterval", "FreqIntervalUnit","ItemSet", "'-' as Memo" };
 
-                strSQL = BLL.DBSelect.GetSqlByCondition(fn, fs, al);
+                strSQL = BLL.DBSelect.GetSqlByCondition(tables, fields, al);
             }
             catch (Exception e)
             {
@@ -241,35 +241,35 @@ namespace Web.oDOCT
             }
 
             //授权
-            string Syy = "";
-            ArrayList Drug_s = new ArrayList();
+            string strCondition = "";
+            ArrayList arrCondition = new ArrayList();
             if (this.ck_Condition.Items[0].Selected)
             {
-                Drug_s.Add("(Doctor='" + Session["WorkerID"].ToString().Trim() + "')");
+                arrCondition.Add("(Doctor='" + Session["WorkerID"].ToString().Trim() + "')");
             }
             if (this.ck_Condition.Items[1].Selected)
             {
-                Drug_s.Add("((Doctor='" + Session["WorkerID"].ToString().Trim() + "') and (DeptCode='" + Session["DeptID"].ToString().Trim() + "'))");
+                arrCondition.Add("((Doctor='" + Session["WorkerID"].ToString().Trim() + "') and (DeptCode='" + Session["DeptID"].ToString().Trim() + "'))");
             }
             if (this.ck_Condition.Items[2].Selected)
             {
-                Drug_s.Add("(Doctor is null and DeptCode is null)");
+                arrCondition.Add("(Doctor is null and DeptCode is null)");
             }
 
-            if (Drug_s.Count > 0)
+            if (arrCondition.Count > 0)
             {
-                Syy = "(";
+                strCondition = "(";
 
-                for (int i = 0; i < Drug_s.Count; i++)
+                for (int i = 0; i < arrCondition.Count; i++)
                 {
-                    Syy = Syy + Drug_s[i].ToString() + "  or ";
+                    strCondition = strCondition + arrCondition[i].ToString() + "  or ";
                 }
-                Syy = Syy.Substring(0, Syy.Length - 4);
-                Syy = Syy + ")";
+                strCondition = strCondition.Substring(0, strCondition.Length - 4);
+                strCondition = strCondition + ")";
             }
-            if (Syy != "")
+            if (strCondition != "")
             {
-                al.Add(Syy);
+                al.Add(strCondition);
             }
             al.Add("Doct_Drug_Templet_Daily.HospitalID='" + HospitalID + "'");
             ViewState["Condition"] = al;
