@@ -150,17 +150,17 @@ namespace Web.oDOCT
         public string GetTemplateDetail(string TabFlag, string TempNo, string TempDetailNo, string FeeType, string TempFeeFlag,string DefaultDrugStock)
         {
             //0.key组
-            string key0 = "";
+            string htmlModel = "";
             //1.value组
-            string value0 = "";
+            string FeeStr = "";
             if (TabFlag.Equals("1"))
             {
                 try
                 {
-                    key0 = oDoct_Template.GetDrugTemplateDetail(TempNo, TempDetailNo, HttpContext.Current.Session["HospitalID"].ToString());
+                    htmlModel = oDoct_Template.GetDrugTemplateDetail(TempNo, TempDetailNo, HttpContext.Current.Session["HospitalID"].ToString());
                     if (TempFeeFlag == "1")
                     {
-                        value0 = oDoct_Template.GetTempFee(TempNo, TempDetailNo, FeeType, 
+                        FeeStr = oDoct_Template.GetTempFee(TempNo, TempDetailNo, FeeType, 
                             HttpContext.Current.Session["HospitalID"].ToString(),
                             HttpContext.Current.Session["HospitalID"].ToString(),
                             HttpContext.Current.Session["HospitalID"].ToString(), DefaultDrugStock);
@@ -168,17 +168,17 @@ namespace Web.oDOCT
                 }
                 catch (Exception e)
                 {
-                    key0 = "Contoso友情提示：" + e.Message + "\n" + e.InnerException;
+                    htmlModel = "Contoso友情提示：" + e.Message + "\n" + e.InnerException;
                 }
             }
             else
             {
                 try
                 {
-                    key0 = oDoct_Template.GetClinicTemplateDetail(TempNo, TempDetailNo, HttpContext.Current.Session["HospitalID"].ToString());
+                    htmlModel = oDoct_Template.GetClinicTemplateDetail(TempNo, TempDetailNo, HttpContext.Current.Session["HospitalID"].ToString());
                     if (TempFeeFlag == "1")
                     {
-                        value0 = oDoct_Template.GetClinicTempFee(TempNo, TempDetailNo, FeeType, 
+                        FeeStr = oDoct_Template.GetClinicTempFee(TempNo, TempDetailNo, FeeType, 
                             HttpContext.Current.Session["HospitalID"].ToString(),
                             HttpContext.Current.Session["HospitalID"].ToString(),
                             HttpContext.Current.Session["HospitalID"].ToString());
@@ -186,10 +186,10 @@ namespace Web.oDOCT
                 }
                 catch (Exception e)
                 {
-                    key0 = "Contoso友情提示：" + e.Message + "\n" + e.InnerException;
+                    htmlModel = "Contoso友情提示：" + e.Message + "\n" + e.InnerException;
                 }
             }
-            return key0 + "@" + value0;
+            return htmlModel + "@" + FeeStr;
             
         }
     }
