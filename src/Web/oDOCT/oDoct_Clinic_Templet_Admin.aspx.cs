@@ -157,7 +157,7 @@ namespace Web.oDOCT
                 string Templetno = dt.Rows[i]["TempletNo"].ToString();
                 string ItemNo = dt.Rows[i]["ItemNo"].ToString();
                 string ItemClass = dt.Rows[i]["ItemClass"].ToString();
-                string ItemType = dt.Rows[i]["ItemCode"].ToString();
+                string ItemCode = dt.Rows[i]["ItemCode"].ToString();
                 string ItemName = dt.Rows[i]["ItemCodeName"].ToString();
                 string ItemclassName = dt.Rows[i]["ItemclassName"].ToString();
                 string Specification = dt.Rows[i]["Specification"].ToString();
@@ -166,7 +166,7 @@ namespace Web.oDOCT
                 string btn_Change = "<img id='btn_Change' onclick='Edit()'alt='点击修改此行信息' src='../Image/Gridbutton/dot_6.gif'  style='cursor:hand'></img>";
                 strTemplet = strTemplet +
                         "<tr submitData='" + HttpUtility.HtmlEncode(ItemClass + "," + Specification + "," + Unit + "," + ItemNo) + "'>" +
-                        "<td >" + HttpUtility.HtmlEncode(ItemNo) + "</td><td>" + HttpUtility.HtmlEncode(ItemclassName) + "</td><td>" + HttpUtility.HtmlEncode(ItemType) + "</td><td><span>" + HttpUtility.HtmlEncode(ItemName) + "</span><td>" + HttpUtility.HtmlEncode(Specification) + "</td><td>" + HttpUtility.HtmlEncode(Unit) + "</td></td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
+                        "<td >" + HttpUtility.HtmlEncode(ItemNo) + "</td><td>" + HttpUtility.HtmlEncode(ItemclassName) + "</td><td>" + HttpUtility.HtmlEncode(ItemCode) + "</td><td><span>" + HttpUtility.HtmlEncode(ItemName) + "</span><td>" + HttpUtility.HtmlEncode(Specification) + "</td><td>" + HttpUtility.HtmlEncode(Unit) + "</td></td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
 
             }
             return strTemplet;

@@ -159,17 +159,17 @@ namespace Web.oDOCT
 
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                string TempletSubNo = dt.Rows[i]["ItemNo"].ToString();
-                string SubType = dt.Rows[i]["ItemSubNo"].ToString();
-                string SubType_C = dt.Rows[i]["OrderClassTep"].ToString();
+                string ItemNo = dt.Rows[i]["ItemNo"].ToString();
+                string ItemSubNo = dt.Rows[i]["ItemSubNo"].ToString();
+                string OrderClassName = dt.Rows[i]["OrderClassTep"].ToString();
                 string Drug_Name = dt.Rows[i]["OrderText"].ToString();
                 string Dosage = dt.Rows[i]["Dosage"].ToString();
-                string JL_Unit = dt.Rows[i]["DosageUnit"].ToString();
-                string YY_Function = dt.Rows[i]["Administration"].ToString();
-                string Time = dt.Rows[i]["Duration"].ToString();
-                string TimeUnit = dt.Rows[i]["DurationUnit"].ToString();
-                string HZ = dt.Rows[i]["Frequecy"].ToString();
-                string isSingleVessel = dt.Rows[i]["ItemSet"].ToString();
+                string DosageUnit = dt.Rows[i]["DosageUnit"].ToString();
+                string Administration = dt.Rows[i]["Administration"].ToString();
+                string Duration = dt.Rows[i]["Duration"].ToString();
+                string DurationUnit = dt.Rows[i]["DurationUnit"].ToString();
+                string Frequency = dt.Rows[i]["Frequecy"].ToString();
+                string ItemSet = dt.Rows[i]["ItemSet"].ToString();
                 string FreqCounter = dt.Rows[i]["FreqCounter"].ToString();//频次：每天几次
                 string FreqInterval = dt.Rows[i]["FreqInterval"].ToString();//间隔
                 string FreqIntervalUnit = dt.Rows[i]["FreqIntervalUnit"].ToString();//间隔单位
@@ -184,7 +184,7 @@ namespace Web.oDOCT
                 string btn_Change = "<img id='btn_Change' onclick='Edit()'alt='点击修改此行信息' src='../Image/Gridbutton/dot_6.gif'  style='cursor:hand'></img>";
                 strTemplet = strTemplet +
                         "<tr submitData='" + HttpUtility.HtmlEncode(FreqCounter + "," + FreqInterval + "," + FreqIntervalUnit + "," + OrderCode + "," + OrderClass + "," + Specification + "," + Unit) + "'>" +
-                        "<td >" + HttpUtility.HtmlEncode(TempletSubNo) + "</td><td>" + HttpUtility.HtmlEncode(SubType) + "</td><td>" + HttpUtility.HtmlEncode(SubType_C) + "</td><td>" + HttpUtility.HtmlEncode(Drug_Name) + "</td><td>" + HttpUtility.HtmlEncode(Dosage) + "</td><td>" + HttpUtility.HtmlEncode(JL_Unit) + "</td><td>" + HttpUtility.HtmlEncode(YY_Function) + "</td><td>" + HttpUtility.HtmlEncode(Time) + "</td><td>" + HttpUtility.HtmlEncode(TimeUnit) + "</td><td>" + HttpUtility.HtmlEncode(HZ) + "</td><td>" + HttpUtility.HtmlEncode(isSingleVessel) + "</td><td>" + Shenqing + "</td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
+                        "<td >" + HttpUtility.HtmlEncode(ItemNo) + "</td><td>" + HttpUtility.HtmlEncode(ItemSubNo) + "</td><td>" + HttpUtility.HtmlEncode(OrderClassName) + "</td><td>" + HttpUtility.HtmlEncode(Drug_Name) + "</td><td>" + HttpUtility.HtmlEncode(Dosage) + "</td><td>" + HttpUtility.HtmlEncode(DosageUnit) + "</td><td>" + HttpUtility.HtmlEncode(Administration) + "</td><td>" + HttpUtility.HtmlEncode(Duration) + "</td><td>" + HttpUtility.HtmlEncode(DurationUnit) + "</td><td>" + HttpUtility.HtmlEncode(Frequency) + "</td><td>" + HttpUtility.HtmlEncode(ItemSet) + "</td><td>" + Shenqing + "</td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
 
             }
             return strTemplet;
