@@ -22,11 +22,11 @@ namespace Web.oDOCT
             {
                 if (Request.QueryString["Type"].Equals("0"))
                 {
-                    ViewState["Type"] = (int)0;
+                    ViewState["Type"] = 0;
                 }
                 else
                 {
-                    ViewState["Type"] = (int)1;
+                    ViewState["Type"] = 1;
                 }
                 System.Collections.ArrayList al = new System.Collections.ArrayList();
                 string templetNo = Request.QueryString["TempletNo"];
