@@ -247,8 +247,7 @@ namespace Web.oDOCT
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(TempletNo) + "'");
             AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
-            DataTable dt = oDoct_Templet_Admin.Get_Clinic_MasterData(AL).Tables[0];
-            return dt;
+            return oDoct_Templet_Admin.Get_Clinic_MasterData(AL).Tables[0];
         }
         [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public DataTable GetData_Detail(string str_TempletNo, string Hid)
@@ -256,8 +255,7 @@ namespace Web.oDOCT
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(str_TempletNo) + "'");
             AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
-            DataTable dt = oDoct_Templet_Admin.Get_Clinic_DetailData(AL).Tables[0];
-            return dt;
+            return oDoct_Templet_Admin.Get_Clinic_DetailData(AL).Tables[0];
         }
 
         [AjaxPro.AjaxMethod]

@@ -114,8 +114,7 @@ namespace Web.oDOCT
             txtListNo.Text = ds.Tables[0].Rows[0]["ListNo"].ToString();
             txtPhonecticCode.Text = ds.Tables[0].Rows[0]["PhoneticCode"].ToString();
             txtWangCode.Text = ds.Tables[0].Rows[0]["Wangcode"].ToString();
-            string orderClassFlag = ds.Tables[0].Rows[0]["OrderClass"].ToString();//医嘱类型
-            DrpClass.SelectedValue = orderClassFlag;
+            DrpClass.SelectedValue = ds.Tables[0].Rows[0]["OrderClass"].ToString();//医嘱类型
             if (ds.Tables[0].Rows[0]["DeptCode"].ToString() == "" && ds.Tables[0].Rows[0]["Doctor"].ToString() == "")
             {
 
@@ -381,8 +380,7 @@ namespace Web.oDOCT
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(str_TempletNo) + "'");
             AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
-            DataTable dt = oDoct_Templet_Admin.Get_Drug_TempletDetailData(AL).Tables[0];
-            return dt;
+            return oDoct_Templet_Admin.Get_Drug_TempletDetailData(AL).Tables[0];
         }
 
         [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
@@ -391,8 +389,7 @@ namespace Web.oDOCT
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(TempletNo) + "'");
             AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
-            DataTable dt = oDoct_Templet_Admin.Get_Drug_TempletMasterData(AL).Tables[0];
-            return dt;
+            return oDoct_Templet_Admin.Get_Drug_TempletMasterData(AL).Tables[0];
         }
         [AjaxPro.AjaxMethod]
         public DataTable Get_Data_HZ(string Fid)

@@ -30,8 +30,7 @@ namespace Web.oDOCT
             }
             if (!this.IsPostBack)
             {
-                string t = Request.QueryString["Flag"].ToString().Trim();
-                if (t.Equals("1"))
+                if (Request.QueryString["Flag"].ToString().Trim().Equals("1"))
                     rad_TempHos.SelectedIndex = 0;
                 else
                     rad_TempHos.SelectedIndex = 1;
