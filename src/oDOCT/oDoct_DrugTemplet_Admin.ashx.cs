@@ -81,9 +81,8 @@ namespace Web.oDOCT
             }
             catch (Exception ex)
             {
-                string exStr = ex.Message;
                 string[] ArrStr;
-                ArrStr = exStr.Split('$');
+                ArrStr = ex.Message.Split('$');
                 context.Response.Write(ex.Message);
 
                 if(log.IsErrorEnabled)

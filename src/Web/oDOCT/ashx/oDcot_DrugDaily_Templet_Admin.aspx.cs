@@ -90,8 +90,7 @@ namespace Web.oDOCT
             }
             catch (Exception ex)
             {
-                string info = ex.Message;
-                string[] infoStr = info.Split('$');
+                string[] infoStr = ex.Message.Split('$');
                 context.Response.Write(ex.Message);
                 if (log.IsErrorEnabled)
                 {
