@@ -22,8 +22,7 @@ namespace Web.oDOCT
             Response.Expires = -1;
             if (!this.Page.IsPostBack)
             {
-                string FeeType = Request.QueryString["FeeType"].ToString().Trim();
-                h_FeeType.Value = FeeType;
+                h_FeeType.Value = Request.QueryString["FeeType"].ToString().Trim();
                 lb_Search_Click(sender, e);//加载显示
             }
         }

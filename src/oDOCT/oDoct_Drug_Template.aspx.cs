@@ -28,10 +28,8 @@ namespace Web.oDOCT
             this.Title = "模版选择";
             if (!Page.IsPostBack)
             {
-                string FeeType = Request.QueryString["FeeType"].ToString().Trim();
-                string EntrFlag = Request.QueryString["EntrFlag"] == null ? "oDoct" : Request.QueryString["EntrFlag"].ToString().Trim();
-                this.h_FeeType.Value = FeeType;
-                this.h_EntrFlag.Value = EntrFlag;
+                this.h_FeeType.Value = Request.QueryString["FeeType"].ToString().Trim();
+                this.h_EntrFlag.Value = Request.QueryString["EntrFlag"] == null ? "oDoct" : Request.QueryString["EntrFlag"].ToString().Trim();
                 lb_Search_Click(sender, e);
             }
         }

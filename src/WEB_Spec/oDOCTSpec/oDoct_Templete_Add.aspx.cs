@@ -38,8 +38,7 @@ namespace Web.oDOCT
             if (!Page.IsPostBack)
             {
                 TitleTool1.Add("医嘱模板", "");
-                string EntrFlag = Request.QueryString["EntrFlag"].ToString().Trim();
-                h_EntrFlag.Value = EntrFlag;
+                h_EntrFlag.Value = Request.QueryString["EntrFlag"].ToString().Trim();
                 h_DoctorID.Value = Session["WorkerID"].ToString().Trim();
                 h_DeptID.Value = Session["DeptID"].ToString().Trim();
             }

@@ -50,8 +50,7 @@ namespace Web.oDOCT
 
             if (!this.Page.IsPostBack)
             {
-                string Flag = Request.QueryString["Flag"].ToString().Trim();
-                if (Flag == "1")
+                if (Request.QueryString["Flag"].ToString().Trim() == "1")
                 {
                     this.rad_Out.SelectedIndex = 0;
                 }
