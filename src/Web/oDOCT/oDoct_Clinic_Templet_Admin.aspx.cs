@@ -34,7 +34,7 @@ namespace Web.oDOCT
         /// <summary>
         /// 登陆用户人员代码
         /// </summary>
-        string AccountID = "";
+        string WorkerID = "";
         /// <summary>
         /// 模板出入院标志
         /// 0：门诊模板
@@ -56,7 +56,7 @@ namespace Web.oDOCT
             AjaxPro.Utility.RegisterTypeForAjax(typeof(oDoct_Clinic_Templet_Admin));
             sesHID = Session["HospitalID"].ToString();
             DeptID = Session["DeptID"].ToString();
-            AccountID = Session["WorkerID"].ToString();
+            WorkerID = Session["WorkerID"].ToString();
              string strFlag = "";
             if (Request.QueryString["entr"] != null)
             {
@@ -96,7 +96,7 @@ namespace Web.oDOCT
             }
 
             hidTempletNo.Value = oDoct_Templet_Admin.GetTempletNoFromClinicTemplet(sesHID);
-            hidAccountID.Value = AccountID;
+            hidAccountID.Value = WorkerID;
             hidDeptCode.Value = DeptID;
             hidHospitalID.Value = sesHID;
            
@@ -127,9 +127,9 @@ namespace Web.oDOCT
             Aquery.Add("HospitalID='" + sesHID + "'");
             if (hid_AdminFlag.Value.Trim() == "")
             {
-                Aquery.Add(" ( doctor='" + AccountID + "' OR (doctor='' And DeptCode='') Or( DeptCode='" + DeptID + "' ) )");
+                Aquery.Add(" ( doctor='" + WorkerID + "' OR (doctor='' And DeptCode='') Or( DeptCode='" + DeptID + "' ) )");
                 if (CheckAct.Value == "Person")//个人
-                    Aquery.Add("DeptCode = '' And Doctor = '" + AccountID + "'");
+                    Aquery.Add("DeptCode = '' And Doctor = '" + WorkerID + "'");
                 if (CheckAct.Value == "Dept")//科室
                     Aquery.Add("DeptCode = '" + DeptID + "' And Doctor = ''");
             }
@@ -157,7 +157,7 @@ namespace Web.oDOCT
                 string Templetno = dt.Rows[i]["TempletNo"].ToString();
                 string ItemNo = dt.Rows[i]["ItemNo"].ToString();
                 string ItemClass = dt.Rows[i]["ItemClass"].ToString();
-                string ItemType = dt.Rows[i]["ItemCode"].ToString();
+                string ItemCode = dt.Rows[i]["ItemCode"].ToString();
                 string ItemName = dt.Rows[i]["ItemCodeName"].ToString();
                 string ItemclassName = dt.Rows[i]["ItemclassName"].ToString();
                 string Specification = dt.Rows[i]["Specification"].ToString();
@@ -166,7 +166,7 @@ namespace Web.oDOCT
                 string btn_Change = "<img id='btn_Change' onclick='Edit()'alt='点击修改此行信息' src='../Image/Gridbutton/dot_6.gif'  style='cursor:hand'></img>";
                 strTemplet = strTemplet +
                         "<tr submitData='" + HttpUtility.HtmlEncode(ItemClass + "," + Specification + "," + Unit + "," + ItemNo) + "'>" +
-                        "<td >" + HttpUtility.HtmlEncode(ItemNo) + "</td><td>" + HttpUtility.HtmlEncode(ItemclassName) + "</td><td>" + HttpUtility.HtmlEncode(ItemType) + "</td><td><span>" + HttpUtility.HtmlEncode(ItemName) + "</span><td>" + HttpUtility.HtmlEncode(Specification) + "</td><td>" + HttpUtility.HtmlEncode(Unit) + "</td></td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
+                        "<td >" + HttpUtility.HtmlEncode(ItemNo) + "</td><td>" + HttpUtility.HtmlEncode(ItemclassName) + "</td><td>" + HttpUtility.HtmlEncode(ItemCode) + "</td><td><span>" + HttpUtility.HtmlEncode(ItemName) + "</span><td>" + HttpUtility.HtmlEncode(Specification) + "</td><td>" + HttpUtility.HtmlEncode(Unit) + "</td></td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
 
             }
             return strTemplet;
@@ -247,8 +247,7 @@ namespace Web.oDOCT
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(TempletNo) + "'");
             AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
-            DataTable dt = oDoct_Templet_Admin.Get_Clinic_MasterData(AL).Tables[0];
-            return dt;
+            return oDoct_Templet_Admin.Get_Clinic_MasterData(AL).Tables[0];
         }
         [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
         public DataTable GetData_Detail(string str_TempletNo, string Hid)
@@ -256,8 +255,7 @@ namespace Web.oDOCT
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(str_TempletNo) + "'");
             AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
-            DataTable dt = oDoct_Templet_Admin.Get_Clinic_DetailData(AL).Tables[0];
-            return dt;
+            return oDoct_Templet_Admin.Get_Clinic_DetailData(AL).Tables[0];
         }
 
         [AjaxPro.AjaxMethod]

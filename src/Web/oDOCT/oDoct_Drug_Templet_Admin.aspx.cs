@@ -34,7 +34,7 @@ namespace Web.oDOCT
         /// <summary>
         /// 登陆用户人员代码
         /// </summary>
-        string AccountID = "";
+        string WorkerID = "";
         /// <summary>
         /// 模板出入院标志
         /// 0：门诊模板
@@ -56,7 +56,7 @@ namespace Web.oDOCT
             AjaxPro.Utility.RegisterTypeForAjax(typeof(oDoct_Drug_Templet_Admin));
             sesHID = Session["HospitalID"].ToString();
             DeptID = Session["DeptID"].ToString();
-            AccountID = Session["WorkerID"].ToString();
+            WorkerID = Session["WorkerID"].ToString();
             string strFlag = "";
             if (Request.QueryString["entr"] != null)
             {
@@ -76,7 +76,7 @@ namespace Web.oDOCT
             }
             hidHospitalID.Value = sesHID;
             hidTempletNo.Value = oDoct_Templet_Admin.GetDrugTempletNOFromMaster(sesHID);
-            hidAccountID.Value = AccountID;
+            hidAccountID.Value = WorkerID;
             hidDeptCode.Value = DeptID;
 
             if (!IsPostBack)
@@ -114,8 +114,7 @@ namespace Web.oDOCT
             txtListNo.Text = ds.Tables[0].Rows[0]["ListNo"].ToString();
             txtPhonecticCode.Text = ds.Tables[0].Rows[0]["PhoneticCode"].ToString();
             txtWangCode.Text = ds.Tables[0].Rows[0]["Wangcode"].ToString();
-            string orderClassFlag = ds.Tables[0].Rows[0]["OrderClass"].ToString();//医嘱类型
-            DrpClass.SelectedValue = orderClassFlag;
+            DrpClass.SelectedValue = ds.Tables[0].Rows[0]["OrderClass"].ToString();//医嘱类型
             if (ds.Tables[0].Rows[0]["DeptCode"].ToString() == "" && ds.Tables[0].Rows[0]["Doctor"].ToString() == "")
             {
 
@@ -159,17 +158,17 @@ namespace Web.oDOCT
 
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                string TempletSubNo = dt.Rows[i]["ItemNo"].ToString();
-                string SubType = dt.Rows[i]["ItemSubNo"].ToString();
-                string SubType_C = dt.Rows[i]["OrderClassTep"].ToString();
+                string ItemNo = dt.Rows[i]["ItemNo"].ToString();
+                string ItemSubNo = dt.Rows[i]["ItemSubNo"].ToString();
+                string OrderClassName = dt.Rows[i]["OrderClassTep"].ToString();
                 string Drug_Name = dt.Rows[i]["OrderText"].ToString();
                 string Dosage = dt.Rows[i]["Dosage"].ToString();
-                string JL_Unit = dt.Rows[i]["DosageUnit"].ToString();
-                string YY_Function = dt.Rows[i]["Administration"].ToString();
-                string Time = dt.Rows[i]["Duration"].ToString();
-                string TimeUnit = dt.Rows[i]["DurationUnit"].ToString();
-                string HZ = dt.Rows[i]["Frequecy"].ToString();
-                string isSingleVessel = dt.Rows[i]["ItemSet"].ToString();
+                string DosageUnit = dt.Rows[i]["DosageUnit"].ToString();
+                string Administration = dt.Rows[i]["Administration"].ToString();
+                string Duration = dt.Rows[i]["Duration"].ToString();
+                string DurationUnit = dt.Rows[i]["DurationUnit"].ToString();
+                string Frequency = dt.Rows[i]["Frequecy"].ToString();
+                string ItemSet = dt.Rows[i]["ItemSet"].ToString();
                 string FreqCounter = dt.Rows[i]["FreqCounter"].ToString();//频次：每天几次
                 string FreqInterval = dt.Rows[i]["FreqInterval"].ToString();//间隔
                 string FreqIntervalUnit = dt.Rows[i]["FreqIntervalUnit"].ToString();//间隔单位
@@ -184,7 +183,7 @@ namespace Web.oDOCT
                 string btn_Change = "<img id='btn_Change' onclick='Edit()'alt='点击修改此行信息' src='../Image/Gridbutton/dot_6.gif'  style='cursor:hand'></img>";
                 strTemplet = strTemplet +
                         "<tr submitData='" + HttpUtility.HtmlEncode(FreqCounter + "," + FreqInterval + "," + FreqIntervalUnit + "," + OrderCode + "," + OrderClass + "," + Specification + "," + Unit) + "'>" +
-                        "<td >" + HttpUtility.HtmlEncode(TempletSubNo) + "</td><td>" + HttpUtility.HtmlEncode(SubType) + "</td><td>" + HttpUtility.HtmlEncode(SubType_C) + "</td><td>" + HttpUtility.HtmlEncode(Drug_Name) + "</td><td>" + HttpUtility.HtmlEncode(Dosage) + "</td><td>" + HttpUtility.HtmlEncode(JL_Unit) + "</td><td>" + HttpUtility.HtmlEncode(YY_Function) + "</td><td>" + HttpUtility.HtmlEncode(Time) + "</td><td>" + HttpUtility.HtmlEncode(TimeUnit) + "</td><td>" + HttpUtility.HtmlEncode(HZ) + "</td><td>" + HttpUtility.HtmlEncode(isSingleVessel) + "</td><td>" + Shenqing + "</td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
+                        "<td >" + HttpUtility.HtmlEncode(ItemNo) + "</td><td>" + HttpUtility.HtmlEncode(ItemSubNo) + "</td><td>" + HttpUtility.HtmlEncode(OrderClassName) + "</td><td>" + HttpUtility.HtmlEncode(Drug_Name) + "</td><td>" + HttpUtility.HtmlEncode(Dosage) + "</td><td>" + HttpUtility.HtmlEncode(DosageUnit) + "</td><td>" + HttpUtility.HtmlEncode(Administration) + "</td><td>" + HttpUtility.HtmlEncode(Duration) + "</td><td>" + HttpUtility.HtmlEncode(DurationUnit) + "</td><td>" + HttpUtility.HtmlEncode(Frequency) + "</td><td>" + HttpUtility.HtmlEncode(ItemSet) + "</td><td>" + Shenqing + "</td><td><label dir='Updatelal'>" + btn_Delete + "</label></td><td><label dir='Deletelab'>" + btn_Change + "</label></td></tr>";
 
             }
             return strTemplet;
@@ -296,7 +295,7 @@ namespace Web.oDOCT
             string strFlag = hid_AdminFlag.Value.Trim();
             if (strFlag == null || strFlag == "")
             {
-                Aquery.Add(" ( doctor='" + AccountID + "' OR (doctor='' And DeptCode='') Or( DeptCode='" + DeptID + "' ) )");
+                Aquery.Add(" ( doctor='" + WorkerID + "' OR (doctor='' And DeptCode='') Or( DeptCode='" + DeptID + "' ) )");
             }
 
             if (TempletName.Text != "")//模板名称
@@ -316,7 +315,7 @@ namespace Web.oDOCT
                 if (strFlag == null || strFlag == "")
                 {
                     Aquery.Add("DeptCode = ''");
-                     Aquery.Add("Doctor = '" + AccountID + "'"); 
+                     Aquery.Add("Doctor = '" + WorkerID + "'"); 
                 }
               
             }
@@ -381,8 +380,7 @@ namespace Web.oDOCT
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(str_TempletNo) + "'");
             AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
-            DataTable dt = oDoct_Templet_Admin.Get_Drug_TempletDetailData(AL).Tables[0];
-            return dt;
+            return oDoct_Templet_Admin.Get_Drug_TempletDetailData(AL).Tables[0];
         }
 
         [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.Read)]
@@ -391,8 +389,7 @@ namespace Web.oDOCT
             ArrayList AL = new ArrayList();
             AL.Add("TempletNo='" + SqlEscape(TempletNo) + "'");
             AL.Add("HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//只取本院（登录会话）的模板
-            DataTable dt = oDoct_Templet_Admin.Get_Drug_TempletMasterData(AL).Tables[0];
-            return dt;
+            return oDoct_Templet_Admin.Get_Drug_TempletMasterData(AL).Tables[0];
         }
         [AjaxPro.AjaxMethod]
         public DataTable Get_Data_HZ(string Fid)
