@@ -23,7 +23,7 @@ namespace oDOCT
         {
             context.Response.Cache.SetCacheability(System.Web.HttpCacheability.NoCache);
 
-            string worker = context.Session["WorkerID"].ToString();
+            string workerID = context.Session["WorkerID"].ToString();
             string hospitalid = context.Session["HospitalID"].ToString();
 
             string Flag = context.Request.Form["Flag"].ToString().Trim();
@@ -33,11 +33,11 @@ namespace oDOCT
                     {
                         
                         context.Response.ContentType = "text/html";
-                        string OrgPatientID = context.Request.Form["CardNo"].ToString().Trim();
+                        string CardNo = context.Request.Form["CardNo"].ToString().Trim();
                         try
                         {
-                            string fstr = AdminBLL.oBill.oBill_Patient.GetPatByCard(OrgPatientID, "0", hospitalid);
-                            context.Response.Write(fstr);
+                            string result = AdminBLL.oBill.oBill_Patient.GetPatByCard(CardNo, "0", hospitalid);
+                            context.Response.Write(result);
                         }
                         catch (Exception ex)
                         {
@@ -53,11 +53,11 @@ namespace oDOCT
                 case "14"://绑定病人信息
                     {
 
-                        string OrgPatientID = context.Request.Form["CardNo"].ToString().Trim();
+                        string CardNo = context.Request.Form["CardNo"].ToString().Trim();
                         try
                         {
-                            string fstr = AdminBLL.oBill.oBill_Patient.GetPatByCard(OrgPatientID, "0", hospitalid);
-                            context.Response.Write(fstr);
+                            string result = AdminBLL.oBill.oBill_Patient.GetPatByCard(CardNo, "0", hospitalid);
+                            context.Response.Write(result);
                         }
                         catch (Exception ex)
                         {
@@ -72,18 +72,18 @@ namespace oDOCT
                     }
                 case "21"://扣费原因添加退费
                     {
-                        string OrgPatientID = context.Request.Form["PatientID"].ToString().Trim();
+                        string PatientID = context.Request.Form["PatientID"].ToString().Trim();
                         string VisitNo = context.Request.Form["VisitNo"].ToString().Trim();
 
                         string DeductionNo = context.Request.Form["deductionNo"].ToString().Trim();
-                        string UsePrescNo = context.Request.Form["RecipeNo"].ToString().Trim();
+                        string RecipeNo = context.Request.Form["RecipeNo"].ToString().Trim();
 
-                        string DeducObj = context.Request.Form["DeductionInfo"].ToString().Trim();
+                        string DeductionInfo = context.Request.Form["DeductionInfo"].ToString().Trim();
 
                         try
                         {
-                            string fstr = BLL.oDOCTBLL.oDoct_Deduc.DeducRefund(OrgPatientID, VisitNo, DeductionNo, DeducObj, UsePrescNo, worker, hospitalid);
-                            context.Response.Write(fstr);
+                            string result = BLL.oDOCTBLL.oDoct_Deduc.DeducRefund(PatientID, VisitNo, DeductionNo, DeductionInfo, RecipeNo, workerID, hospitalid);
+                            context.Response.Write(result);
                         }
                         catch (Exception ex)
                         {
