@@ -246,19 +246,19 @@ namespace oDOCT
         {
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
-                DataRowView contractView = (DataRowView)e.Row.DataItem;
-                e.Row.Attributes.Add("VisitNo", contractView["VisitNo"].ToString());
-                e.Row.Attributes.Add("RecipeNo", contractView["RecipeNo"].ToString());
-                e.Row.Attributes.Add("PatientID", contractView["PatientID"].ToString());
-                e.Row.Attributes.Add("DeductionNo", contractView["DeductionNo"].ToString());
-                e.Row.Attributes.Add("HandleFlag0", contractView["HandleFlag0"].ToString());
-                e.Row.Attributes.Add("HandleFlag1", contractView["HandleFlag1"].ToString());
-                e.Row.Attributes.Add("HandleFlag2", contractView["HandleFlag2"].ToString());
+                DataRowView row = (DataRowView)e.Row.DataItem;
+                e.Row.Attributes.Add("VisitNo", row["VisitNo"].ToString());
+                e.Row.Attributes.Add("RecipeNo", row["RecipeNo"].ToString());
+                e.Row.Attributes.Add("PatientID", row["PatientID"].ToString());
+                e.Row.Attributes.Add("DeductionNo", row["DeductionNo"].ToString());
+                e.Row.Attributes.Add("HandleFlag0", row["HandleFlag0"].ToString());
+                e.Row.Attributes.Add("HandleFlag1", row["HandleFlag1"].ToString());
+                e.Row.Attributes.Add("HandleFlag2", row["HandleFlag2"].ToString());
                 
-                e.Row.Attributes.Add("HandleType", contractView["HandleType"].ToString());
-                e.Row.Attributes.Add("InvoiceNo" , contractView["InvoiceNo"].ToString());
-                e.Row.Attributes.Add ("Name",contractView ["Name"].ToString ());
-                if (contractView["HandleType"].ToString().Trim() == "3")
+                e.Row.Attributes.Add("HandleType", row["HandleType"].ToString());
+                e.Row.Attributes.Add("InvoiceNo" , row["InvoiceNo"].ToString());
+                e.Row.Attributes.Add ("Name",row ["Name"].ToString ());
+                if (row["HandleType"].ToString().Trim() == "3")
                 {
                     e.Row.Cells[0].Text = "";
                     e.Row.Cells[1].Text = "";

@@ -40,7 +40,7 @@ namespace oDOCT
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 DataRow r = dt.Rows[i];
-                string amount = "<input id='txt_newAmount" + i + "' type='text' style='width:50px' value='" + r["Amount"] + "' onblur='UpdateMoney();' isblur='1'/>";
+                string amountInput = "<input id='txt_newAmount" + i + "' type='text' style='width:50px' value='" + r["Amount"] + "' onblur='UpdateMoney();' isblur='1'/>";
                 strRefeeInfo += "<tr heigth='50px' visitno='" + r["VisitNo"].ToString() + "' recipeno='" + r["RecipeNo"].ToString() + "' recipesubno ='" + r["RecipeSubNo"].ToString() +
                     "' priceclass='" + r["PriceClass"].ToString() + "' pricecode='" + r["PriceCode"].ToString() + "' pricename='" + r["PriceName"].ToString() + "' pricespec='" + r["PriceSpec"].ToString() +
                     "' unit='" + r["Unit"].ToString() + "' amount='" + r["Amount"].ToString() + "' itemset='" + r["ItemSet"].ToString() + "' price='" + r["Price"].ToString() + "' cost='" + r["Cost"].ToString() + "' fee='" + r["Fee"].ToString() + "'>";
@@ -52,7 +52,7 @@ namespace oDOCT
                             "<td align='center'>" + r["Unit"].ToString() + "</td> " +
                             "<td align='center'>" + r["Price"].ToString() + "</td> " + 
                             "<td align='center'>" + r["Amount"].ToString() + "</td>" +
-                            "<td align='center'>" + amount + "</td>" +
+                            "<td align='center'>" + amountInput + "</td>" +
                             "<td align='center'>" + r["ItemSet"].ToString() + "</td>" +
                             "<td>" + r["Cost"].ToString() + "</td>" +
                             "<td>" + r["Fee"].ToString() + "</td>";
