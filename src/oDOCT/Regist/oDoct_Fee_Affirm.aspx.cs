@@ -127,8 +127,7 @@ namespace oDOCT
             if (hidModuleFlag.Value != "1")
             {
                 //获取病人目前的住院预交金余额。预交金余额在此时调用最高费用限价之后的预交金。
-                string strPrePayFee = GetPrePayFee(PatientID, strHospitalID);
-                this.txt_InActMoney.Value = strPrePayFee;
+                this.txt_InActMoney.Value = GetPrePayFee(PatientID, strHospitalID);
             }
 
 
@@ -140,21 +139,20 @@ namespace oDOCT
 
             //门诊中一张发票能显示的个数
             Hashtable ht = BLL.Admin.Parameter.getParameterInfo("", "", Session["HospitalID"].ToString().Trim());
-            string Maxcount = ht["门诊发票项目分类最多能显示的个数"] != null ? ht["门诊发票项目分类最多能显示的个数"].ToString().Trim() : "0";
-            hidInvoiceNum.Value = Maxcount;
+            hidInvoiceNum.Value = ht["门诊发票项目分类最多能显示的个数"] != null ? ht["门诊发票项目分类最多能显示的个数"].ToString().Trim() : "0";
 
             //医疗卡默认刷卡途径
             hidDrugFlag.Value = ht["医疗卡_门诊药品费用默认刷卡途径"] != null ? ht["医疗卡_门诊药品费用默认刷卡途径"].ToString().Trim() : "0";
             hidItemFlag.Value = ht["医疗卡_门诊非药品费用默认刷卡途径"] != null ? ht["医疗卡_门诊非药品费用默认刷卡途径"].ToString().Trim() : "0";
 
             //获取票据显示信息
-            Hashtable ho = new Hashtable();
-            ho = Worker_Info.getShowInvoiceNo(OperatorNo, Session["HospitalID"].ToString().Trim(), "oBill");
-            if (ho["oInvoiceNoFlag"].ToString() == "1")
+            Hashtable invoiceInfo = new Hashtable();
+            invoiceInfo = Worker_Info.getShowInvoiceNo(OperatorNo, Session["HospitalID"].ToString().Trim(), "oBill");
+            if (invoiceInfo["oInvoiceNoFlag"].ToString() == "1")
             {
-                lb_CurrentNo.Text = ho["oInvoiceNo"].ToString().Trim();
-                lb_FirstNo.Text = ho["oInvoiceNoFirstNo"].ToString().Trim();
-                lb_LastNo.Text = ho["oInvoiceNoLastNo"].ToString().Trim();
+                lb_CurrentNo.Text = invoiceInfo["oInvoiceNo"].ToString().Trim();
+                lb_FirstNo.Text = invoiceInfo["oInvoiceNoFirstNo"].ToString().Trim();
+                lb_LastNo.Text = invoiceInfo["oInvoiceNoLastNo"].ToString().Trim();
                 this.InvoiceCount = "1";
                 h_HaveInvoice.Value = "1";
             }
@@ -206,11 +204,9 @@ namespace oDOCT
             //币种信息。
             Hashtable ht = BLL.Admin.Parameter.getParameterInfo("oBill", "", strHospitalID);
             //最小找零币种。
-            string MoneyRule = ht["门诊收费舍入原则"].ToString();
-            h_System_Money.Value = MoneyRule;
+            h_System_Money.Value = ht["门诊收费舍入原则"].ToString();
             //获取发票生成原则。
-            string oBillInvoice = ht["门诊收费发票生成原则"].ToString().Trim();
-            h_InvoiceNoFlag.Value = oBillInvoice;
+            h_InvoiceNoFlag.Value = ht["门诊收费发票生成原则"].ToString().Trim();
         }
 
         /// <summary>
@@ -266,8 +262,7 @@ namespace oDOCT
             drop_FeeTypes.DataTextField = "FeeType";
             drop_FeeTypes.DataValueField = "FeeType";
             drop_FeeTypes.DataBind();
-            ListItem li = new ListItem("请选择", "");
-            drop_FeeTypes.Items.Insert(0, li);
+            drop_FeeTypes.Items.Insert(0, new ListItem("请选择", ""));
         }
 
 

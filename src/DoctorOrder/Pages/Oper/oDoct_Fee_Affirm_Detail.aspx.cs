@@ -40,10 +40,9 @@ namespace oDOCT
                 {
                     if (PreviousPage.IsCrossPagePostBack)
                     {
-                        oDoct_Fee_Affirm dPage = (oDoct_Fee_Affirm)PreviousPage;
+                        oDoct_Fee_Affirm feeAffirmPage = (oDoct_Fee_Affirm)PreviousPage;
 
-                        ArrayList alCon = dPage.al;
-                        this.ViewState["alCon"] = alCon;
+                        this.ViewState["alCon"] = feeAffirmPage.al;
 
                     }
                 }
@@ -102,17 +101,13 @@ namespace oDOCT
                 {
                     if (Flag == "Drug")
                     {
-                        string sql1 = Get_SQL1(this.PatientID, this.PerformDept);
-                        string sql2 = Get_SQL2(this.PatientID);
-                        sql = sql1 + " union all " + sql2;
+                        sql = Get_SQL1(this.PatientID, this.PerformDept) + " union all " + Get_SQL2(this.PatientID);
                         sql = "select temp.*,tempRowNumber from ( " + sql + ")temp";
                         order = "temp.VisitNo desc,temp.RecipeNo ";
                     }
                     else
                     {
-                        string sql3 = Get_SQL();
-                        string sql4 = Get_SQL2("挂号费");
-                        sql = sql3 + " union all " + sql4;
+                        sql = Get_SQL() + " union all " + Get_SQL2("挂号费");
                         sql = "select temp.*,tempRowNumber from ( " + sql + ")temp";
                         order = "temp.VisitNo desc,temp.RecipeNo ";
                     }
