@@ -16,12 +16,12 @@
         function Deduct(tr) {
             var visitNo = tr.getAttribute('VisitNo'), feeType = tr.getAttribute('FeeType');
             if ($v('hidModuleFlag').value == '1') {
-                var r = oDOCT.oDoct_Fee_Affirm.GetVisitFlag(visitNo, tr.getAttribute('RecipeNo'), feeType, $v('hidHospitalID').value);
-                if (r.error) { alert(r.error.Message); return; }
-                if (r.value == '1') { alert('该患者已挂号完成，不允许重复挂号扣费！'); return; }
-                var b = oDOCT.oDoct_Fee_Affirm.GetPrePayFee(tr.getAttribute('PatientID'), $v('hidHospitalID').value);
-                if (b.error) { alert(b.error.Message); return; }
-                $v('txt_InActMoney').value = b.value;
+                var visitFlag = oDOCT.oDoct_Fee_Affirm.GetVisitFlag(visitNo, tr.getAttribute('RecipeNo'), feeType, $v('hidHospitalID').value);
+                if (visitFlag.error) { alert(visitFlag.error.Message); return; }
+                if (visitFlag.value == '1') { alert('该患者已挂号完成，不允许重复挂号扣费！'); return; }
+                var prePayFee = oDOCT.oDoct_Fee_Affirm.GetPrePayFee(tr.getAttribute('PatientID'), $v('hidHospitalID').value);
+                if (prePayFee.error) { alert(prePayFee.error.Message); return; }
+                $v('txt_InActMoney').value = prePayFee.value;
             }
             $v('txt_VisitNo').value = visitNo;
             $v('h_FeeType').value = feeType;

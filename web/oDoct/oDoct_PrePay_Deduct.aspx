@@ -11,14 +11,14 @@
         function GetPatByCard() {
             var card = $v('txt_CardNo').value.trim();
             if (card == '') return;
-            var x = new XMLHttpRequest();
-            x.open('POST', 'oDoct_DeduHandler.aspx', false);
-            x.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
-            x.send('Flag=1&CardNo=' + encodeURIComponent(card));
-            var p = x.responseText.split('|');
-            if (x.status != 200 || p.length < 3) { alert(x.status != 200 ? '查询失败：' + x.status : x.responseText); return; }
-            $v('txt_PatientID').value = p[0];
-            ShowDetail(p[1], p[2]);
+            var xhr = new XMLHttpRequest();
+            xhr.open('POST', 'oDoct_DeduHandler.aspx', false);
+            xhr.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
+            xhr.send('Flag=1&CardNo=' + encodeURIComponent(card));
+            var patient = xhr.responseText.split('|');
+            if (xhr.status != 200 || patient.length < 3) { alert(xhr.status != 200 ? '查询失败：' + xhr.status : xhr.responseText); return; }
+            $v('txt_PatientID').value = patient[0];
+            ShowDetail(patient[1], patient[2]);
         }
         // 列出病人的扣费（oDoct_PrePay_Deduct_Detail.aspx 按查询串过滤）
         function ShowDetail(name, sex) {

@@ -12,13 +12,13 @@
             var digits = parseInt($v('h_System_Money').value, 10), total = 0, rows = Lines();
             if (isNaN(digits)) digits = 2;
             for (var i = 0; i < rows.length; i++) {
-                var tr = rows[i], input = $v('txt_newAmount' + i), amount = parseFloat(tr.getAttribute('amount')), n = Number(input.value);
-                if (input.value.trim() == '' || isNaN(n) || n < 0 || n > amount) {
+                var tr = rows[i], input = $v('txt_newAmount' + i), amount = parseFloat(tr.getAttribute('amount')), newAmount = Number(input.value);
+                if (input.value.trim() == '' || isNaN(newAmount) || newAmount < 0 || newAmount > amount) {
                     alert('第 ' + tr.getAttribute('recipesubno') + ' 项退费后的数量须在 0 与 ' + amount + ' 之间！');
                     input.value = amount;
-                    n = amount;
+                    newAmount = amount;
                 }
-                var refund = Number(((amount - n) * parseFloat(tr.getAttribute('price'))).toFixed(digits));
+                var refund = Number(((amount - newAmount) * parseFloat(tr.getAttribute('price'))).toFixed(digits));
                 if (tr.cells.length < 13) tr.insertCell(12);
                 tr.cells[12].innerText = refund.toFixed(digits);
                 total += refund;
@@ -27,21 +27,21 @@
         }
         // 退费：已配药/发药（Flag=22）或已在医保登记（Flag=23）的处方不能退；再按各项退费后的数量退费（Flag=21），成功后关闭
         function Post(data) {
-            var x = new XMLHttpRequest(), body = [];
+            var xhr = new XMLHttpRequest(), body = [];
             for (var k in data) body.push(k + '=' + encodeURIComponent(data[k]));
-            x.open('POST', 'oDoct_DeduHandler.aspx', false);
-            x.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
-            x.send(body.join('&'));
-            if (x.status != 200) throw new Error('退费失败：' + x.status);
-            return x.responseText;
+            xhr.open('POST', 'oDoct_DeduHandler.aspx', false);
+            xhr.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
+            xhr.send(body.join('&'));
+            if (xhr.status != 200) throw new Error('退费失败：' + xhr.status);
+            return xhr.responseText;
         }
         function ReFee() {
-            var q = new URLSearchParams(location.search), visitNo = q.get('VisitNo'), recipeNo = q.get('RecipeNo'), info = [], rows = Lines();
+            var query = new URLSearchParams(location.search), visitNo = query.get('VisitNo'), recipeNo = query.get('RecipeNo'), info = [], rows = Lines();
             for (var i = 0; i < rows.length; i++) info.push(rows[i].getAttribute('recipesubno') + ',' + $v('txt_newAmount' + i).value.trim());
             try {
                 var msg = Post({ Flag: '22', RecipeNos: recipeNo, VisitNo: visitNo }) || Post({ Flag: '23', RecipeNo: recipeNo, VisitNo: visitNo });
                 if (msg != '') { alert(msg); return; }
-                msg = Post({ Flag: '21', PatientID: q.get('PatientID'), VisitNo: visitNo, deductionNo: q.get('DeductionNo'), RecipeNo: recipeNo, DeductionInfo: info.join(';') });
+                msg = Post({ Flag: '21', PatientID: query.get('PatientID'), VisitNo: visitNo, deductionNo: query.get('DeductionNo'), RecipeNo: recipeNo, DeductionInfo: info.join(';') });
             } catch (e) { alert(e.message); return; }
             alert(msg);
             if (msg.indexOf('退费成功') != 0) return;
