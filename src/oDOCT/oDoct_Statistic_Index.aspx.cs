@@ -34,20 +34,20 @@ namespace Web.oDOCT
         {
             string Startime = txtGHStartTime.Text;
             string StopTime = txtGHStopTime.Text;
-            string m_isused = "";
+            string isused = "";
             if (ckb_isused.Checked == true)
             {
-                m_isused = "9";
+                isused = "9";
             }
             else
             {
-                m_isused = "6";
+                isused = "6";
             }
-            Bind(Startime, StopTime, m_isused);
+            Bind(Startime, StopTime, isused);
             //doct打印统计设置
-            string clincName = BLL.Admin.Print_Model.get_ReportPath(strHospitalID);
-            rept_Doct.LocalReport.ReportPath = Server.MapPath(clincName + "/Template_DoctVisitNum.rdlc");
-            DataTable rec = oDoct_Statistic.get_statistic_dt(Startime, StopTime, m_isused, Session["HospitalID"].ToString());
+            string reportFolder = BLL.Admin.Print_Model.get_ReportPath(strHospitalID);
+            rept_Doct.LocalReport.ReportPath = Server.MapPath(reportFolder + "/Template_DoctVisitNum.rdlc");
+            DataTable rec = oDoct_Statistic.get_statistic_dt(Startime, StopTime, isused, Session["HospitalID"].ToString());
             if (rec.Rows.Count != 0)
             {
                 //实例化DataSource
@@ -82,11 +82,10 @@ namespace Web.oDOCT
             DataView dv = dt.DefaultView;
             if (this.ViewState["SortExpression"] != null)
             {
-                string sortExp = this.ViewState["SortExpression"].ToString() + " " + this.ViewState["SortDirection"].ToString();
-                dv.Sort = sortExp;
+                dv.Sort = this.ViewState["SortExpression"].ToString() + " " + this.ViewState["SortDirection"].ToString();
             }
             this.ViewState["dt"] = dt;
-            sgv1.DataSource = this.ViewState["dt"] as DataTable;
+            sgv1.DataSource = this.ViewState["dt"];
             sgv1.DataBind();
         }
         protected void lbtn_Picture_Click(object sender, EventArgs e)
