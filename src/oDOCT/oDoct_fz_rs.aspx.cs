@@ -67,8 +67,7 @@ namespace Web.oDOCT
             DataView dv = dt.DefaultView;
             if (ViewState["SortExpression"] != null)
             {
-                string sSort = ViewState["SortExpression"].ToString() + " " + ViewState["SortDirection"].ToString();
-                dv.Sort = sSort;
+                dv.Sort = ViewState["SortExpression"].ToString() + " " + ViewState["SortDirection"].ToString();
             }
             sgv1.DataSource = dv;
             sgv1.DataBind();

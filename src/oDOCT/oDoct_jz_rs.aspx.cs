@@ -56,8 +56,7 @@ namespace Web.oDOCT
             DataView dv = dt.DefaultView;
             if (this.ViewState["SortExpression"] != null)
             {
-                string sortExp = this.ViewState["SortExpression"].ToString() + " " + this.ViewState["SortDirection"].ToString();
-                dv.Sort = sortExp;
+                dv.Sort = this.ViewState["SortExpression"].ToString() + " " + this.ViewState["SortDirection"].ToString();
             }
             this.sgv1.DataSource = dv;
             this.sgv1.DataBind();

@@ -56,8 +56,7 @@ namespace Web.oDOCT
             //添加排序表达式 
             if (this.ViewState["SortExpression"] != null)
             {
-                string SortExp = this.ViewState["SortExpression"].ToString() + " " + this.ViewState["SortDirection"].ToString();
-                Dv.Sort = SortExp;
+                Dv.Sort = this.ViewState["SortExpression"].ToString() + " " + this.ViewState["SortDirection"].ToString();
             }
 
             sgv1.DataSource = Dv;

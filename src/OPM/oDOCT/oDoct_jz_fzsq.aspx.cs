@@ -32,29 +32,29 @@ namespace Web.oDOCT
                 string isused = null;
                 string Doctorcode = null;
 
-                ArrayList _flag = new ArrayList();
+                ArrayList al = new ArrayList();
                 if (Request["start_date"] != null)
                 {
                     StartTime = Request["start_date"].ToString();
-                    _flag.Add("VisitDate+1>'" + EscapeSql(StartTime) + "'");
+                    al.Add("VisitDate+1>'" + EscapeSql(StartTime) + "'");
                 }               
                 if (Request["stop_date"] != null)
                 {
                     StopTime = Request["stop_date"].ToString();
-                    _flag.Add("VisitDate-1<'" + EscapeSql(StopTime) + "'");
+                    al.Add("VisitDate-1<'" + EscapeSql(StopTime) + "'");
                 }
                 if (Request["isused"] != null)
                 {
                     isused = Request["isused"].ToString();
-                    _flag.Add("registStatus='" + EscapeSql(isused) + "'");
+                    al.Add("registStatus='" + EscapeSql(isused) + "'");
                 }
                 if (Request["Doctor"] != null)
                 {
                     Doctorcode = Request["Doctor"].ToString();
-                    _flag.Add("oDoct_Order.Doctor='" + EscapeSql(Doctorcode) + "'");
+                    al.Add("oDoct_Order.Doctor='" + EscapeSql(Doctorcode) + "'");
                 }               
-                _flag.Add("1=1");
-                this.ViewState["_flag"] = _flag;
+                al.Add("1=1");
+                this.ViewState["_flag"] = al;
                 Bind(this.ViewState["_flag"] as ArrayList);
 
             }
@@ -71,14 +71,12 @@ namespace Web.oDOCT
         /// <param name="AL">查询条件</param>
         private void Bind(ArrayList AL)
         {
-            DataTable t = BLL.oDoct.oDoct_Statistic.oDoct_jz_hzsq(AL);
-            DataView view = t.DefaultView;
+            DataTable dt = BLL.oDoct.oDoct_Statistic.oDoct_jz_hzsq(AL);
+            DataView view = dt.DefaultView;
 
             if (this.ViewState["SortExpression"] != null)
             {
-                string sortString = this.ViewState["SortExpression"].ToString() 
-                            + " " + this.ViewState["SortDirection"].ToString();
-                view.Sort = sortString;
+                view.Sort = this.ViewState["SortExpression"].ToString() + " " + this.ViewState["SortDirection"].ToString();
             }
             this.sgv1.DataSource = view;
             this.sgv1.DataBind();

@@ -70,8 +70,7 @@ namespace Web.oDOCT
             // 列排序
             if (this.ViewState["SortExpression"] != null)
             {
-                string sortstr = this.ViewState["SortExpression"].ToString() + " " + this.ViewState["SortDirection"].ToString();
-                dv.Sort = sortstr;
+                dv.Sort = this.ViewState["SortExpression"].ToString() + " " + this.ViewState["SortDirection"].ToString();
             }
 
 

@@ -34,30 +34,30 @@ namespace Web.oDOCT
                 string isused = null;
                 string Doctor = null;
 
-                ArrayList _flag = new ArrayList();
+                ArrayList al = new ArrayList();
                 if (Request["start_date"] != null)
                 {
                     start_date = Request["start_date"].ToString();
 
-                    _flag.Add("VisitDate+1>'" + SqlText(start_date) + @"'");
+                    al.Add("VisitDate+1>'" + SqlText(start_date) + @"'");
                 }
                 if (Request["stop_date"] != null)
                 {
                     stop_date = Request["stop_date"].ToString();
-                    _flag.Add("VisitDate-1<'" + SqlText(stop_date) + @"'");
+                    al.Add("VisitDate-1<'" + SqlText(stop_date) + @"'");
                 }
                 if (Request["isused"] != null)
                 {
                     isused = Request["isused"].ToString();
-                    _flag.Add("registStatus='" + SqlText(isused) + @"'");
+                    al.Add("registStatus='" + SqlText(isused) + @"'");
                 }
                 if (Request["Doctor"] != null)
                 {
                     Doctor = Request["Doctor"].ToString();
-                    _flag.Add("oDoct_Order.Doctor='" + SqlText(Doctor) + @"'");
+                    al.Add("oDoct_Order.Doctor='" + SqlText(Doctor) + @"'");
                 }
-                _flag.Add("1=1");
-                this.ViewState["_flag"] = _flag;
+                al.Add("1=1");
+                this.ViewState["_flag"] = al;
                 Bind(this.ViewState["_flag"] as ArrayList);
 
 
@@ -82,10 +82,7 @@ namespace Web.oDOCT
             DataView dv = dt.DefaultView;
             if (this.ViewState["SortExpression"] != null)
             {
-                string SortString = this.ViewState["SortExpression"].ToString() + " " + this.ViewState["SortDirection"].ToString();
-
-
-                dv.Sort = SortString;
+                dv.Sort = this.ViewState["SortExpression"].ToString() + " " + this.ViewState["SortDirection"].ToString();
             }
             this.sgv1.DataSource = dv;
             this.sgv1.DataBind();
