@@ -136,9 +136,9 @@ namespace oDOCT
                         string VisitNo = context.Request.Form["VisitNo"].ToString();                        
                         try
                         {
-                            string Res = BLL.oDOCTBLL.oDoct_Deduc.ValidDeducRefund("", VisitNo, "", strRecipeNo, "", hospitalid);
+                            string result = BLL.oDOCTBLL.oDoct_Deduc.ValidDeducRefund("", VisitNo, "", strRecipeNo, "", hospitalid);
 
-                            context.Response.Write(Res);
+                            context.Response.Write(result);
                         }
                         catch (Exception ex)
                         {
