@@ -32,7 +32,7 @@ namespace Web.oDOCT
 
         protected void getdata()
         {
-            string Startime = txtGHStartTime.Text;
+            string StartTime = txtGHStartTime.Text;
             string StopTime = txtGHStopTime.Text;
             string isused = "";
             if (ckb_isused.Checked == true)
@@ -43,11 +43,11 @@ namespace Web.oDOCT
             {
                 isused = "6";
             }
-            Bind(Startime, StopTime, isused);
+            Bind(StartTime, StopTime, isused);
             //doct打印统计设置
             string reportFolder = BLL.Admin.Print_Model.get_ReportPath(strHospitalID);
             rept_Doct.LocalReport.ReportPath = Server.MapPath(reportFolder + "/Template_DoctVisitNum.rdlc");
-            DataTable rec = oDoct_Statistic.get_statistic_dt(Startime, StopTime, isused, Session["HospitalID"].ToString());
+            DataTable rec = oDoct_Statistic.get_statistic_dt(StartTime, StopTime, isused, Session["HospitalID"].ToString());
             if (rec.Rows.Count != 0)
             {
                 //实例化DataSource
