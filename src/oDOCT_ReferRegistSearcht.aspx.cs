@@ -79,8 +79,7 @@ namespace Web.oDOCT
                         arl_Condition.Add("ReceiveDate<'" + SqlQuote(ReceiveDate2.Text.Trim()) + "'");
                     }
 
-            string sql = Get_SQL(arl_Condition);
-            Session["sql"] = sql;
+            Session["sql"] = Get_SQL(arl_Condition);
         }
         #region 设置绑定数据源查询sql
         public string Get_SQL(ArrayList al)

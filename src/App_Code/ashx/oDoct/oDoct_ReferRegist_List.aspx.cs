@@ -46,11 +46,10 @@ namespace Web.oDOCT
 
         public string Get_SQL(ArrayList al)
         {
-            string[] fn ={ "oDoct_Transfer a left join G_B_worker b on b.hospitalID=a.hospitalID and b.workerID=a.RegistDoctor left join G_B_Dept c on a.HospitalID=c.HospitalID and a.RegistDept=c.DeptID left join regist_visit d on a.HospitalID=d.HospitalID and a.VisitNo=d.VisitNo" };
+            string[] tables ={ "oDoct_Transfer a left join G_B_worker b on b.hospitalID=a.hospitalID and b.workerID=a.RegistDoctor left join G_B_Dept c on a.HospitalID=c.HospitalID and a.RegistDept=c.DeptID left join regist_visit d on a.HospitalID=d.HospitalID and a.VisitNo=d.VisitNo" };
 
-            string[] fs ={ "a.VisitNo","TransferHospital","TransferDoctor","TransferAim","TransferDate","DiagDesc","RegistDept","ReceiveHospital","RegistDoctor","ReceiveDate","case ReceiveFlag when 1 then '已接收' when 0 then '未接收'end  as  ReceiveFlag","b.name as doctor","c.DeptName as DeptName","d.PatientName as PatientName" };
-            string fsqls = BLL.DBSelect.GetSqlByCondition(fn, fs, al);
-            return fsqls;
+            string[] fields ={ "a.VisitNo","TransferHospital","TransferDoctor","TransferAim","TransferDate","DiagDesc","RegistDept","ReceiveHospital","RegistDoctor","ReceiveDate","case ReceiveFlag when 1 then '已接收' when 0 then '未接收'end  as  ReceiveFlag","b.name as doctor","c.DeptName as DeptName","d.PatientName as PatientName" };
+            return BLL.DBSelect.GetSqlByCondition(tables, fields, al);
         }
 
         /// <summary>
@@ -88,13 +87,12 @@ namespace Web.oDOCT
         protected void btnDel_Command(object sender, CommandEventArgs e)
         {
             int clickrow = Convert.ToInt32(e.CommandArgument);
-            int pagesize = Convert.ToInt32(sgv1.PageSize);
+            int pagesize = sgv1.PageSize;
             int rowIndex = clickrow % pagesize;
             string VisitNo = sgv1.Rows[rowIndex].Cells[2].Text.Replace("&nbsp", "").Trim();
 
-            string[] fn = { "VisitNo='" + VisitNo.Replace("'", "''") + "'", "HospitalID='" + strHospitalID + "'" };
-            string tbn = "regist_visit";
-            if ((DAL.DataOper.DeleteTable(strTableName, fn) && DAL.DataOper.DeleteTable(tbn, fn)) == true)
+            string[] condition = { "VisitNo='" + VisitNo.Replace("'", "''") + "'", "HospitalID='" + strHospitalID + "'" };
+            if ((DAL.DataOper.DeleteTable(strTableName, condition) && DAL.DataOper.DeleteTable("regist_visit", condition)) == true)
             {
                 this.lab_Msg.Text = "删除成功！";
             }
@@ -176,26 +174,25 @@ namespace Web.oDOCT
         [AjaxMethod(HttpSessionStateRequirement.Read)]
         public DataTable Get_DataTable()
         {
-            string worker_sql = "Select od.VisitNo,TransferHospital,TransferDoctor,TransferAim,TransferDate,DiagDesc,RegistDept,ReceiveHospital,RegistDoctor,ReceiveDate,ReceiveFlag ,PatientName  from oDoct_Transfer od left join regist_visit re on od.HospitalID=re.HospitalID and od.VisitNo=re.VisitNo where od.HospitalID='" + Session["HospitalID"] + "' and ReceiveFlag='1' order by VisitNo";
+            string sql = "Select od.VisitNo,TransferHospital,TransferDoctor,TransferAim,TransferDate,DiagDesc,RegistDept,ReceiveHospital,RegistDoctor,ReceiveDate,ReceiveFlag ,PatientName  from oDoct_Transfer od left join regist_visit re on od.HospitalID=re.HospitalID and od.VisitNo=re.VisitNo where od.HospitalID='" + Session["HospitalID"] + "' and ReceiveFlag='1' order by VisitNo";
 
-            DataTable dt_worker = DAL.CBase.myDataTable(worker_sql);
-            return dt_worker;
+            return DAL.CBase.myDataTable(sql);
         }
 
         [AjaxMethod(HttpSessionStateRequirement.Read)]
         public string Get_RegistStatus(string VisitNO)
         {
             strHospitalID = Session["HospitalID"].ToString();
-            string worker_sql = "select RegistStatus from regist_visit  where HospitalID='" + strHospitalID + "' and VisitNo='" + (VisitNO ?? "").Replace("'", "''") + "' ";
-            DataTable RegistStatus_DataTable = DAL.CBase.myDataTable(worker_sql);
+            string sql = "select RegistStatus from regist_visit  where HospitalID='" + strHospitalID + "' and VisitNo='" + (VisitNO ?? "").Replace("'", "''") + "' ";
+            DataTable RegistStatus_DataTable = DAL.CBase.myDataTable(sql);
             return RegistStatus_DataTable.Rows.Count == 0 ? "0" : RegistStatus_DataTable.Rows[0]["RegistStatus"].ToString();   //没有挂号记录的转诊可删除
         }
 
         public string Get_RegistDeptName(string RegistDept)
         {
             strHospitalID = Session["HospitalID"].ToString();
-            string worker_sql = "select DeptName from G_B_Dept where HospitalID='" + strHospitalID + "' and DeptID='" + (RegistDept ?? "").Replace("'", "''") + "'";
-            DataTable Dept_DataTable = DAL.CBase.myDataTable(worker_sql);
+            string sql = "select DeptName from G_B_Dept where HospitalID='" + strHospitalID + "' and DeptID='" + (RegistDept ?? "").Replace("'", "''") + "'";
+            DataTable Dept_DataTable = DAL.CBase.myDataTable(sql);
             return Dept_DataTable.Rows[0]["DeptName"].ToString();
         }
     }
