@@ -57,8 +57,7 @@ namespace Web.oDOCT
                 BindNation();
                 BindFeeType();
                  GetHospitalName();
-                 DateTime now = System.DateTime.Now;
-                 hid_OperDate.Value = now.ToString();
+                 hid_OperDate.Value = System.DateTime.Now.ToString();
            
             }
             if (Request["Type"] == "1")
@@ -110,12 +109,11 @@ namespace Web.oDOCT
         {
             string sql = "select  HospitalName from G_B_Hospital  where HospitalID='" + HospitalID + "'";
             System.Data.DataTable dt_SHospital = DAL.CBase.myDataTable(sql);
-            string hospital = dt_SHospital.Rows[0]["HospitalName"].ToString();
            
-            this.hid_HospitalName.Value = hospital;
+            this.hid_HospitalName.Value = dt_SHospital.Rows[0]["HospitalName"].ToString();
         }
 
-        public int GeterialNo(string RegistID, string VisitDate, string HospitalID)
+        public int GetSerialNo(string RegistID, string VisitDate, string HospitalID)
         {
             string strsql = "select isnull(max(SerialNo),0)+1 as max from Regist_Visit  where  datediff(day,VisitDate,'" + SqlText(VisitDate) + "')=0 and rtrim(ltrim(RegistID))='" + SqlText(RegistID) + "' and HospitalID='" + HospitalID + "'";
             System.Data.DataTable dt = DAL.CBase.myDataTable(strsql);
@@ -128,8 +126,7 @@ namespace Web.oDOCT
             HospitalID = Session["HospitalID"].ToString();
             DoctorID = Session["WorkerID"].ToString().Trim();
             string flag = this.hid_flag.Value;
-            DateTime now = System.DateTime.Now;
-            hid_OperDate.Value = now.ToString();
+            hid_OperDate.Value = System.DateTime.Now.ToString();
             string visitNo = AdminBLL.REGIST.Regist_ReferralRegistration.GetTempID("VisitNo", HospitalID);
             AdminBLL.REGIST.Regist_ReferralRegistration.GetTempID("oBillID", HospitalID);
             if (hid_VisitNo.Value == "")
@@ -188,7 +185,7 @@ namespace Web.oDOCT
                 if (hid_VisitNo.Value == "")    //修改时保留原序号
                 {
                     int SerialNo;
-                    SerialNo = GeterialNo(this.txt_PatientRegistID.Text.Trim(), this.txt_ReceiveDate.Text.Trim(), HospitalID);
+                    SerialNo = GetSerialNo(this.txt_PatientRegistID.Text.Trim(), this.txt_ReceiveDate.Text.Trim(), HospitalID);
                     ht.Add("SerialNo", SerialNo);
                 }
                 ht.Add("RegistStatus", "1");
@@ -245,8 +242,7 @@ namespace Web.oDOCT
             this.txt_DiagCode.Text = "";
             this.txt_DiagDesc.Text = "";
             this.txt_ReceiveHospital.Text = "";
-            DateTime now = System.DateTime.Now;
-            hid_OperDate.Value = now.ToString();
+            hid_OperDate.Value = System.DateTime.Now.ToString();
             txt_ReceiveDate.Text =  System.DateTime.Now.ToString();
 
 
