@@ -62,25 +62,25 @@ namespace Web.oDOCT
             arrTemp.Add("x.Dept='" + Session["DeptID"] + "'");
             arrTemp.Add("con.HospitalID ='" + sesHID + "'");
 
-            DataTable Do = BLL.oDoct.oDoct_Consultation_Main.oDoct_Consultation_GetInfoByDoctor2(arrTemp);
-            if (Do != null && Do.Rows.Count > 0)
+            DataTable dt = BLL.oDoct.oDoct_Consultation_Main.oDoct_Consultation_GetInfoByDoctor2(arrTemp);
+            if (dt != null && dt.Rows.Count > 0)
             {
-                for (int i = 0; i < Do.Rows.Count; i++)
+                for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    string DeptName = (Do.Rows[i]["DeptName"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["DeptName"].ToString());
-                    string TitleName = (Do.Rows[i]["TitleName"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["TitleName"].ToString());
-                    string Name = (Do.Rows[i]["Name"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["Name"].ToString());
-                    string RequiredDate = (Do.Rows[i]["RequiredDate"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["RequiredDate"].ToString());
-                    string ApplyDate = (Do.Rows[i]["ApplyDate"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["ApplyDate"].ToString());
-                    string ConsultRspFlag = (Do.Rows[i]["ConsultRspFlag"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["ConsultRspFlag"].ToString());
-                    string ConsultDoctor = (Do.Rows[i]["ConsultDoctor"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["ConsultDoctor"].ToString());
-                    string ConsultFlag = (Do.Rows[i]["ConsultFlag"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["ConsultFlag"].ToString());
-                    string ConsultDate = (Do.Rows[i]["ConsultDate"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["ConsultDate"].ToString());
-                    string Memo = (Do.Rows[i]["Memo"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["Memo"].ToString());
-                    string VisitNo = (Do.Rows[i]["VisitNo"].ToString() == "") ? "" : HttpUtility.HtmlEncode(Do.Rows[i]["VisitNo"].ToString());
-                    string RequiredDept = (Do.Rows[i]["RequiredDept"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["RequiredDept"].ToString());
-                    string RequiredTitle = (Do.Rows[i]["RequiredTitle"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["RequiredTitle"].ToString());
-                    string RequiredDoctor = (Do.Rows[i]["RequiredDoctor"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(Do.Rows[i]["RequiredDoctor"].ToString());
+                    string DeptName = (dt.Rows[i]["DeptName"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DeptName"].ToString());
+                    string TitleName = (dt.Rows[i]["TitleName"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["TitleName"].ToString());
+                    string Name = (dt.Rows[i]["Name"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Name"].ToString());
+                    string RequiredDate = (dt.Rows[i]["RequiredDate"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["RequiredDate"].ToString());
+                    string ApplyDate = (dt.Rows[i]["ApplyDate"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["ApplyDate"].ToString());
+                    string ConsultRspFlag = (dt.Rows[i]["ConsultRspFlag"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["ConsultRspFlag"].ToString());
+                    string ConsultDoctor = (dt.Rows[i]["ConsultDoctor"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["ConsultDoctor"].ToString());
+                    string ConsultFlag = (dt.Rows[i]["ConsultFlag"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["ConsultFlag"].ToString());
+                    string ConsultDate = (dt.Rows[i]["ConsultDate"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["ConsultDate"].ToString());
+                    string Memo = (dt.Rows[i]["Memo"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Memo"].ToString());
+                    string VisitNo = (dt.Rows[i]["VisitNo"].ToString() == "") ? "" : HttpUtility.HtmlEncode(dt.Rows[i]["VisitNo"].ToString());
+                    string RequiredDept = (dt.Rows[i]["RequiredDept"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["RequiredDept"].ToString());
+                    string RequiredTitle = (dt.Rows[i]["RequiredTitle"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["RequiredTitle"].ToString());
+                    string RequiredDoctor = (dt.Rows[i]["RequiredDoctor"].ToString() == "") ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["RequiredDoctor"].ToString());
                     string strMdy = "";     //修改
                     string strDel = "";     //删除
                     if (ConsultFlag == "已会诊")     //当会诊状态为已会诊时，不能进行修改，删除操作
@@ -163,8 +163,7 @@ namespace Web.oDOCT
 
             arrTemp.Add("HospitalID='" + Session["HospitalID"].ToString() + "'");    //医院取登录者的
 
-            DataTable Do = BLL.Admin.Person.GetPersonInfo(arrTemp).Tables[0];
-            return Do;
+            return BLL.Admin.Person.GetPersonInfo(arrTemp).Tables[0];
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace Web.oDOCT
                     string VisitNo = dt.Rows[i]["VisitNo"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["VisitNo"].ToString());
                     string RequiredDept = dt.Rows[i]["RequiredDept"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["RequiredDept"].ToString());
                     string DeptName = dt.Rows[i]["DeptName"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["DeptName"].ToString());
-                    string RequiredDept1 = dt.Rows[i]["TitleName"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["TitleName"].ToString());
+                    string TitleName = dt.Rows[i]["TitleName"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["TitleName"].ToString());
                     string ApplyDate = dt.Rows[i]["ApplyDate"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["ApplyDate"].ToString());
                     string ConsultRspFlag = dt.Rows[i]["ConsultRspFlag"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["ConsultRspFlag"].ToString());
                     string DoctorName = dt.Rows[i]["Name"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["Name"].ToString());
@@ -73,7 +73,7 @@ namespace Web.oDOCT
                         Revert = "<input type='button' id='btn_Change' value='回复' onclick='Revert();'/>";
                     }
                     string RequiredDoctor = dt.Rows[i]["RequiredDoctor"].ToString() == "" ? "&nbsp;" : HttpUtility.HtmlEncode(dt.Rows[i]["RequiredDoctor"].ToString());
-                    strConsultation += "<tr align='center'><td>" + DeptName + "</td><td>" + RequiredDept1 + "</td><td>" + ApplyDate + "</td><td>" + ConsultRspFlag + "</td><td>"
+                    strConsultation += "<tr align='center'><td>" + DeptName + "</td><td>" + TitleName + "</td><td>" + ApplyDate + "</td><td>" + ConsultRspFlag + "</td><td>"
                         + DoctorName + "</td><td>" + ConsultFlag + "</td><td>" + ConsultDate + "</td><td>" + Memo + "</td><td style='display: none'>"
                         + VisitNo + "</td><td style='display: none'>" + RequiredDept + "</td><td><label dir='ltr'>" + Revert + "</label></td><td style='display:none'><label dir='ltr'>" + RequiredDoctor + "</label></td></tr>";
                 }
@@ -84,10 +84,10 @@ namespace Web.oDOCT
         {
             ArrayList strSqlParaList = new ArrayList();
             strSqlParaList.Add("HospitalID='" + sesHID + "'");
-            DataSet dt = BLL.Admin.Person.GetPersonInfo(strSqlParaList);
-            if (dt.Tables[0] != null && dt.Tables[0].Rows.Count > 0)
+            DataSet ds = BLL.Admin.Person.GetPersonInfo(strSqlParaList);
+            if (ds.Tables[0] != null && ds.Tables[0].Rows.Count > 0)
             {
-                this.ddlRequiredDoctor.DataSource = dt;
+                this.ddlRequiredDoctor.DataSource = ds;
                 this.ddlRequiredDoctor.DataTextField = "Name";
                 this.ddlRequiredDoctor.DataValueField = "WorkerID";
                 this.ddlRequiredDoctor.DataBind();
