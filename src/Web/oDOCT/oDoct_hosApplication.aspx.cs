@@ -124,8 +124,7 @@ namespace Web.oDOCT
             strWhere.Add("a.DeptCode='" + SqlEscape(DeptID) + "'");
             strWhere.Add("b.ClinicFlag='3'");
             strWhere.Add("a.HospitalID='" + SqlEscape(HttpContext.Current.Session["HospitalID"].ToString()) + "'");//医院取登录者的，不取客户端所传
-            DataTable dt = oDoct_Apply.GetWard_DeptID(strWhere);
-            return dt;
+            return oDoct_Apply.GetWard_DeptID(strWhere);
         }
 
         protected void btnSave_Click(object sender, EventArgs e)
@@ -140,15 +139,15 @@ namespace Web.oDOCT
             string native = hidNativeCode.Value.Trim();
             string nation = ddlNation.SelectedValue.Trim();
             string married = ddlMarriage.SelectedValue.Trim();
-            string cerficateNo = txtCertificateNo.Text.Trim();
+            string certificateNo = txtCertificateNo.Text.Trim();
             string occupation = ddlOccupation.SelectedValue.Trim();
             string bloodType = ddlBloodType.SelectedValue.Trim();
-            string addressCode = txtAddress.Text.Trim();
+            string address = txtAddress.Text.Trim();
             string zipCode = txtZipCode.Text.Trim();
             string email = txtEMail.Text.Trim();
             string mobilePhone = txtMobilePhone.Text.Trim();
             string linkMan = txtLinkman.Text.Trim();
-            string lndPhone = txtLMPhone.Text.Trim();
+            string linkManPhone = txtLMPhone.Text.Trim();
             string clinicDiag = hidDiagCode.Value.Trim();
             string clinicDiagDesc = txtClinicDiagDesc.Text.Trim();
             string illnessState = ddlPatientCondition.SelectedValue.Trim();
@@ -156,8 +155,7 @@ namespace Web.oDOCT
             string wardCode = ddlWardCode.SelectedValue.Trim();
             string applyDoctor = Operator;
             string operateTime;
-            DateTime currDate = System.DateTime.Now;
-            operateTime = currDate.ToString();
+            operateTime = System.DateTime.Now.ToString();
 
             string guarantor = this.txtGuarantor.Text.Trim();
             string guarantorOrg = this.txtGuarantorOrg.Text.Trim();
@@ -168,7 +166,7 @@ namespace Web.oDOCT
             string inpNo = hidInpNo.Value.Trim() == "" ? MaxInpNo(Session["HospitalID"].ToString()) : hidInpNo.Value.Trim();
             string enName = hidenName.Value;
             string deleteFlag = "0";
-            string nativeplace = "身份证";
+            string certificateType = "身份证";
 
             string spare1 = "";
             string spare2 = "";
@@ -211,7 +209,7 @@ namespace Web.oDOCT
             if (rbtnAppyl.Checked)
             {
                 //*************************Pat_Master_Extension表***************************
-                string pat_des1 = patientID + "," + outpNo + "," +
+                string patApply = patientID + "," + outpNo + "," +
                                inpNo + "," +
                                name + "," +
                                enName + "," +
@@ -221,17 +219,17 @@ namespace Web.oDOCT
                                native + "," +
                                nation + "," +
                                bloodType + "," +
-                               nativeplace + "," +
-                               cerficateNo + "," +
+                               certificateType + "," +
+                               certificateNo + "," +
                                married + "," +
                                occupation + "," +
                                feeType + "," +
-                               addressCode + "," +
+                               address + "," +
                                zipCode + "," +
                                email + "," +
                                mobilePhone + "," +
                                linkMan + "," +
-                               lndPhone + "," +
+                               linkManPhone + "," +
                                clinicDiag + "," +
                                illnessState + "," +
                                applyDept + "," +
@@ -244,7 +242,7 @@ namespace Web.oDOCT
                                guarantorPhone + "," +
                                clinicDiagDesc;
 
-                string pat_des2 = patientID + "," + outpNo + "," +
+                string patMaster = patientID + "," + outpNo + "," +
                                inpNo + "," +
                                name + "," +
                                enName + "," +
@@ -254,8 +252,8 @@ namespace Web.oDOCT
                                native + "," +
                                nation + "," +
                                bloodType + "," +
-                               nativeplace + "," +
-                               cerficateNo + "," +
+                               certificateType + "," +
+                               certificateNo + "," +
                                married + "," +
                                occupation + "," +
                                feeType + "," +
@@ -265,16 +263,16 @@ namespace Web.oDOCT
                                operateTime + "," +
                                Operator;
 
-                string patDes3 = patientID + "," +
-                              addressCode + "," +
+                string patContact = patientID + "," +
+                              address + "," +
                               zipCode + "," +
                               email + "," +
                               mobilePhone + "," +
                               linkMan + "," +
-                              lndPhone;
+                              linkManPhone;
 
-                string Num = MaxApplyNo();
-                pat_des1 = Num + "," + pat_des1;
+                string applyNo = MaxApplyNo();
+                patApply = applyNo + "," + patApply;
 
                 int PatExist = ExistPatInfo(patientID);
                 try
@@ -283,7 +281,7 @@ namespace Web.oDOCT
                     //保存之前判断 病人申请信息表有没有该人
                     if (ApplyExist == 0)
                     {
-                        bool bResult = oDoct_Diag_Main.Pat_Master_Extension_Insert(pat_des1, pat_des2, patDes3,
+                        bool bResult = oDoct_Diag_Main.Pat_Master_Extension_Insert(patApply, patMaster, patContact,
                                                         sesHID, 1, PatExist, "1", sesHID, VisitNo);
                         if (bResult)
                         {
@@ -313,7 +311,7 @@ namespace Web.oDOCT
             {
                 string AdmissionID = GetAdmissionID(patientID);
 
-                string pat_des11 = patientID + "," +
+                string patMaster = patientID + "," +
                                outpNo + "," +
                                inpNo + "," +
                                name + "," +
@@ -324,8 +322,8 @@ namespace Web.oDOCT
                                native + "," +
                                nation + "," +
                                bloodType + "," +
-                               nativeplace + "," +
-                               cerficateNo + "," +
+                               certificateType + "," +
+                               certificateNo + "," +
                                married + "," +
                                occupation + "," +
                                feeType + "," +
@@ -335,9 +333,9 @@ namespace Web.oDOCT
                                operateTime + "," +
                                Operator;
 
-                string pat_des12 = patientID + "," +
+                string patContact = patientID + "," +
                                addr + "," +
-                               addressCode + "," +
+                               address + "," +
                                zipCode + "," +
                                email + "," +
                                mobilePhone + "," +
@@ -348,7 +346,7 @@ namespace Web.oDOCT
                                relation + "," +
                                contact + "," +
                                contactAddr + "," +
-                               lndPhone + "," +
+                               linkManPhone + "," +
                                contactphone + "," +
                                hospitalarea + "," +
                                workaddress + "," +
@@ -357,7 +355,7 @@ namespace Web.oDOCT
                                transferdate + "," +
                                transferreason;
 
-                string pat_des13 = patientID + "," +
+                string admission = patientID + "," +
                                AdmissionID + "," +
                                applyDept + "," +
                                operateTime + "," +
@@ -375,13 +373,13 @@ namespace Web.oDOCT
                                inwarddelete + "," +
                                wardCode;
 
-                string pat_des14 = patientID + "," +
+                string admContact = patientID + "," +
                                AdmissionID + "," +
                                hospitalarea + "," +
                                workaddress + "," +
                                transferin + "," +
                                addr + "," +
-                               addressCode + "," +
+                               address + "," +
                                zipCode + "," +
                                email + "," +
                                mobilePhone + "," +
@@ -391,13 +389,13 @@ namespace Web.oDOCT
                                relation + "," +
                                contact + "," +
                                contactAddr + "," +
-                               lndPhone + "," +
+                               linkManPhone + "," +
                                contactphone + "," +
                                guarantor + "," +
                                guarantorOrg + "," +
                                guarantorPhone;
 
-                string pat_des15 = patientID + "," +
+                string inHospital = patientID + "," +
                                AdmissionID + "," +
                                applyDept + "," +
                                wardCode + "," +
@@ -409,23 +407,23 @@ namespace Web.oDOCT
                                diagState + "," +
                                bedNo;
 
-                string pat_des16 = wardCode + "," + bedNo;
+                string bed = wardCode + "," + bedNo;
 
-                string pat_des17 = patientID + "," +
+                string transfer = patientID + "," +
                                AdmissionID + "," +
                                applyDept + "," +
                                wardCode + "," +
                                operateTime + "," +
                                applyDoctor;
 
-                string pat_des18 = patientID + "," +
+                string wardIn = patientID + "," +
                                AdmissionID + "," +
                                d16 + "," +
                                operateTime + "," +
                                wardCode + "," +
                                applyDept;
 
-                string pat_des19 = patientID + "," +
+                string statistic = patientID + "," +
                                d17 + "," +
                                d18 + "," +
                                operateTime + "," +
@@ -435,7 +433,7 @@ namespace Web.oDOCT
 
                 string diaryNo = "";
 
-                string pat_des20 = patientID + "," +
+                string bedLog = patientID + "," +
                                AdmissionID + "," +
                                wardCode + "," +
                                '0' + " ," +
@@ -446,17 +444,17 @@ namespace Web.oDOCT
                                sesHID;
                 try
                 {
-                    string strResult = oDoct_Apply.Admission_Insert(pat_des11,
-                                                                 pat_des12,
-                                                                 pat_des13,
-                                                                 pat_des14,
-                                                                 pat_des15,
-                                                                 pat_des16,
-                                                                 pat_des17,
-                                                                 pat_des18,
-                                                                 pat_des19,
+                    string strResult = oDoct_Apply.Admission_Insert(patMaster,
+                                                                 patContact,
+                                                                 admission,
+                                                                 admContact,
+                                                                 inHospital,
+                                                                 bed,
+                                                                 transfer,
+                                                                 wardIn,
+                                                                 statistic,
                                                                  diaryNo,
-                                                                 pat_des20,
+                                                                 bedLog,
                                                                  content2,
                                                                  content,
                                                                  sesHID,
@@ -477,9 +475,9 @@ namespace Web.oDOCT
                         Hashtable ht = BLL.Admin.Parameter.getParameterInfo("PrePay", "", sesHID);
                         string bPrintFlag = ht["打印预缴金收据标志"] == null ? "0" : ht["打印预缴金收据标志"].ToString();
 
-                        string[] strRetuns = strResult.Split('|');
+                        string[] strReturns = strResult.Split('|');
                         string strScript = "";
-                        if (strRetuns[0] == "1")
+                        if (strReturns[0] == "1")
                         {
                             if (Request.QueryString["ApplyNo"] == null)
                             {
@@ -601,8 +599,7 @@ namespace Web.oDOCT
             ArrayList alProperty = new ArrayList();
             alProperty.Add("HospitalID='" + sesHID + "'");
 
-            string MaxNum = oDoct_Apply.MaxNum_Pat_Apply_Bed(alProperty);
-            return MaxNum;
+            return oDoct_Apply.MaxNum_Pat_Apply_Bed(alProperty);
         }
         /// <summary>
         /// 返回病人登记号字符串
@@ -612,8 +609,7 @@ namespace Web.oDOCT
         {
             ArrayList alProperty = new ArrayList();
             alProperty.Add("ISNUMERIC(patientid)=1");
-            string MaxNum = oDoct_Apply.MaxNum_PatMasterInfo(alProperty);
-            return MaxNum;
+            return oDoct_Apply.MaxNum_PatMasterInfo(alProperty);
         }
         /// <summary>
         /// 判断病人登记信息表是否存在
@@ -625,8 +621,7 @@ namespace Web.oDOCT
             ArrayList alProperty = new ArrayList();
             alProperty.Add("PatientID='" + SqlEscape(PatientID) + "'");
 
-            int isExist = BLL.oDoct.oDoct_Apply.isExist_Pat_Master_Info(alProperty);
-            return isExist;
+            return BLL.oDoct.oDoct_Apply.isExist_Pat_Master_Info(alProperty);
         }
         /// <summary>
         /// 判断病人申请信息表是否存在
@@ -638,8 +633,7 @@ namespace Web.oDOCT
             ArrayList alProperty = new ArrayList();
             alProperty.Add("PatientID='" + SqlEscape(PatientID) + "'");
             alProperty.Add("HospitalID='" + sesHID + "'");
-            int isExist = oDoct_Apply.isExist_PatApplyBed(alProperty);
-            return isExist;
+            return oDoct_Apply.isExist_PatApplyBed(alProperty);
         }
         public string GetAdmissionID(string PatientID)
         {
@@ -702,8 +696,7 @@ namespace Web.oDOCT
         {
             ArrayList alProperty = new ArrayList();
             alProperty.Add("ISNUMERIC(InpNo)=1");
-            string MaxNum = oDoct_Apply.MaxNumInpNo_PatMasterInfo(alProperty);
-            return MaxNum;
+            return oDoct_Apply.MaxNumInpNo_PatMasterInfo(alProperty);
         }
 
         [AjaxMethod(HttpSessionStateRequirement.Read)]
