@@ -70,7 +70,7 @@ namespace Web.oDOCT
                 {
                     try
                     {
-                        string strInerPat_Apply_Bed = " declare @val int " +
+                        string insertApplySql = " declare @val int " +
                             "set	@val = (select count(*) from Pat_Apply_Bed) if (@val = 0)" +
                             "begin insert into Pat_Apply_Bed (ApplyNo," +
                             "PatientID,Name,Sex,Birthday,Country,Native,Nation,Marriage," +
@@ -91,7 +91,7 @@ namespace Web.oDOCT
                             "'" + MobilePhone + "','" + Linkman + "','" + LMPhone + "','" + ClinicDiag + "', '" + ClinicDiagDesc + "','" + IllnessState + "', '" + ApplyDept + "'," +
                             "'" + ApplyDoctor + "','" + OperateDate + "','" + HospitalID + "','" + FeeType + "'" +
                            " from Pat_Apply_Bed end ";
-                        if (InsertPat_Apply_Bed(strInerPat_Apply_Bed))
+                        if (InsertPat_Apply_Bed(insertApplySql))
                         {
                             context.Response.Write(" 操作成功！");
                         }
@@ -123,7 +123,7 @@ namespace Web.oDOCT
                     decimal ApplySN = 0;
                     try
                     {
-                        string strInerPat_Apply_Hos = "declare @val int " +
+                        string insertInHospitalSql = "declare @val int " +
                            "set	@val = (select count(*) from Pat_In_Hospital) if (@val = 0)" +
                            "begin insert into Pat_In_Hospital values( '" + PatientID + "','1','" + DeptPrev + "','" + BedNo + "','" + WardNo + "'," +
                            "'" + OperateDate1 + "','" + Date + "','" + ClinicDiagDesc1 + "', '" + IllnessState + "','" + Diagnosis + "','" + NursingFlag + "'," +
@@ -133,7 +133,7 @@ namespace Web.oDOCT
                            "'" + OperateDate1 + "','" + Date + "','" + ClinicDiagDesc1 + "', '" + IllnessState + "','" + Diagnosis + "','" + NursingFlag + "'," +
                            "'" + Fee + "','" + NursingClass + "','" + BabyNum + "','" + IfMarried + "','" + Pregnancy + "', '" + Guarantor + "'," +
                            "'" + GuarantorOrg + "','" + GuarantorPhone + "','" + ApplySN + "','" + HospitalID + "' from Pat_In_Hospital end";
-                        if (InsertPat_Apply_Bed(strInerPat_Apply_Hos))
+                        if (InsertPat_Apply_Bed(insertInHospitalSql))
                         {
                             context.Response.Write(" 操作成功！");
                         }
@@ -162,9 +162,9 @@ namespace Web.oDOCT
             }
         }
 
-        public bool InsertPat_Apply_Bed(string InserSql)
+        public bool InsertPat_Apply_Bed(string insertSql)
         {
-            return BLL.oDoct.oDoct_Pat_Apply_Bed_Main.Pat_Apply_Bed_Insert(InserSql);
+            return BLL.oDoct.oDoct_Pat_Apply_Bed_Main.Pat_Apply_Bed_Insert(insertSql);
         }
 
         public bool DeletePat_Apply_Bed(string DelSql)

@@ -29,7 +29,7 @@ namespace Web.oDOCT
             HisLogin.SetHeaderNoCache();
            
             sesHID = Session["HospitalID"].ToString();
-            ArrayList al2 = new ArrayList();
+            ArrayList al = new ArrayList();
             #region 判断是否为空，若是，ArrayList为空，若不是,ArrayList相关字段赋值
             if (Request.QueryString["Dept"] != null)
             {
@@ -41,26 +41,26 @@ namespace Web.oDOCT
             }
             if (Dept != "")
             {
-                al2.Add("ApplyDept='" + Dept.Replace("'", "''") + "'");
+                al.Add("ApplyDept='" + Dept.Replace("'", "''") + "'");
             }
             if (WardCode != "")
             {
-                al2.Add("WardCode='" + WardCode.Replace("'", "''") + "'");
+                al.Add("WardCode='" + WardCode.Replace("'", "''") + "'");
             }
             #endregion
-            al2.Add("a.HospitalID ='" + sesHID + "'");
-            BindPat_Apply_Bed_GetInfo(al2);
+            al.Add("a.HospitalID ='" + sesHID + "'");
+            BindPat_Apply_Bed_GetInfo(al);
         }
         /// <summary>
         /// 绑定入院床位申请主表
-        /// <param name="al2">查询条件集合</param>
+        /// <param name="al">查询条件集合</param>
         /// </summary>
-        protected void BindPat_Apply_Bed_GetInfo(ArrayList al2)
+        protected void BindPat_Apply_Bed_GetInfo(ArrayList al)
         {
-            DataTable dt1 = BLL.oDoct.oDoct_Pat_Apply_Bed_Main.Pat_Apply_Bed_GetInfo(al2);
-            if (dt1 != null && dt1.Rows.Count > 0)
+            DataTable dt = BLL.oDoct.oDoct_Pat_Apply_Bed_Main.Pat_Apply_Bed_GetInfo(al);
+            if (dt != null && dt.Rows.Count > 0)
             {
-                gvInfo.DataSource = dt1;
+                gvInfo.DataSource = dt;
                 gvInfo.DataBind();
             }
             else
