@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Collections;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
