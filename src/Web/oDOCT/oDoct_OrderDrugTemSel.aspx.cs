@@ -4,7 +4,6 @@ using System.Data;
 using System.Web.UI.WebControls;
 using System.Collections.Generic;
 using System.Web.UI;
-using System.Collections.Generic;
 namespace Web.oDOCT
 {
     public partial class oDoct_OrderDrugTemSel : System.Web.UI.Page
