@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
