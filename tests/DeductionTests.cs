@@ -15,10 +15,10 @@ namespace oDoct.Tests
     public class DeductionTests
     {
         /// <summary>
-        /// 造数：病人 P（卡 C，预交金 100），今天已就诊（状态 6）的就诊 V，医生 1001 开的药品处方 R1（两项：2×3.00、1×4.00，
-        /// 执行科室 K，已扣费 D，扣费 10.00）、检查申请处方 R2（1×20.00）、挂号费处方 R3（挂号类别 T 的挂号费 G）
+        /// 造数：病人 PatientID（卡 CardNo，预交金 100），今天已就诊（状态 6）的就诊 VisitNo，医生 1001 开的药品处方 DrugRecipeNo（两项：2×3.00、1×4.00，
+        /// 执行科室 PerformDept，已扣费 DeductionNo，扣费 10.00）、检查申请处方 ExamRecipeNo（1×20.00）、挂号费处方 RegistRecipeNo（挂号类别 T 的挂号费 G）
         /// </summary>
-        record Case(string Id, string P, string C, string V, string R1, string R2, string R3, string D, string K);
+        record Case(string Id, string PatientID, string CardNo, string VisitNo, string DrugRecipeNo, string ExamRecipeNo, string RegistRecipeNo, string DeductionNo, string PerformDept);
 
         static Case Make()
         {
@@ -28,15 +28,15 @@ namespace oDoct.Tests
                 $"insert into oBill_Recipe_Master_Temp (HospitalID,VisitNo,RecipeNo,PatientID,Name,Sex,FeeType,VisitDate,OrderDept,OrderDoctor,SourceFlag,ItemSet,ApplyNo,ApplyClass) values ('{h}','{v}','{r}','{p}',N'病人{id}',N'男',N'自费',getdate(),'0101','1001',0,'0',{(apply == null ? "NULL,NULL" : $"'A{r}','{apply}'")});";
             string Line(string r, int sub, string cls, string code, string name, decimal price, decimal amount, string dept, string inv) =>
                 $"insert into oBill_Recipe_Detail_Temp (HospitalID,VisitNo,RecipeNo,RecipeSubNo,PriceClass,PriceCode,PriceName,PriceSpec,Unit,Price,Amount,Cost,Fee,PerformDept,InvoiceClass,ItemSet) values ('{h}','{v}','{r}',{sub},'{cls}','{code}',N'{name}','s','u',{price},{amount},{price * amount},{price * amount},'{dept}','{inv}','0');";
-            Site.Sql($"insert into Pat_Master_Info (HospitalID,PatientID,Name,Sex,FeeType,CardNo) values ('{h}','{p}',N'病人{id}',N'男',N'自费','{c.C}');"
+            Site.Sql($"insert into Pat_Master_Info (HospitalID,PatientID,Name,Sex,FeeType,CardNo) values ('{h}','{p}',N'病人{id}',N'男',N'自费','{c.CardNo}');"
                 + $"insert into Pat_PrePay (HospitalID,PatientID,Balance) values ('{h}','{p}',100);"
                 + $"insert into Regist_Visit (HospitalID,VisitNo,PatientID,PatientName,RegistStatus,VisitDate,Doctor,oBillID) values ('{h}','{v}','{p}',N'病人{id}','6',getdate(),'1001','B{id}');"
                 + $"insert into Regist_Type (HospitalID,RegistType,RegistClass,RegistCode,RegistSpec,RegistUnit,ClinicClass,ClinicCode,ClinicSpec,ClinicUnit) values ('{h}','T{id}','I','G{id}','s','u','I','Z{id}','s','u');"
                 + $"insert into G_B_oBill_Invoice_Class (HospitalID,ClassCode,ClassName) values ('{h}','{id}',N'西药费{id}');"
-                + Master(c.R1, null) + Line(c.R1, 1, "A", "A" + id, "药甲", 3, 2, c.K, id) + Line(c.R1, 2, "A", "B" + id, "药乙", 4, 1, c.K, id)
-                + Master(c.R2, "1") + Line(c.R2, 1, "D", "E" + id, "检查", 20, 1, "0102", id)
-                + Master(c.R3, null) + Line(c.R3, 1, "I", "G" + id, "挂号费", 5, 1, "0101", id)
-                + $"insert into Prepay_Deduction (HospitalID,DeductionNo,PatientID,VisitNo,RecipeNo,DeductionCost,DeductionDate,OperatorNo,HandleType,sourceFlag) values ('{h}','{c.D}','{p}','{v}','{c.R1}',10,getdate(),'1001',1,0);");
+                + Master(c.DrugRecipeNo, null) + Line(c.DrugRecipeNo, 1, "A", "A" + id, "药甲", 3, 2, c.PerformDept, id) + Line(c.DrugRecipeNo, 2, "A", "B" + id, "药乙", 4, 1, c.PerformDept, id)
+                + Master(c.ExamRecipeNo, "1") + Line(c.ExamRecipeNo, 1, "D", "E" + id, "检查", 20, 1, "0102", id)
+                + Master(c.RegistRecipeNo, null) + Line(c.RegistRecipeNo, 1, "I", "G" + id, "挂号费", 5, 1, "0101", id)
+                + $"insert into Prepay_Deduction (HospitalID,DeductionNo,PatientID,VisitNo,RecipeNo,DeductionCost,DeductionDate,OperatorNo,HandleType,sourceFlag) values ('{h}','{c.DeductionNo}','{p}','{v}','{c.DrugRecipeNo}',10,getdate(),'1001',1,0);");
             return c;
         }
 
@@ -69,7 +69,7 @@ namespace oDoct.Tests
                 + $"insert into G_S_InsuranceType (HospitalID,InsuranceType,FeeType,OutpHandleFlag,ServerInt) values ('1',N'医保{c.Id}',N'{c.Id}','1','S');"
                 + $"insert into G_B_Fee_Type (HospitalID,FeeType,No,InvoicePrintFlag) values ('1','{c.Id}',9,'0');");
             var site = await Site.Doctor(account);
-            var page = await site.Get($"/oDoct/oDoct_Fee_Affirm.aspx?PatientID={c.P}&VisitNo={c.V}&ModuleFlag=0");
+            var page = await site.Get($"/oDoct/oDoct_Fee_Affirm.aspx?PatientID={c.PatientID}&VisitNo={c.VisitNo}&ModuleFlag=0");
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Contains("预交金扣款", page.Html);
             Assert.Equal("100.00", Hidden(page.Html, "txt_InActMoney"));
@@ -80,7 +80,7 @@ namespace oDoct.Tests
             Assert.Matches("<option[^>]*value=\"预交金\"", page.Html);
             Assert.Contains($"value=\"{c.Id}\" InvoicePrintFlag=\"0\" InsuranceType=\"医保{c.Id}\" OutpHandleFlag=\"1\" ServerInt=\"S\"", page.Html);
             Assert.Contains("value=\"自费\" InvoicePrintFlag=\"1\" InsuranceType=\"\"", page.Html);
-            var again = await site.PostBack($"/oDoct/oDoct_Fee_Affirm.aspx?PatientID={c.P}&VisitNo={c.V}&ModuleFlag=0", page, new() { ["drop_FeeType"] = c.Id });
+            var again = await site.PostBack($"/oDoct/oDoct_Fee_Affirm.aspx?PatientID={c.PatientID}&VisitNo={c.VisitNo}&ModuleFlag=0", page, new() { ["drop_FeeType"] = c.Id });
             Assert.Contains($"selected=\"selected\" value=\"{c.Id}\" InvoicePrintFlag=\"0\"", again.Html);   // 回发保留所选费别
             Assert.Matches("id=\"trSearchInfo\"[^>]*display:none", page.Html);
             if (invoice == "") Assert.Contains("未找到发票，请设置票段", page.Html);
@@ -88,9 +88,9 @@ namespace oDoct.Tests
 
             // 查询：跨页回发到预约挂收费的处方列表
             Assert.Contains("oDoct_Fee_Affirm_Detail.aspx?ModuleFlag=1", page.Html);
-            var back = await site.PostBack("/oDoct/oDoct_Fee_Affirm_Detail.aspx?ModuleFlag=1", page, new() { ["txt_PatientID"] = c.P }, "lb_Search");
+            var back = await site.PostBack("/oDoct/oDoct_Fee_Affirm_Detail.aspx?ModuleFlag=1", page, new() { ["txt_PatientID"] = c.PatientID }, "lb_Search");
             Assert.Equal(HttpStatusCode.OK, back.Status);
-            Assert.Contains($"RecipeNo=\"{c.R3}\"", back.Html);
+            Assert.Contains($"RecipeNo=\"{c.RegistRecipeNo}\"", back.Html);
         }
 
         [Fact]
@@ -98,12 +98,12 @@ namespace oDoct.Tests
         {
             var c = Make();
             var site = await Site.Doctor();
-            await site.Get("/oDoct/oDoct_Fee_Affirm.aspx?PatientID=" + c.P);
+            await site.Get("/oDoct/oDoct_Fee_Affirm.aspx?PatientID=" + c.PatientID);
             const string type = "oDOCT.oDoct_Fee_Affirm,Web";
-            Assert.Equal("100.00", (await site.Ajax(type, "GetPrePayFee", new { PatientID = c.P, HospitalID = "1" })).GetProperty("value").GetString());
+            Assert.Equal("100.00", (await site.Ajax(type, "GetPrePayFee", new { PatientID = c.PatientID, HospitalID = "1" })).GetProperty("value").GetString());
             Assert.Equal("0", (await site.Ajax(type, "GetPrePayFee", new { PatientID = "none", HospitalID = "1" })).GetProperty("value").GetString());
-            Assert.Equal("1", (await site.Ajax(type, "GetVisitFlag", new { VisitNo = c.V, RecipeNo = c.R1, FeeType = "自费", HospitalID = "x" })).GetProperty("value").GetString());
-            Assert.Equal("0", (await site.Ajax(type, "GetVisitFlag", new { VisitNo = c.V, RecipeNo = c.R2, FeeType = "自费", HospitalID = "x" })).GetProperty("value").GetString());
+            Assert.Equal("1", (await site.Ajax(type, "GetVisitFlag", new { VisitNo = c.VisitNo, RecipeNo = c.DrugRecipeNo, FeeType = "自费", HospitalID = "x" })).GetProperty("value").GetString());
+            Assert.Equal("0", (await site.Ajax(type, "GetVisitFlag", new { VisitNo = c.VisitNo, RecipeNo = c.ExamRecipeNo, FeeType = "自费", HospitalID = "x" })).GetProperty("value").GetString());
         }
 
         [Fact]
@@ -130,33 +130,33 @@ namespace oDoct.Tests
         public async Task FeeAffirmDetailListsTodaysRecipesByModeWithTheirAttributes()
         {
             var c = Make();
-            Site.Sql($"update oBill_Recipe_Master_Temp set ApplyClass='' where RecipeNo='{c.R1}'");   // 空串与 NULL 同为非申请单
+            Site.Sql($"update oBill_Recipe_Master_Temp set ApplyClass='' where RecipeNo='{c.DrugRecipeNo}'");   // 空串与 NULL 同为非申请单
             var site = await Site.Doctor();
-            var page = await site.Get("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.V);
+            var page = await site.Get("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.VisitNo);
             Assert.Equal(HttpStatusCode.OK, page.Status);
-            var r1 = Row(page.Html, $"RecipeNo=\"{c.R1}\"");
-            Assert.Equal(new[] { "扣费", c.V, c.P, "病人" + c.Id, "男", "自费", c.R1, "药品类", "10.00", "10.00", "内科门诊", "张医生", "西药费" + c.Id, "" }, r1.Cells);
-            Assert.Contains($"InvoiceClass=\"{c.Id},{c.Id}\"", r1.Tag);
-            Assert.Contains($"PerformDept=\"{c.K}\"", r1.Tag);
-            Assert.Equal("检查", Row(page.Html, $"RecipeNo=\"{c.R2}\"").Cells[7]);
-            Assert.Equal("挂号费", Row(page.Html, $"RecipeNo=\"{c.R3}\"").Cells[7]);
+            var drug = Row(page.Html, $"RecipeNo=\"{c.DrugRecipeNo}\"");
+            Assert.Equal(new[] { "扣费", c.VisitNo, c.PatientID, "病人" + c.Id, "男", "自费", c.DrugRecipeNo, "药品类", "10.00", "10.00", "内科门诊", "张医生", "西药费" + c.Id, "" }, drug.Cells);
+            Assert.Contains($"InvoiceClass=\"{c.Id},{c.Id}\"", drug.Tag);
+            Assert.Contains($"PerformDept=\"{c.PerformDept}\"", drug.Tag);
+            Assert.Equal("检查", Row(page.Html, $"RecipeNo=\"{c.ExamRecipeNo}\"").Cells[7]);
+            Assert.Equal("挂号费", Row(page.Html, $"RecipeNo=\"{c.RegistRecipeNo}\"").Cells[7]);
 
             // 药房：病人在该执行科室的处方及挂号费
-            page = await site.Get($"/oDoct/oDoct_Fee_Affirm_Detail.aspx?Flag=Drug&PatientID={c.P}&PerformDept={c.K}");
-            Assert.Equal("药品类", Row(page.Html, $"RecipeNo=\"{c.R1}\"").Cells[7]);
-            Assert.NotNull(Row(page.Html, $"RecipeNo=\"{c.R3}\"").Tag);
-            Assert.Null(Row(page.Html, $"RecipeNo=\"{c.R2}\"").Tag);
+            page = await site.Get($"/oDoct/oDoct_Fee_Affirm_Detail.aspx?Flag=Drug&PatientID={c.PatientID}&PerformDept={c.PerformDept}");
+            Assert.Equal("药品类", Row(page.Html, $"RecipeNo=\"{c.DrugRecipeNo}\"").Cells[7]);
+            Assert.NotNull(Row(page.Html, $"RecipeNo=\"{c.RegistRecipeNo}\"").Tag);
+            Assert.Null(Row(page.Html, $"RecipeNo=\"{c.ExamRecipeNo}\"").Tag);
 
-            // 预约挂收费：已就诊的今天的处方，不列已扣费的 R1 与申请单的 R2
-            Site.Sql($"update oBill_Recipe_Master_Temp set VisitDate=dateadd(dd,-1,getdate()) where VisitNo<>'{c.V}' and OrderDoctor='1001' and datediff(dd,VisitDate,getdate())=0");
+            // 预约挂收费：已就诊的今天的处方，不列已扣费的 DrugRecipeNo 与申请单的 ExamRecipeNo
+            Site.Sql($"update oBill_Recipe_Master_Temp set VisitDate=dateadd(dd,-1,getdate()) where VisitNo<>'{c.VisitNo}' and OrderDoctor='1001' and datediff(dd,VisitDate,getdate())=0");
             page = await site.Get("/oDoct/oDoct_Fee_Affirm_Detail.aspx?ModuleFlag=1");
-            Assert.Equal(new[] { c.R3 }, Regex.Matches(page.Html, "RecipeNo=\"(\\w+)\"").Select(m => m.Groups[1].Value));
+            Assert.Equal(new[] { c.RegistRecipeNo }, Regex.Matches(page.Html, "RecipeNo=\"(\\w+)\"").Select(m => m.Groups[1].Value));
 
             // 排序回发沿用原查询
-            page = await site.Get("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.V);
-            foreach (var expected in new[] { new[] { c.R1, c.R2, c.R3 }, new[] { c.R3, c.R2, c.R1 } })
+            page = await site.Get("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.VisitNo);
+            foreach (var expected in new[] { new[] { c.DrugRecipeNo, c.ExamRecipeNo, c.RegistRecipeNo }, new[] { c.RegistRecipeNo, c.ExamRecipeNo, c.DrugRecipeNo } })
             {
-                page = await site.PostBack("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.V, page, new() { ["__EVENTARGUMENT"] = "Sort$RecipeNo" }, "grv");
+                page = await site.PostBack("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.VisitNo, page, new() { ["__EVENTARGUMENT"] = "Sort$RecipeNo" }, "grv");
                 Assert.Equal(expected, Regex.Matches(page.Html, "RecipeNo=\"(\\w+)\"").Select(m => m.Groups[1].Value));
             }
         }
@@ -172,9 +172,9 @@ namespace oDoct.Tests
             Site.Sql($"update G_B_Parameter set ParaValue='{para}' where ParaName=N'门诊医生可扣款的类型'");
             try
             {
-                var page = await (await Site.Doctor()).Get("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.V);
-                Assert.Equal(drug, Row(page.Html, $"RecipeNo=\"{c.R1}\"").Cells[0]);
-                Assert.Equal(exam, Row(page.Html, $"RecipeNo=\"{c.R2}\"").Cells[0]);
+                var page = await (await Site.Doctor()).Get("/oDoct/oDoct_Fee_Affirm_Detail.aspx?VisitNo=" + c.VisitNo);
+                Assert.Equal(drug, Row(page.Html, $"RecipeNo=\"{c.DrugRecipeNo}\"").Cells[0]);
+                Assert.Equal(exam, Row(page.Html, $"RecipeNo=\"{c.ExamRecipeNo}\"").Cells[0]);
             }
             finally { Site.Sql("update G_B_Parameter set ParaValue='2' where ParaName=N'门诊医生可扣款的类型'"); }
         }
@@ -184,35 +184,35 @@ namespace oDoct.Tests
         {
             var c = Make();
             Site.Sql($"insert into Prepay_Deduction (HospitalID,DeductionNo,PatientID,VisitNo,RecipeNo,DeductionCost,DeductionDate,OperatorNo,HandleType,sourceFlag) values "
-                + $"('1','E{c.Id}','{c.P}','{c.V}','{c.R2}',5,getdate(),'1001',3,0),('1','F{c.Id}','{c.P}','{c.V}','{c.R3}',5,getdate(),'1002',1,0),('1','G{c.Id}','{c.P}','{c.V}','{c.R3}',5,getdate(),'1001',1,1),"
-                + $"('1','H{c.Id}','{c.P}','{c.V}','{c.R3}',5,dateadd(dd,-1,getdate()),'1001',1,0)");
+                + $"('1','E{c.Id}','{c.PatientID}','{c.VisitNo}','{c.ExamRecipeNo}',5,getdate(),'1001',3,0),('1','F{c.Id}','{c.PatientID}','{c.VisitNo}','{c.RegistRecipeNo}',5,getdate(),'1002',1,0),('1','G{c.Id}','{c.PatientID}','{c.VisitNo}','{c.RegistRecipeNo}',5,getdate(),'1001',1,1),"
+                + $"('1','H{c.Id}','{c.PatientID}','{c.VisitNo}','{c.RegistRecipeNo}',5,dateadd(dd,-1,getdate()),'1001',1,0)");
             var site = await Site.Doctor();
-            string url = $"/oDoct/oDoct_PrePay_Deduct_Detail.aspx?CardNo={c.C}&Name=病人{c.Id}&StartDate={DateTime.Now:yyyy-MM-dd}";
+            string url = $"/oDoct/oDoct_PrePay_Deduct_Detail.aspx?CardNo={c.CardNo}&Name=病人{c.Id}&StartDate={DateTime.Now:yyyy-MM-dd}";
             var page = await site.Get(url);
             Assert.Equal(HttpStatusCode.OK, page.Status);
-            var d = Row(page.Html, $"DeductionNo=\"{c.D}\"");
-            Assert.Equal(new[] { "退费", "作废", c.D, c.P, "病人" + c.Id, "男", c.R1, "10.00" }, d.Cells[..8]);
-            Assert.Equal(new[] { "已扣费", "张医生" }, d.Cells[9..]);
+            var deduction = Row(page.Html, $"DeductionNo=\"{c.DeductionNo}\"");
+            Assert.Equal(new[] { "退费", "作废", c.DeductionNo, c.PatientID, "病人" + c.Id, "男", c.DrugRecipeNo, "10.00" }, deduction.Cells[..8]);
+            Assert.Equal(new[] { "已扣费", "张医生" }, deduction.Cells[9..]);
             Assert.Contains("onclick=\"GetDetail()\"", page.Html);
             var refunded = Row(page.Html, $"DeductionNo=\"E{c.Id}\"").Cells;
             Assert.Equal(new[] { "", "", "已退费" }, new[] { refunded[0], refunded[1], refunded[9] });
             foreach (var other in new[] { "F", "G", "H" })  // 他人的、个人模块的、昨天的
                 Assert.DoesNotContain($"DeductionNo=\"{other}{c.Id}\"", page.Html);
-            Assert.Contains($"DeductionNo=\"H{c.Id}\"", (await site.Get($"/oDoct/oDoct_PrePay_Deduct_Detail.aspx?CardNo={c.C}&StartDate={DateTime.Now.AddDays(-1):yyyy-MM-dd}&EndDate={DateTime.Now.AddDays(-1):yyyy-MM-dd}")).Html);
+            Assert.Contains($"DeductionNo=\"H{c.Id}\"", (await site.Get($"/oDoct/oDoct_PrePay_Deduct_Detail.aspx?CardNo={c.CardNo}&StartDate={DateTime.Now.AddDays(-1):yyyy-MM-dd}&EndDate={DateTime.Now.AddDays(-1):yyyy-MM-dd}")).Html);
 
             var sorted = await site.PostBack(url, page, new() { ["__EVENTARGUMENT"] = "Sort$DeductionCost" }, "grv");
             var order = Regex.Matches(sorted.Html, "DeductionNo=\"([DE]" + c.Id + ")\"").Select(m => m.Groups[1].Value);
-            Assert.Equal(new[] { "E" + c.Id, c.D }, order);
+            Assert.Equal(new[] { "E" + c.Id, c.DeductionNo }, order);
         }
 
         [Fact]
         public async Task RefeeDialogListsTheLinesOfTheDeduction()
         {
             var c = Make();
-            var page = await (await Site.Doctor()).Get($"/oDoct/oDoct_PrePay_Deduct_ReFee.aspx?DeductionNo={c.D}&PatientID={c.P}&VisitNo={c.V}&RecipeNo={c.R1}");
+            var page = await (await Site.Doctor()).Get($"/oDoct/oDoct_PrePay_Deduct_ReFee.aspx?DeductionNo={c.DeductionNo}&PatientID={c.PatientID}&VisitNo={c.VisitNo}&RecipeNo={c.DrugRecipeNo}");
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Equal("2", Hidden(page.Html, "h_System_Money"));
-            Assert.Equal(2, Regex.Matches(page.Html, $"recipeno='{c.R1}'").Count);
+            Assert.Equal(2, Regex.Matches(page.Html, $"recipeno='{c.DrugRecipeNo}'").Count);
             Assert.Contains("id='txt_newAmount1'", page.Html);
             Assert.Matches($"recipesubno ='1'[^>]*pricename='药甲'[^>]*amount='2.0000'[^>]*price='3.0000'[^>]*cost='6.00'", page.Html);
             Assert.Contains($"<td align='center'>西药费{c.Id}</td>", page.Html);
@@ -223,19 +223,19 @@ namespace oDoct.Tests
         public async Task HandlerFindsThePatientByCardAndChecksPharmacyAndInsurance()
         {
             var c = Make();
-            Site.Sql($"insert into Drug_Presc_Record (HospitalID,VisitNo,RecipeNo,HandleFlag) values ('1','{c.V}','{c.R1}',NULL),('1','{c.V}','{c.R2}','1'),('1','{c.V}','{c.R3}','2');"
-                + $"insert into Insurance_Outp_Cost_Detail (HospitalID,InsuranceNo,VisitNo,RecipeNo) values ('1','Y{c.Id}','{c.V}','{c.R2}')");
+            Site.Sql($"insert into Drug_Presc_Record (HospitalID,VisitNo,RecipeNo,HandleFlag) values ('1','{c.VisitNo}','{c.DrugRecipeNo}',NULL),('1','{c.VisitNo}','{c.ExamRecipeNo}','1'),('1','{c.VisitNo}','{c.RegistRecipeNo}','2');"
+                + $"insert into Insurance_Outp_Cost_Detail (HospitalID,InsuranceNo,VisitNo,RecipeNo) values ('1','Y{c.Id}','{c.VisitNo}','{c.ExamRecipeNo}')");
             var site = await Site.Doctor();
-            Assert.Equal($"{c.P}|病人{c.Id}|男||自费|||{c.C}", await Handler(site, new() { ["Flag"] = "1", ["CardNo"] = c.C }));
+            Assert.Equal($"{c.PatientID}|病人{c.Id}|男||自费|||{c.CardNo}", await Handler(site, new() { ["Flag"] = "1", ["CardNo"] = c.CardNo }));
             Assert.Equal("没有该卡号的患者！", await Handler(site, new() { ["Flag"] = "14", ["CardNo"] = "none" + c.Id }));
-            Assert.Equal($"处方：{c.R1},{c.R2} 已经配药或发药，不能退费。", await Handler(site, new() { ["Flag"] = "22", ["VisitNo"] = c.V, ["RecipeNos"] = $"{c.R1},{c.R2},{c.R3}" }));
-            Assert.Equal("", await Handler(site, new() { ["Flag"] = "22", ["VisitNo"] = c.V, ["RecipeNos"] = c.R3 }));
-            Assert.Equal($"处方：{c.R2} 已在医保登记（医保结算号 Y{c.Id}），请先撤销医保登记再退费。", await Handler(site, new() { ["Flag"] = "23", ["VisitNo"] = c.V, ["RecipeNo"] = c.R2 }));
-            Assert.Equal("", await Handler(site, new() { ["Flag"] = "23", ["VisitNo"] = c.V, ["RecipeNo"] = c.R1 }));
+            Assert.Equal($"处方：{c.DrugRecipeNo},{c.ExamRecipeNo} 已经配药或发药，不能退费。", await Handler(site, new() { ["Flag"] = "22", ["VisitNo"] = c.VisitNo, ["RecipeNos"] = $"{c.DrugRecipeNo},{c.ExamRecipeNo},{c.RegistRecipeNo}" }));
+            Assert.Equal("", await Handler(site, new() { ["Flag"] = "22", ["VisitNo"] = c.VisitNo, ["RecipeNos"] = c.RegistRecipeNo }));
+            Assert.Equal($"处方：{c.ExamRecipeNo} 已在医保登记（医保结算号 Y{c.Id}），请先撤销医保登记再退费。", await Handler(site, new() { ["Flag"] = "23", ["VisitNo"] = c.VisitNo, ["RecipeNo"] = c.ExamRecipeNo }));
+            Assert.Equal("", await Handler(site, new() { ["Flag"] = "23", ["VisitNo"] = c.VisitNo, ["RecipeNo"] = c.DrugRecipeNo }));
         }
 
         static Dictionary<string, string> Refund(Case c, string info) => new()
-        { ["Flag"] = "21", ["PatientID"] = c.P, ["VisitNo"] = c.V, ["deductionNo"] = c.D, ["RecipeNo"] = c.R1, ["DeductionInfo"] = info };
+        { ["Flag"] = "21", ["PatientID"] = c.PatientID, ["VisitNo"] = c.VisitNo, ["deductionNo"] = c.DeductionNo, ["RecipeNo"] = c.DrugRecipeNo, ["DeductionInfo"] = info };
 
         [Theory]
         [InlineData("1,1;2,1", "3.00", 103, "1:7.00:|2:-10.00:D|3:10.00:", 2)]
@@ -245,10 +245,10 @@ namespace oDoct.Tests
             var c = Make();
             var site = await Site.Doctor();
             Assert.Equal($"退费成功，退还预交金 {refund} 元。", await Handler(site, Refund(c, info)));
-            Assert.Equal(balance, Site.Sql($"select Balance from Pat_PrePay where PatientID='{c.P}'").Rows[0][0]);
-            var dt = Site.Sql($"select HandleType,DeductionCost,ReturnDeductionNo from Prepay_Deduction where PatientID='{c.P}'");
-            Assert.Equal(rows.Replace(":D", ":" + c.D), string.Join("|", dt.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]}:{r[1]:0.00}:{r[2]}").OrderBy(x => x)));
-            Assert.Equal(amount, Site.Sql($"select sum(Amount) from oBill_Recipe_Detail_Temp where RecipeNo='{c.R1}'").Rows[0][0]);
+            Assert.Equal(balance, Site.Sql($"select Balance from Pat_PrePay where PatientID='{c.PatientID}'").Rows[0][0]);
+            var dt = Site.Sql($"select HandleType,DeductionCost,ReturnDeductionNo from Prepay_Deduction where PatientID='{c.PatientID}'");
+            Assert.Equal(rows.Replace(":D", ":" + c.DeductionNo), string.Join("|", dt.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]}:{r[1]:0.00}:{r[2]}").OrderBy(x => x)));
+            Assert.Equal(amount, Site.Sql($"select sum(Amount) from oBill_Recipe_Detail_Temp where RecipeNo='{c.DrugRecipeNo}'").Rows[0][0]);
             // 已退费的扣费单不能再退
             Assert.Equal("扣费单不存在或已退费，不能退费！", await Handler(site, Refund(c, info)));
         }
@@ -262,8 +262,8 @@ namespace oDoct.Tests
         {
             var c = Make();
             Assert.Equal(message, await Handler(await Site.Doctor(), Refund(c, info)));
-            Assert.Equal(100m, Site.Sql($"select Balance from Pat_PrePay where PatientID='{c.P}'").Rows[0][0]);
-            Assert.Equal("1", Site.Sql($"select HandleType from Prepay_Deduction where DeductionNo='{c.D}'").Rows[0][0].ToString());
+            Assert.Equal(100m, Site.Sql($"select Balance from Pat_PrePay where PatientID='{c.PatientID}'").Rows[0][0]);
+            Assert.Equal("1", Site.Sql($"select HandleType from Prepay_Deduction where DeductionNo='{c.DeductionNo}'").Rows[0][0].ToString());
         }
     }
 }

@@ -17,11 +17,11 @@ namespace oDoct.Tests
         // 各场景用随机的年份，使总表（按页显示）只含本场景的医生
         static string Range(Scenario s) => $"start_date={s.Year}-03-01&stop_date={s.Year}-03-31";
 
-        record Scenario(string D, string DName, string R, string RName, string Id, int Year);
+        record Scenario(string Doctor, string DoctorName, string Consultant, string ConsultantName, string Id, int Year);
 
         /// <summary>
-        /// 造数：医生 D 接诊 V1（状态 9：两条医嘱 10/8、5/4，向 R 申请会诊）、V2（状态 6：一条医嘱 7/7）；
-        /// 医生 R 接诊 V3（状态 9：R 的医嘱 1/1，向 D 申请会诊，D 会诊并开医嘱 3/3）。返回 D、R 的编号与姓名
+        /// 造数：医生 Doctor 接诊 V1（状态 9：两条医嘱 10/8、5/4，向 Consultant 申请会诊）、V2（状态 6：一条医嘱 7/7）；
+        /// 医生 Consultant 接诊 V3（状态 9：Consultant 的医嘱 1/1，向 Doctor 申请会诊，Doctor 会诊并开医嘱 3/3）。返回 Doctor、Consultant 的编号与姓名
         /// </summary>
         static Scenario Make()
         {
@@ -71,14 +71,14 @@ namespace oDoct.Tests
             Assert.Equal(HttpStatusCode.OK, page.Status);
             var rows = Grid(page.Html);
             Assert.Contains("接诊", rows[0]);
-            Assert.Equal(s.DName + "," + d, string.Join(",", rows.Single(x => x[0] == s.DName)));
-            Assert.Equal(s.RName + "," + r, string.Join(",", rows.Single(x => x[0] == s.RName)));
+            Assert.Equal(s.DoctorName + "," + d, string.Join(",", rows.Single(x => x[0] == s.DoctorName)));
+            Assert.Equal(s.ConsultantName + "," + r, string.Join(",", rows.Single(x => x[0] == s.ConsultantName)));
             Assert.DoesNotContain("接诊病人工作量表", page.Html);
             // 点两次表头（升序→降序）：按医生编号降序重新绑定
             for (int i = 0; i < 2; i++)
                 page = await site.PostBack("/oDoct/oDoct_Statistic_Index.aspx", page, new() { ["__EVENTARGUMENT"] = "Sort$WorkerID" }, "sgv1");
             rows = Grid(page.Html);
-            Assert.True(rows.FindIndex(x => x[0] == s.RName) < rows.FindIndex(x => x[0] == s.DName));
+            Assert.True(rows.FindIndex(x => x[0] == s.ConsultantName) < rows.FindIndex(x => x[0] == s.DoctorName));
         }
 
         [Fact]
@@ -89,7 +89,7 @@ namespace oDoct.Tests
             var page = await Stat(site, s, "LinkButton2", true);
             Assert.Equal(HttpStatusCode.OK, page.Status);
             Assert.Matches(@"<caption>\s*接诊病人工作量表\s*</caption>", page.Html);
-            Assert.Contains("<td>" + s.DName + "</td><td>1</td><td>2</td><td>15.00</td>", page.Html);
+            Assert.Contains("<td>" + s.DoctorName + "</td><td>1</td><td>2</td><td>15.00</td>", page.Html);
             Assert.DoesNotContain("id=\"sgv1\"", page.Html);
 
             page = await site.PostBack("/oDoct/oDoct_Statistic_Index.aspx", page, new(), "LinkButton4");
@@ -110,10 +110,10 @@ namespace oDoct.Tests
         public async Task DrillDownGridsShowOneDoctorsFigures(string page, string query, string expected)
         {
             var s = Make();
-            // 同一就诊再请 D 会诊一次：人数、医嘱与费用不重计
+            // 同一就诊再请 Doctor 会诊一次：人数、医嘱与费用不重计
             if (page == "oDoct_fz_fy" || page == "oDoct_fz_yz")
-                Site.Sql($"insert into oDoct_Consultation (HospitalID,VisitNo,SerialNo,RequiredDept,RequiredDoctor,ApplyDate,ApplyDoctor,ConsultDoctor,ConsultDate) values ('1','{s.Id}3',2,'0101','{s.D}','{s.Year}-03-12 10:30','{s.R}','{s.D}','{s.Year}-03-12 11:30')");
-            string Fill(string t) => t.Replace("{DName}", s.DName).Replace("{RName}", s.RName).Replace("{D}", s.D).Replace("{R}", s.R).Replace("{Id}", s.Id);
+                Site.Sql($"insert into oDoct_Consultation (HospitalID,VisitNo,SerialNo,RequiredDept,RequiredDoctor,ApplyDate,ApplyDoctor,ConsultDoctor,ConsultDate) values ('1','{s.Id}3',2,'0101','{s.Doctor}','{s.Year}-03-12 10:30','{s.Consultant}','{s.Doctor}','{s.Year}-03-12 11:30')");
+            string Fill(string t) => t.Replace("{DName}", s.DoctorName).Replace("{RName}", s.ConsultantName).Replace("{D}", s.Doctor).Replace("{R}", s.Consultant).Replace("{Id}", s.Id);
             var site = await Site.Doctor();
             var r = await site.Get("/oDoct/" + page + ".aspx?" + Range(s) + Fill(query));
             Assert.Equal(HttpStatusCode.OK, r.Status);
@@ -131,7 +131,7 @@ namespace oDoct.Tests
         {
             var s = Make();
             var site = await Site.Doctor();
-            string url = "/oDoct/oDoct_jz_rs.aspx?" + Range(s) + "&Doctor=" + s.D;
+            string url = "/oDoct/oDoct_jz_rs.aspx?" + Range(s) + "&Doctor=" + s.Doctor;
             var page = await site.Get(url);
             Assert.Equal(new[] { s.Id + "1", s.Id + "2" }, Grid(page.Html).Skip(1).Select(r => r[0]));
             page = await site.PostBack(url, page, new() { ["__EVENTARGUMENT"] = "Sort$姓名" }, "sgv1");
@@ -161,13 +161,13 @@ namespace oDoct.Tests
             var s = Make();
             string h = "H" + s.Id[..8];
             Site.Sql($"insert into G_B_Hospital (HospitalID,HospitalName) values ('{h}',N'分院');"
-                + $"insert into G_B_Worker (HospitalID,WorkerID,Name,DeptID,DeptIDServe,job) values ('{h}','{s.D}',N'分院医生','0101','0101','ys');"
-                + $"insert into G_B_Account (HospitalID,AccountID,Password,WorkerID) select '{h}','{h}',Password,'{s.D}' from G_B_Account where AccountID='doctor'");
+                + $"insert into G_B_Worker (HospitalID,WorkerID,Name,DeptID,DeptIDServe,job) values ('{h}','{s.Doctor}',N'分院医生','0101','0101','ys');"
+                + $"insert into G_B_Account (HospitalID,AccountID,Password,WorkerID) select '{h}','{h}',Password,'{s.Doctor}' from G_B_Account where AccountID='doctor'");
             var site = new Site();
             Assert.Equal(HttpStatusCode.Found, (await site.Login(h)).Status);
             foreach (var p in new[] { "oDoct_jz_rs", "oDoct_fz_rs" })
             {
-                var r = await site.Get("/oDoct/" + p + ".aspx?" + Range(s) + "&Doctor=" + s.D);
+                var r = await site.Get("/oDoct/" + p + ".aspx?" + Range(s) + "&Doctor=" + s.Doctor);
                 Assert.Equal(HttpStatusCode.OK, r.Status);
                 Assert.Empty(Grid(r.Html));
             }
@@ -188,8 +188,8 @@ namespace oDoct.Tests
             b.Find("txtGHStopTime").SendKeys(s.Year + "-03-31");
             b.Find("ckb_isused").Click();
             b.Reload(() => b.Find("LinkButton1").Click());
-            // 医生 D 一行的接诊人数：接诊病人清单只列状态 9 的 V1
-            b.Driver.FindElement(By.XPath($"//table[@id='sgv1']//tr[td='{s.DName}']/td[2]")).Click();
+            // 医生 Doctor 一行的接诊人数：接诊病人清单只列状态 9 的 V1
+            b.Driver.FindElement(By.XPath($"//table[@id='sgv1']//tr[td='{s.DoctorName}']/td[2]")).Click();
             b.LastWindow();
             Assert.Contains("/oDoct/oDoct_jz_rs.aspx", b.Driver.Url);
             Assert.Equal(new[] { s.Id + "1", "P" + s.Id + "1", "B" + s.Id }, Assert.Single(Grid(b.Driver.PageSource).Skip(1)).Take(3));
